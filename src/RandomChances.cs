@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+
+using R_type = PalaceRoom;
+
+[System.Serializable]
+public class WeightedRandom_GameObject
+{
+    public GameObject item;
+    public bool weightOfChilds = false;
+
+    [Range(0, 100)]
+    public int value = 50;
+
+    public WeightedRandom_GameObject(GameObject item, int value)
+    {
+        this.item = item;
+        this.value = value;
+    }
+
+    /// <summary>
+    /// Cumulative weighted pick. With weights 50, 30 and 20 the total is 100. For r = 60 the
+    /// running sums are 50 and then 80, so the second entry is returned.
+    /// </summary>
+    public static WeightedRandom_GameObject GetRandomItem(WeightedRandom_GameObject[] array)
+    {
+        var list = new List<WeightedRandom_GameObject>();
+        var maxValue = 0;
+        foreach (WeightedRandom_GameObject i in array)
+        {
+            if (!i.weightOfChilds)
+            {
+                list.Add(i);
+                maxValue += i.value;
+            }
+        }
+
+        // A weightOfChilds entry expands into one candidate per child, each carrying the parent's
+        // weight, and these go after all plain entries.
+        foreach (WeightedRandom_GameObject i in array)
+        {
+            if (i.weightOfChilds)
+                for (int j = 0; j < i.item.transform.childCount; j++)
+                {
+                    list.Add(new WeightedRandom_GameObject(i.item.transform.GetChild(j).gameObject, i.value));
+                    maxValue += i.value;
+                }
+        }
+
+        Debug.Log("WR_GO - array:" + array.Length + ", list: " + list.Count);
+
+        // The upper bound is exclusive. When every weight is 0, r is 0, nothing matches and the
+        // method returns null.
+        var r = Random.Range(0, maxValue);
+
+        Debug.Log("WR_GO - r:" + r + ", maxValue: " + maxValue);
+
+        maxValue = 0;
+        for (int i = 0; i < list.Count; i++)
+        {
+            maxValue += list[i].value;
+            if (maxValue > r)
+            {
+                Debug.Log("WR_GO: " + i + " : " + list[i].item.name);
+                return list[i];
+            }
+        }
+        return null;
+    }
+}
+
+[System.Serializable]
+public class ManualRoomChances
+{
+    [Range(0, 15)]
+    [Header("Manual Room")]
+    public int value = 5;
+    public R_type ManualRoom;
+    public int minFloor;
+
+    /// <summary>
+    /// Only rooms with minFloor at or below curDeep and at least one door take part. At least one
+    /// room must qualify, because the last list entry is read.
+    /// </summary>
+    public static R_type GetRandomItem(ManualRoomChances[] array)
+    {
+        var list = new List<ManualRoomChances>();
+        var maxValue = 1;
+        var curdeep = PlayerPrefs.GetInt("curDeep", 1);
+        foreach (ManualRoomChances i in array)
+        {
+            if (i.minFloor <= curdeep)
+            {
+                if (i.ManualRoom.DoorEst > -1 ||
+                    i.ManualRoom.DoorNorth > -1 || 
+                    i.ManualRoom.DoorSouth > -1 || 
+                    i.ManualRoom.DoorWest > -1)
+                {
+                    list.Add(i);
+                    maxValue += i.value;
+                }
+            }
+        }
+        // Example: weights 5, 3 and 4 give maxValue 13 and r in 0–8. Then r 0–4 picks the first
+        // room, 5–7 the second, and 8 the third.
+        int r = UnityEngine.Random.Range(0, (maxValue - list[list.Count - 1].value));
+        maxValue = 0;
+        for (int i = 0; i < list.Count; i++)
+        {
+            maxValue += list[i].value;
+            if (maxValue > r)
+            {
+                return list[i].ManualRoom;
+            }
+        }
+        return null;
+    }
+}

@@ -1,0 +1,140 @@
+using UnityEngine;
+
+/// <summary>
+/// Placeholder that rolls against chance, picks a mob prefab for the current location, tunes it and
+/// then destroys itself.
+/// </summary>
+public class RandomMob : MonoBehaviour {
+    /// <summary>
+    /// Местоположение спавнера
+    /// </summary>
+	private c.MapTypes location;
+
+    public System.Collections.Generic.List<GameObject> catacombsMobs;
+    public System.Collections.Generic.List<GameObject> cryptMobs;
+    public System.Collections.Generic.List<GameObject> prisonMobs;
+    public System.Collections.Generic.List<GameObject> tombMobs;
+    public System.Collections.Generic.List<GameObject> waterDungMobs;
+    public System.Collections.Generic.List<GameObject> ruinsMobs;
+
+    [Range(0f,1f)]
+    public float chance = 1.0f;
+
+    public float speedMovement_mod = 1.0f;
+    public float speedAttack_mod = 1.0f;
+    public float range_mod = 1.0f;
+    /// <summary>
+    /// Запрещает ходить
+    /// </summary>
+    [Space]
+    public bool disableWalking;
+    public bool disableMeleeCombat;
+    public bool autoFindPlayer;
+
+    public void Init()
+    {
+        //можно ли заспавниться
+        if (Random.value > chance) {
+            Destroy(gameObject);
+            return;
+        }
+
+        // next must be set before Init; an unlisted value, including floor_waterDungBoss, leaves
+        // location at its default enum value.
+        switch (next)
+        {
+            case "floor_catacombs":
+            case "floor_catacombsBoss":
+                location = c.MapTypes.CATACOMBS;
+                break;
+            case "floor_crypt":
+                location = c.MapTypes.CRYPT;
+                break;
+
+            case "floor_prison":
+            case "floor_prisonBoss":
+                location = c.MapTypes.PRISON;
+                break;
+            
+            case "floor_tomb":
+                location = c.MapTypes.TOMB;
+                break;
+            
+            case "floor_waterDung":
+                location = c.MapTypes.WATERDUNG;
+                break;
+
+            case "floor_ruins":
+                location = c.MapTypes.RUINs;
+                break;
+        }
+        Replace();
+    }
+    [HideInInspector]
+    public string next;
+
+    /// <summary>
+    /// Each location list must hold at least one prefab, and the prefab must carry AIController, or
+    /// a is null below.
+    /// </summary>
+    private void Replace()
+    {
+        AIController a = null;
+        switch (location)
+        {
+            case c.MapTypes.CATACOMBS:
+                a = Instantiate(catacombsMobs[Random.Range(0, catacombsMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                break;
+            case c.MapTypes.PRISON:
+                a = Instantiate(prisonMobs[Random.Range(0, prisonMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                break;
+            case c.MapTypes.CRYPT:
+                a = Instantiate(cryptMobs[Random.Range(0, cryptMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                break;
+            case c.MapTypes.TOMB:
+                a = Instantiate(tombMobs[Random.Range(0, tombMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                break;
+            case c.MapTypes.WATERDUNG:
+                a = Instantiate(waterDungMobs[Random.Range(0, waterDungMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                break;
+            case c.MapTypes.RUINs:
+                a = Instantiate(ruinsMobs[Random.Range(0, ruinsMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                break;
+        }
+
+        // Prefabs whose own rotation is identity get a random facing; the spawner's own rotation
+        // is otherwise kept.
+        if (a.transform.rotation == Quaternion.identity)
+            a.transform.rotation = Quaternion.Euler(0,0,Random.Range(0,360));
+
+        a.GetComponent<Creature>().lvl = Generation.GetRandomMobLvl();
+
+        // Falls back to a tag search when the GameManager has no player, which throws if no object
+        // is tagged Player.
+        if (autoFindPlayer)
+            a._target = (GameManager.Instance.Player_Mine() ?? GameObject.FindGameObjectWithTag("Player").GetComponent<Character>())
+                .transform;
+
+        GameManager.Instance.AddMob(a, true);
+    
+        if(disableWalking)
+            a.behaviorsList.Remove(AIController.BEHAVIORS.WALKABLE);
+
+        if (disableMeleeCombat)
+            a.behaviorsList.Remove(AIController.BEHAVIORS.COMBAT_MELEE);
+
+        a.speed_move *= speedMovement_mod;
+        // Cooldown is divided, so a modifier of 2 halves attack delay, doubling attack rate; zero
+        // would divide by zero.
+        a._creature.attackCD /= speedAttack_mod;
+
+        a.agrRange *= range_mod;
+        a.pursuitDistance *= range_mod;
+        // Trigger radius is scaled with aggro and pursuit ranges so detection stays consistent,
+        // e.g. radius 3 times 1.5 gives 4.5.
+        a.trigger.GetComponent<CircleCollider2D>().radius *= range_mod;
+
+        // The placeholder is removed after its mob exists, so Init runs once per placeholder.
+        Destroy(gameObject);
+    }
+}

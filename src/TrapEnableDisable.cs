@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class TrapEnableDisable : MonoBehaviour
+{
+
+    public float timeEnabled;
+    public float timeDisabled;
+
+    private float time;
+    public GameObject ActivatedGo;
+
+    void FixedUpdate()
+    {
+        if(Time.time > time)
+        {
+            // Flips the state, then waits for the duration of the new state. Adding to time rather
+            // than resetting it keeps the schedule from drifting.
+            ActivatedGo.SetActive(!ActivatedGo.activeInHierarchy);
+            time += ActivatedGo.activeInHierarchy ? timeEnabled : timeDisabled;
+        }
+    }
+}
