@@ -77,7 +77,7 @@ public class BossAI_Ghost : BossAI {
         CameraController.Instance.controled = true;
 
         yield return new WaitForSeconds(0.2f);
-        targetPC.Staing();
+        targetPC.Staing(1);
         FightStarted = true;
         _target = targetPC.transform;
         archNext = Time.time + 1;

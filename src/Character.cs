@@ -984,7 +984,7 @@ public class Character : Creature
     /// </summary>
     public void UnequipArtifact(SO_ItemTrash item)
     {
-        if (item != null && item.Artifact && item.ArtEffects.Length > 0)
+        if (item != null && item.Artifact && item.ArtEffects.Count > 0)
         {
             foreach(ItemEffectArtifact effect in item.ArtEffects)
             {
@@ -1061,7 +1061,7 @@ public class Character : Creature
 
     public void EquipArtifact(SO_ItemTrash item)
     {
-        if (item != null && item.Artifact && item.ArtEffects.Length > 0)
+        if (item != null && item.Artifact && item.ArtEffects.Count > 0)
         {
             foreach(ItemEffectArtifact effect in item.ArtEffects)
             {
@@ -1509,8 +1509,8 @@ public class Character : Creature
     {
         this.faction = faction;
         
-        if(ctrl.HasPets())
-            ctrl.ChangePetsFaction(faction);
+        if(((PlayerController)ctrl).HasPets())
+            ((PlayerController)ctrl).ChangePetsFaction(faction);
     }
 
     [PunRPC]
@@ -1657,7 +1657,7 @@ public class Character : Creature
         base.UseEffect(effect, pop);
     }
 
-    public void RemoveEffect(IEffect effect)
+    public override void RemoveEffect(IEffect effect)
     {
         if (effect is Buff)
         {

@@ -131,7 +131,7 @@ public class ChestContainer : MonoBehaviour
 	public void PutInTheChest_Item(SO_Item item)
 	{
 		slots[selectedIndex].SaveItem(item, selectedIndex);
-		slots[selectedIndex].Initialize(item);
+		slots[selectedIndex].Initialize(item, selectedIndex);
 	}
 
 	/// <summary>

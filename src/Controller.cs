@@ -39,6 +39,8 @@ public class Controller : MonoBehaviourPun
     public Creature playerTarget;
 
     public int curSkillLvl_Spd, curSkillLvl_Str, curSkillLvl_Spec;
+    public SO_Skill customSkill_Spd, customSkill_Str, customSkill_Spec;
+    public CharacterStats customSkill_Spd_stat, customSkill_Str_stat, customSkill_Spec_stat;
 
     [Header("Warrior")]
     public WarriorSkillsSpeed warriorSkill_Speed;

@@ -433,7 +433,7 @@ public class Creature : MonoBehaviourPun
                                 if(arrowSource)
                                 {
                                     var inst = Instantiate(arrowSource.gameObject, transform.position, transform.rotation);
-                                    inst.GetComponent<ArrowController>().Init(-arrowSource.dir, faction, dmg * (0.25f + (0.02f * warSpec1)), 1, 1, 1, 1, 0f, 1, controller: ctrl);
+                                    inst.GetComponent<ArrowController>().Init(-arrowSource.dir, faction, dmg * (0.25f + (0.02f * warSpec1)), 1, 1, 1, 1, 0f, 1, source: ctrl);
                                 }
                                 else if(source is Controller)
                                 {
@@ -490,7 +490,7 @@ public class Creature : MonoBehaviourPun
                         if (arrowSource && this is Character && ((Character)this).eff_arrow_mirror)
                         {
                             var inst = Instantiate(arrowSource.gameObject, transform.position, transform.rotation);
-                            inst.GetComponent<ArrowController>().Init(-arrowSource.dir, faction, dmg * 0.5f, 1, 1, 1, 1, 0f, 1, controller: ctrl);
+                            inst.GetComponent<ArrowController>().Init(-arrowSource.dir, faction, dmg * 0.5f, 1, 1, 1, 1, 0f, 1, source: ctrl);
                         }
 
                         // Hits coming from roughly in front, within 60 degrees of transform.right,
@@ -808,7 +808,7 @@ public class Creature : MonoBehaviourPun
                     {
                         if (source is AIController)
                         {
-                            if(((Mob)(((AIController)source)._creature)).upper != Mob.MobUppers.none)
+                            if(((Mob)(((AIController)source)._creature)).upper != Mob.MobUppers.normal)
                             {
                                 ((Character)this).DamageSourceUpper = "mobUpper_" + (((Mob)((AIController)source)._creature)._fem ? "fem_" : "") + (((Mob)(((AIController)source)._creature)).upper.ToString());
                             }
@@ -1447,7 +1447,7 @@ public class Creature : MonoBehaviourPun
                 }
             }
 
-            Instantiate(effect.OnUseGo, transform.position + transform.right * 0.3f, Quaternion.identity).GetComponent<ArrowController>().Init(transform.right, faction, dmg, 1, 1, 1, 1, 0f, 1, SFXController.Instance, controller: ctrl);
+            Instantiate(effect.OnUseGo, transform.position + transform.right * 0.3f, Quaternion.identity).GetComponent<ArrowController>().Init(transform.right, faction, dmg, 1, 1, 1, 1, 0f, 1, SFXController.Instance, source: ctrl);
         }
         else if (noEffectBuff && ((Buff)effect).buffType == BuffTypes.XP_valuePersent)
         {
@@ -2150,7 +2150,7 @@ public class Creature : MonoBehaviourPun
         }
     }
 
-    public void RemoveEffect(IEffect effect)
+    public virtual void RemoveEffect(IEffect effect)
     {
         if (effect is Buff)
         {

@@ -188,7 +188,7 @@ public class DungeonSaving : MonoBehaviour {
         // rebuild tiles here.
         if (!dung.staticLocation)
         {
-            Gen.mapType = (c.MapTypes)dung.locationGen;
+            Gen.mapType = (Constants.MapTypes)dung.locationGen;
 
             // The floor is recreated from the saved tile-space size. The grid is then sized from
             // the generator's width and height plus a margin of 8. For example, a width of 40

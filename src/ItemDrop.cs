@@ -653,7 +653,7 @@ public class ItemDrop : MonoBehaviour
 				}
 				flag = true;
 			}
-			else if (component.inventory.Count < component.invSize + component.inv_mod)
+			else if (component.inventory.Count < (int)component.invSize + component.inv_mod)
 			{
 				if (item != null)
 				{
@@ -690,15 +690,15 @@ public class ItemDrop : MonoBehaviour
 						{
 							if (SFX_OnGet == null || SFX_OnGet.Length == 0)
 							{
-								component.AddItem(item, null, equip: true);
+								component.AddItem(item, null);
 							}
 							else if (SFX_OnGet.Length == 1)
 							{
-								component.AddItem(item, SFX_OnGet[0], equip: true);
+								component.AddItem(item, SFX_OnGet[0]);
 							}
 							else
 							{
-								component.AddItem(item, SFX_OnGet[UnityEngine.Random.Range(0, SFX_OnGet.Length)], equip: true);
+								component.AddItem(item, SFX_OnGet[UnityEngine.Random.Range(0, SFX_OnGet.Length)]);
 							}
 							flag = true;
 						}
@@ -778,7 +778,7 @@ public class ItemDrop : MonoBehaviour
 			{
 				SFXController.Instance.PlaySFX(SFX_OnGet, base.transform.position, 0f);
 			}
-			if (item != null && component.inventory.Count < component.invSize)
+			if (item != null && component.inventory.Count < (int)component.invSize)
 			{
 				flag = true;
 				if (!isPlayerDrop)
@@ -786,7 +786,7 @@ public class ItemDrop : MonoBehaviour
 					GM.QM.SendCondition(QuestTypes.FIND_ITEM, item.Name);
 				}
 				FileBasedPrefs.SetInt(item.Name, 1);
-				component.AddItem(item, null, equip: true);
+				component.AddItem(item, null);
 			}
 			break;
 		}
@@ -823,15 +823,15 @@ public class ItemDrop : MonoBehaviour
 					}
 					if (SFX_OnGet == null || SFX_OnGet.Length == 0)
 					{
-						character.AddItem(this.item, null, equip: true);
+						character.AddItem(this.item, null);
 						return;
 					}
 					if (SFX_OnGet.Length == 1)
 					{
-						character.AddItem(this.item, SFX_OnGet[0], equip: true);
+						character.AddItem(this.item, SFX_OnGet[0]);
 						return;
 					}
-					character.AddItem(this.item, SFX_OnGet[UnityEngine.Random.Range(0, SFX_OnGet.Length)], equip: true);
+					character.AddItem(this.item, SFX_OnGet[UnityEngine.Random.Range(0, SFX_OnGet.Length)]);
 					return;
 				}
 				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(base.transform.position), "+" + this.item.Price, Color.white);

@@ -267,7 +267,7 @@ public class LocationManager_TutorialLight : ScriptManager
 			var dist = (Mentor.transform.position - GM.Player_Mine().transform.position).sqrMagnitude;
 			if (dist > 3)
 			{
-				Mentor.ctrl.MoveMain(GM.Player_Mine().transform.position, dist);
+				((AIController)Mentor.ctrl).MoveMain(GM.Player_Mine().transform.position, dist);
 				Mentor.ctrl.Rotate((Vector2)(GM.Player_Mine().transform.position - Mentor.transform.position));
 			}
 		}
@@ -275,7 +275,7 @@ public class LocationManager_TutorialLight : ScriptManager
 		{
 			// Each new walk toward the stairs is ordered only when the mentor has no current
 			// target, so a move in progress is not restarted every step.
-			if (Mentor.gameObject.activeInHierarchy && !Mentor.ctrl.HasTarget())
+			if (Mentor.gameObject.activeInHierarchy && !((AIController)Mentor.ctrl).HasTarget())
 			{
 				if (!stairs) 
 					stairs = FindObjectOfType<Stairs>().transform;
@@ -286,7 +286,7 @@ public class LocationManager_TutorialLight : ScriptManager
 					// The mentor walks to a fixed point while facing the Stairs object. Once
 					// within 1 unit of the stairs (squared distance 1) the mentor vanishes with
 					// the stairs sound.
-					Mentor.ctrl.MoveMain((Vector2)new Vector2(72.5f, 24.5f), d);
+					((AIController)Mentor.ctrl).MoveMain((Vector2)new Vector2(72.5f, 24.5f), d);
 					Mentor.ctrl.Rotate((Vector2)(stairs.transform.position - Mentor.transform.position));
 				}
 				else
@@ -358,7 +358,7 @@ public class LocationManager_TutorialLight : ScriptManager
 				StatsAndInvMask.SetActive(false);
 				RightUpMask.SetActive(false);
 
-				Dummy.faction = Creature.Factions.Human;
+				Dummy.faction = Factions.Human;
 				door.needKey = true;
 				arrow.notStairs = true;
 				// The shield chest is given 100 HP so it cannot be broken early. KillThemAll2
@@ -385,7 +385,7 @@ public class LocationManager_TutorialLight : ScriptManager
 				AtckSpd.SetActive(true);
 				AtckSpd2.SetActive(true);
 				NewAim(FileBasedPrefs.GetInt("lang") == 0 ? "Hit the dummy" : "Навалять манекену");
-				Dummy.faction = Creature.Factions.Monster;
+				Dummy.faction = Factions.Monster;
 				Dummy.lockAsTarget = true;
 				arrow.ChangeTarget(Dummy.transform);
 				tutorial.HideTutorialMessage();
@@ -602,7 +602,7 @@ public class LocationManager_TutorialLight : ScriptManager
 			case States.RUN:
 				tutorial.HideTutorialMessage();
 				GM.Player_Mine().GetComponent<PlayerController>().attackRotateRange = 2;
-				Mentor.ctrl.OverlapTargets();
+				((AIController)Mentor.ctrl).OverlapTargets();
 				Mentor.atFight = false;
 				Mentor.RangeObj.SetActive(true);
 				// A 1-unit range collider is kept on the mentor after combat, with atFight turned

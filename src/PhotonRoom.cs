@@ -183,7 +183,7 @@ public class PhotonRoom : MonoBehaviourPunCallbacks
             _text = "Покинуть эту комнату?";
         }
 
-        _warningType = PhotonNetwork.IsMasterClient ? WorldNetworkManager.WarningTypes.LEFTROOM_MASTER : WorldNetworkManager.WarningTypes.LEFTROOM_PLAYER;
+        _warningType = PhotonNetwork.IsMasterClient ? WorldNetworkManager.WarningTypes.LeftRoomIfMaster : WorldNetworkManager.WarningTypes.LeftRoom;
 
         WorldNetworkManager.Instance.ShowWarning(_text, _warningType);
     }

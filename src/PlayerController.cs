@@ -25,18 +25,6 @@ public class PlayerController : Controller
 
 	private int score;
 
-	public SO_Skill customSkill_Spd;
-
-	public SO_Skill customSkill_Str;
-
-	public SO_Skill customSkill_Spec;
-
-	public CharacterStats customSkill_Spd_stat;
-
-	public CharacterStats customSkill_Str_stat;
-
-	public CharacterStats customSkill_Spec_stat;
-
 	public bool lockTarget;
 
 	[Header("Sounds")]

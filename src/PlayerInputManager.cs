@@ -526,7 +526,7 @@ public class PlayerInputManager : MonoBehaviour
 
             // The dodge button is shown only when veterans is at least 1 and the player is moving.
             // SetActive runs only when the visibility has to change.
-            if ((GameManager.Instance && GameManager.Instance.veterans >= 1 && GameManager.Instance.Player_Mine().ctrl._direction!=Vector2.zero) != JerkButton.gameObject.activeInHierarchy)
+            if ((GameManager.Instance && GameManager.Instance.veterans >= 1 && ((PlayerController)GameManager.Instance.Player_Mine().ctrl)._direction!=Vector2.zero) != JerkButton.gameObject.activeInHierarchy)
 		    {
                 JerkButton.gameObject.SetActive(GameManager.Instance && GameManager.Instance.veterans >= 1 && GameManager.Instance.Player_Mine().ctrl.Direction != Vector2.zero);
 		    }
@@ -685,7 +685,7 @@ public class PlayerInputManager : MonoBehaviour
                     (GameManager.Instance.Player_Mine().ctrl.playerTarget is Mob? SmartLocalization.LanguageManager.Instance.GetTextValue("main_lvl_short") + " " + GameManager.Instance.Player_Mine().ctrl.playerTarget.lvl: "");
             else
                 { 
-                if (GameManager.Instance.Player_Mine().ctrl.playerTarget is Mob && ((Mob)GameManager.Instance.Player_Mine().ctrl.playerTarget).upper != Mob.MobUpper.normal)
+                if (GameManager.Instance.Player_Mine().ctrl.playerTarget is Mob && ((Mob)GameManager.Instance.Player_Mine().ctrl.playerTarget).upper != Mob.MobUppers.normal)
                     mobStatsText.text += SmartLocalization.LanguageManager.Instance.GetTextValue("mobUpper_" + (((Mob)GameManager.Instance.Player_Mine().ctrl.playerTarget)._fem ? "fem_" : "") + (((Mob)GameManager.Instance.Player_Mine().ctrl.playerTarget).upper).ToString());
                 mobStatsText.text += SmartLocalization.LanguageManager.Instance.GetTextValue("mobName_" + GameManager.Instance.Player_Mine().ctrl.playerTarget.creatureID) + " " +
                     (GameManager.Instance.Player_Mine().ctrl.playerTarget is Mob ? SmartLocalization.LanguageManager.Instance.GetTextValue("main_lvl_short") + " " + GameManager.Instance.Player_Mine().ctrl.playerTarget.lvl : "");
@@ -878,7 +878,7 @@ public class PlayerInputManager : MonoBehaviour
             // here.
             if (GameManager.Instance.Player_Mine().charClass == CharacterClasses.BERSERKER)
             {
-                if (GameManager.Instance.Player_Mine().ctrl.bersSkill_Strength == BersSkillStrength.rotateAttack)
+                if (GameManager.Instance.Player_Mine().ctrl.bersSkill_Strength == BerserkerSkillsStrength.bersStrRotate)
                     GameManager.Instance.Player_Mine().ctrl.BersRotateAttackLoop(press);
             }
         }
@@ -924,7 +924,7 @@ public class PlayerInputManager : MonoBehaviour
             if (PhotonNetwork.IsConnected)
                 GameManager.Instance.Player_Mine().ctrl.photonView.RPC("Roll", RpcTarget.All);
             else
-                GameManager.Instance.Player_Mine().ctrl.Roll();
+                ((PlayerController)GameManager.Instance.Player_Mine().ctrl).Roll();
     }
 
     /// <summary>

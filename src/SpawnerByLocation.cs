@@ -186,7 +186,7 @@ public class SpawnerByLocation : MonoBehaviour {
             Destroy(Instantiate(mobGo.GetComponent<Mob>().bloodParticle ? mobGo.GetComponent<Mob>().bloodParticle : mobGo.GetComponent<Mob>().bloodSlimeParticle, transform.position, transform.rotation), 1);
 
         // The spawner's upper is applied only to mobs that have none of their own.
-        if (MobUpper != Mob.MobUppers.None && mobGo.GetComponent<Mob>().upper == Mob.MobUppers.None)
+        if (MobUpper != Mob.MobUppers.normal && mobGo.GetComponent<Mob>().upper == Mob.MobUppers.normal)
             mobGo.GetComponent<Mob>().upper = MobUpper;
 
         if (mobGo.GetComponent<Mob>().faction != c.Factions.Peaceful)

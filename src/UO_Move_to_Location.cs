@@ -33,7 +33,7 @@ public class UO_Move_to_Location : IUO
             PlayerPrefs.SetInt("helloFromGates", 1);
             GameManager.Instance.SavePrefs();
             FileBasedPrefs.SetInt("NeedLoading", 1);
-            GameManager.Instance.GetComponent<DungeonSaving>().SaveFloor();
+            GameManager.Instance.GetComponent<DungeonSaving>().SaveFloor(false);
             Fading.LoadScene(targetSceneID);
             // Written after LoadScene is called but while the current scene is still active, so it
             // records the scene being left.

@@ -62,7 +62,7 @@ public class WorldMap_Tabs : MonoBehaviour {
 	{
 		// Backspace cycles forward; stepping past the last tab gives an index equal to
 		// buttons.Length, which wraps to location.
-		if (KeyBinding.GetButtonDown(KeyCode.Backspace))
+		if (Input.GetKeyDown(KeyCode.Backspace))
 		{
 			Debug.Log((object)_tab);
 			SelectTab((int)(_tab + 1));

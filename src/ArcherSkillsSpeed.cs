@@ -1,0 +1,5 @@
+public enum ArcherSkillsSpeed
+{
+    regularArcherAttack,
+    speedArchNoStunAttack
+}

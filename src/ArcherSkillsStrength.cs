@@ -1,0 +1,5 @@
+public enum ArcherSkillsStrength
+{
+    arrowStrike,
+    stealthArchAttack
+}

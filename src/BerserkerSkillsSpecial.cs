@@ -1,0 +1,6 @@
+public enum BerserkerSkillsSpecial
+{
+    bersSpecAngry,
+    bersSpecMad,
+    bersSpecBloodHP
+}

@@ -1,0 +1,6 @@
+public enum BerserkerSkillsSpeed
+{
+    bersAtckStun,
+    bersAtckDefence,
+    bersAtckBloodMP
+}

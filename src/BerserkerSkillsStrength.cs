@@ -1,0 +1,6 @@
+public enum BerserkerSkillsStrength
+{
+    bersStrRotate,
+    bersStrRandom,
+    bersStrRangeOnce
+}

@@ -1,0 +1,9 @@
+public enum CharacterClasses
+{
+    WARRIOR,
+    ARCHER,
+    WIZARD,
+    HUNTER,
+    BERSERKER,
+    NECROM
+}

@@ -1,0 +1,8 @@
+public enum CharacterStats
+{
+    STR,
+    AGL,
+    END,
+    INT,
+    _null
+}

@@ -1,0 +1,11 @@
+public enum EquipmentSlots
+{
+    Head,
+    Body,
+    Weapon,
+    Shield,
+    Bow,
+    Staff,
+    Arrows,
+    Book
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Rooms joined by corridors (catacombs, prison, crypt, ruins).
+/// </summary>
+public class GenerateCatacombs : Generation
+{
+    public void Generate()
+    {
+        if (!PrepareFloor())
+            return;
+        PlaceRooms(Manager.roomsCount);
+        ConnectRooms();
+        Populate();
+        Invoke("UpdateSFSS", 0.1f);
+    }
+}

@@ -1,0 +1,6 @@
+public enum GlobalDirection
+{
+    Down,
+    Right,
+    Left
+}

@@ -1,0 +1,2 @@
+global using Factions = c.Factions;
+global using Faction = c.Factions;

@@ -1,0 +1,6 @@
+public enum HunterSkillsSpecial
+{
+    huntSpecStep,
+    huntSpecThrow,
+    huntSpecSign
+}

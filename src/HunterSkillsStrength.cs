@@ -1,0 +1,6 @@
+public enum HunterSkillsStrength
+{
+    huntArchRegular,
+    huntArchMulti,
+    huntArchStun
+}

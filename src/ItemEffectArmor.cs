@@ -1,0 +1,4 @@
+public class ItemEffectArmor : ItemEffect
+{
+    public ArmorEffect effect;
+}

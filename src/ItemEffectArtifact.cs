@@ -1,0 +1,6 @@
+public class ItemEffectArtifact : ItemEffect
+{
+    public ArtifactEffects effect;
+    public CharacterStats targetStat;
+    public int value;
+}

@@ -1,0 +1,4 @@
+public class ItemEffectWeapon : ItemEffect
+{
+    public WeaponEffects effect;
+}

@@ -1,0 +1,4 @@
+public class ItemShield : ItemEquip
+{
+    public CharacterClasses characterClass;
+}

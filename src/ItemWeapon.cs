@@ -1,0 +1,7 @@
+public class ItemWeapon : ItemEquip
+{
+    public WeaponTypes weaponType;
+    public float Damage;
+    public float CriticalChance;
+    public float SpeedAttack;
+}

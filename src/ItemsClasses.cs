@@ -1,0 +1,5 @@
+public enum ItemsClasses
+{
+    Normal,
+    Alternative
+}

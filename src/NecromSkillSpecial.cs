@@ -1,0 +1,6 @@
+public enum NecromSkillSpecial
+{
+    necrSkeletonBosic,
+    necrSkeletonArcher,
+    necrSkeletonZombie
+}

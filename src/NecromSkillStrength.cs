@@ -1,0 +1,6 @@
+public enum NecromSkillStrength
+{
+    necrStrSpaun,
+    necrStrBlood,
+    necrStrRessurection
+}

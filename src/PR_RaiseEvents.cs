@@ -1,0 +1,5 @@
+public enum PR_RaiseEvents : byte
+{
+    event_sendFloor,
+    event_playerReady
+}

@@ -1,0 +1,3 @@
+public class SO_ItemAmulet : SO_ItemEquip
+{
+}

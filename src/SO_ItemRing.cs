@@ -1,0 +1,3 @@
+public class SO_ItemRing : SO_ItemEquip
+{
+}

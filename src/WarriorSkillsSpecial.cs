@@ -1,0 +1,6 @@
+public enum WarriorSkillsSpecial
+{
+    spec1_block,
+    spec2_getPain,
+    spec3_hollowBlock
+}

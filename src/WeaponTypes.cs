@@ -1,0 +1,7 @@
+public enum WeaponTypes
+{
+    swordsF,
+    bows,
+    stuffs,
+    hands
+}

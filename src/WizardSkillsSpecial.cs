@@ -1,0 +1,6 @@
+public enum WizardSkillsSpecial
+{
+    heal,
+    inferno,
+    invincibility
+}

@@ -1,0 +1,6 @@
+public enum WizardSkillsSpeed
+{
+    speedWizNoAditional,
+    speedWizLightball,
+    speedWizLightblade
+}

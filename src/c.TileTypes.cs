@@ -1,0 +1,4 @@
+namespace c
+{
+    public enum TileTypes { bg, wall, floor }
+}

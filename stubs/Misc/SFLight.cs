@@ -1,0 +1,6 @@
+// Stand-in for the Super Fast Soft Shadows light: nothing to render.
+using UnityEngine;
+
+public class SFLight : MonoBehaviour
+{
+}

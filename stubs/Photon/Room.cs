@@ -1,0 +1,28 @@
+// Stand-in for Photon.Realtime.RoomInfo and Room (no network): rooms held in this process.
+using System.Collections.Generic;
+using ExitGames.Client.Photon;
+
+namespace Photon.Realtime
+{
+    public class RoomInfo
+    {
+        public string Name { get; internal set; }
+        public Hashtable CustomProperties { get; } = new Hashtable();
+        public bool IsOpen { get; set; } = true;
+        public byte MaxPlayers { get; internal set; }
+        public int PlayerCount => Players.Count;
+        internal bool IsVisible = true;
+        internal TypedLobby Lobby;
+        internal readonly List<Player> Players = new List<Player>();
+    }
+
+    public class Room : RoomInfo
+    {
+        public bool SetCustomProperties(Hashtable propertiesToSet)
+        {
+            foreach (var pair in propertiesToSet)
+                CustomProperties[pair.Key] = pair.Value;
+            return true;
+        }
+    }
+}

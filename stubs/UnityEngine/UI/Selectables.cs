@@ -1,0 +1,132 @@
+// Stand-in for Unity's UI controls Selectable, Navigation, Button, Toggle, Slider, Scrollbar, Dropdown and InputField (engine not rebuilt): value holders; a Button runs its onClick listeners when clicked.
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public struct Navigation
+    {
+        public Selectable selectOnUp { get; set; }
+        public Selectable selectOnDown { get; set; }
+        public Selectable selectOnLeft { get; set; }
+        public Selectable selectOnRight { get; set; }
+    }
+
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
+        ISelectHandler, IDeselectHandler, IMoveHandler
+    {
+        Image targetImage;
+
+        public bool interactable { get; set; } = true;
+        public Navigation navigation { get; set; }
+
+        public Image image
+        {
+            get => targetImage != null ? targetImage : GetComponent<Image>();
+            set => targetImage = value;
+        }
+
+        protected bool CanPress => isActiveAndEnabled && interactable;
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnPointerEnter(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnPointerExit(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnSelect(BaseEventData eventData)
+        {
+        }
+
+        public virtual void OnDeselect(BaseEventData eventData)
+        {
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && CanPress)
+                onClick.Invoke();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (CanPress)
+                onClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public bool isOn { get; set; }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && CanPress)
+                isOn = !isOn;
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (CanPress)
+                isOn = !isOn;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public float value { get; set; }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        public float value { get; set; }
+    }
+
+    public class Dropdown : Selectable
+    {
+        public class OptionData
+        {
+            public OptionData(string text)
+            {
+                this.text = text;
+            }
+
+            public string text { get; set; }
+        }
+
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public int value { get; set; }
+    }
+
+    public class InputField : Selectable
+    {
+        public enum ContentType
+        {
+            Standard = 0,
+            Password = 7
+        }
+
+        public string text { get; set; } = "";
+        public ContentType contentType { get; set; }
+    }
+}
