@@ -21,17 +21,17 @@ public class ActiveIfGamepad : MonoBehaviour
 		// A random interval per instance spreads the rechecks across frames.
 		time_delay = UnityEngine.Random.Range (0.5f, 1.5f);
 		if (image) {
-			if (show && !image.enabled) {
+			if (show && image.enabled == deactive) {
 				// With deactive set the logic inverts, showing the element only without a gamepad.
 				image.enabled = !deactive;
-			} else if (!show && image.enabled) {
+			} else if (!show && image.enabled != deactive) {
 				image.enabled = deactive;
 			}
 		} else if (GetComponent<Text> ()) {
 			text = GetComponent<Text> ();
-			if (show && !text.enabled) {
+			if (show && text.enabled == deactive) {
 				text.enabled = !deactive;
-			} else if (!show && text.enabled) {
+			} else if (!show && text.enabled != deactive) {
 				text.enabled = deactive;
 			}
 		}
@@ -41,15 +41,15 @@ public class ActiveIfGamepad : MonoBehaviour
 		// The time field starts at zero, so the first physics step always rechecks.
 		if (Time.time > time) {
 			if (image) {
-				if (show && !image.enabled) {
+				if (show && image.enabled == deactive) {
 					image.enabled = !deactive;
-				} else if (!show && image.enabled) {
+				} else if (!show && image.enabled != deactive) {
 					image.enabled = deactive;
 				}
 			} else if (text) {
-				if (show && !text.enabled) {
+				if (show && text.enabled == deactive) {
 					text.enabled = !deactive;
-				} else if (!show && text.enabled) {
+				} else if (!show && text.enabled != deactive) {
 					text.enabled = deactive;
 				}
 			}

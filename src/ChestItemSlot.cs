@@ -213,8 +213,8 @@ public class ChestItemSlot : MonoBehaviour
         CountBG.gameObject.SetActive( false );
 
         GetItemButton.gameObject.SetActive( buyText );
-        GetItemButton.GetComponentInChildren<Text>().text = FileBasedPrefs.GetInt( "lang", 0 ) == 1 ? "КУПИТЬ" : "BUY";
-        GetItemButton.GetComponentInChildren<Text>().color = ColorGet;
+        GetItemButton.GetComponentInChildren<Text>(true).text = FileBasedPrefs.GetInt( "lang", 0 ) == 1 ? "КУПИТЬ" : "BUY";
+        GetItemButton.GetComponentInChildren<Text>(true).color = ColorGet;
 
         for (int i = 0; i < effectsList.Length; i++)
             effectsList[i].gameObject.SetActive( false );

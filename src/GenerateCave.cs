@@ -53,16 +53,22 @@ public class GenerateCave : Generation
             Populate();
     }
 
-    // One automaton step inside the margin: a closed cell with at least minOpen open neighbours
-    // opens with the given chance.
+    // One automaton step inside the margin: a closed cell beside an open one (not only diagonally,
+    // which walls would close) with at least minOpen open neighbours opens with the given chance.
     private void Open(float chance, int minOpen)
     {
         var opened = new List<Vector2Int>();
         for (int x = Margin; x < sizeX - Margin; x++)
             for (int y = Margin; y < sizeY - Margin; y++)
-                if (floor.GetTile(x, y) != TileTypes.floor && floor.CountAround(x, y, TileTypes.floor) >= minOpen && Random.value < chance)
+                if (floor.GetTile(x, y) != TileTypes.floor && floor.CountAround(x, y, TileTypes.floor) >= minOpen && Beside(x, y) && Random.value < chance)
                     opened.Add(new Vector2Int(x, y));
         foreach (Vector2Int cell in opened)
             floor.SetTile(cell.x, cell.y, TileTypes.floor);
+    }
+
+    private bool Beside(int x, int y)
+    {
+        return floor.GetTile(x - 1, y) == TileTypes.floor || floor.GetTile(x + 1, y) == TileTypes.floor
+            || floor.GetTile(x, y - 1) == TileTypes.floor || floor.GetTile(x, y + 1) == TileTypes.floor;
     }
 }

@@ -301,8 +301,8 @@ public class PlayerInputManager : MonoBehaviour
             usSlots[i].gameObject.SetActive(i < ((GameManager.Instance.Player_Mine() ? GameManager.Instance.Player_Mine().usablesSize : FileBasedPrefs.GetInt("bld_pockets", 0))));
             // The selection frame and the hotkey label are cleared first. They are turned back on
             // only for slots that hold an item.
-            usSlots[i].transform.GetChild(3).GetComponentInChildren<Image>().color = Color.clear;
-            usSlots[i].transform.GetChild(0).GetComponentInChildren<Text>().enabled = false;
+            usSlots[i].transform.GetChild(3).GetComponentInChildren<Image>(true).color = Color.clear;
+            usSlots[i].transform.GetChild(0).GetComponentInChildren<Text>(true).enabled = false;
             if (usSlots[i].gameObject.activeInHierarchy && GameManager.Instance.Player_Mine())
             {
                 if (GameManager.Instance.Player_Mine().usables[i] != null)

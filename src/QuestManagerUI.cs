@@ -197,11 +197,11 @@ public class QuestManagerUI : MonoBehaviour
 
         if(FollowedContains(selected))
         {
-            FollowButton.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("questFollowOFF");
+            FollowButton.GetComponentInChildren<Text>(true).text = LanguageManager.Instance.GetTextValue("questFollowOFF");
         }
         else
         {
-            FollowButton.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("questFollowON");
+            FollowButton.GetComponentInChildren<Text>(true).text = LanguageManager.Instance.GetTextValue("questFollowON");
         }
     }
 

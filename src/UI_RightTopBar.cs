@@ -176,7 +176,7 @@ public class UI_RightTopBar : MonoBehaviour
 
         for (int i = 0; i < buttons.Length; i++)
             if (buttons[i] != null)
-                buttons[i].GetComponentInChildren<Image>().color = i == (int)cur_state ? Color.white : Color.grey;
+                buttons[i].GetComponentInChildren<Image>(true).color = i == (int)cur_state ? Color.white : Color.grey;
     }
 
     bool resetOnHide = false;

@@ -136,7 +136,7 @@ public class WorldManager : MonoBehaviour
             + count + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("_outOf") + " " + (worldButtons.Length - 1);
 
         // lang 1 shows the Russian label; any other value shows English.
-        but_rating.GetComponentInChildren<Text>().text = FileBasedPrefs.GetInt("lang", 0) == 1 ? "РЕЙТИНГ" : "RATING";
+        but_rating.GetComponentInChildren<Text>(true).text = FileBasedPrefs.GetInt("lang", 0) == 1 ? "РЕЙТИНГ" : "RATING";
     }
 
     void Update()

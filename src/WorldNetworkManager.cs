@@ -66,6 +66,7 @@ public class WorldNetworkManager : MonoBehaviourPunCallbacks{
 
     private void Awake() {
         Instance = this;
+        WManager = FindObjectOfType<WorldManager>();
         ShowRooms(false);
         ShowProgressText("");
         createRoomGO.SetActive(false);
@@ -86,8 +87,6 @@ public class WorldNetworkManager : MonoBehaviourPunCallbacks{
             RegionsIndex.Add(kp.Value, RIindex);
             RIindex++;
         }
-
-        WManager = FindObjectOfType<WorldManager>();
     }
 
     public void Btn_Connect() {

@@ -16,12 +16,27 @@ namespace UnityEngine
         UnscaledTime
     }
 
-    public sealed class AnimationClip : Object
+    // An event of a clip: the engine calls functionName on the animated object when the clip reaches time.
+    public sealed class AnimationEvent
     {
+        public string functionName;
+        public float time;
+        public float floatParameter;
+        public int intParameter;
+        public string stringParameter;
     }
 
+    public sealed class AnimationClip : Object
+    {
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+
+        public void AddEvent(AnimationEvent evt) => events = new List<AnimationEvent>(events) { evt }.ToArray();
+    }
+
+    // The host gives a controller the clips of its states: a state (trigger) named like a clip plays it.
     public class RuntimeAnimatorController : Object
     {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 
     public sealed class Animation : Behaviour
@@ -83,10 +98,60 @@ namespace UnityEngine
         public void SetFloat(string name, float value, float dampTime, float deltaTime) => parameters[name] = value;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void SetInteger(string name, int value) => parameters[name] = value;
-        public void SetTrigger(string name) => parameters[name] = true;
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            PlayClip(name);
+        }
+
         public void ResetTrigger(string name) => parameters[name] = false;
 
-        public void Play(string stateName) => state = stateName;
+        public void Play(string stateName)
+        {
+            state = stateName;
+            PlayClip(stateName);
+        }
+
+        static readonly List<(Animator animator, float due, AnimationEvent evt)> pending = new List<(Animator, float, AnimationEvent)>();
+
+        static Animator()
+        {
+            EngineHost.FrameStarted += FireDueEvents;
+        }
+
+        void PlayClip(string name)
+        {
+            if (runtimeAnimatorController == null)
+                return;
+            foreach (AnimationClip clip in runtimeAnimatorController.animationClips)
+                if (clip.name == name)
+                    foreach (AnimationEvent evt in clip.events)
+                        pending.Add((this, Time.time + evt.time / (speed > 0f ? speed : 1f), evt));
+        }
+
+        // Animation events reach the object's scripts like SendMessage, with the parameter the method takes.
+        static void FireDueEvents()
+        {
+            foreach (var p in pending.ToArray())
+            {
+                if (p.animator == null || p.due > Time.time)
+                    continue;
+                pending.Remove(p);
+                if (!p.animator.isActiveAndEnabled)
+                    continue;
+                foreach (MonoBehaviour mb in p.animator.GetComponents<MonoBehaviour>())
+                {
+                    System.Reflection.MethodInfo m = EngineHost.FindMessage(mb.GetType(), p.evt.functionName, 1);
+                    if (m == null)
+                    {
+                        EngineHost.SendByName(mb, p.evt.functionName, null, false);
+                        continue;
+                    }
+                    System.Type t = m.GetParameters()[0].ParameterType;
+                    EngineHost.SendByName(mb, p.evt.functionName, t == typeof(int) ? p.evt.intParameter : t == typeof(string) ? p.evt.stringParameter : t == typeof(AnimationEvent) ? p.evt : (object)p.evt.floatParameter, true);
+                }
+            }
+        }
 
         public void Rebind()
         {

@@ -24,6 +24,13 @@ namespace UnityEngine
                     object member = info.Properties[i].AttributeProvider;
                     if (member is PropertyInfo || (member is FieldInfo f && (f.Attributes & FieldAttributes.NotSerialized) != 0))
                         info.Properties.RemoveAt(i);
+                    else if (info.Properties[i].PropertyType is Type t && t.IsClass && !t.IsArray && !t.IsGenericType && t != typeof(string)
+                        && t.IsSerializable && !typeof(Object).IsAssignableFrom(t))
+                    {
+                        // As Unity: a null [Serializable] class field is written as a default instance.
+                        Func<object, object> get = info.Properties[i].Get;
+                        info.Properties[i].Get = o => get(o) ?? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                    }
                 }
             });
             return new JsonSerializerOptions

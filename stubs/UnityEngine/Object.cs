@@ -73,7 +73,7 @@ namespace UnityEngine
                 return found.ToArray();
             }
             foreach (Component c in EngineHost.components.ToArray())
-                if (c is T t && c.live)
+                if (c is T t && (c.live || !c.destroyed && c.go.InScene && c.EnabledSelf))
                     found.Add(t);
             return found.ToArray();
         }
@@ -185,7 +185,9 @@ namespace UnityEngine
 
         static object CloneValue(object v, Dictionary<object, object> map, int depth)
         {
-            if (v == null || v is string || v.GetType().IsValueType || v is Delegate)
+            if (v is Delegate del)
+                return CloneListener(del, map);
+            if (v == null || v is string || v.GetType().IsValueType)
                 return v;
             if (v is Object o)
                 return map.TryGetValue(o, out object mapped) ? mapped : o;
@@ -216,6 +218,22 @@ namespace UnityEngine
             object clone = CloneMethod.Invoke(v, null);
             CopyFields(v, clone, map, depth + 1);
             return clone;
+        }
+
+        // A listener on an object of the copy, or a lambda capturing such objects, calls into the copy (Unity remaps persistent listeners).
+        static Delegate CloneListener(Delegate del, Dictionary<object, object> map)
+        {
+            object target = del.Target, mapped = target;
+            if (target is Object o)
+                mapped = map.TryGetValue(o, out object m) ? m : o;
+            else if (target != null && target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false))
+            {
+                mapped = CloneMethod.Invoke(target, null);
+                foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (f.GetValue(target) is Object || f.GetValue(target) is Delegate)
+                        f.SetValue(mapped, CloneValue(f.GetValue(target), map, 0));
+            }
+            return mapped == target ? del : Delegate.CreateDelegate(del.GetType(), mapped, del.Method);
         }
 
         static bool PlainSerializable(Type t) =>

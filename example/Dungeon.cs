@@ -1,0 +1,473 @@
+// The host's part for the dungeon scenes: the GameController object with its managers, the HUD and
+// screens, the generator, and the floor_*, boss, _shop, _ambush and _treasury1 scene builders.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using MapTypes = Constants.MapTypes;
+
+public static class Dungeon
+{
+    public static void Register()
+    {
+        EngineHost.RegisterScene("floor_catacombs", () => BuildFloor(MapTypes.CATACOMBS));
+        EngineHost.RegisterScene("floor_crypt", () => BuildFloor(MapTypes.CRYPT));
+        EngineHost.RegisterScene("floor_prison", () => BuildFloor(MapTypes.PRISON));
+        EngineHost.RegisterScene("floor_tomb", () => BuildFloor(MapTypes.TOMB));
+        EngineHost.RegisterScene("floor_waterDung", () => BuildFloor(MapTypes.WATERDUNG));
+        EngineHost.RegisterScene("floor_ruins", () => BuildFloor(MapTypes.RUINs));
+        EngineHost.RegisterScene("floor_altarOfLight", () => BuildFloor(MapTypes.PALACE));
+        EngineHost.RegisterScene("floor_catacombsBoss", () => BuildBossArena<BossAI_Ghost>());
+        EngineHost.RegisterScene("floor_prisonBoss", () => BuildBossArena<BossAI_M_Butcher>());
+        EngineHost.RegisterScene("floor_waterDungBoss", () => BuildBossArena<BossAI_M_PumpkinHead>());
+        EngineHost.RegisterScene("_shop", () => BuildSideRoom(MapTypes._SHOP));
+        EngineHost.RegisterScene("_ambush", () => BuildSideRoom(MapTypes._AMBUSH));
+        EngineHost.RegisterScene("_ambush2", () => BuildSideRoom(MapTypes._AMBUSH));
+        EngineHost.RegisterScene("_treasury1", () => BuildSideRoom(MapTypes._TREASURY));
+    }
+
+    static void BuildFloor(MapTypes type)
+    {
+        BuildGameController(type);
+    }
+
+    // A lair whose hall holds the boss (a skeleton given the boss's AI); the stairs out show up
+    // when it dies.
+    static void BuildBossArena<T>() where T : BossAI
+    {
+        GenerationManager gm = BuildGameController(MapTypes._LAIR, g =>
+        {
+            g.maxMobsDefault = 0;
+            g.maxPosition = new Vector2(38, 38);
+        }).GetComponentInChildren<GenerationManager>();
+        GameObject stairs = gm.GEN.stairsOnThisFloor;
+        stairs.SetActive(false);
+
+        GameObject holder = Kit.Obj("Arena");
+        GameObject boss = UnityEngine.Object.Instantiate(Prefabs.Mobs[0], stairs.transform.position, Quaternion.identity, holder.transform);
+        boss.tag = "Boss";
+        boss.GetComponent<Mob>().mobPriority = Mob.MobPriority.boss;
+        AIController mobAI = Prefabs.Mobs[0].GetComponent<AIController>();
+        UnityEngine.Object.DestroyImmediate(boss.GetComponent<AIController>());
+        T ai = boss.AddComponent<T>();
+        ai.behaviorsList = new List<AIController.BEHAVIORS>(mobAI.behaviorsList);
+        ai.targets = mobAI.targets;
+        ai.obstaclesLayer = mobAI.obstaclesLayer;
+        ai.arrowGo = mobAI.arrowGo;
+        ai.speed_move = mobAI.speed_move;
+        ai.enableOnDeath = new[] { stairs };
+        if (ai is BossAI_Ghost ghost)
+            ghost.circleOrb = Prefabs.Fx;
+        if (ai is BossAI_M_PumpkinHead pumpkin)
+            pumpkin.pumpkinPrefab = Prefabs.Mobs[1];
+        Fill(ai, boss.transform);
+        Kit.Live(Prefabs.Serialized(holder));
+    }
+
+    // Prebuilt 16x12 room: the tiles, the stairs back and the room's own content.
+    static void BuildSideRoom(MapTypes type)
+    {
+        GameObject gc = BuildGameController(type, gm =>
+        {
+            gm.useCustomCP = true;
+            gm.customCharacterPosition = new Vector2(7, 5.5f);
+            if (type == MapTypes._AMBUSH)
+                for (int i = 0; i < 3; i++)
+                    RandomMob(new Vector3(4 + 3 * i, 8));
+        });
+        Generation gen = gc.GetComponentInChildren<Generation>();
+        var floor = new Floor(16, 12);
+        for (int x = 2; x < 14; x++)
+            for (int y = 2; y < 10; y++)
+                floor.SetTile(x, y, c.TileTypes.floor);
+        floor.NormalizeMap();
+        gen.BuildFloor(floor, true);
+        gen.stairsOnThisFloor = UnityEngine.Object.Instantiate(gen.stairs, new Vector3(12, 3), Quaternion.identity);
+        gen.stairsOnThisFloor.tag = "Stairs";
+
+        if (type == MapTypes._SHOP)
+        {
+            GameObject npc = Kit.Obj("Trader");
+            npc.transform.position = new Vector3(7, 8);
+            new GameObject("Body").transform.SetParent(npc.transform);
+            npc.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            npc.AddComponent<CircleCollider2D>().radius = 0.2f;
+            npc.AddComponent<Animator>();
+            npc.AddComponent<Pathfinding.AIPath>();
+            npc.AddComponent<AIController>().behaviorsList = new List<AIController.BEHAVIORS>();
+            npc.AddComponent<NPC>().faction = c.Factions.Human;
+            GameObject use = new GameObject("Use");
+            use.transform.SetParent(npc.transform, false);
+            use.AddComponent<CircleCollider2D>().isTrigger = true;
+            use.AddComponent<UsableObject>();
+            use.AddComponent<UO_Shop>();
+            Kit.Live(Prefabs.Serialized(npc));
+        }
+        else if (type == MapTypes._TREASURY)
+        {
+            GameObject lm = Kit.Obj("LevelManager");
+            LM_TreasuryManager treasury = lm.AddComponent<LM_TreasuryManager>();
+            treasury.doorLeft = Door(new Vector3(3, 8));
+            treasury.doorRight = Door(new Vector3(12, 8));
+            Kit.Live(lm);
+        }
+    }
+
+    static UO_Door Door(Vector3 position)
+    {
+        GameObject go = Kit.Obj("Door");
+        go.transform.position = position;
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        go.AddComponent<UsableObject>();
+        UO_Door door = go.AddComponent<UO_Door>();
+        door.needKey = true;
+        door.Opened = new GameObject("Opened");
+        door.Closed = new GameObject("Closed");
+        door.Opened.transform.SetParent(go.transform);
+        door.Closed.transform.SetParent(go.transform);
+        Kit.Live(go);
+        return door;
+    }
+
+    static void RandomMob(Vector3 position)
+    {
+        GameObject go = new GameObject("RandomMob");
+        go.transform.position = position;
+        RandomMob r = go.AddComponent<RandomMob>();
+        var mobs = new List<GameObject>(Prefabs.Mobs);
+        r.catacombsMobs = r.cryptMobs = r.prisonMobs = r.tombMobs = r.waterDungMobs = r.ruinsMobs = mobs;
+    }
+
+    // The whole dungeon scene around the generator: settings, camera, HUD and the GameController
+    // (GameManager & co, the right top bar, the generator), woken in that order. setup runs on the
+    // generator before it wakes and generates.
+    public static GameObject BuildGameController(MapTypes type, Action<GenerationManager> setup = null)
+    {
+        BuildShared();
+        Transform hud = Kit.Obj("HUD").AddComponent<RectTransform>();
+
+        GameObject gc = Kit.Obj("GameController", null, "GameController");
+        GameManager gm = gc.AddComponent<GameManager>();
+        PlayerInputManager pim = gc.AddComponent<PlayerInputManager>();
+        PopupTextManager popups = gc.AddComponent<PopupTextManager>();
+        gc.AddComponent<DungeonSaving>();
+        gc.AddComponent<SpriteOverrideManager>();
+        gc.AddComponent<GenerateSync>();
+        gc.AddComponent<WorldGrid>();
+        gc.AddComponent<TempSavingManager>();
+
+        popups.popupTextPrefab = Prefabs.PopupText;
+        popups.canvas = hud;
+
+        gm.UseButton = Kit.Button("UseButton", hud, null);
+        gm.Inventory = Panel<InventoryUI>("Inventory", hud);
+        gm.Inventory.slots = Widgets<Image>("Slot", (int)InventorySize.giant, gm.Inventory.transform);
+        gm.Inventory.equipSlots = Widgets<Image>("EquipSlot", 8, gm.Inventory.transform);
+        Fill(gm.Inventory, gm.Inventory.transform);
+        gm.StatsScreen = StatsScreen(hud);
+        gm.Chest = ChestScreen(hud);
+        gm.ShopScreen = Panel<PRUI_Controller>("ShopScreen", hud).gameObject;
+        gm.ShopContainer = gm.ShopScreen.transform;
+        gm.ShopCardPrefab = Widget<BuyButton>("ShopCard");
+        gm.ShopCardPrefab.gameObject.AddComponent<Button>();
+        gm.DirArrowPrefab = Widget<UIArrowToTarget>("DirArrow").gameObject;
+        new GameObject("Arrow").AddComponent<SpriteRenderer>().transform.SetParent(gm.DirArrowPrefab.transform);
+        gm.ShowLevelClearedSound = Kit.Clip("LevelCleared");
+        gm.ShowQuestNameSound = Kit.Clip("QuestName");
+        gm.UseStairsSFX = Kit.Clip("UseStairs");
+        Fill(gm, hud);
+        foreach (GameObject go in new[] { gm.UseButton.gameObject, gm.DeathScreen, gm.MessagePanel, gm.HelpPanel, gm.HealButton, gm.PortalButton, gm.GoldAndGems })
+            go.SetActive(false);
+
+        pim.usSlots = new Button[5];
+        for (int i = 0; i < pim.usSlots.Length; i++)
+        {
+            pim.usSlots[i] = Kit.Button("UsSlot" + i, hud, null);
+            Kit.Ui<Text>("Key", pim.usSlots[i].transform);
+            Kit.Ui<Image>("Icon", pim.usSlots[i].transform);
+            Kit.Ui<Text>("Count", pim.usSlots[i].transform);
+            Kit.Ui<Image>("Frame", pim.usSlots[i].transform);
+        }
+        foreach (string name in new[] { "SpeedAttack", "StrengthAttack", "SpecialAttack", "SpeedAttackMin", "StrengthAttackMin", "SpecialAttackMin" })
+            typeof(PlayerInputManager).GetField(name).SetValue(pim, Kit.Ui<Image>(name, Kit.Ui<Image>(name + "Bg", hud).transform));
+        Sprite[] icons = new Sprite[9];
+        for (int i = 0; i < icons.Length; i++)
+            icons[i] = Kit.Sprite("Skill" + i);
+        pim.warriorSkills = pim.archerSkills = pim.wizardSkills = pim.hunterSkills = pim.bersSkills = pim.necrSkills = icons;
+        pim.pointBgWar = pim.pointBgArch = pim.pointBgWiz = pim.pointBgHunt = pim.pointBgBers = pim.pointBgNecr = Kit.Sprite("PointBg");
+        pim.mobNameColor = new Color[6];
+        pim.Buff = Prefabs.EffectIcon;
+        Fill(pim, Kit.Ui<Image>("Bars", hud).transform);
+        pim.mobStatsText.transform.SetParent(Kit.Ui<Image>("TargetPanel", hud).transform);
+
+        GameObject bar = new GameObject("UI_RightTopBar");
+        bar.transform.SetParent(gc.transform);
+        UI_RightTopBar rtb = bar.AddComponent<UI_RightTopBar>();
+        GameObject minimap = EngineHost.Prefab("Minimap");
+        minimap.AddComponent<MinimapController>();
+        minimap.AddComponent<FollowForCharacter>();
+        new GameObject("MinimapCamera").AddComponent<Camera>().transform.SetParent(minimap.transform);
+        rtb.MinimapPrefab = minimap;
+        rtb.buttons = new Button[4];
+        for (int i = 0; i < 4; i++)
+            rtb.buttons[i] = Kit.Button("Tab" + i, bar.transform, null);
+        rtb.bars = new GameObject[4];
+        for (int i = 0; i < 4; i++)
+            rtb.bars[i] = Kit.Ui<Image>("Bar" + i, bar.transform).gameObject;
+        rtb.MapFullscreen = Panel<PRUI_Controller>("MapFullscreen", hud).gameObject;
+        rtb.FOW_go = new GameObject("FOW");
+
+        PetUI_container pets = Kit.Ui<PetUI_container>("PetUI", gc.transform);
+        pets.PetUI_prefab = Widget<PetUI_stats>("PetUI_stats").gameObject;
+        pets.container = pets.transform;
+
+        GenerationManager generator = BuildGenerator(type, gc.transform);
+        setup?.Invoke(generator);
+        Kit.Live(Prefabs.Serialized(hud.gameObject));
+        Kit.Live(Prefabs.Serialized(gc));
+        Quests();
+        return gc;
+    }
+
+    // Picked-up items report to the quests (GameManager.QM), which update the followed-quest lines of the journal.
+    static void Quests()
+    {
+        GameObject go = Kit.Obj("Quests");
+        go.AddComponent<QuestList>();
+        go.AddComponent<QuestManager>();
+        QuestManagerUI ui = go.AddComponent<QuestManagerUI>();
+        ui.MainQuestsContainer = Kit.Ui<Image>("MainQuests", go.transform).transform;
+        ui.RadiantQuestsContainer = Kit.Ui<Image>("RadiantQuests", go.transform).transform;
+        ui.QuestButton_Prefab = Kit.Prefab("QuestButton");
+        ui.QuestButton_Prefab.AddComponent<QuestButton>().Title = Kit.Ui<Text>("Title", ui.QuestButton_Prefab.transform);
+        ui.QuestButton_Prefab.GetComponent<QuestButton>().Description = Kit.Ui<Text>("Description", ui.QuestButton_Prefab.transform);
+        ui.QuestButton_Prefab.GetComponent<QuestButton>().Icon = Kit.Ui<Image>("Icon", ui.QuestButton_Prefab.transform);
+        ui.QuestTitle = Kit.Ui<Text>("QuestTitle", go.transform);
+        ui.QuestGoal = Kit.Ui<Text>("QuestGoal", go.transform);
+        ui.QuestReward = Kit.Ui<Text>("QuestReward", go.transform);
+        ui.QuestDescription = Kit.Ui<Text>("QuestDescription", go.transform);
+        ui.FollowButton = Kit.Button("FollowButton", go.transform, ui.ButtonFollowThisQuest).gameObject;
+        Kit.Ui<Text>("Text", ui.FollowButton.transform);
+        Text[] lines = new Text[3];
+        for (int i = 0; i < lines.Length; i++)
+        {
+            Transform line = Kit.Ui<Image>("Followed" + i, go.transform).transform;
+            Kit.Ui<Image>("Ready", Kit.Ui<Image>("Check", line).transform);
+            lines[i] = Kit.Ui<Text>("Text", line);
+        }
+        typeof(QuestManagerUI).GetField("questTexts", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, lines);
+        Kit.Live(Prefabs.Serialized(go));
+    }
+
+    // The generator object: GenerationManager with the Generation kind its map type dispatches to,
+    // filled with the tiles, stairs, characters and mobs from Prefabs.
+    public static GenerationManager BuildGenerator(MapTypes type, Transform parent)
+    {
+        GameObject go = new GameObject("Generation");
+        go.transform.SetParent(parent);
+        GenerationManager gm = go.AddComponent<GenerationManager>();
+        gm.mapType = type;
+        gm.width = gm.height = Constants.MapSizes.tiny;
+        gm.roomsCount = 6;
+        gm.maxMobsDefault = 12;
+        gm.maxMobsAtRoom = 3;
+
+        Generation gen;
+        switch (type)
+        {
+            case MapTypes.TOMB:
+            case MapTypes.WATERDUNG:
+                gen = go.AddComponent<GenerateCave>();
+                break;
+            case MapTypes.PALACE:
+                GeneratePalace palace = go.AddComponent<GeneratePalace>();
+                palace.roomsCreator = PalaceRooms();
+                gen = palace;
+                break;
+            case MapTypes._LAIR:
+                gen = go.AddComponent<GenerateLair>();
+                break;
+            default:
+                gen = go.AddComponent<GenerateCatacombs>();
+                break;
+        }
+        gen.floorTile = Prefabs.FloorTile;
+        gen.wallTile = Prefabs.WallTile;
+        gen.stairs = Prefabs.Stairs;
+        gen.characters = Prefabs.Characters;
+        gen.GenerateOnAnyFloor.mobsList.AddRange(Prefabs.Mobs);
+        return gm;
+    }
+
+    static PalaceRoomsCreator PalaceRooms()
+    {
+        PalaceRoomsCreator creator = new GameObject("PalaceRooms").AddComponent<PalaceRoomsCreator>();
+        creator.SmallRooms_6x4 = EngineHost.Prefab("SmallRooms").transform;
+        creator.MiddleRooms7x7 = EngineHost.Prefab("MiddleRooms").transform;
+        foreach (Transform group in new[] { creator.SmallRooms_6x4, creator.MiddleRooms7x7 })
+        {
+            PalaceRoom room = new GameObject("Room").AddComponent<PalaceRoom>();
+            room.transform.SetParent(group);
+            room.sizeX = group == creator.SmallRooms_6x4 ? 6 : 7;
+            room.sizeY = group == creator.SmallRooms_6x4 ? 4 : 7;
+            room.StartPosition = room.StairsPosition = new Vector2Int(-1, -1);
+        }
+        return creator;
+    }
+
+    // What every dungeon scene holds besides the GameController: the menu's CAMERA when none came
+    // along (a scene loaded directly), key bindings, event system, settings, fading, dialogue, help, tips and the
+    // passive-skill picker.
+    static void BuildShared()
+    {
+        if (!CameraController.Instance)
+        {
+            if (!Menus.CameraPrefab)
+                Menus.Register();
+            Prefabs.Serialized(UnityEngine.Object.Instantiate(Menus.CameraPrefab));
+        }
+        if (!KeyBinding.Instance)
+            new GameObject("KeyBinding").AddComponent<KeyBinding>();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+
+        GameObject settings = Kit.Obj("SettingsManager");
+        Fill(settings.AddComponent<SettingsManager>(), settings.transform);
+        Kit.Live(settings);
+
+        GameObject fading = Kit.Obj("Fading");
+        fading.AddComponent<PhotonView>();
+        Fading fade = fading.AddComponent<Fading>();
+        fade.fadeImage = Kit.Ui<Image>("FadeImage", fading.transform);
+        fade.duration = 1f;
+        Kit.Live(fading);
+
+        GameObject dialogue = Kit.Obj("DialogueSystem");
+        dialogue.AddComponent<Animator>();
+        DialogueSystem ds = dialogue.AddComponent<DialogueSystem>();
+        ds.AnswerButtonPrefab = Widget<DialogueButton>("AnswerButton").gameObject;
+        Fill(ds, dialogue.transform);
+        Kit.Live(dialogue);
+
+        GameObject help = Kit.Obj("Help");
+        Fill(help.AddComponent<Help>(), help.transform);
+        Kit.Live(help);
+
+        GameObject tips = Kit.Obj("TipsManager");
+        TipsManager tm = tips.AddComponent<TipsManager>();
+        tm.tipPrefab = Widget<Image>("Tip").gameObject;
+        Kit.Ui<Text>("Text", tm.tipPrefab.transform);
+        tm.canvasTransform = tips.transform;
+        Kit.Live(tips);
+
+        GameObject passive = Kit.Obj("PassiveSkillsUI");
+        passive.AddComponent<Animator>();
+        PassiveSkillsUI ps = passive.AddComponent<PassiveSkillsUI>();
+        ps.Content = new GameObject[0];
+        ps.SkillsTitles = new Text[0];
+        ps.SkillsIcons = new Image[0];
+        ps.SkillsDescription = new Text[0];
+        Fill(ps, passive.transform);
+        Kit.Live(passive);
+    }
+
+    static GameObject StatsScreen(Transform hud)
+    {
+        CharacterStatsManager stats = Panel<CharacterStatsManager>("StatsScreen", hud);
+        Help help = Kit.Ui<Help>("Help", stats.transform);
+        Fill(help, help.transform);
+        typeof(CharacterStatsManager).GetField("help", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, help);
+        foreach (string name in new[] { "skill_1", "skill_2", "skill_3" })
+        {
+            SkillContainer skill = Kit.Ui<SkillContainer>(name, stats.transform);
+            skill.help = help;
+            Fill(skill, skill.transform);
+            typeof(CharacterStatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, skill);
+        }
+        typeof(CharacterStatsManager).GetField("EffectPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, Prefabs.EffectIcon);
+        Fill(stats, stats.transform);
+        return stats.gameObject;
+    }
+
+    static ChestContainer ChestScreen(Transform hud)
+    {
+        ChestContainer chest = Panel<ChestContainer>("Chest", hud);
+        chest.gameObject.AddComponent<PRUI_Controller>();
+        chest.UI = chest.gameObject;
+        chest.slots = new ChestItemSlot[10];
+        for (int i = 0; i < chest.slots.Length; i++)
+        {
+            chest.slots[i] = Kit.Ui<ChestItemSlot>("ChestSlot" + i, chest.transform);
+            chest.slots[i].effectsList = Widgets<Image>("Effect", 3, chest.slots[i].transform);
+            chest.slots[i].LockSprite = Kit.Sprite("Lock");
+            // A text button: its label sits on the button object itself.
+            chest.slots[i].GetItemButton = Kit.Ui<Text>("GetItemButton", chest.slots[i].transform).gameObject.AddComponent<Button>();
+            Fill(chest.slots[i], chest.slots[i].transform);
+            Kit.Ui<Text>("Count", chest.slots[i].CountBG.transform);
+        }
+        chest.warningGO = Panel<PRUI_Controller>("Warning", chest.transform).gameObject;
+        Fill(chest, chest.transform);
+        return chest;
+    }
+
+    // A closed screen: an inactive panel with an Animator (its PRUI_Controller plays on it).
+    static T Panel<T>(string name, Transform parent) where T : Component
+    {
+        T screen = Kit.Ui<T>(name, parent);
+        screen.gameObject.AddComponent<Animator>();
+        screen.gameObject.SetActive(false);
+        return screen;
+    }
+
+    // A UI prefab: an asset object with the component and its widgets.
+    static T Widget<T>(string name) where T : Component
+    {
+        GameObject go = EngineHost.Prefab(name);
+        go.AddComponent<RectTransform>();
+        T widget = go.AddComponent<T>();
+        Fill(widget, go.transform);
+        return widget;
+    }
+
+    static GameObject UiObject(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent);
+        go.AddComponent<RectTransform>();
+        return go;
+    }
+
+    static T[] Widgets<T>(string name, int count, Transform parent) where T : Component
+    {
+        T[] widgets = new T[count];
+        for (int i = 0; i < count; i++)
+            widgets[i] = Kit.Ui<T>(name + i, parent);
+        return widgets;
+    }
+
+    // Gives each empty widget field of the component (Text, Image, Button, Slider, Toggle, a layout
+    // group, a panel object or transform) a widget of its own under parent, named after the field.
+    static void Fill(Component target, Transform parent)
+    {
+        for (Type t = target.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(target) as UnityEngine.Object)
+                    continue;
+                Type ft = f.FieldType;
+                if (ft == typeof(Text) || ft == typeof(Image) || ft == typeof(Button) || ft == typeof(Slider) || ft == typeof(Toggle) || ft == typeof(HorizontalLayoutGroup)
+                    || ft == typeof(CircleCollider2D) || ft == typeof(BoxCollider2D))
+                    f.SetValue(target, UiObject(f.Name, parent).AddComponent(ft));
+                else if (ft == typeof(Collider2D))
+                    f.SetValue(target, UiObject(f.Name, parent).AddComponent<CircleCollider2D>());
+                else if (ft == typeof(GameObject))
+                    f.SetValue(target, Kit.Ui<Image>(f.Name, parent).gameObject);
+                else if (ft == typeof(Transform) || ft == typeof(RectTransform))
+                    f.SetValue(target, UiObject(f.Name, parent).transform);
+            }
+        }
+    }
+}

@@ -1,0 +1,502 @@
+// The host's part: the prefabs and assets the game loads (players, mobs, drops, stairs, tiles, the
+// item, skill and pet databases, effects), built in code and registered with Resources.
+using System.Collections.Generic;
+using System.Reflection;
+using Photon.Pun;
+using Pathfinding;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Prefabs
+{
+    // Layers beside the named ones (Mobs 8, Pets 9, MonNoBody 11); 25 is Controller.destrObstaclesLayer.
+    public const int PlayerLayer = 10, WallLayer = 12, ObjectLayer = 25;
+    public static readonly int PlayerTargets = (1 << 8) | (1 << 11) | (1 << ObjectLayer);
+    public static readonly int MobTargets = (1 << PlayerLayer) | (1 << 9);
+
+    // One player prefab per curChar: 0 warrior, 1 archer, 2 wizard.
+    public static GameObject[] Characters;
+    // Skeleton, Rat, BanditArcher; Pets: dog, lynx, golem (PetsDB order).
+    public static GameObject[] Mobs;
+    public static GameObject[] Pets;
+    public static GameObject ItemDrop, HealOrb, ManaOrb, RecipeBackground;
+    public static GameObject[] Coins;
+    public static GameObject Stairs, Barrel, Altar, FloorTile, WallTile, BgTile;
+    public static GameObject Arrow, Fx, TargetCursor, PopupText, EffectIcon, PetUI;
+    public static GameObject ItemsDBPrefab, SkillsDBPrefab, PetsDBPrefab;
+    public static ItemsDataBase ItemsDB;
+    public static SkillsDataBase SkillsDB;
+
+    public static SO_ItemWeapon Sword, Bow, Staff;
+    public static SO_ItemHead Helmet;
+    public static SO_ItemBody Armour;
+    public static SO_ItemShield Shield, Quiver, Orb;
+    public static SO_ItemTrash Bone, Idol;
+    public static SO_ItemUsable HpPotion;
+    public static Buff HealBuff, DamageBuff;
+    public static Debuff Stun, ZombieStench;
+
+    public static void Register()
+    {
+        Stun = Effect<Debuff>("Stun", d => d.debuffType = DebuffTypes.Stun, 1f, 1f);
+        ZombieStench = Effect<Debuff>("ZombieStenchDebuff", d => d.debuffType = DebuffTypes.ZombieStenchDebuff, 3f, 1f);
+        HealBuff = Effect<Buff>("HealBuff", b => b.buffType = BuffTypes.HP_add, 0.1f, 30f);
+        DamageBuff = Effect<Buff>("DamageBuff", b => b.buffType = BuffTypes.damageMod, 60f, 0.2f);
+
+        Fx = Kit.Prefab("Fx");
+        Arrow = Kit.Prefab("Arrow");
+        Arrow.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        Arrow.AddComponent<CircleCollider2D>().isTrigger = true;
+        Arrow.AddComponent<ArrowController>().obstacles = 1 << WallLayer;
+        Arrow.AddComponent<PhotonView>();
+        TargetCursor = Kit.Prefab("TargetCursor");
+        TargetCursor.AddComponent<SpriteRenderer>();
+        PopupText = Kit.Prefab("PopupText");
+        PopupText.AddComponent<RectTransform>();
+        Child(PopupText, "Text").AddComponent<Text>();
+        EffectIcon = Kit.Prefab("EffectIcon");
+        EffectIcon.AddComponent<RectTransform>();
+        Image icon = Child(EffectIcon, "Icon").AddComponent<Image>();
+        Image fill = Child(EffectIcon, "Fill").AddComponent<Image>();
+        Text timer = Child(EffectIcon, "Timer").AddComponent<Text>();
+        EffectIcon e = EffectIcon.AddComponent<EffectIcon>();
+        e.Icon = icon;
+        e.Fill = fill;
+        e.Timer = timer;
+
+        PetUI = Kit.Prefab("PetUI");
+        PetUI.AddComponent<RectTransform>();
+        PetUI_stats row = PetUI.AddComponent<PetUI_stats>();
+        row.icon = Child(PetUI, "Icon").AddComponent<Image>();
+        row.hp_bar = Child(PetUI, "HP").AddComponent<Image>();
+        row.mp_bar = Child(PetUI, "MP").AddComponent<Image>();
+        row.lvl = Child(PetUI, "Lvl").AddComponent<Text>();
+
+        BuildDrops();
+        BuildItems();
+        BuildSkills();
+        BuildMobs();
+        BuildCharacters();
+        BuildObjects();
+    }
+
+    static void BuildDrops()
+    {
+        RecipeBackground = Kit.Prefab("RecipeBackground");
+        Child(Child(RecipeBackground, "Glow"), "Icon").AddComponent<SpriteRenderer>();
+        ItemDrop = Drop("ItemDrop", global::ItemDrop.DropEffect.NONE, 0, 1);
+        HealOrb = Drop("HealOrb", global::ItemDrop.DropEffect.ADD_HP, 10, 1);
+        ManaOrb = Drop("ManaOrb", global::ItemDrop.DropEffect.ADD_ST, 10, 1);
+        Coins = new[]
+        {
+            Drop("Coin_Copper", global::ItemDrop.DropEffect.ADD_GOLD, 1, 1),
+            Drop("Coin_Silver", global::ItemDrop.DropEffect.ADD_GOLD, 5, 1),
+            Drop("Coin_Gold", global::ItemDrop.DropEffect.ADD_GOLD, 25, 1),
+            Drop("Coin_Platinum", global::ItemDrop.DropEffect.ADD_GOLD, 100, 1),
+            Drop("Coin_Diamond", global::ItemDrop.DropEffect.ADD_GOLD, 500, 1),
+        };
+    }
+
+    // Rigidbody, pickup trigger, the "drop_jump"/"drop_idle" Animation and the sprite child (with
+    // the quality outline) that the code finds by GetComponentInChildren / GetChild(0).
+    static GameObject Drop(string name, ItemDrop.DropEffect effect, int value, int pricePerUnit)
+    {
+        GameObject go = Kit.Prefab(name);
+        GameObject sprite = Child(go, "Sprite");
+        sprite.AddComponent<SpriteRenderer>().sprite = Kit.Sprite(name);
+        go.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        go.AddComponent<CircleCollider2D>().radius = 0.25f;
+        go.GetComponent<CircleCollider2D>().isTrigger = true;
+        go.AddComponent<Animation>();
+        go.AddComponent<SavingObject>().path = name;
+        ItemDrop drop = go.AddComponent<ItemDrop>();
+        drop.effect = effect;
+        drop.Value = value;
+        drop.PricePerUnit = pricePerUnit;
+        drop.RecipeBackground = RecipeBackground;
+        drop.outline = sprite.AddComponent<SpriteOutline>();
+        drop.obstacels = 1 << WallLayer;
+        return Serialized(go);
+    }
+
+    static void BuildItems()
+    {
+        Sword = Item<SO_ItemWeapon>("Sword", "Sword", "Меч", 120, EquipmentSlots.Weapon);
+        Sword.characterClass = CharacterClasses.WARRIOR;
+        Sword.weaponType = WeaponTypes.swordsF;
+        Sword._damageMin = 3f;
+        Sword._damageMax = 5f;
+        Sword.SpeedAttack = 1;
+        Bow = Item<SO_ItemWeapon>("Bow", "Bow", "Лук", 130, EquipmentSlots.Weapon);
+        Bow.characterClass = CharacterClasses.ARCHER;
+        Bow.weaponType = WeaponTypes.bows;
+        Bow._damageMin = 2f;
+        Bow._damageMax = 4f;
+        Staff = Item<SO_ItemWeapon>("Staff", "Staff", "Посох", 130, EquipmentSlots.Weapon);
+        Staff.characterClass = CharacterClasses.WIZARD;
+        Staff.weaponType = WeaponTypes.stuffs;
+        Staff._damageMin = 2f;
+        Staff._damageMax = 4f;
+        Helmet = Item<SO_ItemHead>("Helmet", "Helmet", "Шлем", 90, EquipmentSlots.Head);
+        Helmet.Armor = 3;
+        Helmet.FOW_main = 4f;
+        Helmet.FOW_mod = 4.65f;
+        Armour = Item<SO_ItemBody>("Armour", "Armour", "Доспех", 150, EquipmentSlots.Body);
+        Armour.Armor = 6;
+        Shield = Item<SO_ItemShield>("Shield", "Shield", "Щит", 100, EquipmentSlots.Shield);
+        Shield.characterClass = CharacterClasses.WARRIOR;
+        Shield.characterClasses.Add(CharacterClasses.WARRIOR);
+        Shield.Armor = 4;
+        Shield.DamageDefence = 0.5f;
+        Quiver = Item<SO_ItemShield>("Quiver", "Quiver", "Колчан", 100, EquipmentSlots.Shield);
+        Quiver.characterClass = CharacterClasses.ARCHER;
+        Quiver.characterClasses.Add(CharacterClasses.ARCHER);
+        Quiver.Armor = 1;
+        Orb = Item<SO_ItemShield>("Orb", "Orb", "Сфера", 100, EquipmentSlots.Shield);
+        Orb.characterClass = CharacterClasses.WIZARD;
+        Orb.characterClasses.Add(CharacterClasses.WIZARD);
+        Orb.Armor = 5;
+        Bone = Item<SO_ItemTrash>("Bone", "Old bone", "Старая кость", 40);
+        Idol = Item<SO_ItemTrash>("Idol", "Idol", "Идол", 400);
+        Idol.Artifact = true;
+        HpPotion = Item<SO_ItemUsable>("HpPotion", "Health potion", "Зелье здоровья", 50);
+        HpPotion.effect = HealBuff;
+
+        ItemsDBPrefab = Kit.Prefab("ItemsDB");
+        ItemsDB = ItemsDBPrefab.AddComponent<ItemsDataBase>();
+        ItemsDB.items.AddRange(new SO_Item[] { Sword, Bow, Staff, Helmet, Armour, Shield, Quiver, Orb, Bone, Idol, HpPotion });
+        ItemsDB.usableItems.Add(HpPotion);
+        ItemsDB.artifactItems.Add(Idol);
+        ItemsDB.equipmentHead.Add(Helmet);
+        ItemsDB.equipmentBody.Add(Armour);
+        ItemsDB.equipmentWeapon_WARRIOR.Add(Sword);
+        ItemsDB.equipmentWeapon_ARCHER.Add(Bow);
+        ItemsDB.equipmentWeapon_WIZARD.Add(Staff);
+        ItemsDB.equipmentSecondWeapon_WARRIOR.Add(Shield);
+        ItemsDB.equipmentSecondWeapon_ARCHER.Add(Quiver);
+        ItemsDB.equipmentSecondWeapon_WIZARD.Add(Orb);
+    }
+
+    // An item asset saved and reloaded by its path "Items/<name>".
+    static T Item<T>(string name, string en, string ru, int price, EquipmentSlots slot = EquipmentSlots.Head) where T : SO_Item
+    {
+        T item = ScriptableObject.CreateInstance<T>();
+        item.name = name;
+        item.Name = name;
+        item.TitleEN = en;
+        item.TitleRU = ru;
+        item.Price = price;
+        item.Icon = Kit.Sprite(name);
+        item.savingObjectPath = "Items/" + name;
+        item.CanBeRecipe = true;
+        if (item is SO_ItemEquip equip)
+        {
+            equip.EquipSlot = slot;
+            equip.EquipSprite = Kit.Sprite(name);
+            equip.canBeRare = true;
+        }
+        Resources.Register(item.savingObjectPath, item);
+        return item;
+    }
+
+    static T Effect<T>(string name, System.Action<T> kind, float time, float value) where T : ScriptableObject, IEffect
+    {
+        T effect = ScriptableObject.CreateInstance<T>();
+        effect.name = name;
+        kind(effect);
+        effect.icon = Kit.Sprite(name);
+        effect.time = time;
+        effect.timeReal = time;
+        effect.value = value;
+        Resources.Register(name, effect);
+        return effect;
+    }
+
+    // Nine skills per class, named by the prefs keys Controller.LoadPrefs and Creature.LoadPrefs read.
+    static void BuildSkills()
+    {
+        SkillsDBPrefab = Kit.Prefab("SkillsDB");
+        SkillsDB = SkillsDBPrefab.AddComponent<SkillsDataBase>();
+        SkillsDB.WarriorSkills = Skills(CharacterClasses.WARRIOR, "spdAtck", "spdAtckStun", "spdAtckDmg", "strAtck", "strAtck360", "strAtckRange", "block", "blockIron", "blockWalkable");
+        SkillsDB.ArcherSkills = Skills(CharacterClasses.ARCHER, "spdArch", "spdArchSpeed", "spdArchMulti", "strArch", "strAtckSniper", "strArchThrough", "spcArchHide", "spcArchExpl", "spcArchRoll");
+        SkillsDB.WizardSkills = Skills(CharacterClasses.WIZARD, "wizFireball", "wizLightball", "wizLightblade", "wizControl", "wizPoison", "wizHeal", "wizShield", "wizInferno", "wizBlackFire");
+        SkillsDB.HunterSkills = Skills(CharacterClasses.HUNTER, "huntAtckSpd", "huntAtckBlood", "huntAtckRange", "huntArchMain", "huntArchMulti", "huntArchStun", "huntSpecStep", "huntSpecThrow", "huntSpecSign");
+        SkillsDB.BerserkerSkills = Skills(CharacterClasses.BERSERKER, "bersAtckStun", "bersAtckDefence", "bersAtckBloodMP", "bersStrRotate", "bersStrRandom", "bersStrRangeOnce", "bersSpecAngry", "bersSpecMad", "bersSpecBloodHP");
+        SkillsDB.NecromancerSkills = Skills(CharacterClasses.NECROM, "necrSpd_DarkSphere", "necrSpd_Flame", "necrSpd_Soul", "necrStr_Spawner", "necrStr_Blood", "necrStr_Ress", "necrSpec_Skeletons", "necrSpec_Archers", "necrSpec_Zombies");
+    }
+
+    static SO_Skill[] Skills(CharacterClasses cls, params string[] ids)
+    {
+        SO_Skill[] skills = new SO_Skill[ids.Length];
+        for (int i = 0; i < ids.Length; i++)
+        {
+            SO_Skill s = skills[i] = ScriptableObject.CreateInstance<SO_Skill>();
+            s.name = s.Name = s.nameID = ids[i];
+            s.UpgrageClear = "";
+            s.icon = Kit.Sprite(ids[i]);
+            s.defaultClass = cls;
+            s.enumIndex = i % 3;
+            s._default = i % 3 == 0;
+        }
+        return skills;
+    }
+
+    static void BuildMobs()
+    {
+        GameObject skeleton = Mob("Skeleton", global::Mob.MobClassess.undead, 30f, 3f, AIController.BEHAVIORS.COMBAT_MELEE);
+        GameObject rat = Mob("Rat", global::Mob.MobClassess.animal, 15f, 2f, AIController.BEHAVIORS.COMBAT_MELEE);
+        GameObject archer = Mob("BanditArcher", global::Mob.MobClassess.humanoid, 20f, 2f, AIController.BEHAVIORS.COMBAT_DISTANCE);
+        Mobs = new[] { skeleton, rat, archer };
+        Pets = new[] { Pet("dog"), Pet("lynx"), Pet("golem") };
+        PetsDBPrefab = Kit.Prefab("PetsDB");
+        PetsDB db = PetsDBPrefab.AddComponent<PetsDB>();
+        db.AllPets = Pets;
+        db.AllSkills = new PetSkills();
+    }
+
+    static GameObject Pet(string id)
+    {
+        GameObject go = Mob(id, global::Mob.MobClassess.animal, 40f, 3f, AIController.BEHAVIORS.COMBAT_MELEE);
+        go.layer = 9;
+        Mob mob = go.GetComponent<Mob>();
+        mob.faction = c.Factions.Friendly;
+        mob.mobPrice = 0;
+        mob.XP_price = 0;
+        mob.useLevelBonuses = false;
+        go.GetComponent<AIController>().targets = (1 << 8) | (1 << 11);
+        return go;
+    }
+
+    // A Mob with AIController on the A* stand-in; its first child is the body sprite and a child
+    // RangeTrigger collects targets. It loots coins, orbs, items and trash.
+    static GameObject Mob(string name, Mob.MobClassess cls, float hp, float damage, AIController.BEHAVIORS combat)
+    {
+        GameObject go = Kit.Prefab(name);
+        go.layer = 8;
+        Child(go, "Body").AddComponent<SpriteRenderer>().sprite = Kit.Sprite(name);
+        GameObject range = Child(go, "Range");
+        range.AddComponent<CircleCollider2D>().radius = 5f;
+        range.GetComponent<CircleCollider2D>().isTrigger = true;
+        range.AddComponent<RangeTrigger>();
+        Body(go, 0.2f);
+        go.AddComponent<AIPath>().maxSpeed = 2f;
+        go.AddComponent<SavingObject>().path = name;
+
+        Mob mob = go.AddComponent<Mob>();
+        mob.creatureID = name;
+        mob.faction = cls == global::Mob.MobClassess.undead ? c.Factions.Undead : c.Factions.Monster;
+        mob.mobClass = cls;
+        mob.HP_max = hp;
+        mob.ST_max = 20f;
+        mob.attackDamage = damage;
+        mob.attackDistance = combat == AIController.BEHAVIORS.COMBAT_DISTANCE ? 4f : 0.3f;
+        mob.normalLvl = 1;
+        mob.XP_price = 20;
+        mob.mobPrice = 40;
+        mob.stuning = Stun;
+        mob.bloodParticle = Fx;
+        mob.icon = Kit.Sprite(name);
+        mob.Coin1 = Coins[0];
+        mob.Coin2 = Coins[1];
+        mob.Coin3 = Coins[2];
+        mob.Coin4 = Coins[3];
+        mob.Coin5 = Coins[4];
+        mob.dropHeals = new List<ItemDrop> { HealOrb.GetComponent<ItemDrop>(), ManaOrb.GetComponent<ItemDrop>() };
+        mob.dropTrash = new List<SO_Item> { Bone };
+        mob.dropItems = new List<SO_Item> { Sword, Bow, Staff, Helmet, Armour, Shield, HpPotion };
+
+        AIController ai = go.AddComponent<AIController>();
+        ai.behaviorsList = new List<AIController.BEHAVIORS> { combat };
+        ai.targets = MobTargets;
+        ai.obstaclesLayer = 1 << WallLayer;
+        ai.arrowGo = Arrow;
+        ai.speed_move = 3f;
+        return Serialized(go);
+    }
+
+    static void BuildCharacters()
+    {
+        Characters = new[]
+        {
+            Player("Warrior", CharacterClasses.WARRIOR, WeaponTypes.swordsF, 100f, 30f),
+            Player("Archer", CharacterClasses.ARCHER, WeaponTypes.bows, 80f, 40f),
+            Player("Wizard", CharacterClasses.WIZARD, WeaponTypes.stuffs, 70f, 60f),
+        };
+    }
+
+    // The player: a body child holding the equipment sprites, the collider, rigidbody, animator,
+    // Character and PlayerController with the effect assets and projectiles its skills use.
+    static GameObject Player(string name, CharacterClasses cls, WeaponTypes weapon, float hp, float st)
+    {
+        GameObject go = Kit.Prefab(name, "Player");
+        go.layer = PlayerLayer;
+        GameObject body = Child(go, "Body");
+        SpriteRenderer[] parts = new SpriteRenderer[5];
+        string[] names = { "Head", "Torso", "Hands", "RightHand", "LeftHand" };
+        for (int i = 0; i < parts.Length; i++)
+            parts[i] = Child(body, names[i]).AddComponent<SpriteRenderer>();
+        GameObject wizShield = Child(go, "WizShield");
+        Body(go, 0.2f);
+
+        Character ch = go.AddComponent<Character>();
+        ch.creatureID = name;
+        ch.faction = c.Factions.Player;
+        ch.charClass = cls;
+        ch.weaponType = weapon;
+        ch.HP_max = hp;
+        ch.ST_max = st;
+        ch.attackDamage = 3f;
+        ch.attackDistance = 0.4f;
+        ch.stuning = Stun;
+        ch.icon = Kit.Sprite(name);
+        ch.HeadSprite = parts[0];
+        ch.BodySprite = parts[1];
+        ch.HandsSprite = parts[2];
+        ch.RightHandSprite = parts[3];
+        ch.LeftHandSprite = parts[4];
+        ch.HeadDefault = Kit.Sprite("HeadDefault");
+        ch.BodyDefault = Kit.Sprite("BodyDefault");
+        ch.HandsDefault = Kit.Sprite("HandsDefault");
+        ch.RightHandDefault = Kit.Sprite("RightHandDefault");
+        ch.LeftHandDefault = Kit.Sprite("LeftHandDefault");
+        ch.animatorNotRoot = AttackClips();
+
+        PlayerController p = go.AddComponent<PlayerController>();
+        p.targets = PlayerTargets;
+        p.obstaclesLayer = 1 << WallLayer;
+        p.targetCursor = TargetCursor;
+        p.RollClouds = p.ExplClouds = p.rollParticles = p.healParticles = p.fireExpl = p.controlParticles = Fx;
+        p.hunterSignParticles = p.BersMoveToTargetTrail = p.darkFlame = p.necroFire = Fx;
+        p.necroRune_Spawner = p.necroRune_Blood = p.necroRune_Ressurection = Fx;
+        p.arrowGo = p.arrowGoKnive = p.arrowGoSlowly = p.fireball = p.lightball = p.lightsword = p.necroSoul = Arrow;
+        p.necroArrows = new[] { Arrow };
+        p.wizShield = wizShield;
+        p.ctrl_icon = Kit.Sprite("Control");
+        p.shield_Mirror = Effect<Buff>("ShieldMirror", b => b.buffType = BuffTypes.DamageMirror, 3f, 0.5f);
+        p.shield_DamageMod = Effect<Buff>("ShieldDamageMod", b => b.buffType = BuffTypes.DamageModMulti, 3f, 0.5f);
+        p.shield_UndeadStun = Effect<Buff>("ShieldUndeadStun", b => b.buffType = BuffTypes.UndeadStunOnAttack, 3f, 1f);
+        p.shield_PushOnDamage = Effect<Buff>("ShieldPush", b => b.buffType = BuffTypes.PushOnEnemyAttack, 3f, 1f);
+        p.ctrl_effect = Effect<Buff>("ControlEffect", b => b.buffType = BuffTypes.Control, 20f, 1f);
+        p.BersRage = Effect<Buff>("BersRage", b => b.buffType = BuffTypes.Rage, 5f, 0.3f);
+        p.BersCombatMad = Effect<Buff>("BersCombatMad", b => b.buffType = BuffTypes.BattleMad, 5f, 0.3f);
+        p.BersVampHP = Effect<Buff>("BersVampHP", b => b.buffType = BuffTypes.Blood, 5f, 0.3f);
+        p.BloodDebuff = Effect<Debuff>("BloodDebuff", d => d.debuffType = DebuffTypes.Bleeding, 3f, 1f);
+        p.hunterSignDebuff = Effect<Debuff>("HunterSign", d => d.debuffType = DebuffTypes.HunterSign, 5f, 0.3f);
+        p.mp_seal = Effect<Debuff>("MP_Seal", d => d.debuffType = DebuffTypes.MP_Seal, 3f, 1f);
+        p.SlowlyDebuff = Effect<Debuff>("Slowly", d => d.debuffType = DebuffTypes.Slowly, 2f, 0.5f);
+        return Serialized(go);
+    }
+
+    static void BuildObjects()
+    {
+        Stairs = Kit.Prefab("Stairs", "Stairs");
+        Child(Stairs, "Sprite").AddComponent<SpriteRenderer>().gameObject.AddComponent<global::Stairs>();
+        Trigger(Stairs, 0.5f);
+        Stairs.AddComponent<UO_Stairs>();
+        Stairs.AddComponent<UsableObject>().Icon = Kit.Sprite("Stairs");
+        Stairs.AddComponent<SavingObject>().path = "Stairs";
+        Serialized(Stairs);
+
+        Altar = Kit.Prefab("Altar");
+        Child(Altar, "Sprite").AddComponent<SpriteRenderer>();
+        Trigger(Altar, 0.6f);
+        Altar.AddComponent<UO_Altar>().effect = DamageBuff;
+        Altar.GetComponent<UO_Altar>().timeUseOffset = 60f;
+        Altar.AddComponent<UsableObject>().Icon = Kit.Sprite("Altar");
+        Altar.AddComponent<SavingObject>().path = "Altar";
+        Serialized(Altar);
+
+        Barrel = Kit.Prefab("Barrel");
+        Barrel.layer = ObjectLayer;
+        Child(Barrel, "Sprite").AddComponent<SpriteRenderer>();
+        Barrel.AddComponent<CircleCollider2D>().radius = 0.3f;
+        Container box = Barrel.AddComponent<Container>();
+        box.hp = 2;
+        box.price = 30f;
+        box.coins = Coins;
+        box.loot = new[] { HealOrb };
+        box.DamageParticles = Fx;
+        Barrel.AddComponent<SavingObject>().path = "Barrel";
+
+        FloorTile = Kit.Prefab("FloorTile");
+        FloorTile.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Floor");
+        BgTile = Kit.Prefab("BgTile");
+        BgTile.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Background");
+        WallTile = Kit.Prefab("WallTile", "Wall");
+        WallTile.layer = WallLayer;
+        WallTile.AddComponent<SpriteRenderer>();
+        WallTile.AddComponent<BoxCollider2D>();
+        SpriteOverride edge = WallTile.AddComponent<SpriteOverride>();
+        Sprite wall = Kit.Sprite("Wall");
+        edge.defaults = edge.TopLeftSprites = edge.TopSprites = edge.TopRightSprites = edge.LeftSprites = edge.RightSprites
+            = edge.DownLeftSprites = edge.DownSprites = edge.DownRightSprites = edge.SingleSprites = new[] { wall };
+    }
+
+    static void Body(GameObject go, float radius)
+    {
+        go.AddComponent<PhotonView>();
+        Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
+        rb.gravityScale = 0f;
+        go.AddComponent<CircleCollider2D>().radius = radius;
+        go.AddComponent<Animator>().runtimeAnimatorController = AttackClips();
+    }
+
+    // The attack animations: each state calls its hit event a moment in, as the clips' events do.
+    static RuntimeAnimatorController AttackClips()
+    {
+        var clips = new System.Collections.Generic.List<AnimationClip>();
+        void Clip(string state, string function, float f, int i)
+        {
+            AnimationClip clip = new AnimationClip { name = state };
+            clip.AddEvent(new AnimationEvent { functionName = function, time = 0.1f, floatParameter = f, intParameter = i });
+            clips.Add(clip);
+        }
+        foreach (string state in new[] { "Attack", "AttackSlow", "AttackStr", "Attack360", "attackForward" })
+            Clip(state, "AttackEvent", 1f, 0);
+        foreach (string state in new[] { "Arch", "ArchStr", "ArchExpl" })
+            Clip(state, "ArchEvent", 1f, 0);
+        Clip("WizAtckSpd", "WizEvent", 0f, 0);
+        Clip("WizStr", "WizEvent", 0f, 1);
+        Clip("DarkOn", "WizEvent", 0f, 2);
+        return new RuntimeAnimatorController { animationClips = clips.ToArray() };
+    }
+
+    static void Trigger(GameObject go, float radius)
+    {
+        CircleCollider2D c = go.AddComponent<CircleCollider2D>();
+        c.radius = radius;
+        c.isTrigger = true;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // As the engine's deserialisation does: serialised arrays, lists and strings of the scripts
+    // are never null.
+    public static GameObject Serialized(GameObject go)
+    {
+        foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            for (System.Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.IsNotSerialized || f.IsInitOnly || f.GetValue(mb) != null)
+                        continue;
+                    System.Type ft = f.FieldType;
+                    if (ft == typeof(string))
+                        f.SetValue(mb, "");
+                    else if (ft.IsSZArray && !ft.GetElementType().IsArray)
+                        f.SetValue(mb, System.Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(mb, System.Activator.CreateInstance(ft));
+                }
+            }
+        }
+        return go;
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts with an empty engine, fresh prefs and saves, and no Photon connection.
+public abstract class GameTest : IDisposable
+{
+    protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Directory.CreateDirectory(dataDir);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        Photon.Pun.PhotonNetwork.Disconnect();
+        EngineHost.Reset();
+    }
+
+    protected static void Frames(int n) => EngineHost.RunFrames(n);
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        try { Directory.Delete(dataDir, true); } catch (IOException) { }
+    }
+}

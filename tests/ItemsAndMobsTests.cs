@@ -1,0 +1,448 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+// Mobs, bosses, loot, inventory, chest, shop, containers, pets and summons (J25-J32, J38-J40),
+// played on a dungeon floor built by the host kits.
+public class ItemsAndMobsTests : GameTest
+{
+    readonly ITestOutputHelper output;
+    public ItemsAndMobsTests(ITestOutputHelper o) { output = o; }
+
+    static Character Player => GameManager.Instance.Player_Mine();
+
+    void NoErrors()
+    {
+        foreach (string e in EngineHost.Errors) output.WriteLine(e);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    static void Host() => global::Host.RegisterAll();
+
+    // A catacombs floor with the player and no mobs of its own.
+    static GameManager Floor(string scene = "floor_catacombs", bool host = true)
+    {
+        if (host)
+            Host();
+        EngineHost.RegisterScene("floor_catacombs", () => Dungeon.BuildGameController(Constants.MapTypes.CATACOMBS, g => g.maxMobsDefault = 0));
+        SceneManager.LoadScene(scene);
+        Frames(3);
+        return GameManager.Instance;
+    }
+
+    // A mob placed on the floor as the generator does: level set before its Start runs Init.
+    static Mob Spawn(GameObject prefab, Vector3 offset, int lvl, Action<Mob> setup = null)
+    {
+        Mob mob = UnityEngine.Object.Instantiate(prefab, Player.transform.position + offset, Quaternion.identity).GetComponent<Mob>();
+        mob.lvl = lvl;
+        setup?.Invoke(mob);
+        GameManager.Instance.AddMob(mob.GetComponent<AIController>(), true);
+        Frames(1);
+        return mob;
+    }
+
+    static ItemDrop DropAtPlayer(GameObject drop)
+    {
+        ItemDrop d = drop.GetComponent<ItemDrop>();
+        d.transform.position = Player.transform.position;
+        d.Init(0f);
+        Frames(5);
+        return d;
+    }
+
+    static void Pickup(ItemDrop drop) => drop.OnTriggerEnter2D_Function(Player.GetComponent<Collider2D>());
+
+    [Fact]
+    public void J25_MobScalesByLevel_UpperAddsRealDeep_DeathReleasesLootAndClearsTheFloor()
+    {
+        GameManager gm = Floor();
+        FileBasedPrefs.SetInt("realDeep", 4);
+        Mob plain = Spawn(Prefabs.Mobs[0], new Vector3(20, 20), 5);
+        Mob big = Spawn(Prefabs.Mobs[0], new Vector3(24, 20), 5, m => m.upper = Mob.MobUppers.big);
+
+        // Level 5: HP x1.225, damage x1.2, XP x1.2.
+        Assert.Equal(30f * 1.225f, plain.HP_max, 3);
+        Assert.Equal(3f * 1.2f, plain.attackDamage, 3);
+        Assert.Equal(24, plain.XP_price);
+        // Big: HP x1.2 and damage x1.15, then + realDeep HP and realDeep/3 damage, price and XP x1.5.
+        Assert.Equal(Mob.MobPriority.upper, big.mobPriority);
+        Assert.Equal((30f * 1.2f + 4) * 1.225f, big.HP_max, 3);
+        Assert.Equal((3f * 1.15f + 4 / 3f) * 1.2f, big.attackDamage, 3);
+        Assert.Equal(big.HP_max, big.HP_cur);
+        Assert.Equal(36, big.XP_price);
+        Assert.True(big.transform.localScale.x > plain.transform.localScale.x);
+
+        List<GameObject> loot = plain.dropedGo.ToList();
+        Assert.NotEmpty(loot);
+        Assert.All(loot, d => Assert.False(d.activeSelf));
+        plain.SetDamage(1000f);
+        Assert.All(loot, d => Assert.True(d.activeSelf));
+        Assert.False(plain.gameObject.activeSelf);
+        Assert.False(gm.floorWasCleared);
+        big.SetDamage(1000f);
+        Assert.True(gm.floorWasCleared);
+        Assert.True(gm.HealButton.activeSelf);
+        Assert.Equal(1, FileBasedPrefs.GetInt("clearFloors", 0));
+        Frames(3);
+        NoErrors();
+    }
+
+    [Fact]
+    public void J26_GhostFightStartsAfterTheIntro_DamageShowsOnThePanel_DeathOpensTheStairs()
+    {
+        Floor("floor_catacombsBoss");
+        BossAI_Ghost ghost = UnityEngine.Object.FindObjectOfType<BossAI_Ghost>();
+        GameObject stairs = ghost.enableOnDeath[0];
+        Assert.False(ghost.FightStarted);
+        Frames(100);
+        Assert.True(ghost.FightStarted);
+
+        Creature boss = ghost.mob;
+        boss.SetDamage(boss.HP_max / 2f, 1f, false, null, false, false, null, null, true);
+        Frames(2);
+        Assert.InRange(ghost.hpBar.fillAmount, 0.4f, 0.6f);
+        Assert.True(ghost.statsPanel.activeSelf);
+        Assert.False(stairs.activeSelf);
+
+        boss.SetDamage(boss.HP_max * 10f, 1f, false, null, false, false, null, null, true);
+        Frames(2);
+        Assert.True(stairs.activeSelf);
+        Assert.False(ghost.statsPanel.activeSelf);
+        Assert.Equal(1, FileBasedPrefs.GetInt("catacombsBoss", 0));
+        NoErrors();
+    }
+
+    [Fact]
+    public void J27_PickingUpACoinAddsGold_AnItemGoesToTheInventory()
+    {
+        GameManager gm = Floor();
+        ItemDrop coin = DropAtPlayer(UnityEngine.Object.Instantiate(Prefabs.Coins[2]));
+        Pickup(coin);
+        Assert.Equal(25, gm.moneyMod);
+        Assert.Equal("25", gm.MoneyText.text);
+        Assert.False(coin.gameObject.activeSelf);
+
+        Quest quest = ScriptableObject.CreateInstance<Quest>();
+        (quest.questID, quest.QType, quest.conditionString, quest.conditionValue) = ("findBones", QuestTypes.FIND_ITEM, "Bone", 3);
+        UnityEngine.Object.FindObjectOfType<QuestList>().questsMain.Add(quest);
+        ItemDrop bone = DropAtPlayer(Prefabs.Bone.CreateDrop(Vector3.zero));
+        Pickup(bone);
+        Assert.Equal(1, quest.CurrentValue);
+        Assert.Equal(new[] { "Bone" }, Player.inventory.Select(i => i.Name));
+        Assert.NotSame(Prefabs.Bone, Player.inventory[0]);
+        Assert.False(bone.gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void J28_EquipFromTheInventoryScreen_ChangesArmour_UnequipClearsTheWornMark()
+    {
+        GameManager gm = Floor();
+        SettingsManager.Instance.main_autoEquip.isOn = false;
+        Player.AddItem(Prefabs.Armour);
+        float bare = Player.ArmorDefence;
+        gm.ChangeState(GameManager.ScreenStates.INVENTORY);
+        gm.Inventory.OnSlotDown(0);
+        gm.Inventory.EquipThisItemButton();
+        Assert.Equal("Armour", Player.Body.Name);
+        Assert.Empty(Player.inventory);
+        Assert.Equal(bare + 6, Player.ArmorDefence);
+        Assert.Same(Player.Body.EquipSprite, Player.BodySprite.sprite);
+
+        gm.SavePrefs();
+        Assert.Equal(101, FileBasedPrefs.GetInt("Armour", 0));
+        gm.Inventory.UnequipItem(EquipmentSlots.Body);
+        Assert.Null(Player.Body);
+        Assert.Equal(bare, Player.ArmorDefence);
+        Assert.Equal(new[] { "Armour" }, Player.inventory.Select(i => i.Name));
+        Assert.Equal(100, FileBasedPrefs.GetInt("Armour", 0));
+        Assert.Same(Player.BodyDefault, Player.BodySprite.sprite);
+        NoErrors();
+    }
+
+    [Fact]
+    public void J29_Key1UsesTheQuickSlotPotion_HealsAndSpendsIt()
+    {
+        FileBasedPrefs.SetInt("bld_pockets", 2);
+        GameManager gm = Floor();
+        Player.AddItem(Prefabs.HpPotion);
+        Player.AddItem(Prefabs.HpPotion);
+        FileBasedPrefs.SetInt("HpPotion", 3);
+        SO_ItemUsable slot = Player.usables[0];
+        Assert.Equal(2, slot.count);
+        Player.HP_cur = 10f;
+
+        Input.SetKey(KeyCode.Alpha1, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Alpha1, false);
+        Frames(10);
+        Assert.True(Player.HP_cur > 10f);
+        Assert.Equal(1, slot.count);
+        Assert.Equal(2, FileBasedPrefs.GetInt("HpPotion", 0));
+
+        gm.PIM.UseSlotButton(0);
+        Assert.Null(Player.usables[0]);
+        Assert.Empty(Player.inventory);
+        NoErrors();
+    }
+
+    [Fact]
+    public void J30_ChestStoresAnItem_GivesItBack_AndSellsASlotForGold()
+    {
+        GameManager gm = Floor();
+        SettingsManager.Instance.main_autoEquip.isOn = false;
+        Player.AddItem(Prefabs.Sword);
+        GameObject box = Kit.Obj("Chest");
+        box.AddComponent<CircleCollider2D>().isTrigger = true;
+        box.AddComponent<UsableObject>();
+        box.AddComponent<UO_Chest>();
+        Kit.Live(box);
+        Frames(1);
+        box.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        gm.UseButton.onClick.Invoke();
+        ChestContainer chest = gm.Chest;
+        Assert.True(chest.UI.activeInHierarchy);
+        Assert.True(gm.GoldAndGems.activeSelf);
+
+        chest.slots[0].Btn_PutOrGetItem();
+        Assert.True(gm.Inventory.gameObject.activeSelf);
+        gm.Inventory.OnSlotDown(0);
+        Assert.Empty(Player.inventory);
+        Assert.Equal("Items/Sword:e:1:", FileBasedPrefs.GetString("chest0", ""));
+        Assert.Equal("Sword", chest.slots[0].GetItem().Name);
+
+        chest.slots[0].Btn_PutOrGetItem();
+        Assert.Equal(new[] { "Sword" }, Player.inventory.Select(i => i.Name));
+        Assert.Equal("", FileBasedPrefs.GetString("chest0", "x"));
+
+        gm.curMoney = 4999;
+        chest.slots[5].BuyNewCell();
+        Assert.True(chest.warningGO.activeSelf);
+        Assert.False(chest.BtnSlot_Gold.interactable);
+        gm.curMoney = 5000;
+        chest.slots[5].BuyNewCell();
+        Assert.True(chest.BtnSlot_Gold.interactable);
+        chest.BuySlot_Gold();
+        Assert.Equal(0, gm.curMoney + gm.moneyMod);
+        Assert.Equal(6, FileBasedPrefs.GetInt("chestSlots", 5));
+        NoErrors();
+    }
+
+    [Fact]
+    public void J31_TraderListsTheCarriedItems_SellingOnePaysItsPrice()
+    {
+        Host();
+        SceneManager.LoadScene("_shop");
+        Frames(3);
+        GameManager gm = GameManager.Instance;
+        SettingsManager.Instance.main_autoEquip.isOn = false;
+        Player.AddItem(Prefabs.Bone);
+        Player.AddItem(Prefabs.Idol);
+        UsableObject trader = UnityEngine.Object.FindObjectOfType<UO_Shop>().GetComponent<UsableObject>();
+        trader.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        gm.UseButton.onClick.Invoke();
+        Frames(1);
+        BuyButton[] cards = gm.ShopContainer.GetComponentsInChildren<BuyButton>();
+        Assert.Equal(new[] { "40", "400" }, cards.Select(c => c.Price.text));
+
+        cards[1].GetComponent<Button>().onClick.Invoke();
+        Frames(1);
+        Assert.Equal(400, gm.moneyMod);
+        Assert.Equal(new[] { "Bone" }, Player.inventory.Select(i => i.Name));
+        Assert.Single(gm.ShopContainer.GetComponentsInChildren<BuyButton>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void J32_BreakingABarrelScattersCoinsWorthItsPriceAndItsLoot()
+    {
+        GameManager gm = Floor();
+        Container barrel = UnityEngine.Object.Instantiate(Prefabs.Barrel, Player.transform.position + Vector3.right * 3, Quaternion.identity).GetComponent<Container>();
+        int before = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Length;
+        barrel.SetDamage();
+        Frames(1);
+        Assert.True(barrel);
+        barrel.SetDamage();
+        Frames(2);
+        Assert.False(barrel);
+        ItemDrop[] drops = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Skip(before).ToArray();
+        // Price 30: a gold coin (25) and a silver (5), then the heal orb.
+        Assert.Equal(30, drops.Where(d => d.effect == ItemDrop.DropEffect.ADD_GOLD).Sum(d => d.Value * d.PricePerUnit));
+        Assert.Single(drops, d => d.effect == ItemDrop.DropEffect.ADD_HP);
+        NoErrors();
+    }
+
+    [Fact]
+    public void J38_PetPointsBoughtOnTheCharacterScreen_FollowThePetIntoTheDungeon()
+    {
+        FileBasedPrefs.SetString("pet0", "dog0");
+        FileBasedPrefs.SetInt("curPoints0", 4);
+        FileBasedPrefs.SetInt("bld_animals", 1);
+        Host();
+        SceneManager.LoadScene("characters");
+        Frames(2);
+        PetUI_controller ui = UnityEngine.Object.FindObjectOfType<PetUI_controller>();
+        ui.CheckMyPet();
+        Assert.Equal("40.0", ui.stats_value[0].text.Split(' ').Last());
+        // Each level costs the level reached: 1 then 2.
+        ui.upd_buttons[0].onClick.Invoke();
+        ui.upd_buttons[0].onClick.Invoke();
+        Assert.Equal(2, FileBasedPrefs.GetInt("dog0_hp", 0));
+        Assert.Equal(1, FileBasedPrefs.GetInt("curPoints0", 0));
+        Assert.Equal("+14%", ui.stats_percent[0].text);
+        Assert.False(ui.upd_buttons[0].interactable);
+
+        Floor(host: false);
+        PlayerController pc = (PlayerController)Player.ctrl;
+        Assert.True(pc.HasPet("dog"));
+        Mob dog = UnityEngine.Object.FindObjectsOfType<Mob>().Single(m => m.creatureID == "dog");
+        Assert.Equal(40f * 1.14f, dog.HP_max, 3);
+        Assert.Same(Player.transform, dog.GetComponent<AIController>().followTarget);
+        Assert.Single(GameManager.Instance.PetUI.GetComponentsInChildren<PetUI_stats>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void J39_HiringAMercenary_IsRefusedWithoutGold_ThenPaidAndItJoinsAsAPet()
+    {
+        FileBasedPrefs.SetInt("waterDung", 1);
+        GameManager gm = Floor();
+        Mob rat = UnityEngine.Object.Instantiate(Prefabs.Mobs[1], Player.transform.position + Vector3.right, Quaternion.identity).GetComponent<Mob>();
+        rat.mobPrice = 1000;
+        MercenaryController merc = rat.gameObject.AddComponent<MercenaryController>();
+        (merc.minFloor, merc.chanceAfterMinFloor) = (0, 1f);
+        GameObject hire = new GameObject("Hire");
+        hire.SetActive(false);
+        hire.transform.SetParent(rat.transform, false);
+        hire.AddComponent<CircleCollider2D>().isTrigger = true;
+        hire.AddComponent<UsableObject>();
+        hire.AddComponent<UO_Hiring>();
+        hire.SetActive(true);
+        Frames(10);
+        Assert.Equal(1000, rat.mobPrice);
+
+        gm.curMoney = 999;
+        hire.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        gm.UseButton.onClick.Invoke();
+        Assert.False(((PlayerController)Player.ctrl).HasPet("Rat"));
+        Assert.True(gm.MessagePanel.activeSelf);
+
+        gm.curMoney = 1200;
+        hire.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        gm.UseButton.onClick.Invoke();
+        Assert.Equal(200, gm.curMoney + gm.moneyMod);
+        Assert.True(((PlayerController)Player.ctrl).HasPet("Rat"));
+        Assert.Equal(LayerMask.NameToLayer("Pets"), rat.gameObject.layer);
+        Assert.False(hire.activeSelf);
+        Assert.True(rat.GetComponent<SavingObject>().active);
+        NoErrors();
+    }
+
+    [Fact]
+    public void J40_NecromancerSummonsASkeletonThatFollowsOnThePlayersSide()
+    {
+        Floor();
+        PlayerController pc = (PlayerController)Player.ctrl;
+        pc.Skeletons = new[] { Prefabs.Mobs[0] };
+        float st = Player.ST_cur;
+        pc.Necr_SpawnPet();
+        Assert.Equal(st - 14f, Player.ST_cur, 3);
+        Frames(2);
+        Assert.True(pc.HasPet("Skeleton"));
+        Mob skeleton = UnityEngine.Object.FindObjectsOfType<Mob>().Single(m => m.creatureID == "Skeleton");
+        Assert.Equal(Player.faction, skeleton.faction);
+        Assert.Same(Player.transform, skeleton.GetComponent<AIController>().followTarget);
+        Assert.Single(GameManager.Instance.PetUI.GetComponentsInChildren<PetUI_stats>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void Stacks_HoldThreePlusBldStacks_AndAFullInventoryTakesOnlyWhatStacks()
+    {
+        FileBasedPrefs.SetInt("bld_stacks", 1);
+        Floor();
+        for (int i = 0; i < 5; i++)
+            Player.AddItem(Prefabs.HpPotion);
+        Assert.Equal(new[] { 4, 1 }, Player.inventory.Cast<SO_ItemUsable>().Select(p => p.count));
+
+        for (int i = 0; i < 12; i++)
+            Player.AddItem(Prefabs.Bone);
+        Assert.Equal(12, Player.inventory.Count);
+        Assert.True(GameManager.Instance.Inventory.IsInventoryFull());
+        Player.AddItem(Prefabs.HpPotion);
+        Assert.Equal(2, ((SO_ItemUsable)Player.inventory[1]).count);
+        Assert.Equal(10, Player.inventory.Count(i => i.Name == "Bone"));
+
+        // A bone drop stays on the floor when there is no room.
+        ItemDrop bone = DropAtPlayer(Prefabs.Bone.CreateDrop(Vector3.zero));
+        Pickup(bone);
+        Assert.True(bone.gameObject.activeSelf);
+        Assert.Equal(12, Player.inventory.Count);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Quality_ScalesOnlyTheCopy_EffectsStaySeparate_AndAChestEntryReloadsWithItsQuality()
+    {
+        Floor();
+        ItemEffectWeapon fire = ScriptableObject.CreateInstance<ItemEffectWeapon>();
+        SO_ItemWeapon copy = (SO_ItemWeapon)ItemDrop.ItemCopy(Prefabs.Sword);
+        copy.effects.Add(fire);
+        copy.ChangeQuality(Qualities.RARE3, false);
+        Assert.Empty(Prefabs.Sword.effects);
+        Assert.Equal(3f, Prefabs.Sword._damageMin);
+        Assert.Equal(3f * 1.7f, copy._damageMin, 3);
+        Assert.Equal(5f * 1.7f, copy._damageMax, 3);
+
+        FileBasedPrefs.SetString("chest0", "Items/Sword:e:3:");
+        SO_ItemWeapon loaded = (SO_ItemWeapon)GameManager.Instance.Chest.slots[0].LoadItem(0);
+        Assert.Equal(Qualities.RARE3, loaded.Quality);
+        Assert.Equal(5f * 1.7f, loaded._damageMax, 3);
+        Assert.Empty(loaded.effects);
+        Assert.Equal(5f, Prefabs.Sword._damageMax);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ChestSlotPrices_RiseWithEachSlotBought_InGoldAndGems()
+    {
+        FileBasedPrefs.SetInt("chestSlots", 6);
+        FileBasedPrefs.SetInt("gems", 100);
+        GameManager gm = Floor();
+        gm.curMoney = 9999;
+        gm.ShowChestScreen();
+        ChestContainer chest = gm.Chest;
+        Assert.True(chest.slots[6].GetItemButton.gameObject.activeSelf);
+        Assert.False(chest.slots[7].GetItemButton.gameObject.activeSelf);
+        chest.slots[6].BuyNewCell();
+        Assert.Equal("10,000", chest.PriceSlot_Gold.text);
+        Assert.Equal("100", chest.PriceSlot_Gems.text);
+        Assert.False(chest.BtnSlot_Gold.interactable);
+        Assert.True(chest.BtnSlot_Gems.interactable);
+        chest.BuySlot_Gems();
+        Assert.Equal(0, FileBasedPrefs.GetInt("gems", -1));
+        Assert.Equal(7, FileBasedPrefs.GetInt("chestSlots", 0));
+        Assert.True(chest.slots[7].GetItemButton.gameObject.activeSelf);
+        Assert.Equal(9999, gm.curMoney + gm.moneyMod);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ShopPrices_RiseFivePercentPerShopLevel_ButNotForUsables()
+    {
+        FileBasedPrefs.SetInt("bld_shop", 2);
+        GameManager gm = Floor();
+        SettingsManager.Instance.main_autoEquip.isOn = false;
+        Player.AddItem(Prefabs.Sword);
+        Player.AddItem(Prefabs.HpPotion);
+        gm.DisplaySell();
+        Frames(1);
+        Assert.Equal(new[] { "132", "50" }, gm.ShopContainer.GetComponentsInChildren<BuyButton>().Select(c => c.Price.text));
+        NoErrors();
+    }
+}

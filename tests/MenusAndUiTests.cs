@@ -1,0 +1,657 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using InControl;
+using LapinerTools.Steam.UI;
+using LapinerTools.uMyGUI;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.Tilemaps;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs that need no dungeon scene: room dressing (J10), scene change (J5), key binding (J42),
+// language (J43), settings UI (J44), leaderboards without Steam (J47) and the small UI helpers (J50).
+public class MenusAndUiTests : GameTest
+{
+    static void NoErrors() => Assert.Empty(EngineHost.Errors);
+
+    // What a new launch sees: the engine rebuilt and the prefs files read back from disk.
+    void Relaunch()
+    {
+        EngineHost.Quit();
+        EngineHost.Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", System.IO.Path.Combine(dataDir, "elsewhere"));
+        FileBasedPrefs.HasKey("x");
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+    }
+
+    static Sprite[] One(string name) => new[] { Kit.Sprite(name) };
+
+    static SpriteOverride EdgeTile(float x, float y)
+    {
+        GameObject go = Kit.Obj("edge");
+        go.transform.position = new Vector3(x, y, 0);
+        go.AddComponent<SpriteRenderer>();
+        SpriteOverride so = go.AddComponent<SpriteOverride>();
+        (so.defaults, so.TopLeftSprites, so.TopSprites, so.TopRightSprites, so.LeftSprites) = (One("defaults"), One("TopLeft"), One("Top"), One("TopRight"), One("Left"));
+        (so.RightSprites, so.DownLeftSprites, so.DownSprites, so.DownRightSprites, so.SingleSprites) = (One("Right"), One("DownLeft"), One("Down"), One("DownRight"), One("Single"));
+        Kit.Live(go);
+        return so;
+    }
+
+    [Fact]
+    public void SpriteOverride_TilesRegisteredBeforeTheManagerPickEdgeSpritesByNeighbours()
+    {
+        // The manager sits on the GameController; tiles awake first and find it through GameManager.
+        GameObject gc = Kit.Live(Kit.Obj("GameController"));
+        gc.AddComponent<GameManager>();
+        gc.SetActive(false);
+        gc.AddComponent<SpriteOverrideManager>();
+        var grid = new Dictionary<(int, int), SpriteOverride>();
+        for (int x = 0; x < 3; x++)
+            for (int y = 0; y < 3; y++)
+                grid[(x, y)] = EdgeTile(x + 0.1f, y - 0.1f);
+        SpriteOverride lone = EdgeTile(10, 10);
+        EdgeTile(10.1f, 9.9f);
+        gc.SetActive(true);
+        string Sprite(SpriteOverride so) => so.GetComponent<SpriteRenderer>().sprite.name;
+        // "Up" is y - 1: the row with a neighbour beneath and none above is the top.
+        Assert.Equal(new[] { "TopLeft", "Top", "TopRight", "Left", "defaults", "Right", "DownLeft", "Down", "DownRight" },
+            new[] { (0, 2), (1, 2), (2, 2), (0, 1), (1, 1), (2, 1), (0, 0), (1, 0), (2, 0) }.Select(c => Sprite(grid[c])));
+        // A duplicate at the same rounded spot is ignored and left undressed.
+        Assert.Equal("Single", Sprite(lone));
+        Assert.Equal(10, SpriteOverrideManager.Instance.dictionary.Count);
+        NoErrors();
+    }
+
+    [Fact]
+    public void RandomObject_ReplacesItselfWithItsPickUnderTheSameParent()
+    {
+        GameObject room = Kit.Live(Kit.Obj("room"));
+        GameObject barrel = Kit.Prefab("barrel");
+        GameObject go = Kit.Obj("random", room.transform);
+        go.transform.position = new Vector3(3, 4, 0);
+        go.AddComponent<RandomObject>().objects = new[]
+        {
+            new WeightedRandom_GameObject(Kit.Prefab("never"), 0),
+            new WeightedRandom_GameObject(barrel, 10)
+        };
+        Kit.Live(go);
+        Frames(1);
+        Assert.Equal(1, room.transform.childCount);
+        Transform placed = room.transform.GetChild(0);
+        Assert.StartsWith("barrel", placed.name);
+        Assert.Equal(new Vector3(3, 4, 0), placed.position);
+        NoErrors();
+    }
+
+    [Fact]
+    public void WeightedPick_FollowsWeights_AndChildrenOfAGroupEachCarryItsWeight()
+    {
+        GameObject plain = Kit.Prefab("plain");
+        GameObject group = Kit.Prefab("group");
+        GameObject a = new GameObject("a");
+        GameObject b = new GameObject("b");
+        a.transform.SetParent(group.transform);
+        b.transform.SetParent(group.transform);
+        var entries = new[]
+        {
+            new WeightedRandom_GameObject(group, 10) { weightOfChilds = true },
+            new WeightedRandom_GameObject(plain, 20)
+        };
+        UnityEngine.Random.InitState(7);
+        var counts = new Dictionary<string, int> { ["plain"] = 0, ["a"] = 0, ["b"] = 0 };
+        for (int i = 0; i < 4000; i++)
+            counts[WeightedRandom_GameObject.GetRandomItem(entries).item.name]++;
+
+        // Total 40: plain 20, a 10, b 10.
+        Assert.InRange(counts["plain"], 1850, 2150);
+        Assert.InRange(counts["a"], 900, 1100);
+        Assert.InRange(counts["b"], 900, 1100);
+    }
+
+    [Fact]
+    public void RandomSprite_PicksAMatchingPair_AndRerollsOnEnable()
+    {
+        GameObject go = Kit.Obj("decor");
+        SpriteRenderer sr = go.AddComponent<SpriteRenderer>();
+        go.AddComponent<SpriteMask>();
+        SpriteRenderer alt = Kit.Live(Kit.Obj("alt")).AddComponent<SpriteRenderer>();
+        RandomSprite rs = go.AddComponent<RandomSprite>();
+        rs.spriteList = Enumerable.Range(0, 5).Select(i => Kit.Sprite("s" + i)).ToArray();
+        rs.altSpriteList = Enumerable.Range(0, 5).Select(i => Kit.Sprite("alt" + i)).ToArray();
+        rs.alternative = alt;
+        rs.changeMask = true;
+        rs.randomOnEnable = true;
+        Kit.Live(go);
+        var seen = new HashSet<string>();
+        for (int i = 0; i < 30; i++)
+        {
+            Assert.Equal("alt" + sr.sprite.name.Substring(1), alt.sprite.name);
+            Assert.Same(sr.sprite, go.GetComponent<SpriteMask>().sprite);
+            seen.Add(sr.sprite.name);
+            go.SetActive(false);
+            go.SetActive(true);
+        }
+        Assert.True(seen.Count > 1);
+        NoErrors();
+    }
+
+    [Fact]
+    public void SeasonsObject_KeepsTheObjectOnlyInsideItsWindow_AlsoAcrossNewYear()
+    {
+        DateTime today = DateTime.Now;
+        int next = today.Month % 12 + 1, prev = (today.Month + 10) % 12 + 1;
+        GameObject Seasonal(int sm, int sd, int em, int ed)
+        {
+            GameObject go = Kit.Obj("seasonal");
+            SeasonsObject s = go.AddComponent<SeasonsObject>();
+            (s.startMonth, s.startDay, s.endMonth, s.endDay) = (sm, sd, em, ed);
+            return Kit.Live(go);
+        }
+        GameObject today1 = Seasonal(today.Month, today.Day, today.Month, today.Day);
+        GameObject nextMonth = Seasonal(next, 1, next, 28);
+        GameObject wrapsIn = Seasonal(today.Month, today.Day, prev, 1);
+        GameObject wrapsOut = Seasonal(next, 1, prev, 28);
+        Frames(1);
+        Assert.Equal(new[] { true, false, true, false }, new[] { today1, nextMonth, wrapsIn, wrapsOut }.Select(g => (bool)g));
+    }
+
+    static Tilemap TilemapWith(params (int x, int y)[] cells)
+    {
+        GameObject go = Kit.Obj("tilemap");
+        Tilemap tm = go.AddComponent<Tilemap>();
+        Tile floor = ScriptableObject.CreateInstance<Tile>();
+        foreach (var (x, y) in cells)
+            tm.SetTile(new Vector3Int(x, y, 0), floor);
+        return tm;
+    }
+
+    [Fact]
+    public void GenerateShadowsUnderTilemap_PutsOneShadowUnderEachTile()
+    {
+        Tilemap tm = TilemapWith((0, 0), (2, 0), (1, 3));
+        tm.gameObject.AddComponent<GenerateShadowsUnderTilemap>().shadowPrefab = Kit.Prefab("shadow");
+        Kit.Live(tm.gameObject);
+        var places = Enumerable.Range(0, tm.transform.childCount).Select(i => tm.transform.GetChild(i).position).ToList();
+        Assert.Equal(3, places.Count);
+        Assert.Contains(new Vector3(2, 0, 0), places);
+        Assert.Contains(new Vector3(1, 3, 0), places);
+        NoErrors();
+    }
+
+    [Fact]
+    public void GenerateContextTilemap_DressesByLoc_ThenPrevLocation_ElseCrypt()
+    {
+        Tilemap Dressed()
+        {
+            Tilemap tm = TilemapWith((0, 0), (1, 2));
+            GenerateContextTilemap g = tm.gameObject.AddComponent<GenerateContextTilemap>();
+            g.tile_Crypt = ScriptableObject.CreateInstance<Tile>();
+            g.tile_Prison = ScriptableObject.CreateInstance<Tile>();
+            g.tile_Hill = ScriptableObject.CreateInstance<Tile>();
+            Kit.Live(tm.gameObject);
+            Frames(1);
+            Assert.Null(tm.GetTile(new Vector3Int(1, 1, 0)));
+            Assert.Same(tm.GetTile(new Vector3Int(0, 0, 0)), tm.GetTile(new Vector3Int(1, 2, 0)));
+            return tm;
+        }
+        FileBasedPrefs.SetString("loc", "floor_prisonBoss");
+        Tilemap boss = Dressed();
+        Assert.Same(boss.GetComponent<GenerateContextTilemap>().tile_Prison, boss.GetTile(new Vector3Int(0, 0, 0)));
+        FileBasedPrefs.SetString("loc", "");
+        PlayerPrefs.SetString("prevLocation", "floor_tomb");
+        Tilemap tomb = Dressed();
+        Assert.Same(tomb.GetComponent<GenerateContextTilemap>().tile_Hill, tomb.GetTile(new Vector3Int(0, 0, 0)));
+        PlayerPrefs.DeleteKey("prevLocation");
+        Tilemap none = Dressed();
+        Assert.Same(none.GetComponent<GenerateContextTilemap>().tile_Crypt, none.GetTile(new Vector3Int(0, 0, 0)));
+        NoErrors();
+    }
+
+    static void FadingObject()
+    {
+        GameObject go = Kit.Obj("Fading");
+        Fading f = go.AddComponent<Fading>();
+        f.fadeImage = Kit.Ui<Image>("fade", go.transform);
+        f.duration = 5;
+        Kit.Live(go);
+    }
+
+    static void LoadingScreen()
+    {
+        FadingObject();
+        GameObject go = Kit.Obj("LoadingManager");
+        LoadingManager lm = go.AddComponent<LoadingManager>();
+        (lm.ProgressBar, lm.loadingText, lm.loadingTextProgress) = (Kit.Ui<Image>("bar", go.transform), Kit.Ui<Text>("loading", go.transform), Kit.Ui<Text>("progress", go.transform));
+        (lm.TipsArrayText, lm.TipsArrayString) = (Kit.Ui<Text>("tip", go.transform), new[] { "tip_0", "tip_1" });
+        Kit.Live(go);
+    }
+
+    static string RunUntilScene(params string[] names)
+    {
+        for (int i = 0; i < 400 && !names.Contains(SceneManager.GetActiveScene().name); i++)
+            Frames(1);
+        return SceneManager.GetActiveScene().name;
+    }
+
+    [Fact]
+    public void FadingLoadScene_GoesThroughTheLoadingScreenToTheStoredScene()
+    {
+        EngineHost.RegisterScene("mainMenu", FadingObject);
+        EngineHost.RegisterScene("_loadingScreen", LoadingScreen);
+        EngineHost.RegisterScene("world", () => { FadingObject(); new GameObject("marker"); });
+        SceneManager.LoadScene("mainMenu");
+        Frames(2);
+        Fading.LoadScene("world");
+        Assert.Equal("world", FileBasedPrefs.GetString("loc", ""));
+        Assert.Equal("_loadingScreen", RunUntilScene("_loadingScreen"));
+        Assert.Equal("world", FileBasedPrefs.GetString("sceneName", ""));
+        Frames(1);
+        Assert.StartsWith("Tip:", GameObject.Find("tip").GetComponent<Text>().text);
+        Assert.Equal("world", RunUntilScene("world"));
+        Frames(2);
+        Assert.NotNull(GameObject.Find("marker"));
+        Assert.Equal(1f, Time.timeScale);
+        NoErrors();
+    }
+
+    // The share of LoadScene calls that took a detour (a detour keeps PP "prevLocation").
+    static double DetourShare(string target, int traderLevel, int calls = 300)
+    {
+        FileBasedPrefs.SetInt("bld_trader", traderLevel);
+        UnityEngine.Random.InitState(11);
+        int detours = 0;
+        for (int i = 0; i < calls; i++)
+        {
+            // As the scene's fade-in leaves it: each call is the first of its scene.
+            Fading.Instance.fadeImage.color = Color.clear;
+            Fading.LoadScene(target);
+            if (PlayerPrefs.HasKey("prevLocation"))
+                detours++;
+        }
+        return detours / (double)calls;
+    }
+
+    static void DungeonFloor()
+    {
+        FadingObject();
+        GameObject gc = Kit.Obj("GameController");
+        GameManager gm = gc.AddComponent<GameManager>();
+        (gm.UseButton, gm.MoneyText, gm.GemsText) = (Kit.Button("use", gc.transform, null), Kit.Ui<Text>("money", gc.transform), Kit.Ui<Text>("gems", gc.transform));
+        Kit.Live(gc);
+    }
+
+    [Fact]
+    public void FadingDetours_RiseWithTheTrader_AndNeverHappenInBossArenasOrToTheWorld()
+    {
+        EngineHost.RegisterScene("floor_crypt", DungeonFloor);
+        EngineHost.RegisterScene("floor_catacombsBoss", DungeonFloor);
+        SceneManager.LoadScene("floor_crypt");
+        Frames(30);
+
+        // 5% trader, then 6% ambush, then 3% treasury: about 13.4%; trader level 5 (20%): about 27%.
+        Assert.InRange(DetourShare("floor_crypt", 0), 0.08, 0.19);
+        Assert.InRange(DetourShare("floor_crypt", 5), 0.21, 0.33);
+        Assert.Equal(0, DetourShare("world", 5, 50));
+        SceneManager.LoadScene("floor_catacombsBoss");
+        Assert.True(GameManager.Instance.BossArena);
+        Assert.Equal(0, DetourShare("floor_crypt", 5, 50));
+
+        // A detour goes to one of the detour scenes through the loading screen.
+        EngineHost.RegisterScene("_loadingScreen", LoadingScreen);
+        SceneManager.LoadScene("floor_crypt");
+        Frames(30);
+        FileBasedPrefs.SetInt("bld_trader", 5);
+        UnityEngine.Random.InitState(1);
+        do
+        {
+            Fading.Instance.fadeImage.color = Color.clear;
+            Fading.LoadScene("floor_prison");
+        }
+        while (!PlayerPrefs.HasKey("prevLocation"));
+        RunUntilScene("_loadingScreen");
+        Assert.Contains(FileBasedPrefs.GetString("sceneName", ""), new[] { "_shop", "_ambush", "_ambush2", "_treasury1" });
+        Assert.Equal("floor_prison", FileBasedPrefs.GetString("loc", ""));
+        NoErrors();
+    }
+
+    static void KeyBindingObject() => Kit.Live(Kit.Obj("KeyBinding")).AddComponent<KeyBinding>();
+
+    static Button BindingButton(string name, Transform row)
+    {
+        Button b = Kit.Button(name, row, null);
+        Kit.Ui<Text>("label", b.transform);
+        return b;
+    }
+
+    // The settings screen: one KeyContainer row per action, made from the row prefab.
+    static KeyBinding_UI BindingScreen()
+    {
+        GameObject row = Kit.Prefab("KeyContainer");
+        KeyContainer kc = row.AddComponent<KeyContainer>();
+        kc.title = Kit.Ui<Text>("title", row.transform);
+        (kc.but1, kc.but2, kc.but3) = (BindingButton("b1", row.transform), BindingButton("b2", row.transform), BindingButton("b3", row.transform));
+        GameObject go = Kit.Obj("KeyBinding_UI");
+        KeyBinding_UI ui = go.AddComponent<KeyBinding_UI>();
+        (ui.KeyContainer_Prefab, ui.ContainerTransform) = (row, Kit.Ui<RectTransform>("rows", go.transform));
+        Kit.Live(go);
+        Frames(1);
+        return ui;
+    }
+
+    static KeyContainer Row(KeyBinding_UI ui, AllButtons action) => ui.ContainerTransform.GetChild((int)action).GetComponent<KeyContainer>();
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Frames(1);
+        Input.SetKey(key, false);
+        Frames(1);
+    }
+
+    [Fact]
+    public void KeyBinding_AReboundKeyIsSavedAndReadBackAfterARelaunch()
+    {
+        KeyBindingObject();
+        KeyBinding_UI ui = BindingScreen();
+        KeyContainer confirm = Row(ui, AllButtons.Confirm);
+        Assert.Equal("Use / Confirm", confirm.title.text);
+        confirm.SetNewKey(0);
+        Frames(4);
+        Press(KeyCode.Q);
+        Frames(2);
+        Assert.Equal("Q", confirm.but1.GetComponentInChildren<Text>().text);
+        KeyBinding.Instance.SaveBindings();
+        Relaunch();
+        KeyBindingObject();
+        Input.SetKey(KeyCode.Q, true);
+        Frames(1);
+        Assert.True(KeyBinding.GetButtonDown((int)AllButtons.Confirm));
+        Assert.DoesNotContain(new KeyBindingSource(Key.E), KeyBinding.Instance.playerActions.Confirm.Bindings);
+        NoErrors();
+    }
+
+    [Fact]
+    public void KeyBinding_AKeyTakenFromAnotherActionLeavesIt_EscCancels_ResetRestoresDefaults()
+    {
+        KeyBindingObject();
+        KeyBinding_UI ui = BindingScreen();
+        PlayerActions actions = KeyBinding.Instance.playerActions;
+        var space = new KeyBindingSource(Key.Space);
+        Row(ui, AllButtons.Confirm).SetNewKey(0);
+        Frames(4);
+        Press(KeyCode.Space);
+        Assert.Contains(space, actions.Confirm.Bindings);
+        Assert.DoesNotContain(space, actions.Roll.Bindings);
+
+        // Esc stops listening and binds nothing.
+        Row(ui, AllButtons.Run).SetNewKey(2);
+        Frames(4);
+        Press(KeyCode.Escape);
+        Frames(2);
+        Assert.False(actions.Run.IsListeningForBinding);
+        Assert.DoesNotContain(new KeyBindingSource(Key.Escape), actions.Run.Bindings);
+        Assert.Equal("", Row(ui, AllButtons.Run).but3.GetComponentInChildren<Text>().text);
+        KeyBinding.Instance.Button_RemoveBinding();
+        Assert.Contains(space, actions.Roll.Bindings);
+        Assert.Equal(new[] { "E", "Action1" }, actions.Confirm.Bindings.Select(b => b.Name));
+        NoErrors();
+    }
+
+    [Fact]
+    public void LangButton_SwitchesKeyNamedTextsAndSimpleTexts_ToRussian()
+    {
+        GameObject settings = Kit.Obj("Settings");
+        settings.AddComponent<SettingsManager>();
+        Text keyed = Kit.Ui<Text>("ui_loading", settings.transform);
+        Kit.Live(settings);
+        GameObject label = Kit.Obj("label");
+        SimpleTextLanguage simple = label.AddComponent<SimpleTextLanguage>();
+        (simple.txt_EN, simple.txt_RU) = ("Play", "Играть");
+        Kit.Live(label);
+        Assert.Equal("Play", label.GetComponent<Text>().text);
+        GameObject menu = Kit.Obj("Menu");
+        MainMenuManager mm = menu.AddComponent<MainMenuManager>();
+        mm.LangChange = menu.AddComponent<Animator>();
+        mm.CheckInput = Kit.Obj("CheckInput");
+        mm.CheckInput.AddComponent<Animator>();
+        mm.def_input = Kit.Live(Kit.Obj("def_input"));
+        Kit.Live(Kit.Obj("EventSystem")).AddComponent<EventSystem>();
+        Kit.Live(menu);
+        mm.LangButton(1);
+        Assert.Equal(("Загрузка", "Играть"), (keyed.text, label.GetComponent<Text>().text));
+        Assert.Equal((1, true), (FileBasedPrefs.GetInt("lang"), mm.CheckInput.activeSelf));
+        NoErrors();
+    }
+
+    [Fact]
+    public void SoundManager_ChangeVolume_ReachesMusicAndSfx_AndPreviewsOnlyOnRelease()
+    {
+        GameObject cam = Kit.Live(Kit.Obj("CAMERA"));
+        MusicController mc = cam.AddComponent<MusicController>();
+        SFXController sc = cam.AddComponent<SFXController>();
+        GameObject go = Kit.Obj("Sound");
+        SoundManager sm = go.AddComponent<SoundManager>();
+        (sm.soundSlider, sm.musicSlider, sm.sound) = (Kit.Ui<Slider>("sound", go.transform), Kit.Ui<Slider>("music", go.transform), Kit.Clip("preview"));
+        Kit.Live(go);
+        Input.SetMouseButton(0, true);
+        (sm.soundSlider.value, sm.musicSlider.value) = (0.3f, 0.4f);
+        sm.ChangeVolume();
+        Frames(5);
+        Assert.Equal((0.4f, 0.3f, 0.4f), (mc.volume, sc.volume, PlayerPrefs.GetFloat("music")));
+        Assert.Null(sc.lastClip);
+        Input.SetMouseButton(0, false);
+        sm.ChangeVolume();
+        Frames(5);
+        Assert.Equal("preview", sc.lastClip.name);
+        NoErrors();
+    }
+
+    [Fact]
+    public void UIMove_DragIsClampedAndSaved_RestoredScaledOnEnable_ResetGoesBackToDefault()
+    {
+        GameObject go = Kit.Obj("attackButton");
+        go.AddComponent<RectTransform>();
+        UI_move ui = go.AddComponent<UI_move>();
+        (ui.id, ui.defaultPosition) = ("butt_attack", new Vector2(1100, 150));
+        (ui.clampPositionMin, ui.clampPositionMax) = (new Vector2(100, 100), new Vector2(1200, 700));
+        Kit.Live(go);
+        RectTransform rt = go.GetComponent<RectTransform>();
+        Assert.Equal(new Vector3(1100, 150, 0), rt.position);
+        var drag = new PointerEventData(null) { position = new Vector2(50, 900) };
+        ui.OnDrag(drag);
+        Assert.Equal(new Vector3(1100, 150, 0), rt.position);
+        ui.moveUI = true;
+        ui.OnDrag(drag);
+        Assert.Equal(new Vector3(100, 700, 0), rt.position);
+        Assert.Equal((100f, 700f), (PlayerPrefs.GetFloat("butt_attack_x"), PlayerPrefs.GetFloat("butt_attack_y")));
+
+        // Saved in 1280x800 space and scaled by the chosen resolution.
+        PlayerPrefs.SetInt("set_resX", 2560);
+        PlayerPrefs.SetInt("set_resY", 1600);
+        go.SetActive(false);
+        go.SetActive(true);
+        Assert.Equal(new Vector3(200, 700, 0), rt.position);
+        ui.Reset();
+        Assert.Equal((1100f, 150f), (PlayerPrefs.GetFloat("butt_attack_x"), PlayerPrefs.GetFloat("butt_attack_y")));
+        NoErrors();
+    }
+
+    [Fact]
+    public void ActiveIfGamepad_ShowsGamepadHints_AndDeactiveInverts()
+    {
+        Image Hint(bool deactive)
+        {
+            GameObject go = Kit.Obj("hint");
+            Image img = go.AddComponent<Image>();
+            go.AddComponent<ActiveIfGamepad>().deactive = deactive;
+            Kit.Live(go);
+            return img;
+        }
+        Image pad = Hint(false), keyboard = Hint(true);
+        PlayerPrefs.SetInt("input", 2);
+        Image pad2 = Hint(false), keyboard2 = Hint(true);
+        Frames(1);
+        Assert.Equal(new[] { false, true, true, false }, new[] { pad, keyboard, pad2, keyboard2 }.Select(i => i.enabled));
+        NoErrors();
+    }
+
+    [Fact]
+    public void ControlTips_ShowTheTipsOfTheInputInUse_AndNoneInTheTutorial()
+    {
+        PlayerPrefs.SetInt("input", 2);
+        GameObject settings = Kit.Obj("Settings");
+        SettingsManager set = settings.AddComponent<SettingsManager>();
+        set.inp_showTips = Kit.Ui<Toggle>("inp_showTips", settings.transform);
+        Kit.Live(settings);
+        GameObject pc = Kit.Live(Kit.Obj("tipPC")), pad = Kit.Live(Kit.Obj("tipPad"));
+        ControlTips tips = Kit.Live(Kit.Obj("tips")).AddComponent<ControlTips>();
+        (tips.tipsPC, tips.tipsGamepad) = (new[] { pc }, new[] { pad });
+        EngineHost.RegisterScene("floor_crypt", () => Kit.Live(Kit.Obj("GameController")).AddComponent<GameManager>());
+        EngineHost.RegisterScene("_tutorial_light", () => Kit.Live(Kit.Obj("GameController")).AddComponent<GameManager>());
+        foreach (GameObject go in new[] { settings, pc, pad, tips.gameObject })
+            UnityEngine.Object.DontDestroyOnLoad(go);
+        SceneManager.LoadScene("floor_crypt");
+        tips.UpdateWithSettings();
+        Assert.Equal((false, true), (pc.activeSelf, pad.activeSelf));
+        SceneManager.LoadScene("_tutorial_light");
+        tips.UpdateWithSettings();
+        Assert.False(pad.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Leaderboard_OpensTheBoardWithNoScores_WhenSteamIsAbsent()
+    {
+        GameObject popups = Kit.Live(Kit.Obj("PopupManager"));
+        popups.AddComponent<uMyGUI_PopupManager>();
+        GameObject board = Kit.Obj("steam_leaderboard", popups.transform);
+        board.AddComponent<SteamLeaderboardsPopup>().userData = board.AddComponent<SteamLeaderboardsScoreEntryNode>();
+        Kit.Live(Kit.Obj("board", board.transform)).AddComponent<SteamLeaderboardsUI>();
+        GameObject loading = Kit.Live(Kit.Obj("loading", popups.transform));
+        Kit.Live(Kit.Obj("Leaderboards")).AddComponent<SteamLeaderboards>();
+        Frames(1);
+        SteamLeaderboards.UpdateScore(3);
+        Assert.False(board.activeSelf);
+        SteamLeaderboards.UpdateScore(1);
+        Frames(3);
+        Assert.Equal((true, true, 0), (board.activeSelf, loading.activeSelf, SteamLeaderboards.playerNumber));
+        NoErrors();
+    }
+
+    [Fact]
+    public void TipOnSelect_ShowsTheTipInTheSavedLanguage_AndAClickTogglesIt()
+    {
+        GameObject tipPrefab = Kit.Prefab("tip");
+        tipPrefab.AddComponent<RectTransform>().gameObject.AddComponent<Image>();
+        Kit.Ui<Text>("text", tipPrefab.transform);
+        GameObject canvas = Kit.Live(Kit.Obj("Canvas"));
+        GameObject mgr = Kit.Obj("TipsManager");
+        TipsManager tm = mgr.AddComponent<TipsManager>();
+        (tm.tipPrefab, tm.canvasTransform) = (tipPrefab, canvas.transform);
+        Kit.Live(mgr);
+        EventSystem es = Kit.Live(Kit.Obj("EventSystem")).AddComponent<EventSystem>();
+        TipOnSelect Tip(string en, string ru)
+        {
+            TipOnSelect t = Kit.Ui<TipOnSelect>("slot");
+            (t.text_EN, t.text_RU, t.canBeShowedByClick) = (en, ru, true);
+            return t;
+        }
+        TipOnSelect sword = Tip("Sword", "Меч"), shield = Tip("Shield", "Щит");
+        Frames(1);
+        es.SetSelectedGameObject(sword.gameObject);
+        Assert.Equal((true, "Sword"), (tm.tipBG.gameObject.activeSelf, tm.tip.text));
+        es.SetSelectedGameObject(null);
+        Assert.False(tm.tipBG.gameObject.activeSelf);
+        FileBasedPrefs.SetInt("lang", 1);
+        var click = new PointerEventData(es);
+        sword.OnPointerClick(click);
+        Assert.Equal("Меч", tm.tip.text);
+        // Disabling another tip's object leaves this tip up; a second click hides it.
+        shield.gameObject.SetActive(false);
+        Assert.Same(sword, tm.currentSelected);
+        sword.OnPointerClick(click);
+        Assert.False(tm.tipBG.gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void PRUIController_Hide_UnpausesAndSavesThePrefs()
+    {
+        GameObject go = Kit.Obj("panel");
+        PRUI_Controller panel = go.AddComponent<PRUI_Controller>();
+        panel.saveOnClose = true;
+        Kit.Live(go);
+        Frames(1);
+        Time.timeScale = 0;
+        FileBasedPrefs.SetInt("gems", 7);
+        panel.Hide();
+        Assert.Equal((1f, false), (Time.timeScale, panel.show));
+        Relaunch();
+        Assert.Equal(7, FileBasedPrefs.GetInt("gems"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void RightClick_SendsEachMouseButtonToItsOwnEvent()
+    {
+        RightClick rc = Kit.Live(Kit.Obj("slot")).AddComponent<RightClick>();
+        var calls = new List<string>();
+        (rc.leftClick, rc.middleClick, rc.rightClick) = (new UnityEvent(), new UnityEvent(), new UnityEvent());
+        foreach (var (e, name) in new[] { (rc.leftClick, "left"), (rc.middleClick, "middle"), (rc.rightClick, "right") })
+            e.AddListener(() => calls.Add(name));
+        rc.OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Right });
+        rc.OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+        Assert.Equal(new[] { "right", "left" }, calls);
+    }
+
+    [Fact]
+    public void InEditorConsole_KeepsTheNewestLinesOnTop_AndSlidesBetweenSizes()
+    {
+        GameObject line = Kit.Prefab("line");
+        line.AddComponent<Text>();
+        GameObject go = Kit.Obj("Console");
+        InEditor_Console console = go.AddComponent<InEditor_Console>();
+        (console.maxConsoleLines, console.consoleLinePrefab) = (2, line);
+        (console.consoleRect, console.consoleContainer) = (Kit.Ui<RectTransform>("rect", go.transform), Kit.Ui<RectTransform>("lines", go.transform));
+        (console.btn_changeState_up, console.btn_changeState_down) = (Kit.Live(Kit.Obj("up", go.transform)), Kit.Live(Kit.Obj("down", go.transform)));
+        Kit.Live(go);
+        foreach (string text in new[] { "one", "two", "three" })
+        {
+            console.DebugLine(text);
+            Frames(1);
+        }
+        Transform lines = console.consoleContainer;
+        Assert.Equal(new[] { "three", "two" }, Enumerable.Range(0, lines.childCount).Select(i => lines.GetChild(i).GetComponent<Text>().text));
+        for (int i = 0; i < 3; i++)
+            console.ChangeConsoleSize(true);
+        Frames(20);
+        Assert.Equal((580f, false), (console.consoleRect.anchoredPosition.y, console.btn_changeState_up.activeSelf));
+        NoErrors();
+    }
+
+    [Fact]
+    public void ItemEffectContainer_ShowsTitleAndDescription_InTheSavedLanguage_ArtifactValueFilled()
+    {
+        GameObject go = Kit.Live(Kit.Obj("row"));
+        ItemEffectContainer row = go.AddComponent<ItemEffectContainer>();
+        (row.Icon, row.Title, row.Description) = (Kit.Ui<Image>("icon", go.transform), Kit.Ui<Text>("title", go.transform), Kit.Ui<Text>("descr", go.transform));
+        ItemEffectArtifact art = ScriptableObject.CreateInstance<ItemEffectArtifact>();
+        (art.Title_EN, art.Title_RU, art.Descr_EN, art.Descr_RU, art.value) = ("Luck", "Удача", "+{0}% gold", "+{0}% золота", 15);
+        row.Initialize(art, " II");
+        Assert.Equal(("Luck II", "+15% gold"), (row.Title.text, row.Description.text));
+        FileBasedPrefs.SetInt("lang", 1);
+        Buff buff = ScriptableObject.CreateInstance<Buff>();
+        (buff.Custom_DescrEN, buff.Custom_DescrRU, buff.value) = ("Regen {0}", "Реген {0}", 3);
+        ItemEffect eff = ScriptableObject.CreateInstance<ItemEffect>();
+        (eff.Title_EN, eff.Title_RU, eff.effectBuff, eff.UseEffectDescription) = ("Heal", "Лечение", buff, true);
+        row.Initialize(eff);
+        Assert.Equal("Лечение", row.Title.text);
+        Assert.StartsWith("Реген 3\n", row.Description.text);
+        Assert.Contains("не суммируются", row.Description.text);
+    }
+}
