@@ -384,10 +384,23 @@ public static class Dungeon
             SkillContainer skill = Kit.Ui<SkillContainer>(name, stats.transform);
             skill.help = help;
             Fill(skill, skill.transform);
+            Kit.Ui<Image>("Frame", skill.Upgrade.transform);
+            Kit.Ui<Text>("Plus", skill.Upgrade.transform);
             typeof(CharacterStatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, skill);
         }
         typeof(CharacterStatsManager).GetField("EffectPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, Prefabs.EffectIcon);
+        // Each attribute row: the value text on a slider, and the "+" button whose second child shows the sign.
+        foreach (string a in new[] { "End", "Str", "Agl", "Int" })
+        {
+            Slider row = Kit.Ui<Slider>("stats_" + a, stats.transform);
+            typeof(CharacterStatsManager).GetField("stats_" + a + "Value", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, Kit.Ui<Text>("Value", row.transform));
+            Button plus = Kit.Ui<Button>("stats_" + a + "Button", stats.transform);
+            Kit.Ui<Image>("Frame", plus.transform);
+            Kit.Ui<Text>("Plus", plus.transform);
+            typeof(CharacterStatsManager).GetField("stats_" + a + "Button", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, plus);
+        }
         Fill(stats, stats.transform);
+        stats.transform.Find("txt_PointsValue").gameObject.AddComponent<Animator>();
         return stats.gameObject;
     }
 

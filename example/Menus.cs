@@ -153,7 +153,7 @@ public static class Menus
         textObj.AddComponent<Text>();
         (Locations loc, int price, bool endless, bool boss)[] locs =
         {
-            (Locations.catacombs, 15, false, false), (Locations.crypt, 0, true, false), (Locations.catacombsBoss, 0, false, true)
+            (Locations.catacombs, 15, false, false), (Locations.crypt, 20, true, false), (Locations.catacombsBoss, 0, false, true)
         };
         wm.locationsList = new LocationsClass[locs.Length];
         wm.worldButtons = new Image[locs.Length];

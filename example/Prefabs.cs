@@ -49,6 +49,7 @@ public static class Prefabs
         Arrow.AddComponent<CircleCollider2D>().isTrigger = true;
         Arrow.AddComponent<ArrowController>().obstacles = 1 << WallLayer;
         Arrow.AddComponent<PhotonView>();
+        Serialized(Arrow);
         TargetCursor = Kit.Prefab("TargetCursor");
         TargetCursor.AddComponent<SpriteRenderer>();
         PopupText = Kit.Prefab("PopupText");
@@ -441,7 +442,7 @@ public static class Prefabs
         go.AddComponent<Animator>().runtimeAnimatorController = AttackClips();
     }
 
-    // The attack animations: each state calls its hit event a moment in, as the clips' events do.
+    // The attack and roll animations: each attack calls its hit event a moment in, as the clips' events do.
     static RuntimeAnimatorController AttackClips()
     {
         var clips = new System.Collections.Generic.List<AnimationClip>();
@@ -458,6 +459,13 @@ public static class Prefabs
         Clip("WizAtckSpd", "WizEvent", 0f, 0);
         Clip("WizStr", "WizEvent", 0f, 1);
         Clip("DarkOn", "WizEvent", 0f, 2);
+        // The roll gives movement back when it ends.
+        foreach (string state in new[] { "roll", "rollSlow" })
+        {
+            AnimationClip roll = new AnimationClip { name = state };
+            roll.SetCurve("", typeof(PlayerController), "canMove", new AnimationCurve(new Keyframe(0.4f, 1f)));
+            clips.Add(roll);
+        }
         return new RuntimeAnimatorController { animationClips = clips.ToArray() };
     }
 

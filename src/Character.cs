@@ -686,7 +686,7 @@ public class Character : Creature
 
         while(this.xp_mod > 0)
         {
-            this.xp_cur += step;
+            this.xp_cur += Mathf.Min(step, this.xp_mod);
             this.xp_mod -= step;
 
             // Clamps the last step so float rounding cannot leave xp_mod slightly negative and the

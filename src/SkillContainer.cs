@@ -53,7 +53,7 @@ public class SkillContainer : MonoBehaviour
             Upgrade.interactable = false;
         }
 
-        Upgrade.transform.GetChild(1).GetComponentInChildren<Text>().text = Upgrade.interactable ? "+" : "";
+        Upgrade.transform.GetChild(1).GetComponentInChildren<Text>(true).text = Upgrade.interactable ? "+" : "";
     }
 
     public void ShowHelp()

@@ -15,7 +15,9 @@ public abstract class GameTest : IDisposable
     {
         Directory.CreateDirectory(dataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        // The server's callbacks of the last test's connection arrive in one frame of the empty world.
         Photon.Pun.PhotonNetwork.Disconnect();
+        EngineHost.RunFrames(1);
         EngineHost.Reset();
     }
 

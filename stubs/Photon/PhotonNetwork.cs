@@ -85,9 +85,10 @@ namespace Photon.Pun
                 return;
             if (InRoom)
                 LeaveRoomState();
-            IsConnected = false;
             InLobby = false;
             CurrentLobby = null;
+            // As Photon: still connected (disconnecting) until the callback arrives.
+            Post(() => IsConnected = false);
             Post(t => t.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animation, Animator and their clip/controller/enum types (engine not rebuilt): nothing is animated, the values set are kept.
+// Stand-in for Unity's Animation, Animator and their clip/controller/enum types (engine not rebuilt): nothing is drawn; the values set are kept, and a played clip fires its events and field curves.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -26,11 +26,35 @@ namespace UnityEngine
         public string stringParameter;
     }
 
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+        }
+    }
+
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+
+        public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
+    }
+
     public sealed class AnimationClip : Object
     {
+        internal readonly List<(string path, System.Type type, string property, AnimationCurve curve)> curves = new List<(string, System.Type, string, AnimationCurve)>();
+
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
 
         public void AddEvent(AnimationEvent evt) => events = new List<AnimationEvent>(events) { evt }.ToArray();
+
+        // A curve on a script's field: the clip sets the field to each key's value at its time.
+        public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve) => curves.Add((relativePath, type, propertyName, curve));
     }
 
     // The host gives a controller the clips of its states: a state (trigger) named like a clip plays it.
@@ -112,45 +136,65 @@ namespace UnityEngine
             PlayClip(stateName);
         }
 
-        static readonly List<(Animator animator, float due, AnimationEvent evt)> pending = new List<(Animator, float, AnimationEvent)>();
+        static readonly List<(Animator animator, float due, System.Action act)> pending = new List<(Animator, float, System.Action)>();
 
         static Animator()
         {
-            EngineHost.FrameStarted += FireDueEvents;
+            EngineHost.FrameStarted += FireDue;
         }
 
         void PlayClip(string name)
         {
             if (runtimeAnimatorController == null)
                 return;
+            float rate = speed > 0f ? speed : 1f;
             foreach (AnimationClip clip in runtimeAnimatorController.animationClips)
-                if (clip.name == name)
-                    foreach (AnimationEvent evt in clip.events)
-                        pending.Add((this, Time.time + evt.time / (speed > 0f ? speed : 1f), evt));
+            {
+                if (clip.name != name)
+                    continue;
+                foreach (AnimationEvent evt in clip.events)
+                    pending.Add((this, Time.time + evt.time / rate, () => Fire(evt)));
+                foreach (var c in clip.curves)
+                    foreach (Keyframe key in c.curve.keys)
+                        pending.Add((this, Time.time + key.time / rate, () => SetValue(c.path, c.type, c.property, key.value)));
+            }
         }
 
-        // Animation events reach the object's scripts like SendMessage, with the parameter the method takes.
-        static void FireDueEvents()
+        static void FireDue()
         {
             foreach (var p in pending.ToArray())
             {
                 if (p.animator == null || p.due > Time.time)
                     continue;
                 pending.Remove(p);
-                if (!p.animator.isActiveAndEnabled)
-                    continue;
-                foreach (MonoBehaviour mb in p.animator.GetComponents<MonoBehaviour>())
-                {
-                    System.Reflection.MethodInfo m = EngineHost.FindMessage(mb.GetType(), p.evt.functionName, 1);
-                    if (m == null)
-                    {
-                        EngineHost.SendByName(mb, p.evt.functionName, null, false);
-                        continue;
-                    }
-                    System.Type t = m.GetParameters()[0].ParameterType;
-                    EngineHost.SendByName(mb, p.evt.functionName, t == typeof(int) ? p.evt.intParameter : t == typeof(string) ? p.evt.stringParameter : t == typeof(AnimationEvent) ? p.evt : (object)p.evt.floatParameter, true);
-                }
+                if (p.animator.isActiveAndEnabled)
+                    p.act();
             }
+        }
+
+        // Animation events reach the object's scripts like SendMessage, with the parameter the method takes.
+        void Fire(AnimationEvent evt)
+        {
+            foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+            {
+                System.Reflection.MethodInfo m = EngineHost.FindMessage(mb.GetType(), evt.functionName, 1);
+                if (m == null)
+                {
+                    EngineHost.SendByName(mb, evt.functionName, null, false);
+                    continue;
+                }
+                System.Type t = m.GetParameters()[0].ParameterType;
+                EngineHost.SendByName(mb, evt.functionName, t == typeof(int) ? evt.intParameter : t == typeof(string) ? evt.stringParameter : t == typeof(AnimationEvent) ? evt : (object)evt.floatParameter, true);
+            }
+        }
+
+        void SetValue(string path, System.Type type, string property, float value)
+        {
+            Transform target = string.IsNullOrEmpty(path) ? transform : transform.Find(path);
+            Component c = target ? target.GetComponent(type) : null;
+            System.Reflection.FieldInfo f = c ? type.GetField(property) : null;
+            if (f != null)
+                f.SetValue(c, f.FieldType == typeof(bool) ? value != 0f : f.FieldType == typeof(int) ? (object)(int)value : value);
         }
 
         public void Rebind()

@@ -1,0 +1,209 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The menu flow through the host's scenes: first start and save repairs (J1), a new game (J2), the
+// resume prompt (J3), a restored backup (J4), the world map's fee and floors (J6, J7), death (J8).
+public class MenuFlowTests : GameTest
+{
+    static void NoErrors() => Assert.Empty(EngineHost.Errors);
+
+    static void Click(string name) => GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
+
+    static string RunUntilScene(string name)
+    {
+        for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != name; i++)
+            Frames(1);
+        return SceneManager.GetActiveScene().name;
+    }
+
+    static void Open(string scene)
+    {
+        Host.RegisterAll();
+        SceneManager.LoadScene(scene);
+        Frames(1);
+    }
+
+    [Fact]
+    public void MainMenu_FirstStart_SetsUp_KeepsUltimateOff_AndRepairsAnOldSaveOnlyOnce()
+    {
+        // An old save: a dog in slot 0 with its stats under the old keys, a GhostBoss past the cap, a base.
+        foreach (var (key, value) in new[] { ("dog0", 1), ("dog_hp", 3), ("dog_dmg", 2), ("dog_spd", 3), ("GhostBoss", 20), ("bld_base", 1) })
+            FileBasedPrefs.SetInt(key, value);
+        PlayerPrefs.SetInt("curDeep", 9);
+        Open("mainMenu");
+        Assert.Equal((0, 0, 1), (FileBasedPrefs.GetInt("Ultimate", -1), PlayerPrefs.GetInt("needSync", -1), PlayerPrefs.GetInt("curDeep")));
+        Assert.Equal(Screen.currentResolution.width, PlayerPrefs.GetInt("defRes_X"));
+        Assert.Single(Object.FindObjectsOfType<MusicController>());
+        Assert.Equal((3, 2, 6), (FileBasedPrefs.GetInt("dog0_hp"), FileBasedPrefs.GetInt("dog0_dmg"), FileBasedPrefs.GetInt("curPoints0")));
+        Assert.Equal((5, 2), (FileBasedPrefs.GetInt("GhostBoss"), FileBasedPrefs.GetInt("bld_veterans")));
+        Assert.Equal("base", RunUntilScene("base"));
+
+        // A second visit: the camera is kept, not made again, and the repairs do not run again.
+        FileBasedPrefs.SetInt("GhostBoss", 20);
+        FileBasedPrefs.SetInt("bld_veterans", 0);
+        SceneManager.LoadScene("mainMenu");
+        Frames(1);
+        Assert.Single(Object.FindObjectsOfType<MusicController>());
+        Assert.Equal((20, 0, 6), (FileBasedPrefs.GetInt("GhostBoss"), FileBasedPrefs.GetInt("bld_veterans"), FileBasedPrefs.GetInt("curPoints0")));
+        NoErrors();
+    }
+
+    [Fact]
+    public void NewGame_LanguageThenGamepad_WritesTheNewSave_AndLoadsTheTutorial()
+    {
+        Open("mainMenu");
+        MainMenuManager mm = Object.FindObjectOfType<MainMenuManager>();
+        Assert.True(mm.LangChange.GetBool("Show"));
+        Assert.False(mm.CheckInput.activeSelf);
+        Click("ButtonEnglish");
+        Assert.Equal((0, 1, true), (FileBasedPrefs.GetInt("lang", -1), FileBasedPrefs.GetInt("Autosave"), mm.CheckInput.activeSelf));
+        Assert.Equal("Choose your input", GameObject.Find("InputTitle").GetComponent<Text>().text);
+        Click("ButtonGamepad");
+        Assert.Equal((2, 1, 1), (PlayerPrefs.GetInt("input"), PlayerPrefs.GetInt("autoTarget"), PlayerPrefs.GetInt("dirArrow")));
+        Assert.Equal(new[] { 1, 1, 1, 50, -1, 1 }, new[] { "bld_war", "bld_base", "catacombs", "gems", "invite", "tutorialCheck" }.Select(k => FileBasedPrefs.GetInt(k)));
+        Assert.Equal(System.DateTime.Now.Year - 1, PlayerPrefs.GetInt("year"));
+        Assert.Equal("_tutorial_light", RunUntilScene("_tutorial_light"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void ResumePrompt_StaysClosedWithoutUltimate_TheRunIsResetAndTheBaseLoads()
+    {
+        FileBasedPrefs.SetInt("bld_base", 1);
+        FileBasedPrefs.SetInt("NeedLoading", 1);
+        FileBasedPrefs.SetString("loc", "floor_crypt");
+        PlayerPrefs.SetInt("curDeep", 7);
+        Open("mainMenu");
+        Assert.False(GameObject.Find("MainMenu").GetComponent<MainMenuManager>().LoadDungWarn.activeSelf);
+        Assert.Equal((0, 1), (FileBasedPrefs.GetInt("Ultimate", -1), PlayerPrefs.GetInt("curDeep")));
+        Assert.Equal("base", RunUntilScene("base"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void LoadWarning_RestoresTheBackedUpSave_AndReloadsTheMenu()
+    {
+        var backup = new SavingDataClass();
+        backup.fileBasedPrefs.Add(new SavingDataClass.Entry { key = "money", type = "int", value = "1234" });
+        backup.fileBasedPrefs.Add(new SavingDataClass.Entry { key = "playerName", type = "string", value = "Old Hero" });
+        backup.playerPrefs.Add(new SavingDataClass.Entry { key = "music", type = "float", value = "0.25" });
+        File.WriteAllText(SavingData.BackupPath, JsonUtility.ToJson(backup));
+        Open("mainMenu");
+        MainMenuManager first = Object.FindObjectOfType<MainMenuManager>();
+        Click("ButtonLoad");
+        Assert.True(first.LoadWarning.activeSelf);
+        Click("ButtonLoadConfirm");
+        Assert.All(first.LoadWarning.GetComponentsInChildren<Button>(), b => Assert.False(b.interactable));
+        Assert.Equal((1234, "Old Hero", 0.25f), (FileBasedPrefs.GetInt("money"), FileBasedPrefs.GetString("playerName", ""), PlayerPrefs.GetFloat("music")));
+        Frames(60);
+        Assert.True(first == null);
+        Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+        Assert.NotNull(Object.FindObjectOfType<MainMenuManager>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void WorldMap_AFeeOf500OrMoreAsksFirst_ThenChargesItAndEntersTheLocation()
+    {
+        FileBasedPrefs.SetInt("catacombs", 1);
+        FileBasedPrefs.SetInt("money", 4000);
+        Open("world");
+        Click("Location_catacombs");
+        Click("ButtonNext");
+        WorldManager wm = Object.FindObjectOfType<WorldManager>();
+        Assert.StartsWith("-15% ", wm.locationPrice.text);
+        Assert.True(wm.WarningGo.activeSelf);
+        Assert.Equal(4000, FileBasedPrefs.GetInt("money"));
+        Click("ButtonContinue");
+        Assert.Equal((3400, 0), (FileBasedPrefs.GetInt("money"), FileBasedPrefs.GetInt("CurLocation", -1)));
+        Assert.Equal(("floor_catacombs", "floor_catacombs"), (FileBasedPrefs.GetString("locationStringBckp", ""), FileBasedPrefs.GetString("loc", "")));
+        Assert.Equal("floor_catacombs", RunUntilScene("floor_catacombs"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void WorldMap_DeepFloorButtonsStayLockedWithoutUltimate_EvenWithAHighEndlessRecord()
+    {
+        FileBasedPrefs.SetInt("catacombs", 1);
+        FileBasedPrefs.SetInt("cryptEndless", 60);
+        Open("world");
+        Click("Location_crypt");
+        string upsell = SmartLocalization.LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate");
+        foreach (string name in new[] { "Floor5", "Floor10", "Floor25", "Floor50" })
+        {
+            Button b = GameObject.Find(name).GetComponent<Button>();
+            Assert.False(b.interactable);
+            Assert.StartsWith("<color=Grey>", b.GetComponentInChildren<Text>().text);
+            Assert.EndsWith("\n" + upsell, b.GetComponentInChildren<Text>().text);
+        }
+        NoErrors();
+    }
+
+    [Fact]
+    public void PlayersDeath_ReloadsTheDungeonThroughTheWorldMap_ChargingTheFeeAgain()
+    {
+        FileBasedPrefs.SetInt("catacombs", 1);
+        FileBasedPrefs.SetInt("money", 1000);
+        FileBasedPrefs.SetInt("CurLocation", 0);
+        Open("floor_catacombs");
+        for (int i = 0; i < 300 && GameManager.Instance.Player_Mine() == null; i++)
+            Frames(1);
+        PlayerPrefs.SetInt("curDeep", 4);
+        PlayerPrefs.SetInt("newDungeon", 1);
+        // Hits until it dies: the player's last-chance rolls may spare it a few times.
+        Character player = GameManager.Instance.Player_Mine();
+        for (int i = 0; i < 30 && player; i++)
+        {
+            player.SetDamage(1e6f, ignoreDefence: true);
+            Frames(10);
+        }
+        Assert.Equal(1, PlayerPrefs.GetInt("reloadDung"));
+        Assert.Equal("world", RunUntilScene("world"));
+        Assert.Equal((1, 0, 850), (PlayerPrefs.GetInt("curDeep"), PlayerPrefs.GetInt("newDungeon", -1), FileBasedPrefs.GetInt("money")));
+        Assert.Equal("floor_catacombs", RunUntilScene("floor_catacombs"));
+        Frames(1);
+        Assert.Equal(0, PlayerPrefs.GetInt("reloadDung"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void EndlessEntries_AreNeverCharged_NeitherFromTheMapNorOnADeathReload()
+    {
+        FileBasedPrefs.SetInt("catacombs", 1);
+        FileBasedPrefs.SetInt("cryptEndless", 1);
+        FileBasedPrefs.SetInt("money", 5000);
+        Open("world");
+        Click("Location_crypt");
+        Click("ButtonNext");
+        Assert.False(Object.FindObjectOfType<WorldManager>().WarningGo.activeSelf);
+        Assert.Equal((5000, 1, 1), (FileBasedPrefs.GetInt("money"), PlayerPrefs.GetInt("Endless"), FileBasedPrefs.GetInt("CurLocation")));
+        Assert.Equal("floor_crypt", RunUntilScene("floor_crypt"));
+
+        PlayerPrefs.SetInt("reloadDung", 1);
+        PlayerPrefs.SetInt("Endless", 0);
+        SceneManager.LoadScene("world");
+        Assert.Equal((5000, 1), (FileBasedPrefs.GetInt("money"), PlayerPrefs.GetInt("Endless")));
+        Assert.Equal("floor_crypt", RunUntilScene("floor_crypt"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void StartButton_ASecondPressWhileTheFloorLoadsChargesNothing()
+    {
+        FileBasedPrefs.SetInt("catacombs", 1);
+        FileBasedPrefs.SetInt("money", 1000);
+        Open("world");
+        Button next = GameObject.Find("ButtonNext").GetComponent<Button>();
+        var press = new UnityEngine.EventSystems.PointerEventData(null);
+        next.OnPointerClick(press);
+        Frames(1);
+        next.OnPointerClick(press);
+        Assert.Equal(850, FileBasedPrefs.GetInt("money"));
+        Assert.Equal("floor_catacombs", RunUntilScene("floor_catacombs"));
+        NoErrors();
+    }
+}

@@ -1,0 +1,359 @@
+using System;
+using UnityEngine;
+using Xunit;
+using MapTypes = Constants.MapTypes;
+
+public class PlayerTests : GameTest
+{
+    // An empty lair on a catacombs floor with the player (prefs given first) standing in its hall.
+    static Character Enter(Action prefs = null)
+    {
+        prefs?.Invoke();
+        FileBasedPrefs.SetString("loc", "floor_catacombs");
+        UnityEngine.Random.InitState(1);
+        Host.RegisterAll();
+        Dungeon.BuildGameController(MapTypes._LAIR, g => g.maxMobsDefault = 0);
+        Frames(3);
+        return GameManager.Instance.Player_Mine();
+    }
+
+    // A skeleton standing still (its AI off) beside the player.
+    static Mob Spawn(Character near, Vector3 offset)
+    {
+        Mob mob = UnityEngine.Object.Instantiate(Prefabs.Mobs[0], near.transform.position + offset, Quaternion.identity).GetComponent<Mob>();
+        mob.GetComponent<AIController>().enabled = false;
+        Frames(1);
+        return mob;
+    }
+
+    // Points the mouse at a world spot, again each frame while the camera drifts toward the mouse.
+    static void Face(Vector3 world)
+    {
+        for (int i = 0; i < 10; i++)
+        {
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(world));
+            Frames(1);
+        }
+    }
+
+    [Fact]
+    public void Move_KeysMoveThePlayerAndTheMouseTurnsIt()
+    {
+        Character p = Enter();
+        Vector3 start = p.transform.position;
+        Input.SetKey(KeyCode.D, true);
+        Frames(25);
+        Input.SetKey(KeyCode.D, false);
+        Vector3 d = p.transform.position - start;
+        Assert.True(d.x > 0.8f && Mathf.Abs(d.y) < 0.2f);
+        Face(p.transform.position + Vector3.up * 3);
+        Assert.True(p.transform.right.y > 0.9f);
+    }
+
+    [Fact]
+    public void Roll_NeedsVeteransCostsFourStaminaAndEndsWithMovementBack()
+    {
+        Character p = Enter();
+        PlayerController pc = (PlayerController)p.ctrl;
+        Input.SetKey(KeyCode.W, true);
+        Frames(2);
+        float st = p.ST_cur;
+        Input.SetKey(KeyCode.Space, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Space, false);
+        Frames(1);
+        Assert.True(pc.canMove);
+        GameManager.Instance.veterans = 1;
+        st = p.ST_cur;
+        Input.SetKey(KeyCode.Space, true);
+        Frames(1);
+        Assert.False(pc.canMove);
+        Assert.InRange(st - p.ST_cur, 3.9f, 4f);
+        Assert.True(pc.anim.GetBool("roll"));
+        // The roll clip gives movement back when it ends.
+        Input.SetKey(KeyCode.Space, false);
+        Frames(25);
+        Assert.True(pc.canMove);
+    }
+
+    [Fact]
+    public void SpeedAttack_WarriorHitsTheMobInFront()
+    {
+        Character p = Enter();
+        Mob mob = Spawn(p, new Vector3(0.6f, 0));
+        Face(mob.transform.position);
+        float hp = mob.HP_cur;
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Input.SetMouseButton(0, false);
+        Assert.True(p.ctrl.anim.GetBool("Attack"));
+        // The clip's AttackEvent lands a moment later.
+        Frames(8);
+        Assert.True(mob.HP_cur < hp);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void SwitchTargets_LocksTheNearestMobAndReleasesIt()
+    {
+        Character p = Enter();
+        Mob far = Spawn(p, new Vector3(-2f, 0));
+        Mob near = Spawn(p, new Vector3(1f, 0.5f));
+        Input.SetKey(KeyCode.F, true);
+        Frames(1);
+        Input.SetKey(KeyCode.F, false);
+        Frames(1);
+        PlayerController pc = (PlayerController)p.ctrl;
+        Assert.Same(near, pc.playerTarget);
+        Assert.True(pc.lockTarget);
+        // Released, the player turns back to the mouse and the ray-picked target lapses after 32 frames.
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(p.transform.position + Vector3.up * -3));
+        Input.SetKey(KeyCode.F, true);
+        Frames(1);
+        Input.SetKey(KeyCode.F, false);
+        Frames(1);
+        Assert.False(pc.lockTarget);
+        Frames(40);
+        Assert.Null(pc.playerTarget);
+    }
+
+    [Fact]
+    public void SetDamage_RearHitArmourAndCritMultiply()
+    {
+        Character p = Enter(() => FileBasedPrefs.SetInt("bld_critDmg", 10));
+        Mob mob = Spawn(p, Vector3.right);
+        mob.transform.rotation = Quaternion.identity;
+        mob.Armor = 50;
+        float hp = mob.HP_cur;
+        // From behind x1.5, armour 50 x0.9, a sure crit x(1.5 + 10 * 0.015).
+        mob.SetDamage(10f, 100f, false, p.ctrl);
+        Assert.Equal(10f * 1.5f * 0.9f * 1.65f, hp - mob.HP_cur, 3);
+    }
+
+    static Buff DamageBuff(float percent, float time)
+    {
+        Buff b = ScriptableObject.CreateInstance<Buff>();
+        b.buffType = BuffTypes.damageMod;
+        b.value = percent;
+        b.time = b.timeReal = time;
+        return b;
+    }
+
+    [Fact]
+    public void Effects_BuffRaisesDamageUntilItExpiresAndPoisonTicks()
+    {
+        Character p = Enter();
+        float dmg = p.Damage;
+        p.AddEffect(DamageBuff(50f, 0.5f));
+        Assert.Equal(dmg * 1.5f, p.Damage, 3);
+        Frames(30);
+        Assert.Equal(dmg, p.Damage, 3);
+        Assert.Empty(p.buffsList);
+
+        Debuff poison = ScriptableObject.CreateInstance<Debuff>();
+        poison.debuffType = DebuffTypes.Poison;
+        poison.value = 2f;
+        poison.time = poison.timeReal = 2.5f;
+        float hp = p.HP_cur;
+        p.AddEffect(poison);
+        Frames(60);
+        Assert.InRange(hp - p.HP_cur, 3.5f, 4.5f);
+        Frames(150);
+        Assert.False(p.HasDebuffDamage);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void Death_OfThePlayerReloadsTheDungeonFromTheWorldMap()
+    {
+        Character p = Enter();
+        p.HP_cur = 5f;
+        p.SetDamage(50f, 0f);
+        Assert.Equal(GameManager.ScreenStates.DEATHSCREEN, GameManager.Instance.screenState);
+        Assert.Equal(1, PlayerPrefs.GetInt("reloadDung"));
+        int frames = 0;
+        while (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "world" && frames++ < 300)
+            Frames(1);
+        Assert.Equal("world", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void Xp_AKillPaysItsPriceAndPassingXpMaxLevelsUp()
+    {
+        Character p = Enter();
+        Mob mob = Spawn(p, Vector3.right);
+        mob.SetDamage(1000f, 0f, false, p.ctrl);
+        Frames(35);
+        Assert.False(mob.alive);
+        Assert.Equal(mob.XP_price, p.xp_cur, 1);
+        int lvl = p.lvl;
+        p.AddXP((int)p.xp_max);
+        Frames(35);
+        Assert.Equal(lvl + 1, p.lvl);
+        Assert.Equal(p.lvl, FileBasedPrefs.GetInt("curPoints0"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("LvlUp"));
+    }
+
+    static CharacterStatsManager OpenStats()
+    {
+        GameManager.Instance.ChangeState(GameManager.ScreenStates.INVENTORY);
+        return GameManager.Instance.StatsScreen.GetComponent<CharacterStatsManager>();
+    }
+
+    [Fact]
+    public void StatsScreen_SpendsPointsAppliesAndDiscards()
+    {
+        Character p = Enter(() => FileBasedPrefs.SetInt("curPoints0", 5));
+        CharacterStatsManager stats = OpenStats();
+        stats.UpgradeAttribute(1);
+        stats.UpgradeAttribute(1);
+        Assert.Equal(2, p._attStrength);
+        Assert.Equal(2, p.lvl);
+        SkillContainer skill = stats.GetComponentsInChildren<SkillContainer>()[0];
+        int skillLvl = skill.skill.lvl;
+        skill.UpgradeSkill();
+        Assert.Equal(skillLvl + 1, skill.skill.lvl);
+        Assert.Equal(2 - Mathf.FloorToInt(skillLvl * 1.5f), p.lvl);
+        stats.ApplyUpgrades();
+        Assert.Equal(2, FileBasedPrefs.GetInt("WARRIOR_strength"));
+        Assert.Equal(p.lvl, FileBasedPrefs.GetInt("curPoints0"));
+        Assert.Equal(skillLvl + 1, FileBasedPrefs.GetInt("skill_" + skill.skill.nameID));
+
+        stats.UpgradeAttribute(0);
+        GameManager.Instance.ChangeState(GameManager.ScreenStates.GAME);
+        Assert.Equal(0, p._attEndurance);
+        Assert.Equal(FileBasedPrefs.GetInt("curPoints0"), p.lvl);
+    }
+
+    [Fact]
+    public void StartClass_ArcherReplacesThePlayerKeepingLevelXpAndInventory()
+    {
+        Character p = Enter();
+        p.lvl = 3;
+        p.xp_cur = 40f;
+        p.AddItem(Prefabs.Bone);
+        PassiveSkillsUI.Instance.SelectStartClass(2);
+        Frames(60);
+        Character a = GameManager.Instance.Player_Mine();
+        Assert.Equal(1, FileBasedPrefs.GetInt("curChar"));
+        Assert.Equal(1, FileBasedPrefs.GetInt("bld_arch"));
+        Assert.Equal(CharacterClasses.ARCHER, a.charClass);
+        Assert.Equal(3, a.lvl);
+        Assert.Equal(40f, a.xp_cur);
+        Assert.Contains(a.inventory, i => i.Name == "Bone");
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void ArcherArrow_FliesToTheMobAndHurtsItOnContact()
+    {
+        Character p = Enter(() => FileBasedPrefs.SetInt("curChar", 1));
+        Mob mob = Spawn(p, new Vector3(2f, 0));
+        Face(mob.transform.position);
+        float hp = mob.HP_cur;
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Input.SetMouseButton(0, false);
+        Frames(8);
+        ArrowController arrow = UnityEngine.Object.FindObjectOfType<ArrowController>();
+        Assert.NotNull(arrow);
+        Vector3 from = arrow.transform.position;
+        Frames(3);
+        Assert.True((arrow.transform.position - mob.transform.position).sqrMagnitude < (from - mob.transform.position).sqrMagnitude);
+        arrow.gameObject.SendMessage("OnTriggerEnter2D", mob.GetComponent<Collider2D>());
+        Assert.True(mob.HP_cur < hp);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void AttributeUpgrade_StopsAtTheBuildingCapAndWhenPointsRunShort()
+    {
+        Character p = Enter(() => FileBasedPrefs.SetInt("curPoints0", 100));
+        CharacterStatsManager stats = OpenStats();
+        for (int i = 0; i < 11; i++)
+            stats.UpgradeAttribute(1);
+        // bld_attributes 0 caps at 10; points 1 + 2 + ... + 10 are spent.
+        Assert.Equal(10, p._attStrength);
+        Assert.Equal(45, p.lvl);
+        p.lvl = 2;
+        stats.UpgradeAttribute(0);
+        stats.UpgradeAttribute(0);
+        Assert.Equal(1, p._attEndurance);
+        Assert.Equal(1, p.lvl);
+    }
+
+    [Fact]
+    public void Roll_WithLowStaminaIsSlowAndNotWhileStunnedOrStill()
+    {
+        Character p = Enter(() => FileBasedPrefs.SetInt("bld_veterans", 1));
+        PlayerController pc = (PlayerController)p.ctrl;
+        pc.Roll();
+        Assert.True(pc.canMove);
+        Input.SetKey(KeyCode.W, true);
+        Frames(2);
+        pc.Staing(0f);
+        pc.Roll();
+        Assert.True(pc.canMove);
+        pc.Staing(1f);
+        p.ST_cur = 2f;
+        pc.Roll();
+        Assert.True(pc.anim.GetBool("rollSlow"));
+        Assert.False(pc.anim.GetBool("roll"));
+        Assert.Equal(0f, p.ST_cur);
+    }
+
+    [Fact]
+    public void SpeedAttack_HeldKeyRepeatsOnlyAfterTheCooldownAndNotWhileStunned()
+    {
+        Character p = Enter();
+        Animator anim = p.ctrl.anim;
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Assert.True(anim.GetBool("Attack"));
+        anim.ResetTrigger("Attack");
+        Frames(5);
+        Assert.False(anim.GetBool("Attack"));
+        Frames(6);
+        Assert.True(anim.GetBool("Attack"));
+        anim.ResetTrigger("Attack");
+        p.ctrl.Staing(0f);
+        Frames(12);
+        Assert.False(anim.GetBool("Attack"));
+    }
+
+    [Fact]
+    public void Buff_AddedAgainRefreshesInsteadOfStacking()
+    {
+        Character p = Enter();
+        float dmg = p.Damage;
+        p.AddEffect(DamageBuff(50f, 0.5f));
+        Frames(20);
+        p.AddEffect(DamageBuff(50f, 0.5f));
+        Assert.Single(p.buffsList);
+        Assert.Equal(dmg * 1.5f, p.Damage, 3);
+        Frames(15);
+        Assert.Equal(dmg * 1.5f, p.Damage, 3);
+        Frames(15);
+        Assert.Equal(dmg, p.Damage, 3);
+    }
+
+    [Fact]
+    public void SetDamage_HitsWithinTheDampingWindowAreReduced()
+    {
+        Character p = Enter();
+        Mob mob = Spawn(p, Vector3.right);
+        mob.GetComponent<AIController>()._target = p.transform;
+        float hp = p.HP_cur;
+        p.SetDamage(10f, 0f);
+        p.SetDamage(10f, 0f);
+        Assert.Equal(12.5f, hp - p.HP_cur, 3);
+        hp = mob.HP_cur;
+        mob.SetDamage(10f, 0f);
+        mob.SetDamage(10f, 0f);
+        Assert.Equal(15f, hp - mob.HP_cur, 3);
+        Frames(10);
+        hp = p.HP_cur;
+        p.SetDamage(10f, 0f);
+        Assert.Equal(10f, hp - p.HP_cur, 1);
+    }
+}

@@ -1,0 +1,501 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Records the events dialogue answers send to it.
+public class DialogueListener : MonoBehaviour
+{
+    public List<string> heard = new List<string>();
+    void GateOpened() => heard.Add("GateOpened");
+}
+
+// Dialogue (J33), daily and main quests (J34, J35), the tutorial level (J36), help signs (J37),
+// the map bar (J48) and the HUD (J49).
+public class QuestsAndHudTests : GameTest
+{
+    static void NoErrors() => Assert.Empty(EngineHost.Errors);
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Frames(1);
+        Input.SetKey(key, false);
+        Frames(1);
+    }
+
+    static Character Player => GameManager.Instance.Player_Mine();
+
+    // The shop room (player at 7,5.5) with nothing else running.
+    static void LoadRoom()
+    {
+        Host.RegisterAll();
+        SceneManager.LoadScene("_shop");
+        Frames(5);
+    }
+
+    static DialogueAnswerNode Answer(string en, DialogueNode next = null, string setVar = "", int setValue = 0, string ifVar = "", int ifValue = 0, string target = "", string evt = "")
+    {
+        DialogueAnswerNode a = ScriptableObject.CreateInstance<DialogueAnswerNode>();
+        a.answerEN = en;
+        a.answerRU = en;
+        a.nextNode = next;
+        a.targetObjectName = target;
+        a.targetObjectEvent = evt;
+        a.condition = new SerializedVarialbe { variable = ifVar, value = ifValue };
+        a.value = new SerializedVarialbe { variable = setVar, value = setValue };
+        return a;
+    }
+
+    static DialogueNode Node(string en, params DialogueAnswerNode[] answers)
+    {
+        DialogueNode n = ScriptableObject.CreateInstance<DialogueNode>();
+        n.dialogueEN = n.dialogueRU = en;
+        n.answersList = answers.ToList();
+        n.condition = new SerializedVarialbe();
+        return n;
+    }
+
+    [Fact]
+    public void Dialogue_AnswerSetsFlagSendsEventAndMovesOn_WalkingAwayCloses()
+    {
+        LoadRoom();
+        DialogueListener listener = new GameObject("Gate").AddComponent<DialogueListener>();
+        NPC trader = UnityEngine.Object.FindObjectOfType<NPC>();
+        trader.creatureID = "Trader";
+        trader.Dialogue = "Trader";
+        DialogueNode bye = Node("Safe travels.", Answer("Bye."));
+        trader.Nodes = new[] { Node("Want the gate open?",
+            Answer("Open it.", bye, setVar: "gateAsked", setValue: 1, target: "Gate", evt: "GateOpened"),
+            Answer("I have the key.", ifVar: "hasGateKey", ifValue: 1),
+            Answer("Later.")) };
+        GameObject talk = Kit.Obj("Talk", trader.transform);
+        talk.transform.localPosition = Vector3.zero;
+        talk.AddComponent<CircleCollider2D>().isTrigger = true;
+        talk.AddComponent<UO_Dialogue>();
+        talk.AddComponent<UsableObject>();
+        Kit.Live(talk);
+        Player.transform.position = trader.transform.position + new Vector3(0, -1, 0);
+        Frames(2);
+
+        // The player steps into the talk trigger and presses the use key.
+        talk.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Press(KeyCode.E);
+        DialogueSystem ds = DialogueSystem.Instance;
+        Assert.True(ds.show);
+        Assert.Equal("Want the gate open?", ds.NPC_Text.text);
+        // The keyed answer's condition fails: only two answers, numbered by their place in the list.
+        Assert.Equal(new[] { "1. Open it.", "3. Later." }, ds.AnswersContainer.GetComponentsInChildren<DialogueButton>().Select(b => b.answerText.text));
+
+        Press(KeyCode.Alpha1);
+        Assert.Equal(1, FileBasedPrefs.GetInt("gateAsked", 0));
+        Assert.Equal(new[] { "GateOpened" }, listener.heard);
+        Assert.Equal("Safe travels.", ds.NPC_Text.text);
+        Assert.True(ds.show);
+
+        // Walking off more than 2 units closes it.
+        Input.SetKey(KeyCode.S, true);
+        for (int i = 0; i < 100 && ds.show; i++)
+            Frames(1);
+        Input.SetKey(KeyCode.S, false);
+        Assert.False(ds.show);
+        Assert.True((Player.transform.position - trader.transform.position).magnitude > 2f);
+        NoErrors();
+    }
+
+    static void Walk(KeyCode key, Func<bool> until)
+    {
+        Input.SetKey(key, true);
+        for (int i = 0; i < 300 && !until(); i++)
+            Frames(1);
+        Input.SetKey(key, false);
+        Frames(1);
+    }
+
+    // Steps into the mentor's use trigger, presses E to talk and 1 to answer.
+    static void TalkAndAnswer(NPC mentor)
+    {
+        mentor.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Press(KeyCode.E);
+        Assert.True(DialogueSystem.Instance.show);
+        Press(KeyCode.Alpha1);
+    }
+
+    [Fact]
+    public void Tutorial_StepsAdvanceFromTheGreetingToTheRats()
+    {
+        Host.RegisterAll();
+        SceneManager.LoadScene("_tutorial_light");
+        Frames(5);
+        var lm = UnityEngine.Object.FindObjectOfType<LocationManager_TutorialLight>();
+        Assert.Equal(LocationManager_TutorialLight.States.Initialize, lm.state);
+        Assert.Equal(0, Player.ctrl.speed_move);
+
+        // Three pages of the mentor's greeting, each closed with E; then the player may walk.
+        for (int i = 0; i < 3; i++) { Press(KeyCode.E); Frames(12); }
+        Assert.Equal(LocationManager_TutorialLight.States.MoveToMe, lm.state);
+        Walk(KeyCode.D, () => lm.Mentor.transform.position.x - Player.transform.position.x < 1f);
+        TalkAndAnswer(lm.Mentor);
+        Assert.Equal(LocationManager_TutorialLight.States.FightLightStrike, lm.state);
+
+        // Up to the dummy, aim at it and quick-attack (LMB) until it has lost 9 HP.
+        Walk(KeyCode.W, () => lm.Dummy.transform.position.y - Player.transform.position.y < 0.9f);
+        for (int i = 0; i < 20 && lm.state == LocationManager_TutorialLight.States.FightLightStrike; i++)
+        {
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(lm.Dummy.transform.position));
+            Frames(2);
+            Input.SetMouseButton(0, true);
+            Frames(1);
+            Input.SetMouseButton(0, false);
+            Frames(30);
+        }
+        Assert.Equal(LocationManager_TutorialLight.States.ReturnAfterLightStrike, lm.state);
+        Assert.True(lm.Dummy.HP_cur <= lm.Dummy.HP_max - 9);
+
+        // Back to the mentor: he drops the axe; its pickup relay hands the player's touch on.
+        Walk(KeyCode.S, () => Player.transform.position.y < 15.3f);
+        TalkAndAnswer(lm.Mentor);
+        Assert.Equal(LocationManager_TutorialLight.States.GiveAxe, lm.state);
+        Assert.True(lm.AxeDrop.activeSelf);
+        Frames(30);
+        lm.AxeDrop.SendMessage("OnTriggerEnter2D_Function", Player.GetComponent<Collider2D>());
+        Frames(2);
+        Assert.Equal(LocationManager_TutorialLight.States.EquipAxeShowInventory, lm.state);
+
+        // The inventory (Tab) opens with the axe in slot 0 selected; equipping it ends the lesson.
+        Press(KeyCode.Tab);
+        Assert.Equal(LocationManager_TutorialLight.States.EquipAxeEquip, lm.state);
+        GameManager.Instance.Inventory.EquipThisItemButton();
+        Frames(2);
+        Assert.Equal("Axe", Player.Weapon.Name);
+        Assert.Equal(LocationManager_TutorialLight.States.KillMobs, lm.state);
+        Assert.Equal(GameManager.ScreenStates.GAME, GameManager.Instance.screenState);
+
+        // The mentor sends the player at the rats; the door opens and their deaths end the step.
+        Assert.True(DialogueSystem.Instance.show);
+        Press(KeyCode.Alpha1);
+        Assert.Equal(LocationManager_TutorialLight.States.KillThisRats, lm.state);
+        Assert.True(lm.door.Opened.activeSelf);
+        foreach (GameObject rat in lm.Rats.ToList())
+            rat.GetComponent<Mob>().SetDamage(1000f);
+        Frames(5);
+        Assert.Equal(LocationManager_TutorialLight.States.KillRatsDONE, lm.state);
+        Assert.Equal(5, lm.Mentor.dialogueIndex);
+    }
+
+    static UO_TableTutorial Sign(Vector3 at, string id, params string[] random)
+    {
+        GameObject go = Kit.Obj("Sign");
+        go.transform.position = at;
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        UO_TableTutorial table = go.AddComponent<UO_TableTutorial>();
+        table.tutorialID = id;
+        table.customTxt_EN = table.customTxt_RU = "";
+        table.randomTutorials = random;
+        go.AddComponent<UsableObject>();
+        Kit.Live(go);
+        return table;
+    }
+
+    [Fact]
+    public void HelpSigns_ShowLocalizedTextPaused_TipsInOrder_TutorialPagesShownOnce()
+    {
+        LoadRoom();
+        GameManager gm = GameManager.Instance;
+        UO_TableTutorial sign = Sign(Player.transform.position, "tuts_attack0");
+        UO_TableTutorial tipA = Sign(Player.transform.position + new Vector3(3, 0, 0), "", "tuts_move0", "tuts_move1");
+        UO_TableTutorial tipB = Sign(Player.transform.position + new Vector3(5, 0, 0), "", "tuts_move0", "tuts_move1");
+        Frames(2);
+
+        sign.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Press(KeyCode.E);
+        Assert.True(gm.HelpPanel.activeSelf);
+        Assert.Equal("Left click for a fast attack.", gm.HelpText.text);
+        Assert.Equal(0f, Time.timeScale);
+
+        // Signs without an id show the tips in order, whichever sign is read.
+        tipB.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        gm.UseButton.onClick.Invoke();
+        Assert.Equal("Move with W, A, S, D or the left stick.", gm.HelpText.text);
+        tipA.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        gm.UseButton.onClick.Invoke();
+        Assert.Equal("Hold Shift to run.", gm.HelpText.text);
+        Assert.Equal(2, PlayerPrefs.GetInt("tutIndx", 0));
+
+        // The one-time pop-up: its animator's "Update" state turns the page.
+        GameObject go = Kit.Obj("TutorialManager");
+        AnimationClip update = new AnimationClip { name = "Update" };
+        update.AddEvent(new AnimationEvent { functionName = "ChangeText", time = 0f });
+        go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { update } };
+        TutorialManager tm = go.AddComponent<TutorialManager>();
+        tm.tutorialTextObj = Kit.Ui<Text>("Text", go.transform);
+        // The game's Tutorial entry type shares its name with the example's scene kit.
+        Type entry = typeof(TutorialManager).GetField("tuts").FieldType.GetElementType();
+        object move = Activator.CreateInstance(entry);
+        entry.GetField("tutID").SetValue(move, "move");
+        entry.GetField("tutTexts").SetValue(move, new[] { "Move.", "Run." });
+        Array tuts = Array.CreateInstance(entry, 1);
+        tuts.SetValue(move, 0);
+        typeof(TutorialManager).GetField("tuts").SetValue(tm, tuts);
+        tm.show = true;
+        Kit.Live(go);
+        Time.timeScale = 1;
+        tm.ShowTutorial("move");
+        Assert.Equal("Move with W, A, S, D or the left stick.", tm.tutorialTextObj.text);
+        Assert.Equal(0f, Time.timeScale);
+        tm.TutorialTap();
+        Frames(1);
+        Assert.Equal("Hold Shift to run.", tm.tutorialTextObj.text);
+        tm.TutorialTap();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(1, FileBasedPrefs.GetInt("move", 0));
+        tm.tutorialTextObj.text = "";
+        tm.ShowTutorial("move");
+        Assert.Equal("", tm.tutorialTextObj.text);
+        Assert.Equal(1f, Time.timeScale);
+        NoErrors();
+    }
+
+    // The base scene with its daily-quest panel opened by its button.
+    static BaseManager OpenBaseQuests()
+    {
+        SceneManager.LoadScene("base");
+        Frames(3);
+        GameObject.Find("ButtonDailyQuests").GetComponent<Button>().onClick.Invoke();
+        Frames(1);
+        return BaseManager.Instance;
+    }
+
+    static QuestBaseMenuButton[] Rows(BaseManager bm) => bm.questsListRoot.GetComponentsInChildren<QuestBaseMenuButton>(true);
+
+    [Fact]
+    public void DailyQuest_GeneratedAdvancedAndClaimedForGems()
+    {
+        Host.RegisterAll();
+        BaseManager bm = OpenBaseQuests();
+        string[] today = FileBasedPrefs.GetString("radiantToday", "").Split('*', StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(3, today.Length);
+        Assert.Equal(3, Rows(bm).Length);
+        Quest q = UnityEngine.Object.FindObjectOfType<QuestManager>().GetRadiantQuestsList()[0];
+        Assert.InRange(q.conditionValue, 3, 26);
+        Assert.InRange(q.rewardValue, 5, 50);
+        Assert.False(Rows(bm)[0].getRewardButton.activeSelf);
+
+        // In the dungeon the journal loads today's quests; reaching the target completes it once.
+        SceneManager.LoadScene("_shop");
+        Frames(5);
+        int xp = (int)Player.xp_cur + Player.lvl * 1000;
+        QuestManager qm = UnityEngine.Object.FindObjectOfType<QuestManager>();
+        qm.SendCondition(q.QType, q.conditionString, q.conditionValue);
+        Assert.True(UnityEngine.Object.FindObjectOfType<QuestList>().questsRadiant.First(r => r.questID == q.questID).IsReady);
+        Assert.Equal(1, FileBasedPrefs.GetInt("todayCompleted", 0));
+        Assert.True(GameManager.Instance.MessagePanel.activeSelf);
+
+        // Back in the base the row offers the reward; the flying gems are credited as they land.
+        bm = OpenBaseQuests();
+        QuestBaseMenuButton row = Rows(bm).First(r => r.questDescription.text == q.DescriptionID());
+        Assert.True(row.getRewardButton.activeSelf);
+        row.getRewardButton.GetComponent<Button>().onClick.Invoke();
+        Frames(60);
+        Assert.Equal(q.rewardValue, FileBasedPrefs.GetInt("gems", 0));
+        Assert.Equal(q.rewardValue.ToString(), bm.gemsText.text);
+        Assert.DoesNotContain(q.questID, FileBasedPrefs.GetString("radiantToday", "").Split('*'));
+        Assert.Equal(today.Count(id => id != q.questID), Rows(bm).Length);
+        NoErrors();
+    }
+
+    static Quest MainQuest(string id)
+    {
+        Quest q = ScriptableObject.CreateInstance<Quest>();
+        q.questID = id;
+        q.QType = QuestTypes.KILLING_MONSTERS;
+        q.conditionString = "Rat";
+        q.conditionValue = 2;
+        q.rewardStr = "gems";
+        q.rewardValue = 10;
+        q.InitBaseDescr();
+        return q;
+    }
+
+    [Fact]
+    public void MainQuest_AddedFollowedAndMarkedReadyWhenDone()
+    {
+        LoadRoom();
+        QuestList ql = UnityEngine.Object.FindObjectOfType<QuestList>();
+        QuestManagerUI ui = UnityEngine.Object.FindObjectOfType<QuestManagerUI>();
+        ql.questsMainList = new List<Quest> { MainQuest("mq_intro"), MainQuest("mq_rats") };
+        UnityEngine.Object.FindObjectOfType<QuestManager>().SendMainQuest(1);
+        Quest q = Assert.Single(ql.questsMain);
+        Assert.Equal("mq_rats", q.questID);
+        Assert.Equal(1, FileBasedPrefs.GetInt("mq_rats", 0));
+        Assert.True(GameManager.Instance.MessagePanel.activeSelf);
+
+        ui.SelectQuest(q);
+        Assert.True(ui.FollowButton.activeSelf);
+        ui.FollowButton.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("mq_rats", FileBasedPrefs.GetString("questInList0", ""));
+        Text line = GameObject.Find("Followed0").GetComponentInChildren<Text>(true);
+        GameObject ready = GameObject.Find("Followed0").transform.GetChild(0).GetChild(0).gameObject;
+        Assert.True(line.gameObject.activeInHierarchy);
+        Assert.EndsWith("(0/2)", line.text);
+        Assert.False(ready.activeSelf);
+
+        // Two rats die on the floor: the followed line counts them and shows the ready mark.
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject rat = UnityEngine.Object.Instantiate(Prefabs.Mobs[1], Player.transform.position + new Vector3(3, 0, 0), Quaternion.identity);
+            GameManager.Instance.AddMob(rat.GetComponent<AIController>(), true);
+            Frames(2);
+            rat.GetComponent<Mob>().SetDamage(1000f);
+            Frames(5);
+        }
+        Assert.EndsWith("(2/2)", line.text);
+        Assert.True(ready.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void MapBar_TabsZoomIconsAndTheMapTable()
+    {
+        FileBasedPrefs.SetInt("bld_map", 2);
+        FileBasedPrefs.SetInt("maxRaids", 6);
+        LoadRoom();
+        UI_RightTopBar bar = UnityEngine.Object.FindObjectOfType<UI_RightTopBar>();
+        Assert.True(bar.buttons[1].gameObject.activeSelf);
+        Assert.True(bar.buttons[2].gameObject.activeSelf);
+        bar.ChangeTab(2);
+        Assert.Equal(UI_RightTopBar.States.quests, bar.cur_state);
+        Assert.Equal(2, FileBasedPrefs.GetInt("RTB_state", 0));
+        Assert.True(bar.bars[2].activeSelf);
+        Assert.False(bar.bars[1].activeSelf);
+        bar.ChangeTab(2);
+        Assert.Equal(0, FileBasedPrefs.GetInt("RTB_state", -1));
+
+        float fov = MinimapController.Instance.GetFOV();
+        bar.MinimapZoom(true);
+        Assert.Equal(fov - 1, FileBasedPrefs.GetFloat("currentFov", 0f));
+
+        // Map level 2 marks enemies (red) but not props.
+        GameObject icon = Kit.Prefab("MinimapIcon");
+        icon.AddComponent<SpriteRenderer>();
+        MinimapTarget Target(MinimapTarget.MinimapTypes type)
+        {
+            GameObject go = Kit.Obj("Marked");
+            MinimapTarget t = go.AddComponent<MinimapTarget>();
+            t.MinimapIcon = icon;
+            t.minimapType = type;
+            Kit.Live(go);
+            return t;
+        }
+        MinimapTarget enemy = Target(MinimapTarget.MinimapTypes.enemy);
+        MinimapTarget prop = Target(MinimapTarget.MinimapTypes.environment);
+        Frames(1);
+        Assert.Equal(Color.red, enemy.GetComponentInChildren<SpriteRenderer>().color);
+        Assert.Null(prop.GetComponentInChildren<SpriteRenderer>());
+
+        // The map table clears the fog and opens the full map, zoomed out four steps.
+        GameObject table = Kit.Obj("MapTable");
+        table.transform.position = Player.transform.position;
+        table.AddComponent<BoxCollider2D>().isTrigger = true;
+        table.AddComponent<UO_TableMap>();
+        table.AddComponent<UsableObject>();
+        Kit.Live(table);
+        Frames(1);
+        table.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Press(KeyCode.E);
+        Assert.False(bar.FOW_go.activeSelf);
+        Assert.True(bar.MapFullscreen.activeSelf);
+        Assert.Equal(GameManager.ScreenStates.MAP, GameManager.Instance.screenState);
+        Assert.Equal(fov + 3, FileBasedPrefs.GetFloat("currentFov", 0f));
+        NoErrors();
+    }
+
+    [Fact]
+    public void Hud_BarsTargetPanelEffectIconsAndStairsArrowFollowThePlayer()
+    {
+        LoadRoom();
+        PlayerInputManager pim = PlayerInputManager.Instance;
+        Player.SetDamage(Player.HP_max / 2, 1, true);
+        Frames(2);
+        Assert.Equal(Player.HP_cur / Player.HP_max, pim.HP_bar.fillAmount, 3);
+        Assert.Equal(Mathf.CeilToInt(Player.HP_cur) + "/" + Mathf.CeilToInt(Player.HP_max), pim.HP_text.text);
+        Assert.Equal(Player.ST_cur / Player.ST_max, pim.ST_bar.fillAmount, 3);
+
+        // A targeted mob shows its name, class and HP.
+        Mob rat = UnityEngine.Object.Instantiate(Prefabs.Mobs[1], Player.transform.position + new Vector3(4, 0, 0), Quaternion.identity).GetComponent<Mob>();
+        Frames(1);
+        rat.HP_cur = rat.HP_max / 4;
+        Player.ctrl.playerTarget = rat;
+        Frames(2);
+        Assert.True(pim.mobStatsText.transform.parent.gameObject.activeSelf);
+        Assert.EndsWith("Lvl " + rat.lvl, pim.mobStatsText.text);
+        Assert.Equal(0.25f, pim.mobHp1.fillAmount, 3);
+
+        // A buff gets an icon that goes when it runs out.
+        Player.AddEffect(Prefabs.DamageBuff);
+        Frames(1);
+        Assert.Single(pim.GetComponentsInChildren<EffectIcon>().Concat(UnityEngine.Object.FindObjectsOfType<EffectIcon>()).Distinct());
+        Frames((int)(Prefabs.DamageBuff.time / 0.02f) + 20);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<EffectIcon>());
+
+        // The arrow to the stairs points from the player at them while they are out of view.
+        GameManager.Instance.CreateDirArrow();
+        Frames(2);
+        UIArrowToTarget arrow = UnityEngine.Object.FindObjectOfType<UIArrowToTarget>();
+        Vector3 d = GameObject.FindGameObjectWithTag("Stairs").transform.position - Player.transform.position;
+        Assert.Equal((Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg + 360f) % 360f, arrow.transform.rotation.eulerAngles.z, 1);
+        NoErrors();
+    }
+
+    [Fact]
+    public void DailyQuestRules_StreakScalesTarget_UltimateBonus_CompletionCountedOnce()
+    {
+        Host.RegisterAll();
+        SceneManager.LoadScene("base");
+        Frames(2);
+        QuestManager qm = UnityEngine.Object.FindObjectOfType<QuestManager>();
+        Quest Roll(int seed, int day)
+        {
+            UnityEngine.Random.InitState(seed);
+            Quest q = qm.GenerateQuest(day);
+            FileBasedPrefs.DeleteKey(q.questID);
+            return q;
+        }
+        int seed = Enumerable.Range(1, 200).First(sd => Roll(sd, 2).conditionValue is >= 6 and <= 8);
+        Quest normal = Roll(seed, 2);
+        Assert.Equal(Math.Max(normal.conditionValue / 2, 3), Roll(seed, 0).conditionValue);
+        Assert.Equal(Math.Min(normal.conditionValue * 3, 26), Roll(seed, 9).conditionValue);
+        FileBasedPrefs.SetInt("Ultimate", 1);
+        Assert.Equal(Mathf.CeilToInt(normal.rewardValue * 1.2f), Roll(seed, 2).rewardValue);
+        FileBasedPrefs.SetInt("Ultimate", 0);
+
+        // Two dailies in the dungeon: finishing one twice counts once; the second finishes the day.
+        LoadRoom();
+        QuestList ql = UnityEngine.Object.FindObjectOfType<QuestList>();
+        Quest a = MainQuest("1~animal"), b = MainQuest("1~undead");
+        a.daily = b.daily = true;
+        a.QType = b.QType = QuestTypes.KILLING_MONSTERS_CLASS;
+        a.conditionString = "animal";
+        b.conditionString = "undead";
+        ql.AddQuest(a);
+        ql.AddQuest(b);
+        qm = UnityEngine.Object.FindObjectOfType<QuestManager>();
+        float xp = Player.xp_cur;
+        int lvl = Player.lvl;
+        qm.SendCondition(QuestTypes.KILLING_MONSTERS_CLASS, "animal", 2);
+        qm.SendCondition(QuestTypes.KILLING_MONSTERS_CLASS, "animal", 2);
+        qm.SendCondition(QuestTypes.KILLING_MONSTERS_CLASS, "animal");
+        Assert.Equal(1, FileBasedPrefs.GetInt("todayCompleted", 0));
+        Assert.Equal(2, FileBasedPrefs.GetInt("1~animal_value", 0));
+        Assert.Equal(0, FileBasedPrefs.GetInt("consecutive", 0));
+        Assert.True(Player.xp_cur != xp || Player.lvl != lvl);
+        qm.SendCondition(QuestTypes.KILLING_MONSTERS_CLASS, "undead", 2);
+        Assert.Equal(2, FileBasedPrefs.GetInt("todayCompleted", 0));
+        Assert.Equal(1, FileBasedPrefs.GetInt("consecutive", 0));
+        Assert.Equal(DateTime.Now.DayOfYear, FileBasedPrefs.GetInt("radiantQuest_DAY_COMPLETED", 0));
+        NoErrors();
+    }
+}
