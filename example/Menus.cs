@@ -77,7 +77,10 @@ public static class Menus
         Item bone = EngineHost.Prefab("BoneItem").AddComponent<Item>();
         bone.Name = Prefabs.Bone.Name;
         bone.Price = 40;
-        qm.itemsArray = new List<Item> { bone };
+        Item potion = EngineHost.Prefab("HpPotionItem").AddComponent<Item>();
+        potion.Name = Prefabs.HpPotion.Name;
+        potion.Price = 50;
+        qm.itemsArray = new List<Item> { bone, potion };
         qm.locationsArray = new List<Locations> { Locations.catacombs, Locations.crypt };
         Kit.Live(go);
     }

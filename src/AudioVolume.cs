@@ -1,12 +1,9 @@
 using UnityEngine;
 
-// A sound source in the scene that follows the sound volume setting.
+// A sound source in the scene told of sound volume changes; audio is not played, so nothing follows.
 public class AudioVolume : MonoBehaviour
 {
-    public float volume = 1f;
-
     public void ChangeVolume(float volume)
     {
-        this.volume = volume;
     }
 }

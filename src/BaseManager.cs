@@ -2,10 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The base scene: money and gem counters, and the daily quests panel. A new day (PP
-/// year/month/day, which a new game sets a year back) brings a fresh set of daily quests.
-/// </summary>
+// The base scene: money and gem counters, and the daily quests panel. A new day (PP
+// year/month/day, which a new game sets a year back) brings a fresh set of daily quests.
 public class BaseManager : MonoBehaviour
 {
     public static BaseManager Instance;
@@ -35,9 +33,7 @@ public class BaseManager : MonoBehaviour
         if (gemsText) gemsText.text = FileBasedPrefs.GetInt("gems", 0).ToString();
     }
 
-    /// <summary>
-    /// Spawns count flying gems worth one each; every gem is credited when it reaches the counter.
-    /// </summary>
+    // Spawns count flying gems worth one each; every gem is credited when it reaches the counter.
     public void GemsSpawn(GameObject prefab, Vector3 position, int count)
     {
         for (int i = 0; i < count; i++)
@@ -56,9 +52,7 @@ public class BaseManager : MonoBehaviour
         if (show) CheckTodayQuestsToList();
     }
 
-    /// <summary>
-    /// Generates today's quests on a new day, then lists the quests of "radiantToday".
-    /// </summary>
+    // Generates today's quests on a new day, then lists the quests of "radiantToday".
     public void CheckTodayQuestsToList()
     {
         QuestManager qm = FindObjectOfType<QuestManager>();

@@ -1,6 +1,4 @@
-/// <summary>
-/// Rooms joined by corridors (catacombs, prison, crypt, ruins).
-/// </summary>
+// Rooms joined by corridors (catacombs, prison, crypt, ruins).
 public class GenerateCatacombs : Generation
 {
     public void Generate()

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 
-/// <summary>
-/// Caves (tomb, water dungeon): Generate lays out rooms and tunnels, RandomGen wears them into a
-/// cave with a cellular automaton and builds it; GenerateCats builds the layout as it is.
-/// </summary>
+// Caves (tomb, water dungeon): Generate lays out rooms and tunnels, RandomGen wears them into a
+// cave with a cellular automaton and builds it; GenerateCats builds the layout as it is.
 public class GenerateCave : Generation
 {
     [Range(0, 1)]

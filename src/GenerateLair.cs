@@ -1,6 +1,4 @@
-/// <summary>
-/// A lair: one large hall holding the stairs, reached from ordinary rooms.
-/// </summary>
+// A lair: one large hall holding the stairs, reached from ordinary rooms.
 public class GenerateLair : Generation
 {
     public void Generate()

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// A palace built of room prefabs (PalaceRoom) taken from the PalaceRoomsCreator groups or, by
-/// chance, from the manual rooms. Doors and neighbours are set where corridors meet the rooms.
-/// </summary>
+// A palace built of room prefabs (PalaceRoom) taken from the PalaceRoomsCreator groups or, by
+// chance, from the manual rooms. Doors and neighbours are set where corridors meet the rooms.
 public class GeneratePalace : Generation
 {
     public PalaceRoomsCreator roomsCreator;

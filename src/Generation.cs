@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using Photon.Pun;
 using UnityEngine;
 
-/// <summary>
-/// Shared core of the dungeon generators: rooms placed at random on a cell grid (Floor), joined by
-/// L-shaped corridors, then built from the tile prefabs (cell x, y at world x, y) and populated with
-/// the player, the stairs, mobs and decorations. The map kinds derive from it.
-/// </summary>
+// Shared core of the dungeon generators: rooms placed at random on a cell grid (Floor), joined by
+// L-shaped corridors, then built from the tile prefabs (cell x, y at world x, y) and populated with
+// the player, the stairs, mobs and decorations. The map kinds derive from it.
 public class Generation : MonoBehaviour
 {
     [System.Serializable]

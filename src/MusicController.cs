@@ -1,9 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// Background music, kept across scenes with the camera object it sits on. Audio is not played
-/// here: the current clip and volume are held for the engine.
-/// </summary>
+// Background music, kept across scenes with the camera object it sits on. Audio is not played
+// here: the current clip and volume are held for the engine.
 public class MusicController : MonoBehaviour
 {
     public static MusicController Instance;
@@ -31,9 +29,7 @@ public class MusicController : MonoBehaviour
         volume = PlayerPrefs.GetFloat("music", 0.65f);
     }
 
-    /// <summary>
-    /// A new state starts a random clip of its list; the same state keeps the clip playing.
-    /// </summary>
+    // A new state starts a random clip of its list; the same state keeps the clip playing.
     public void ChangeState(MUSIC_STATE state)
     {
         if (this.state == state && currentClip) return;

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Sound effects. Audio is not played here: the last clip, its position, volume and pitch are
-/// held for the engine.
-/// </summary>
+// Sound effects. Audio is not played here: the last clip is held.
 public class SFXController : MonoBehaviour
 {
     public static SFXController Instance;
@@ -12,9 +9,6 @@ public class SFXController : MonoBehaviour
 
     public float volume = 1f;
     public AudioClip lastClip;
-    public Vector3 lastPosition;
-    public float lastVolume;
-    public float lastPitch;
 
     void Awake()
     {
@@ -26,9 +20,6 @@ public class SFXController : MonoBehaviour
     public void PlaySFX(AudioClip clip, Vector3 position, float volume = 1, float pitch = 1)
     {
         lastClip = clip;
-        lastPosition = position;
-        lastVolume = volume * this.volume;
-        lastPitch = pitch;
     }
 
     public void PlaySFX(AudioClip clip)

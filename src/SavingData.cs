@@ -2,10 +2,8 @@ using System.Globalization;
 using System.IO;
 using UnityEngine;
 
-/// <summary>
-/// The "Save" asset: restores the backed-up save (persistentDataPath/Save.json) into the prefs.
-/// There is no cloud here, so the cloud load restores the same backup.
-/// </summary>
+// The "Save" asset: restores the backed-up save (persistentDataPath/Save.json) into the prefs.
+// There is no cloud here, so the cloud load restores the same backup.
 public class SavingData : ScriptableObject
 {
     public bool isCloudDataLoaded;

@@ -2,10 +2,8 @@ using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The settings screen: gameplay, video and input toggles kept in PlayerPrefs ("set_" + toggle
-/// name; auto-targeting under "autoTarget"), and the input scheme from "input" (2 = gamepad).
-/// </summary>
+// The settings screen: gameplay, video and input toggles kept in PlayerPrefs ("set_" + toggle
+// name; auto-targeting under "autoTarget"), and the input scheme from "input" (2 = gamepad).
 public class SettingsManager : MonoBehaviour
 {
     public static SettingsManager Instance;
@@ -64,9 +62,7 @@ public class SettingsManager : MonoBehaviour
         if (GameManager.Instance) GameManager.Instance.autoTarget = main_autoTarget.isOn;
     }
 
-    /// <summary>
-    /// Puts every setting back to its default in the prefs (also with no settings screen loaded).
-    /// </summary>
+    // Puts every setting back to its default in the prefs (also with no settings screen loaded).
     public static void StaticResetAllSettings()
     {
         foreach (var t in toggleKeys)
@@ -78,10 +74,8 @@ public class SettingsManager : MonoBehaviour
         if (Instance) Instance.LoadSettings();
     }
 
-    /// <summary>
-    /// Sets the language from FBP "lang" (0 English, else Russian) and relabels the settings
-    /// screen's texts that are named after a localisation key.
-    /// </summary>
+    // Sets the language from FBP "lang" (0 English, else Russian) and relabels the settings
+    // screen's texts that are named after a localisation key.
     public static void UpdateCurrentLocalization()
     {
         LanguageManager.Instance.ChangeLanguage(FileBasedPrefs.GetInt("lang", 0) == 0 ? "en-US" : "ru-RU");

@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
         Photon.Pun.PhotonNetwork.Disconnect();
         EngineHost.RunFrames(1);
         EngineHost.Reset();
+        // Game statics a new process starts with: the tutorial locks the attacks until it teaches them.
+        LocationManager_TutorialLight.CanUse_AttackSpd = LocationManager_TutorialLight.CanUse_AttackSpec = LocationManager_TutorialLight.CanUse_AttackStr = true;
     }
 
     protected static void Frames(int n) => EngineHost.RunFrames(n);

@@ -33,8 +33,6 @@ namespace InControl
             }
         }
 
-        internal KeyCode Button => axis == null ? button : default;
-
         public override float Value => axis == null ? (Input.GetKey(button) ? 1 : 0) : System.Math.Max(0, Input.GetAxis(axis) * sign);
         public override bool IsPressed => axis == null ? Input.GetKey(button) : Value > 0.5f;
         public override bool WasPressed => axis == null ? Input.GetKeyDown(button) : held && !wasHeld;

@@ -101,15 +101,12 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string stateName;
-
-        public bool IsName(string name) => stateName != null && stateName == name;
+        public bool IsName(string name) => false;
     }
 
     public sealed class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        string state;
 
         public bool applyRootMotion { get; set; }
         public float speed { get; set; } = 1f;
@@ -129,12 +126,6 @@ namespace UnityEngine
         }
 
         public void ResetTrigger(string name) => parameters[name] = false;
-
-        public void Play(string stateName)
-        {
-            state = stateName;
-            PlayClip(stateName);
-        }
 
         static readonly List<(Animator animator, float due, System.Action act)> pending = new List<(Animator, float, System.Action)>();
 
@@ -200,9 +191,8 @@ namespace UnityEngine
         public void Rebind()
         {
             parameters.Clear();
-            state = null;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { stateName = state };
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => default;
     }
 }

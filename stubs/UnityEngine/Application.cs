@@ -10,7 +10,6 @@ namespace UnityEngine
 
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static string version => "1.0";
 
         public static string persistentDataPath
         {
@@ -43,10 +42,6 @@ namespace UnityEngine
                 }
                 return repo;
             }
-        }
-
-        public static void Quit()
-        {
         }
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         internal Vector2 Center => transform.position + transform.rotation * Transform.Mul(offset, transform.lossyScale);
         internal Vector2 AxisX => ((Vector2)(transform.rotation * new Vector3(1f, 0f, 0f))).normalized;
@@ -17,10 +16,9 @@ namespace UnityEngine
 
         internal virtual float Distance(Vector2 p) => float.PositiveInfinity;
 
-        internal virtual bool Cast(Vector2 o, Vector2 d, out float t, out Vector2 normal)
+        internal virtual bool Cast(Vector2 o, Vector2 d, out float t)
         {
             t = 0f;
-            normal = Vector2.zero;
             return false;
         }
     }
@@ -40,11 +38,10 @@ namespace UnityEngine
 
         internal override float Distance(Vector2 p) => Math.Max(0f, (p - Center).magnitude - WorldRadius);
 
-        internal override bool Cast(Vector2 o, Vector2 d, out float t, out Vector2 normal)
+        internal override bool Cast(Vector2 o, Vector2 d, out float t)
         {
             Vector2 c = Center, m = o - c;
             float r = WorldRadius, b = Dot(m, d), k = m.sqrMagnitude - r * r;
-            normal = -d;
             t = 0f;
             if (k <= 0f)
                 return true;
@@ -52,7 +49,6 @@ namespace UnityEngine
             if (disc < 0f || b > 0f)
                 return false;
             t = -b - (float)Math.Sqrt(disc);
-            normal = (o + d * t - c).normalized;
             return true;
         }
     }
@@ -78,15 +74,13 @@ namespace UnityEngine
             return (float)Math.Sqrt(x * x + y * y);
         }
 
-        internal override bool Cast(Vector2 o, Vector2 d, out float t, out Vector2 normal)
+        internal override bool Cast(Vector2 o, Vector2 d, out float t)
         {
             Vector2 h = Half, rel = o - Center, ax = AxisX, ay = AxisY;
             float[] lo = { Dot(rel, ax), Dot(rel, ay) };
             float[] ld = { Dot(d, ax), Dot(d, ay) };
             float[] he = { h.x, h.y };
-            Vector2[] axes = { ax, ay };
             float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-            normal = -d;
             t = 0f;
             for (int i = 0; i < 2; i++)
             {
@@ -99,20 +93,13 @@ namespace UnityEngine
                 float t1 = (-he[i] - lo[i]) / ld[i], t2 = (he[i] - lo[i]) / ld[i];
                 if (t1 > t2)
                     (t1, t2) = (t2, t1);
-                if (t1 > tMin)
-                {
-                    tMin = t1;
-                    normal = axes[i] * (ld[i] > 0f ? -1f : 1f);
-                }
+                tMin = Math.Max(tMin, t1);
                 tMax = Math.Min(tMax, t2);
             }
             if (tMax < tMin || tMax < 0f)
                 return false;
             if (tMin < 0f)
-            {
-                normal = -d;
                 return true;
-            }
             t = tMin;
             return true;
         }

@@ -31,8 +31,6 @@ namespace UnityEngine
             set => go.tag = value;
         }
 
-        public bool CompareTag(string tag) => go.tag == tag;
-
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(System.Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static void Log(object message) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogException(Exception exception) => Write("Exception: ", exception);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f)

@@ -24,12 +24,6 @@ namespace UnityEngine
             Attach(tr);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-                AddComponent(t);
-        }
-
         public Transform transform => tr;
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
@@ -47,8 +41,6 @@ namespace UnityEngine
             activeSelfValue = value;
             EngineHost.RefreshTree(this);
         }
-
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 

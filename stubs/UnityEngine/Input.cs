@@ -9,7 +9,7 @@ namespace UnityEngine
         static HashSet<KeyCode> held = new HashSet<KeyCode>();
         static HashSet<KeyCode> previous = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static bool anyPending, anyHeld, anyPrevious;
+        static bool anyPending, anyHeld;
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -30,7 +30,6 @@ namespace UnityEngine
         {
             previous = held;
             held = new HashSet<KeyCode>(pending);
-            anyPrevious = anyHeld;
             anyHeld = anyPending;
         }
 
@@ -40,7 +39,7 @@ namespace UnityEngine
             held.Clear();
             previous.Clear();
             axes.Clear();
-            anyPending = anyHeld = anyPrevious = false;
+            anyPending = anyHeld = false;
             mousePosition = Vector3.zero;
         }
 
@@ -51,7 +50,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static bool anyKey => anyHeld || held.Count > 0;
-        public static bool anyKeyDown => (anyHeld && !anyPrevious) || !held.IsSubsetOf(previous);
 
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 

@@ -63,8 +63,6 @@ namespace UnityEngine
 
         public PositionEnumerator allPositionsWithin => new PositionEnumerator(min, max);
 
-        public override string ToString() => $"Position: {position}, Size: {size}";
-
         // Walks x fastest, then y, then z, over [min, max).
         public struct PositionEnumerator : IEnumerator<Vector3Int>
         {

@@ -26,15 +26,5 @@ namespace UnityEngine
 
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-                if (NameToLayer(n) >= 0)
-                    mask |= 1 << NameToLayer(n);
-            return mask;
-        }
     }
 }

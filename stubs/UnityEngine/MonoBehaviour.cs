@@ -11,7 +11,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float due;
-            public float repeat;
             public int readyFrame;
             public bool cancelled;
         }
@@ -35,9 +34,6 @@ namespace UnityEngine
             return c;
         }
 
-        public Coroutine StartCoroutine(string methodName) =>
-            EngineHost.SendByName(this, methodName, null, false) is IEnumerator e ? StartCoroutine(e) : null;
-
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (Coroutine c in Coroutine.running)
@@ -53,28 +49,10 @@ namespace UnityEngine
 
         public void StopAllCoroutines() => Coroutine.StopOwnedBy(this);
 
-        public void Invoke(string methodName, float time) => Schedule(methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Schedule(methodName, time, repeatRate);
-
-        void Schedule(string methodName, float time, float repeat) => invocations.Add(new Invocation
+        public void Invoke(string methodName, float time) => invocations.Add(new Invocation
         {
-            owner = this, method = methodName, due = Time.time + time, repeat = repeat, readyFrame = Time.frameCount + 1
+            owner = this, method = methodName, due = Time.time + time, readyFrame = Time.frameCount + 1
         });
-
-        public void CancelInvoke() => CancelInvoke(null);
-
-        public void CancelInvoke(string methodName)
-        {
-            foreach (Invocation i in invocations)
-                if (ReferenceEquals(i.owner, this) && (methodName == null || i.method == methodName))
-                    i.cancelled = true;
-        }
-
-        public bool IsInvoking() => IsInvoking(null);
-
-        public bool IsInvoking(string methodName) =>
-            invocations.Exists(i => !i.cancelled && ReferenceEquals(i.owner, this) && (methodName == null || i.method == methodName));
 
         internal static void RunInvokes()
         {
@@ -89,10 +67,7 @@ namespace UnityEngine
                 }
                 if (Time.frameCount < i.readyFrame || Time.time + 0.0001f < i.due)
                     continue;
-                if (i.repeat > 0f)
-                    i.due += i.repeat;
-                else
-                    i.cancelled = true;
+                i.cancelled = true;
                 if (EngineHost.FindMessage(i.owner.GetType(), i.method, 0) == null)
                     Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
                 else

@@ -8,9 +8,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int nextId;
         static readonly MethodInfo CloneMethod = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-        int instanceId = ++nextId;
         string objectName = "";
         internal bool destroyed;
         internal bool dying;
@@ -20,8 +18,6 @@ namespace UnityEngine
             get => objectName;
             set => objectName = value;
         }
-
-        public int GetInstanceID() => instanceId;
 
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
@@ -98,7 +94,6 @@ namespace UnityEngine
             if (source == null)
             {
                 Object clone = (Object)CloneMethod.Invoke(original, null);
-                clone.instanceId = ++nextId;
                 CopyFields(original, clone, new Dictionary<object, object>(ReferenceEqualityComparer.Instance), 0);
                 clone.name = original.name + "(Clone)";
                 return clone;

@@ -38,8 +38,8 @@ namespace UnityEngine
             if (d.sqrMagnitude == 0f)
                 return hits.ToArray();
             foreach (Collider2D c in Colliders(layerMask))
-                if (c.Cast(origin, d, out float t, out Vector2 normal) && t <= distance)
-                    hits.Add(new RaycastHit2D(c, origin + d * t, normal, t));
+                if (c.Cast(origin, d, out float t) && t <= distance)
+                    hits.Add(new RaycastHit2D(c, origin + d * t, t));
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
         }

@@ -74,13 +74,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static void DeleteAll()
-        {
-            store = new Store();
-            loadedFrom = Application.persistentDataPath;
-            Save();
-        }
-
         static void Remove(string key)
         {
             Data.ints.Remove(key);

@@ -3,17 +3,15 @@ namespace UnityEngine
 {
     public struct RaycastHit2D
     {
-        internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance)
+        internal RaycastHit2D(Collider2D collider, Vector2 point, float distance)
         {
             this.collider = collider;
             this.point = point;
-            this.normal = normal;
             this.distance = distance;
         }
 
         public Collider2D collider { get; }
         public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
         public float distance { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
 

@@ -38,20 +38,6 @@ namespace UnityEngine
         public bool useAutoMass { get; set; }
         public float gravityScale { get; set; } = 1f;
 
-        public bool isKinematic
-        {
-            get => bodyType == RigidbodyType2D.Kinematic;
-            set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
-        }
-
-        public Vector2 position
-        {
-            get => transform.position;
-            set => transform.position = new Vector3(value.x, value.y, transform.position.z);
-        }
-
-        public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
-
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
             if (bodyType != RigidbodyType2D.Dynamic)
@@ -59,8 +45,6 @@ namespace UnityEngine
             float m = mass > 0f ? mass : 1f;
             velocity += force / m * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
         }
-
-        public void MovePosition(Vector2 position) => this.position = position;
 
         internal static void Simulate()
         {

@@ -27,18 +27,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentTr == null ? localScale : Mul(parentTr.lossyScale, localScale);
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get => localRotation.eulerAngles;
-            set => localRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * new Vector3(1f, 0f, 0f);
         public Vector3 forward => rotation * Vector3.forward;
@@ -125,8 +113,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public void SetSiblingIndex(int index)
         {

@@ -62,7 +62,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
     }
 }
