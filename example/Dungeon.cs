@@ -62,9 +62,67 @@ public static class Dungeon
         if (ai is BossAI_Ghost ghost)
             ghost.circleOrb = Prefabs.Fx;
         if (ai is BossAI_M_PumpkinHead pumpkin)
+        {
             pumpkin.pumpkinPrefab = Prefabs.Mobs[1];
+            pumpkin.particleLoop = Prefabs.Fx;
+            pumpkin.Spikes = new[] { Spikes() };
+            pumpkin.pumpksPositions = new Vector2[] { boss.transform.position + new Vector3(3, 3), boss.transform.position + new Vector3(-3, 3),
+                boss.transform.position + new Vector3(3, -3), boss.transform.position + new Vector3(-3, -3) };
+        }
         Fill(ai, boss.transform);
+        if (!(ai is BossAI_Ghost))
+        {
+            // A boss strikes farther than a skeleton; its attacks, summons and spikes come from its clips' events.
+            boss.GetComponent<Mob>().attackRange = 1.5f;
+            boss.GetComponent<Animator>().runtimeAnimatorController = BossClips();
+            // Walking into the hall starts the fight: the Butcher's intro ends, the Pumpkin Head gets up.
+            GameObject hall = Kit.Obj("HallTrigger", holder.transform);
+            hall.transform.position = boss.transform.position;
+            hall.AddComponent<CircleCollider2D>().radius = 5f;
+            hall.GetComponent<CircleCollider2D>().isTrigger = true;
+            TriggerEvent start = hall.AddComponent<TriggerEvent>();
+            start.ScriptObj = ai;
+            start.Event = ai is BossAI_M_Butcher ? "InitFinish" : "StartFight";
+            Kit.Live(hall);
+        }
         Kit.Live(Prefabs.Serialized(holder));
+    }
+
+    // Event name, time, float and int parameter of each boss state's events.
+    static RuntimeAnimatorController BossClips()
+    {
+        var clips = new List<AnimationClip>();
+        void Clip(string[] states, params (string f, float t, float p, int i)[] events)
+        {
+            foreach (string state in states)
+            {
+                AnimationClip clip = new AnimationClip { name = state };
+                foreach (var e in events)
+                    clip.AddEvent(new AnimationEvent { functionName = e.f, time = e.t, floatParameter = e.p, intParameter = e.i });
+                clips.Add(clip);
+            }
+        }
+        Clip(new[] { "blade180", "blade180_short", "attackKick", "attack360", "attackLunge", "attackRun" },
+            ("ChangeWeaponState", 0.1f, 0f, 1), ("AttackEvent", 0.2f, 1f, 0), ("ChangeWeaponState", 0.4f, 0f, 0));
+        Clip(new[] { "axeAttack" }, ("ChangeWeaponState", 0.1f, 0f, 2), ("AttackEvent", 0.2f, 1f, 0), ("ChangeWeaponState", 0.4f, 0f, 0));
+        Clip(new[] { "throwKnives" }, ("ArchEvent_3", 0.2f, 0f, 0));
+        Clip(new[] { "atckStr", "atckStr2", "atckKick", "atckShake", "atck360" },
+            ("EnableRightHand", 0.1f, 0f, 0), ("AttackEvent", 0.2f, 1f, 0), ("DisableRightHand", 0.35f, 0f, 0), ("Staing", 0.5f, 1f, 0));
+        Clip(new[] { "atckDist", "atckDist2" }, ("EnableRightHand_Box", 0.1f, 0f, 0), ("AttackEvent", 0.3f, 1.5f, 0), ("DisableRightHand_Box", 0.45f, 0f, 0));
+        Clip(new[] { "atckSpikes" }, ("GenerateSpikes", 0.3f, 0f, 0));
+        Clip(new[] { "pumpkins" }, ("SpawnPumpkins", 0.3f, 0f, 0));
+        Clip(new[] { "changePhase_Killer" }, ("EnableLeftKillerHand_Go", 0.2f, 0f, 0));
+        return new RuntimeAnimatorController { animationClips = clips.ToArray() };
+    }
+
+    // The Pumpkin Head's spike trap: a trigger that hurts whatever stands on it.
+    static GameObject Spikes()
+    {
+        GameObject spikes = EngineHost.Prefab("Spikes");
+        spikes.AddComponent<CircleCollider2D>().radius = 0.4f;
+        spikes.GetComponent<CircleCollider2D>().isTrigger = true;
+        spikes.AddComponent<TrapSpikesTrigger>().damage = 4f;
+        return spikes;
     }
 
     // Prebuilt 16x12 room: the tiles, the stairs back and the room's own content.

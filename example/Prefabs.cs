@@ -14,15 +14,16 @@ public static class Prefabs
     public static readonly int PlayerTargets = (1 << 8) | (1 << 11) | (1 << ObjectLayer);
     public static readonly int MobTargets = (1 << PlayerLayer) | (1 << 9);
 
-    // One player prefab per curChar: 0 warrior, 1 archer, 2 wizard.
+    // One player prefab per curChar, in CharacterClasses order: warrior, archer, wizard, hunter, berserker, necromancer.
     public static GameObject[] Characters;
-    // Skeleton, Rat, BanditArcher; Pets: dog, lynx, golem (PetsDB order).
+    // Skeleton, Rat, BanditArcher; Pets: dog, lynx, golem (PetsDB order); the necromancer's risen skeleton.
     public static GameObject[] Mobs;
     public static GameObject[] Pets;
+    public static GameObject Minion;
     public static GameObject ItemDrop, HealOrb, ManaOrb, RecipeBackground;
     public static GameObject[] Coins;
     public static GameObject Stairs, Barrel, Altar, FloorTile, WallTile, BgTile;
-    public static GameObject Arrow, Fx, TargetCursor, PopupText, EffectIcon, PetUI;
+    public static GameObject Arrow, SlowArrow, RuneBlood, RuneRessurection, Fx, TargetCursor, PopupText, EffectIcon, PetUI;
     public static GameObject ItemsDBPrefab, SkillsDBPrefab, PetsDBPrefab;
     public static ItemsDataBase ItemsDB;
     public static SkillsDataBase SkillsDB;
@@ -34,7 +35,7 @@ public static class Prefabs
     public static SO_ItemTrash Bone, Idol;
     public static SO_ItemUsable HpPotion;
     public static Buff HealBuff, DamageBuff;
-    public static Debuff Stun, ZombieStench;
+    public static Debuff Stun, ZombieStench, Slowly;
 
     public static void Register()
     {
@@ -44,12 +45,12 @@ public static class Prefabs
         DamageBuff = Effect<Buff>("DamageBuff", b => b.buffType = BuffTypes.damageMod, 60f, 0.2f);
 
         Fx = Kit.Prefab("Fx");
-        Arrow = Kit.Prefab("Arrow");
-        Arrow.AddComponent<Rigidbody2D>().gravityScale = 0f;
-        Arrow.AddComponent<CircleCollider2D>().isTrigger = true;
-        Arrow.AddComponent<ArrowController>().obstacles = 1 << WallLayer;
-        Arrow.AddComponent<PhotonView>();
-        Serialized(Arrow);
+        Slowly = Effect<Debuff>("Slowly", d => d.debuffType = DebuffTypes.Slowly, 2f, 0.5f);
+        Arrow = Projectile("Arrow");
+        SlowArrow = Projectile("SlowArrow");
+        SlowArrow.GetComponent<ArrowController>().debuff = Slowly;
+        RuneBlood = Rune("RuneBlood", DebuffTypes.NecroLife);
+        RuneRessurection = Rune("RuneRessurection", DebuffTypes.NecroRessurection);
         TargetCursor = Kit.Prefab("TargetCursor");
         TargetCursor.AddComponent<SpriteRenderer>();
         PopupText = Kit.Prefab("PopupText");
@@ -79,6 +80,25 @@ public static class Prefabs
         BuildMobs();
         BuildCharacters();
         BuildObjects();
+    }
+
+    static GameObject Projectile(string name)
+    {
+        GameObject go = Kit.Prefab(name);
+        go.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        go.AddComponent<CircleCollider2D>().isTrigger = true;
+        go.AddComponent<ArrowController>().obstacles = 1 << WallLayer;
+        go.AddComponent<PhotonView>();
+        return Serialized(go);
+    }
+
+    // A necromancer's rune: a zone whose debuff every enemy standing in it carries.
+    static GameObject Rune(string name, DebuffTypes type)
+    {
+        GameObject go = Kit.Prefab(name);
+        Trigger(go, 1f);
+        go.AddComponent<DeBuffZone>().effect = Effect<Debuff>(name + "Debuff", d => d.debuffType = type, 1f, 1f);
+        return go;
     }
 
     static void BuildDrops()
@@ -249,15 +269,16 @@ public static class Prefabs
         GameObject archer = Mob("BanditArcher", global::Mob.MobClassess.humanoid, 20f, 2f, AIController.BEHAVIORS.COMBAT_DISTANCE);
         Mobs = new[] { skeleton, rat, archer };
         Pets = new[] { Pet("dog"), Pet("lynx"), Pet("golem") };
+        Minion = Pet("NecroSkeleton", global::Mob.MobClassess.undead);
         PetsDBPrefab = Kit.Prefab("PetsDB");
         PetsDB db = PetsDBPrefab.AddComponent<PetsDB>();
         db.AllPets = Pets;
         db.AllSkills = new PetSkills();
     }
 
-    static GameObject Pet(string id)
+    static GameObject Pet(string id, Mob.MobClassess cls = global::Mob.MobClassess.animal)
     {
-        GameObject go = Mob(id, global::Mob.MobClassess.animal, 40f, 3f, AIController.BEHAVIORS.COMBAT_MELEE);
+        GameObject go = Mob(id, cls, 40f, 3f, AIController.BEHAVIORS.COMBAT_MELEE);
         go.layer = 9;
         Mob mob = go.GetComponent<Mob>();
         mob.faction = c.Factions.Friendly;
@@ -322,6 +343,9 @@ public static class Prefabs
             Player("Warrior", CharacterClasses.WARRIOR, WeaponTypes.swordsF, 100f, 30f),
             Player("Archer", CharacterClasses.ARCHER, WeaponTypes.bows, 80f, 40f),
             Player("Wizard", CharacterClasses.WIZARD, WeaponTypes.stuffs, 70f, 60f),
+            Player("Hunter", CharacterClasses.HUNTER, WeaponTypes.swordsF, 90f, 40f),
+            Player("Berserker", CharacterClasses.BERSERKER, WeaponTypes.swordsF, 110f, 30f),
+            Player("Necromancer", CharacterClasses.NECROM, WeaponTypes.stuffs, 70f, 60f),
         };
     }
 
@@ -361,22 +385,33 @@ public static class Prefabs
         ch.RightHandDefault = Kit.Sprite("RightHandDefault");
         ch.LeftHandDefault = Kit.Sprite("LeftHandDefault");
         ch.animatorNotRoot = AttackClips();
+        ch.FireCoroutineSound = new[] { Kit.Clip("Fire") };
 
         PlayerController p = go.AddComponent<PlayerController>();
         p.targets = PlayerTargets;
         p.obstaclesLayer = 1 << WallLayer;
         p.targetCursor = TargetCursor;
         p.RollClouds = p.ExplClouds = p.rollParticles = p.healParticles = p.fireExpl = p.controlParticles = Fx;
-        p.hunterSignParticles = p.BersMoveToTargetTrail = p.darkFlame = p.necroFire = Fx;
-        p.necroRune_Spawner = p.necroRune_Blood = p.necroRune_Ressurection = Fx;
-        p.arrowGo = p.arrowGoKnive = p.arrowGoSlowly = p.fireball = p.lightball = p.lightsword = p.necroSoul = Arrow;
+        p.hunterSignParticles = Fx;
+        // The wizard's flame, the necromancer's drain beam and the berserker's dash trail are hidden children.
+        foreach (GameObject fx in new[] { p.darkFlame = Child(go, "DarkFlame"), p.necroFire = Child(go, "NecroFire"), p.BersMoveToTargetTrail = Child(go, "BersTrail") })
+            fx.SetActive(false);
+        p.necroRune_Spawner = Fx;
+        p.necroRune_Blood = RuneBlood;
+        p.necroRune_Ressurection = RuneRessurection;
+        p.arrowGoSlowly = SlowArrow;
+        p.arrowGo = p.arrowGoKnive = p.fireball = p.lightball = p.lightsword = p.necroSoul = Arrow;
         p.necroArrows = new[] { Arrow };
+        p.Skeletons = p.SkeletonArchers = p.Zombies = new[] { Minion };
         p.wizShield = wizShield;
         p.ctrl_icon = Kit.Sprite("Control");
         p.shield_Mirror = Effect<Buff>("ShieldMirror", b => b.buffType = BuffTypes.DamageMirror, 3f, 0.5f);
         p.shield_DamageMod = Effect<Buff>("ShieldDamageMod", b => b.buffType = BuffTypes.DamageModMulti, 3f, 0.5f);
         p.shield_UndeadStun = Effect<Buff>("ShieldUndeadStun", b => b.buffType = BuffTypes.UndeadStunOnAttack, 3f, 1f);
         p.shield_PushOnDamage = Effect<Buff>("ShieldPush", b => b.buffType = BuffTypes.PushOnEnemyAttack, 3f, 1f);
+        // The block buffs show the shield effect on the player.
+        foreach (Buff b in new[] { p.shield_Mirror, p.shield_DamageMod, p.shield_UndeadStun, p.shield_PushOnDamage })
+            b.OnUseGo = Fx;
         p.ctrl_effect = Effect<Buff>("ControlEffect", b => b.buffType = BuffTypes.Control, 20f, 1f);
         p.BersRage = Effect<Buff>("BersRage", b => b.buffType = BuffTypes.Rage, 5f, 0.3f);
         p.BersCombatMad = Effect<Buff>("BersCombatMad", b => b.buffType = BuffTypes.BattleMad, 5f, 0.3f);
@@ -384,7 +419,7 @@ public static class Prefabs
         p.BloodDebuff = Effect<Debuff>("BloodDebuff", d => d.debuffType = DebuffTypes.Bleeding, 3f, 1f);
         p.hunterSignDebuff = Effect<Debuff>("HunterSign", d => d.debuffType = DebuffTypes.HunterSign, 5f, 0.3f);
         p.mp_seal = Effect<Debuff>("MP_Seal", d => d.debuffType = DebuffTypes.MP_Seal, 3f, 1f);
-        p.SlowlyDebuff = Effect<Debuff>("Slowly", d => d.debuffType = DebuffTypes.Slowly, 2f, 0.5f);
+        p.SlowlyDebuff = Slowly;
         return Serialized(go);
     }
 
@@ -442,31 +477,27 @@ public static class Prefabs
         go.AddComponent<Animator>().runtimeAnimatorController = AttackClips();
     }
 
-    // The attack and roll animations: each attack calls its hit event a moment in, as the clips' events do.
+    // The attack and roll animations: each trigger's clip calls its event a moment in, with the
+    // parameter the method reads (a strength hit or shot passes mod > 1, a roll its distance).
     static RuntimeAnimatorController AttackClips()
     {
-        var clips = new System.Collections.Generic.List<AnimationClip>();
-        void Clip(string state, string function, float f, int i)
+        var clips = new Dictionary<string, AnimationClip>();
+        AnimationClip Clip(string state) => clips.TryGetValue(state, out AnimationClip c) ? c : clips[state] = new AnimationClip { name = state };
+        foreach (var (state, function, f, i) in new (string, string, float, int)[]
         {
-            AnimationClip clip = new AnimationClip { name = state };
-            clip.AddEvent(new AnimationEvent { functionName = function, time = 0.1f, floatParameter = f, intParameter = i });
-            clips.Add(clip);
-        }
-        foreach (string state in new[] { "Attack", "AttackSlow", "AttackStr", "Attack360", "attackForward" })
-            Clip(state, "AttackEvent", 1f, 0);
-        foreach (string state in new[] { "Arch", "ArchStr", "ArchExpl" })
-            Clip(state, "ArchEvent", 1f, 0);
-        Clip("WizAtckSpd", "WizEvent", 0f, 0);
-        Clip("WizStr", "WizEvent", 0f, 1);
-        Clip("DarkOn", "WizEvent", 0f, 2);
-        // The roll gives movement back when it ends.
+            ("Attack", "AttackEvent", 1f, 0), ("AttackSlow", "AttackEvent", 1f, 0), ("AttackStr", "AttackEvent", 1.5f, 0),
+            ("Attack360", "AttackEvent", 1.5f, 0), ("attackForward", "HunterAttack", 0f, 0),
+            ("Arch", "ArchEvent", 1f, 0), ("ArchStr", "ArchEvent", 1.5f, 0), ("ArchExpl", "ExplosionEvent", 0f, 0),
+            ("BackRoll", "BackRollEvent", 1.5f, 0), ("DarkOn", "ChangeAlpha", 0f, 0), ("hunterSpec", "HunterSign", 0f, 0),
+            ("knives360", "ThrowKnives", 0f, 0), ("WizAtckSpd", "WizEvent", 0f, 0), ("WizStr", "WizEvent", 0f, 1),
+            ("WizHeal", "WizEvent", 0f, 2),
+        })
+            Clip(state).AddEvent(new AnimationEvent { functionName = function, time = 0.1f, floatParameter = f, intParameter = i });
+        // The cast gives the hands back when it ends; the roll gives movement back.
+        Clip("WizHeal").AddEvent(new AnimationEvent { functionName = "Staing", time = 0.4f, floatParameter = 1f });
         foreach (string state in new[] { "roll", "rollSlow" })
-        {
-            AnimationClip roll = new AnimationClip { name = state };
-            roll.SetCurve("", typeof(PlayerController), "canMove", new AnimationCurve(new Keyframe(0.4f, 1f)));
-            clips.Add(roll);
-        }
-        return new RuntimeAnimatorController { animationClips = clips.ToArray() };
+            Clip(state).SetCurve("", typeof(PlayerController), "canMove", new AnimationCurve(new Keyframe(0.4f, 1f)));
+        return new RuntimeAnimatorController { animationClips = new List<AnimationClip>(clips.Values).ToArray() };
     }
 
     static void Trigger(GameObject go, float radius)

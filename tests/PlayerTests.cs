@@ -6,7 +6,7 @@ using MapTypes = Constants.MapTypes;
 public class PlayerTests : GameTest
 {
     // An empty lair on a catacombs floor with the player (prefs given first) standing in its hall.
-    static Character Enter(Action prefs = null)
+    internal static Character Enter(Action prefs = null)
     {
         prefs?.Invoke();
         FileBasedPrefs.SetString("loc", "floor_catacombs");
@@ -18,7 +18,7 @@ public class PlayerTests : GameTest
     }
 
     // A skeleton standing still (its AI off) beside the player.
-    static Mob Spawn(Character near, Vector3 offset)
+    internal static Mob Spawn(Character near, Vector3 offset)
     {
         Mob mob = UnityEngine.Object.Instantiate(Prefabs.Mobs[0], near.transform.position + offset, Quaternion.identity).GetComponent<Mob>();
         mob.GetComponent<AIController>().enabled = false;
@@ -27,7 +27,7 @@ public class PlayerTests : GameTest
     }
 
     // Points the mouse at a world spot, again each frame while the camera drifts toward the mouse.
-    static void Face(Vector3 world)
+    internal static void Face(Vector3 world)
     {
         for (int i = 0; i < 10; i++)
         {

@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+// The Butcher and Pumpkin Head arenas (J26; the Ghost's is in ItemsAndMobsTests).
+public class BossTests : GameTest
+{
+    readonly ITestOutputHelper output;
+    public BossTests(ITestOutputHelper o) { output = o; }
+
+    [Theory]
+    [InlineData("floor_prisonBoss", "prisonBoss")]
+    [InlineData("floor_waterDungBoss", "waterDungBoss")]
+    public void J26_FightStartsInTheHall_BossHitsThePlayer_DamageShowsOnThePanel_DeathOpensTheStairs(string scene, string counterKey)
+    {
+        Host.RegisterAll();
+        SceneManager.LoadScene(scene);
+        Frames(50);
+        BossAI boss = Object.FindObjectOfType<BossAI>();
+        Character player = GameManager.Instance.Player_Mine();
+        GameObject stairs = boss.enableOnDeath[0];
+        Assert.False(boss.FightStarted);
+
+        // The player walks up to the boss and crosses the hall's trigger.
+        player.transform.position = boss.transform.position + new Vector3(1.2f, 0.5f);
+        GameObject.Find("HallTrigger").SendMessage("OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        Assert.True(boss.FightStarted);
+        Frames(150);
+        Assert.True(player.HP_cur < player.HP_max);
+
+        boss.mob.SetDamage(boss.mob.HP_max / 2f, 1f, false, null, false, false, null, null, true);
+        Frames(2);
+        Assert.InRange(boss.hpBar.fillAmount, 0.4f, 0.6f);
+        Assert.True(boss.statsPanel.activeSelf);
+        Assert.False(stairs.activeSelf);
+
+        boss.mob.SetDamage(boss.mob.HP_max * 10f, 1f, false, null, false, false, null, null, true);
+        Frames(2);
+        Assert.True(stairs.activeSelf);
+        Assert.False(boss.statsPanel.activeSelf);
+        Assert.Equal(1, FileBasedPrefs.GetInt(counterKey, 0));
+        foreach (string e in EngineHost.Errors) output.WriteLine(e);
+        Assert.Empty(EngineHost.Errors);
+    }
+}
