@@ -37,8 +37,12 @@ public static class Prefabs
     public static Buff HealBuff, DamageBuff;
     public static Debuff Stun, ZombieStench, Slowly;
 
+    // The animation clips every player and mob animator shares.
+    static RuntimeAnimatorController Clips;
+
     public static void Register()
     {
+        Clips = AttackClips();
         Stun = Effect<Debuff>("Stun", d => d.debuffType = DebuffTypes.Stun, 1f, 1f);
         ZombieStench = Effect<Debuff>("ZombieStenchDebuff", d => d.debuffType = DebuffTypes.ZombieStenchDebuff, 3f, 1f);
         HealBuff = Effect<Buff>("HealBuff", b => b.buffType = BuffTypes.HP_add, 0.1f, 30f);
@@ -220,8 +224,11 @@ public static class Prefabs
         return item;
     }
 
+    // An effect asset by name; the players share the ones the first of them made.
     static T Effect<T>(string name, System.Action<T> kind, float time, float value) where T : ScriptableObject, IEffect
     {
+        if (Resources.Load<T>(name) is T known)
+            return known;
         T effect = ScriptableObject.CreateInstance<T>();
         effect.name = name;
         kind(effect);
@@ -384,7 +391,7 @@ public static class Prefabs
         ch.HandsDefault = Kit.Sprite("HandsDefault");
         ch.RightHandDefault = Kit.Sprite("RightHandDefault");
         ch.LeftHandDefault = Kit.Sprite("LeftHandDefault");
-        ch.animatorNotRoot = AttackClips();
+        ch.animatorNotRoot = Clips;
         ch.FireCoroutineSound = new[] { Kit.Clip("Fire") };
 
         PlayerController p = go.AddComponent<PlayerController>();
@@ -474,7 +481,7 @@ public static class Prefabs
         Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
         rb.gravityScale = 0f;
         go.AddComponent<CircleCollider2D>().radius = radius;
-        go.AddComponent<Animator>().runtimeAnimatorController = AttackClips();
+        go.AddComponent<Animator>().runtimeAnimatorController = Clips;
     }
 
     // The attack and roll animations: each trigger's clip calls its event a moment in, with the
