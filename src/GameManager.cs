@@ -241,9 +241,9 @@ public class GameManager : MonoBehaviour
 
     #region Mobs
 
-        // count puts the mob on the floor's kill count (mobsGo, mobsCount) unless it is flagged
+    // count puts the mob on the floor's kill count (mobsGo, mobsCount) unless it is flagged
     // uncheckInGM; otherwise it only goes to mobsGoAlt. Every registered mob is ticked here.
-        public void AddMob(AIController mob, bool count = false)
+    public void AddMob(AIController mob, bool count = false)
     {
         if (mobsAI.Contains(mob))
             return;
@@ -306,8 +306,8 @@ public class GameManager : MonoBehaviour
 
     #region Loot
 
-        // Releases the drops a mob pre-spawned hidden: they pop out where it died.
-        public void CreateLoot(List<GameObject> loot, Mob mob)
+    // Releases the drops a mob pre-spawned hidden: they pop out where it died.
+    public void CreateLoot(List<GameObject> loot, Mob mob)
     {
         foreach (GameObject go in loot)
         {
@@ -329,9 +329,9 @@ public class GameManager : MonoBehaviour
         return false;
     }
 
-        // With copy set the list is replaced by a copy first, so a list shared with a prefab is left
+    // With copy set the list is replaced by a copy first, so a list shared with a prefab is left
     // untouched.
-        public static void RemoveItemFromList(ref List<SO_Item> list, SO_Item item, bool copy)
+    public static void RemoveItemFromList(ref List<SO_Item> list, SO_Item item, bool copy)
     {
         if (copy)
             list = new List<SO_Item>(list);
@@ -361,8 +361,8 @@ public class GameManager : MonoBehaviour
         return LanguageManager.Instance.GetTextValue((item is SO_ItemEquip ? "item_" : "trash_") + item.Name);
     }
 
-        // With auto pick-up off, a drop the player stands on takes the use button.
-        public void UO_GetItem(ItemDrop drop)
+    // With auto pick-up off, a drop the player stands on takes the use button.
+    public void UO_GetItem(ItemDrop drop)
     {
         curIUO = null;
         curDrop = drop;
@@ -470,9 +470,9 @@ public class GameManager : MonoBehaviour
         GemsText.text = FileBasedPrefs.GetInt("gems", 0).ToString();
     }
 
-        // Banks the floor's gold and writes the carried items the way Character.LoadItems reads them
+    // Banks the floor's gold and writes the carried items the way Character.LoadItems reads them
     // back: equipped gear above 100, usables and artifacts as count + 1, passives as 2.
-        public void SavePrefs()
+    public void SavePrefs()
     {
         curMoney += moneyMod;
         moneyMod = 0;
@@ -527,15 +527,15 @@ public class GameManager : MonoBehaviour
         Time.timeScale = 0;
     }
 
-        // Opens the inventory over the chest: picking an item puts it into the chest.
-        public void DisplayChestInventory()
+    // Opens the inventory over the chest: picking an item puts it into the chest.
+    public void DisplayChestInventory()
     {
         Inventory.gameObject.SetActive(true);
         Inventory.DisplayInventory(Player_Mine().inventory);
     }
 
-        // The trader's screen: one card per carried item, a click sells it for its price.
-        public void DisplaySell()
+    // The trader's screen: one card per carried item, a click sells it for its price.
+    public void DisplaySell()
     {
         ShopScreen.SetActive(true);
         ShowGoldAndGems();
@@ -603,9 +603,9 @@ public class GameManager : MonoBehaviour
             Time.timeScale = 0;
     }
 
-        // After death: the run restarts from the world map (WorldManager.Awake sees "reloadDung"),
+    // After death: the run restarts from the world map (WorldManager.Awake sees "reloadDung"),
     // without the gold and items gathered since the last SavePrefs.
-        public void ReloadDungeon()
+    public void ReloadDungeon()
     {
         ChangeState(ScreenStates.DEATHSCREEN);
         PlayerPrefs.SetInt("reloadDung", 1);
