@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Photon.Pun;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using MapTypes = Constants.MapTypes;
 
@@ -389,18 +388,11 @@ public static class Dungeon
         }
         if (!KeyBinding.Instance)
             new GameObject("KeyBinding").AddComponent<KeyBinding>();
-        new GameObject("EventSystem").AddComponent<EventSystem>();
+        Menus.Common(1f);
 
         GameObject settings = Kit.Obj("SettingsManager");
         Fill(settings.AddComponent<SettingsManager>(), settings.transform);
         Kit.Live(settings);
-
-        GameObject fading = Kit.Obj("Fading");
-        fading.AddComponent<PhotonView>();
-        Fading fade = fading.AddComponent<Fading>();
-        fade.fadeImage = Kit.Ui<Image>("FadeImage", fading.transform);
-        fade.duration = 1f;
-        Kit.Live(fading);
 
         GameObject dialogue = Kit.Obj("DialogueSystem");
         dialogue.AddComponent<Animator>();

@@ -34,14 +34,14 @@ public static class Menus
     }
 
     // Every scene holds an event system and the fading overlay.
-    static void Common()
+    public static void Common(float fadeDuration = 2f)
     {
         Kit.Live(Kit.Obj("EventSystem")).AddComponent<EventSystem>();
         GameObject go = Kit.Obj("Fading");
         go.AddComponent<PhotonView>();
         Fading fading = go.AddComponent<Fading>();
         fading.fadeImage = Kit.Ui<Image>("FadeImage", go.transform);
-        fading.duration = 2;
+        fading.duration = fadeDuration;
         Kit.Live(go);
     }
 
