@@ -219,6 +219,9 @@ public static class Dungeon
         popups.popupTextPrefab = Prefabs.PopupText;
         popups.canvas = hud;
 
+        // The sprint panel and the on-screen stick it reads (a touch HUD's; the host's part sets its axes).
+        Kit.Ui<RightPanel>("RightPanel", hud);
+        Kit.Ui<UltimateJoystick>("Movement", hud).joystickName = "Movement";
         gm.UseButton = Kit.Button("UseButton", hud, null);
         gm.Inventory = Panel<InventoryUI>("Inventory", hud);
         gm.Inventory.slots = Widgets<Image>("Slot", (int)InventorySize.giant, gm.Inventory.transform);

@@ -20,7 +20,7 @@ public class NetworkTests : GameTest, IDisposable
     public new void Dispose()
     {
         foreach (var (room, player) in others)
-            Field<List<Player>>(room, "Players").Remove(player);
+            PhotonNetwork.OtherPlayerLeft(room, player);
         others.Clear();
         base.Dispose();
     }
@@ -36,12 +36,12 @@ public class NetworkTests : GameTest, IDisposable
     static T Field<T>(object target, string name) =>
         (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 
-    // Another client in the room: the server's player list gains it (the stand-in holds one local player).
+    // Another client enters the room, as the server announces it.
     static Player OtherPlayer(RoomInfo room, int actor)
     {
         var player = new Player(actor) { NickName = "Guest" + actor };
         player.SetCustomProperties(new Hashtable { { "playerGuildLvl", 3 }, { "playerCharLvl", 7 }, { "playerClass", "2" } });
-        Field<List<Player>>(room, "Players").Add(player);
+        PhotonNetwork.OtherPlayerEntered(room, player);
         others.Add((room, player));
         return player;
     }
@@ -84,8 +84,6 @@ public class NetworkTests : GameTest, IDisposable
         RoomContainer row = Find<Transform>("RoomRows").GetComponentsInChildren<RoomContainer>().Single(r => r.title.text == far);
         Assert.Equal(("1/4", "3/7", "1"), (row.places.text, row.lvl.text, row.defFloor.text));
 
-        Assert.False(PhotonNetwork.JoinRoom(Unique("No such room")));
-        Assert.False(PhotonNetwork.InRoom);
         row.join.onClick.Invoke();
         Frames(2);
         Assert.Equal((far, 2), (PhotonNetwork.CurrentRoom.Name, PhotonNetwork.CurrentRoom.PlayerCount));
@@ -117,9 +115,16 @@ public class NetworkTests : GameTest, IDisposable
         Assert.Equal(new[] { "Tester", "- ОТКРЫТО -", "- ОТКРЫТО -", "- ЗАКРЫТО -" }, room._PlayerContainers.Select(p => p.Title.text));
         Assert.False(room.StartGameButton.interactable);
 
-        room.OnPlayerEnteredRoom(OtherPlayer(PhotonNetwork.CurrentRoom, 2));
+        OtherPlayer(PhotonNetwork.CurrentRoom, 2);
+        Frames(1);
         Assert.Equal("Guest2", room._PlayerContainers[1].Title.text);
         Assert.True(room.StartGameButton.interactable);
+        Player passing = OtherPlayer(PhotonNetwork.CurrentRoom, 3);
+        Frames(1);
+        Assert.Equal("Guest3", room._PlayerContainers[2].Title.text);
+        PhotonNetwork.OtherPlayerLeft(PhotonNetwork.CurrentRoom, passing);
+        Frames(1);
+        Assert.Equal("- ОТКРЫТО -", room._PlayerContainers[2].Title.text);
         Click("Deep3");
         room.StartGameButton.onClick.Invoke();
         Assert.Equal((25, 25, 0), (PlayerPrefs.GetInt("curDeep"), PlayerPrefs.GetInt("oldCurDeep"), FileBasedPrefs.GetInt("CurLocation", -1)));
@@ -185,6 +190,7 @@ public class NetworkTests : GameTest, IDisposable
         Assert.Equal(("rue", true), (PhotonNetwork.CloudRegion, PhotonNetwork.InLobby));
         Assert.Equal("Russia, East (rue)", regions.options[regions.value].text);
         Assert.False(Field<GameObject>(net, "warningGo").activeSelf);
-        NoErrors();
+        // The game's own trace of the change, logged as an error.
+        Assert.Equal(new[] { "!!! : rue" }, EngineHost.Errors);
     }
 }

@@ -153,6 +153,20 @@ namespace Photon.Pun
             return true;
         }
 
+        // The host's part: another client enters or leaves a room, as the server tells the clients in it.
+        public static void OtherPlayerEntered(RoomInfo room, Player player)
+        {
+            room.Players.Add(player);
+            if (room == CurrentRoom)
+                Post(t => t.OnPlayerEnteredRoom(player));
+        }
+
+        public static void OtherPlayerLeft(RoomInfo room, Player player)
+        {
+            if (room.Players.Remove(player) && room == CurrentRoom)
+                Post(t => t.OnPlayerLeftRoom(player));
+        }
+
         static void EnterRoom(Room room)
         {
             room.Players.Add(LocalPlayer);

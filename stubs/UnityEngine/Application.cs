@@ -1,4 +1,5 @@
-// Stand-in for Unity's Application (engine not rebuilt): data folder from GAME_DATA_DIR, dataPath/streamingAssetsPath in the repo's Assets folder.
+// Stand-in for Unity's Application (engine not rebuilt): data folder from GAME_DATA_DIR, dataPath/streamingAssetsPath in the Assets folder
+// beside the built program (the build copies it there) or, failing that, in the nearest folder above it that holds one.
 using System;
 using System.IO;
 
@@ -36,7 +37,7 @@ namespace UnityEngine
                 if (repo == null)
                 {
                     for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null && repo == null; d = d.Parent)
-                        if (Directory.Exists(Path.Combine(d.FullName, "Assets")) && Directory.Exists(Path.Combine(d.FullName, "src")))
+                        if (Directory.Exists(Path.Combine(d.FullName, "Assets")))
                             repo = d.FullName;
                     repo ??= Directory.GetCurrentDirectory();
                 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D colliders (engine not rebuilt): Collider2D, CircleCollider2D, BoxCollider2D placed by their transform (position, z rotation, lossy scale).
+// Stand-in for Unity's 2D colliders (engine not rebuilt): Collider2D, CircleCollider2D, BoxCollider2D placed by their transform (position, z rotation, lossy scale); overlap tests for the contacts.
 using System;
 
 namespace UnityEngine
@@ -16,6 +16,31 @@ namespace UnityEngine
 
         internal virtual float Distance(Vector2 p) => float.PositiveInfinity;
 
+        // The radius around Center that holds the whole shape.
+        internal virtual float Reach => 0f;
+
+        internal Rigidbody2D Body => GetComponentInParent<Rigidbody2D>();
+
+        internal bool Overlaps(Collider2D other)
+        {
+            if (this is CircleCollider2D c)
+                return other.Distance(c.Center) < c.WorldRadius;
+            if (other is CircleCollider2D)
+                return other.Overlaps(this);
+            if (!(this is BoxCollider2D a) || !(other is BoxCollider2D b))
+                return false;
+            // Separating axes of two boxes: their four edge directions.
+            Vector2 d = b.Center - a.Center, ha = a.Half, hb = b.Half;
+            foreach (Vector2 n in new[] { a.AxisX, a.AxisY, b.AxisX, b.AxisY })
+            {
+                float ra = ha.x * Math.Abs(Dot(a.AxisX, n)) + ha.y * Math.Abs(Dot(a.AxisY, n));
+                float rb = hb.x * Math.Abs(Dot(b.AxisX, n)) + hb.y * Math.Abs(Dot(b.AxisY, n));
+                if (Math.Abs(Dot(d, n)) >= ra + rb)
+                    return false;
+            }
+            return true;
+        }
+
         internal virtual bool Cast(Vector2 o, Vector2 d, out float t)
         {
             t = 0f;
@@ -27,7 +52,9 @@ namespace UnityEngine
     {
         public float radius { get; set; } = 0.5f;
 
-        float WorldRadius
+        internal override float Reach => WorldRadius;
+
+        internal float WorldRadius
         {
             get
             {
@@ -57,7 +84,9 @@ namespace UnityEngine
     {
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
 
-        Vector2 Half
+        internal override float Reach => Half.magnitude;
+
+        internal Vector2 Half
         {
             get
             {

@@ -1,4 +1,5 @@
-// Stand-in for Unity's Debug (engine not rebuilt): log lines go to stderr only when GAME_LOG=1; drawing does nothing.
+// Stand-in for Unity's Debug (engine not rebuilt): log lines go to stderr only when GAME_LOG=1; errors also count in EngineHost.Errors, as
+// Unity's console shows them; drawing does nothing.
 using System;
 
 namespace UnityEngine
@@ -13,7 +14,11 @@ namespace UnityEngine
 
         public static void Log(object message) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogError(object message) => Write("Error: ", message);
+        public static void LogError(object message)
+        {
+            EngineHost.Errors.Add(Convert.ToString(message));
+            Write("Error: ", message);
+        }
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f)

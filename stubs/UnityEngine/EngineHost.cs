@@ -80,6 +80,7 @@ namespace UnityEngine
                 phase = 1;
                 Broadcast("FixedUpdate");
                 Rigidbody2D.Simulate();
+                Physics2D.Contacts();
                 phase = FixedRoutines;
                 Coroutine.Run(phase);
             }
@@ -135,6 +136,7 @@ namespace UnityEngine
             gameObjects.Clear();
             components.Clear();
             doomed.Clear();
+            Physics2D.ClearContacts();
             Coroutine.running.Clear();
             MonoBehaviour.ClearInvokes();
             scenes.Clear();
@@ -168,16 +170,13 @@ namespace UnityEngine
                     DestroyNow(go);
             activeScene = name;
             levelLoadTime = Time.time;
-            if (scenes.TryGetValue(name, out Action build))
+            try
             {
-                try
-                {
-                    build();
-                }
-                catch (Exception e)
-                {
-                    Fail("scene " + name, e);
-                }
+                scenes[name]();
+            }
+            catch (Exception e)
+            {
+                Fail("scene " + name, e);
             }
             int index = SceneManager.GetActiveScene().buildIndex;
             foreach (Component c in components.ToArray())
@@ -186,6 +185,8 @@ namespace UnityEngine
         }
 
         internal static int SceneIndex(string name) => sceneOrder.IndexOf(name);
+
+        internal static bool HasScene(string name) => name != null && scenes.ContainsKey(name);
 
         internal static void Refresh(Component c)
         {
@@ -360,9 +361,7 @@ namespace UnityEngine
 
         internal static void Fail(string where, Exception e)
         {
-            string text = where + ": " + e;
-            Errors.Add(text);
-            Debug.LogError(text);
+            Debug.LogError(where + ": " + e);
         }
     }
 }

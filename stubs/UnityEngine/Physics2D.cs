@@ -1,4 +1,5 @@
-// Stand-in for Unity's Physics2D (engine not rebuilt): overlap and ray queries over the active, enabled circle and box colliders.
+// Stand-in for Unity's Physics2D (engine not rebuilt): overlap and ray queries over the active, enabled circle and box colliders,
+// and the contact messages of each fixed step (trigger enter/stay/exit, collision enter); no collision response.
 using System;
 using System.Collections.Generic;
 
@@ -42,6 +43,77 @@ namespace UnityEngine
                     hits.Add(new RaycastHit2D(c, origin + d * t, t));
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
+        }
+
+        // The pairs that touched at the last step, in the order they began; true for a trigger pair.
+        static readonly List<(Collider2D a, Collider2D b, bool trigger)> touching = new List<(Collider2D, Collider2D, bool)>();
+
+        // After the bodies move: a pair touches when the shapes overlap, one side has a simulated body (not the
+        // same one), and either one of them is a trigger or, for a solid pair, one of the bodies is dynamic.
+        internal static void Contacts()
+        {
+            var shapes = new List<(Collider2D col, Rigidbody2D body, Vector2 center, float reach)>();
+            foreach (Collider2D col in Colliders(AllLayers))
+            {
+                Rigidbody2D body = col.Body;
+                if (body == null || body.simulated)
+                    shapes.Add((col, body, col.Center, col.Reach));
+            }
+            var now = new List<(Collider2D a, Collider2D b, bool trigger)>();
+            for (int i = 0; i < shapes.Count; i++)
+            {
+                if (shapes[i].body == null)
+                    continue;
+                for (int j = 0; j < shapes.Count; j++)
+                {
+                    if (j <= i && shapes[j].body != null)
+                        continue;
+                    var (a, b) = j < i ? (shapes[j], shapes[i]) : (shapes[i], shapes[j]);
+                    if (a.body == b.body)
+                        continue;
+                    bool trigger = a.col.isTrigger || b.col.isTrigger;
+                    if (!trigger && a.body?.bodyType != RigidbodyType2D.Dynamic && b.body?.bodyType != RigidbodyType2D.Dynamic)
+                        continue;
+                    if ((a.center - b.center).magnitude < a.reach + b.reach && a.col.Overlaps(b.col))
+                        now.Add((a.col, b.col, trigger));
+                }
+            }
+            var before = new HashSet<(Collider2D, Collider2D)>();
+            foreach (var p in touching)
+                before.Add((p.a, p.b));
+            var exits = new List<(Collider2D a, Collider2D b, bool trigger)>(touching);
+            touching.Clear();
+            touching.AddRange(now);
+            var after = new HashSet<(Collider2D, Collider2D)>();
+            foreach (var pair in now)
+            {
+                after.Add((pair.a, pair.b));
+                bool stays = before.Contains((pair.a, pair.b));
+                if (pair.trigger)
+                    Tell(pair.a, pair.b, stays ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+                else if (!stays)
+                    Tell(pair.a, pair.b, "OnCollisionEnter2D");
+            }
+            foreach (var pair in exits)
+                if (pair.trigger && !after.Contains((pair.a, pair.b)))
+                    Tell(pair.a, pair.b, "OnTriggerExit2D");
+        }
+
+        internal static void ClearContacts() => touching.Clear();
+
+        // Each side hears of the other on its collider's object and on its body's object.
+        static void Tell(Collider2D a, Collider2D b, string message)
+        {
+            foreach (var (self, other) in new[] { (a, b), (b, a) })
+            {
+                if (self.go == null || self.go.destroyed)
+                    continue;
+                object arg = message == "OnCollisionEnter2D" ? new Collision2D(other) : (object)other;
+                self.go.SendMessage(message, arg);
+                Rigidbody2D body = self.Body;
+                if (body != null && body.go != self.go)
+                    body.go.SendMessage(message, arg);
+            }
         }
 
         static IEnumerable<Collider2D> Colliders(int layerMask)
