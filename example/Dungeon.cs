@@ -162,6 +162,13 @@ public static class Dungeon
             use.AddComponent<UsableObject>();
             use.AddComponent<UO_Shop>();
             Kit.Live(Prefabs.Serialized(npc));
+            // The stash chest beside the trader.
+            GameObject stash = Kit.Obj("Chest");
+            stash.transform.position = new Vector3(10, 8);
+            stash.AddComponent<CircleCollider2D>().isTrigger = true;
+            stash.AddComponent<UsableObject>();
+            stash.AddComponent<UO_Chest>();
+            Kit.Live(Prefabs.Serialized(stash));
         }
         else if (type == MapTypes._TREASURY)
         {
@@ -227,6 +234,11 @@ public static class Dungeon
         gm.Inventory.slots = Widgets<Image>("Slot", (int)InventorySize.giant, gm.Inventory.transform);
         gm.Inventory.equipSlots = Widgets<Image>("EquipSlot", 8, gm.Inventory.transform);
         Fill(gm.Inventory, gm.Inventory.transform);
+        // Pressing a slot picks it (worn gear counts down from -2); the Equip button puts the pick on or takes it off.
+        InventoryUI inventory = gm.Inventory;
+        OnPress(inventory.slots, i => inventory.OnSlotDown(i));
+        OnPress(inventory.equipSlots, k => inventory.OnSlotDown(-k - 2));
+        Kit.Button("ButtonEquip", inventory.transform, inventory.EquipThisItemButton);
         gm.StatsScreen = StatsScreen(hud);
         gm.Chest = ChestScreen(hud);
         gm.ShopScreen = Panel<PRUI_Controller>("ShopScreen", hud).gameObject;
@@ -239,13 +251,14 @@ public static class Dungeon
         gm.ShowQuestNameSound = Kit.Clip("QuestName");
         gm.UseStairsSFX = Kit.Clip("UseStairs");
         Fill(gm, hud);
-        foreach (GameObject go in new[] { gm.UseButton.gameObject, gm.DeathScreen, gm.MessagePanel, gm.HelpPanel, gm.HealButton, gm.PortalButton, gm.GoldAndGems })
+        foreach (GameObject go in new[] { gm.UseButton.gameObject, gm.DeathScreen, gm.MessagePanel, gm.HealButton, gm.PortalButton, gm.GoldAndGems })
             go.SetActive(false);
 
         pim.usSlots = new Button[5];
         for (int i = 0; i < pim.usSlots.Length; i++)
         {
-            pim.usSlots[i] = Kit.Button("UsSlot" + i, hud, null);
+            int index = i;
+            pim.usSlots[i] = Kit.Button("UsSlot" + i, hud, () => pim.UseSlotButton(index));
             Kit.Ui<Text>("Key", pim.usSlots[i].transform);
             Kit.Ui<Image>("Icon", pim.usSlots[i].transform);
             Kit.Ui<Text>("Count", pim.usSlots[i].transform);
@@ -401,11 +414,18 @@ public static class Dungeon
         dialogue.AddComponent<Animator>();
         DialogueSystem ds = dialogue.AddComponent<DialogueSystem>();
         ds.AnswerButtonPrefab = Widget<DialogueButton>("AnswerButton").gameObject;
+        ds.AnswerButtonPrefab.AddComponent<Image>();
         Fill(ds, dialogue.transform);
         Kit.Live(dialogue);
 
+        // The help box: its text box closes by its panel animation, from its close button.
         GameObject help = Kit.Obj("Help");
-        Fill(help.AddComponent<Help>(), help.transform);
+        Help h = help.AddComponent<Help>();
+        Fill(h, help.transform);
+        h.TextBox.AddComponent<Animator>().runtimeAnimatorController = Kit.PanelClips;
+        h.TextBox.AddComponent<PRUI_Controller>();
+        h.text.transform.SetParent(h.TextBox.transform);
+        Kit.Button("HelpClose", h.TextBox.transform, h.HelpClose);
         Kit.Live(help);
 
         GameObject tips = Kit.Obj("TipsManager");
@@ -429,29 +449,34 @@ public static class Dungeon
     static GameObject StatsScreen(Transform hud)
     {
         CharacterStatsManager stats = Panel<CharacterStatsManager>("StatsScreen", hud);
-        Help help = Kit.Ui<Help>("Help", stats.transform);
-        Fill(help, help.transform);
+        Help help = UnityEngine.Object.FindObjectOfType<Help>();
         typeof(CharacterStatsManager).GetField("help", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, help);
         foreach (string name in new[] { "skill_1", "skill_2", "skill_3" })
         {
             SkillContainer skill = Kit.Ui<SkillContainer>(name, stats.transform);
             skill.help = help;
             Fill(skill, skill.transform);
+            skill.Upgrade.onClick.AddListener(skill.UpgradeSkill);
+            skill.HelpButton.onClick.AddListener(skill.ShowHelp);
             Kit.Ui<Image>("Frame", skill.Upgrade.transform);
             Kit.Ui<Text>("Plus", skill.Upgrade.transform);
             typeof(CharacterStatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, skill);
         }
         typeof(CharacterStatsManager).GetField("EffectPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, Prefabs.EffectIcon);
         // Each attribute row: the value text on a slider, and the "+" button whose second child shows the sign.
-        foreach (string a in new[] { "End", "Str", "Agl", "Int" })
+        string[] attributes = { "End", "Str", "Agl", "Int" };
+        foreach (string a in attributes)
         {
             Slider row = Kit.Ui<Slider>("stats_" + a, stats.transform);
             typeof(CharacterStatsManager).GetField("stats_" + a + "Value", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, Kit.Ui<Text>("Value", row.transform));
-            Button plus = Kit.Ui<Button>("stats_" + a + "Button", stats.transform);
+            int index = Array.IndexOf(attributes, a);
+            Button plus = Kit.Button("stats_" + a + "Button", stats.transform, () => stats.UpgradeAttribute(index));
             Kit.Ui<Image>("Frame", plus.transform);
             Kit.Ui<Text>("Plus", plus.transform);
             typeof(CharacterStatsManager).GetField("stats_" + a + "Button", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, plus);
         }
+        foreach (var (name, click) in new (string, Action)[] { ("ButtonApply", stats.ApplyUpgrades), ("ButtonReset", stats.ResetUpgrades) })
+            typeof(CharacterStatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, Kit.Button(name, stats.transform, click).gameObject);
         Fill(stats, stats.transform);
         stats.transform.Find("txt_PointsValue").gameObject.AddComponent<Animator>();
         return stats.gameObject;
@@ -470,10 +495,16 @@ public static class Dungeon
             chest.slots[i].LockSprite = Kit.Sprite("Lock");
             // A text button: its label sits on the button object itself.
             chest.slots[i].GetItemButton = Kit.Ui<Text>("GetItemButton", chest.slots[i].transform).gameObject.AddComponent<Button>();
+            chest.slots[i].GetItemButton.onClick.AddListener(chest.slots[i].Btn_PutOrGetItem);
             Fill(chest.slots[i], chest.slots[i].transform);
             Kit.Ui<Text>("Count", chest.slots[i].CountBG.transform);
         }
         chest.warningGO = Panel<PRUI_Controller>("Warning", chest.transform).gameObject;
+        chest.BtnSlot_Gold = Kit.Button("BuySlotGold", chest.warningGO.transform, chest.BuySlot_Gold);
+        chest.BtnSlot_Gems = Kit.Button("BuySlotGems", chest.warningGO.transform, chest.BuySlot_Gems);
+        PRUI_Controller warning = chest.warningGO.GetComponent<PRUI_Controller>(), screen = chest.GetComponent<PRUI_Controller>();
+        Kit.Button("WarningClose", chest.warningGO.transform, warning.Hide);
+        Kit.Button("ChestClose", chest.transform, screen.Hide);
         Fill(chest, chest.transform);
         return chest;
     }
@@ -482,7 +513,9 @@ public static class Dungeon
     static T Panel<T>(string name, Transform parent) where T : Component
     {
         T screen = Kit.Ui<T>(name, parent);
-        screen.gameObject.AddComponent<Animator>();
+        if (!screen.GetComponent<Animator>())
+            screen.gameObject.AddComponent<Animator>();
+        screen.GetComponent<Animator>().runtimeAnimatorController = Kit.PanelClips;
         screen.gameObject.SetActive(false);
         return screen;
     }
@@ -503,6 +536,16 @@ public static class Dungeon
         go.transform.SetParent(parent);
         go.AddComponent<RectTransform>();
         return go;
+    }
+
+    // As a scene's pointer event on each slot: pressing one calls press with its index.
+    static void OnPress(Image[] slots, Action<int> press)
+    {
+        for (int i = 0; i < slots.Length; i++)
+        {
+            int index = i;
+            slots[i].gameObject.AddComponent<Button>().onClick.AddListener(() => press(index));
+        }
     }
 
     static T[] Widgets<T>(string name, int count, Transform parent) where T : Component

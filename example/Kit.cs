@@ -47,6 +47,16 @@ public static class Kit
         return b;
     }
 
+    // A PRUI panel's animations: the close clip ends by hiding the panel.
+    public static readonly RuntimeAnimatorController PanelClips = PanelAnimations();
+
+    static RuntimeAnimatorController PanelAnimations()
+    {
+        AnimationClip close = new AnimationClip { name = "OnDisable" };
+        close.SetCurve("", typeof(GameObject), "m_IsActive", new AnimationCurve(new Keyframe(0.15f, 0f)));
+        return new RuntimeAnimatorController { animationClips = new[] { close } };
+    }
+
     public static Sprite Sprite(string name) => new Sprite { name = name };
     public static AudioClip Clip(string name) => new AudioClip { name = name };
 }

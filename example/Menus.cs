@@ -50,7 +50,7 @@ public static class Menus
     static GameObject Panel(string name, Transform parent, bool animated = false)
     {
         GameObject go = Kit.Ui<RectTransform>(name, parent).gameObject;
-        if (animated) go.AddComponent<Animator>();
+        if (animated) go.AddComponent<Animator>().runtimeAnimatorController = Kit.PanelClips;
         return go;
     }
 

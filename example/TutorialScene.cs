@@ -48,10 +48,11 @@ public static class TutorialScene
         lm.arrow = Child("ArrowToTarget", root).AddComponent<UIArrowToTarget>();
         new GameObject("Arrow").AddComponent<SpriteRenderer>().transform.SetParent(lm.arrow.transform);
 
-        // The shared picker gets its panel and the three class buttons the tutorial's stairs show.
+        // The shared picker gets its panel, holding the row of the three class buttons the tutorial's stairs show.
         PassiveSkillsUI passive = PassiveSkillsUI.Instance;
         passive.Content = new[] { Panel("StartClasses", passive.transform) };
         passive.Content[0].SetActive(false);
+        passive.group.transform.SetParent(passive.Content[0].transform);
         Kit.Button("Warrior", passive.group.transform, () => passive.SelectStartClass(0));
         Kit.Button("Wizard", passive.group.transform, () => passive.SelectStartClass(1));
         Kit.Button("Archer", passive.group.transform, () => passive.SelectStartClass(2));
@@ -63,6 +64,10 @@ public static class TutorialScene
         mentor.RangeObj.AddComponent<CircleCollider2D>().isTrigger = true;
         mentor.RangeObj.AddComponent<RangeTrigger>();
         mentor.WeaponRightHandSprite = Kit.Live(Kit.Obj("Weapon", mentor.transform));
+        // The talk trigger around him (his body collider is the first one, which the fight turns off).
+        CircleCollider2D talk = mentor.gameObject.AddComponent<CircleCollider2D>();
+        talk.isTrigger = true;
+        talk.radius = 0.8f;
         mentor.gameObject.AddComponent<UsableObject>().SFX_OnUse = Kit.Clip("talk");
         mentor.gameObject.AddComponent<UO_Dialogue>();
         mentor.Nodes = MentorNodes(lm.name);

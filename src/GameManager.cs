@@ -70,8 +70,6 @@ public class GameManager : MonoBehaviour
     public Text GemsText;
     public GameObject MessagePanel;
     public Text MessageText;
-    public GameObject HelpPanel;
-    public Text HelpText;
 
     [Header("Audio")]
     public AudioClip ShowLevelClearedSound;
@@ -590,15 +588,16 @@ public class GameManager : MonoBehaviour
         MessagePanel.SetActive(false);
     }
 
+    // The scene's help box shows the text; its close button (Help.HelpClose) hides it and resumes time.
     public void HelpShow(string key)
     {
-        HelpShowCustom(LanguageManager.Instance.GetTextValue(key));
+        Help.Instance.HelpShow(key);
     }
 
     public void HelpShowCustom(string text)
     {
-        HelpText.text = text;
-        HelpPanel.SetActive(true);
+        Help.Instance.TextBox.SetActive(true);
+        Help.Instance.text.text = text;
         if (!isConnected)
             Time.timeScale = 0;
     }

@@ -514,6 +514,16 @@ public class ItemDrop : MonoBehaviour
 		}
 	}
 
+	private void OnTriggerEnter2D(Collider2D coll)
+	{
+		OnTriggerEnter2D_Function(coll);
+	}
+
+	private void OnTriggerExit2D(Collider2D coll)
+	{
+		OnTriggerExit2D_Function(coll);
+	}
+
 	public void OnTriggerExit2D_Function(Collider2D coll)
 	{
 		if (coll.tag == "Player" && canGet && (bool)SettingsManager.Instance.main_autoGetDrop)

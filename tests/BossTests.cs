@@ -23,8 +23,7 @@ public class BossTests : GameTest
         Assert.False(boss.FightStarted);
 
         // The player walks up to the boss and crosses the hall's trigger.
-        player.transform.position = boss.transform.position + new Vector3(1.2f, 0.5f);
-        GameObject.Find("HallTrigger").SendMessage("OnTriggerEnter2D", player.GetComponent<Collider2D>());
+        WalkTo(player.transform, boss.transform.position + new Vector3(1.2f, 0.5f));
         Assert.True(boss.FightStarted);
         Frames(150);
         Assert.True(player.HP_cur < player.HP_max);

@@ -25,6 +25,23 @@ public abstract class GameTest : IDisposable
 
     protected static void Frames(int n) => EngineHost.RunFrames(n);
 
+    // The player walks there: the movement keys are held toward the spot until it is reached.
+    protected static void WalkTo(Transform player, Vector2 to)
+    {
+        for (int i = 0; i < 600 && ((Vector2)player.position - to).magnitude > 0.15f; i++)
+        {
+            Vector2 d = to - (Vector2)player.position;
+            Input.SetKey(KeyCode.D, d.x > 0.1f);
+            Input.SetKey(KeyCode.A, d.x < -0.1f);
+            Input.SetKey(KeyCode.W, d.y > 0.1f);
+            Input.SetKey(KeyCode.S, d.y < -0.1f);
+            Frames(1);
+        }
+        foreach (KeyCode key in new[] { KeyCode.D, KeyCode.A, KeyCode.W, KeyCode.S })
+            Input.SetKey(key, false);
+        Frames(2);
+    }
+
     public void Dispose()
     {
         EngineHost.Reset();

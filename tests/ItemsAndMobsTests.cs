@@ -24,6 +24,9 @@ public class ItemsAndMobsTests : GameTest
 
     static void Host() => global::Host.RegisterAll();
 
+    // A click on a button, or on a slot's button.
+    static void Click(Component button) => button.GetComponent<Button>().onClick.Invoke();
+
     // A catacombs floor with the player and no mobs of its own.
     static GameManager Floor(string scene = "floor_catacombs", bool host = true)
     {
@@ -46,16 +49,17 @@ public class ItemsAndMobsTests : GameTest
         return mob;
     }
 
+    // Loot lying a step to the player's right.
     static ItemDrop DropAtPlayer(GameObject drop)
     {
         ItemDrop d = drop.GetComponent<ItemDrop>();
-        d.transform.position = Player.transform.position;
+        d.transform.position = Player.transform.position + Vector3.right;
         d.Init(0f);
         Frames(5);
         return d;
     }
 
-    static void Pickup(ItemDrop drop) => drop.OnTriggerEnter2D_Function(Player.GetComponent<Collider2D>());
+    static void Pickup(ItemDrop drop) => WalkTo(Player.transform, drop.transform.position);
 
     [Fact]
     public void J25_MobScalesByLevel_UpperAddsRealDeep_DeathReleasesLootAndClearsTheFloor()
@@ -147,8 +151,8 @@ public class ItemsAndMobsTests : GameTest
         Player.AddItem(Prefabs.Armour);
         float bare = Player.ArmorDefence;
         gm.ChangeState(GameManager.ScreenStates.INVENTORY);
-        gm.Inventory.OnSlotDown(0);
-        gm.Inventory.EquipThisItemButton();
+        Click(gm.Inventory.slots[0]);
+        Click(GameObject.Find("ButtonEquip").transform);
         Assert.Equal("Armour", Player.Body.Name);
         Assert.Empty(Player.inventory);
         Assert.Equal(bare + 6, Player.ArmorDefence);
@@ -156,7 +160,8 @@ public class ItemsAndMobsTests : GameTest
 
         gm.SavePrefs();
         Assert.Equal(101, FileBasedPrefs.GetInt("Armour", 0));
-        gm.Inventory.UnequipItem(EquipmentSlots.Body);
+        Click(gm.Inventory.equipSlots[1]);
+        Click(GameObject.Find("ButtonEquip").transform);
         Assert.Null(Player.Body);
         Assert.Equal(bare, Player.ArmorDefence);
         Assert.Equal(new[] { "Armour" }, Player.inventory.Select(i => i.Name));
@@ -185,7 +190,7 @@ public class ItemsAndMobsTests : GameTest
         Assert.Equal(1, slot.count);
         Assert.Equal(2, FileBasedPrefs.GetInt("HpPotion", 0));
 
-        gm.PIM.UseSlotButton(0);
+        Click(gm.PIM.usSlots[0]);
         Assert.Null(Player.usables[0]);
         Assert.Empty(Player.inventory);
         NoErrors();
@@ -194,42 +199,49 @@ public class ItemsAndMobsTests : GameTest
     [Fact]
     public void J30_ChestStoresAnItem_GivesItBack_AndSellsASlotForGold()
     {
-        GameManager gm = Floor();
+        Host();
+        SceneManager.LoadScene("_shop");
+        Frames(3);
+        GameManager gm = GameManager.Instance;
         SettingsManager.Instance.main_autoEquip.isOn = false;
         Player.AddItem(Prefabs.Sword);
-        GameObject box = Kit.Obj("Chest");
-        box.AddComponent<CircleCollider2D>().isTrigger = true;
-        box.AddComponent<UsableObject>();
-        box.AddComponent<UO_Chest>();
-        Kit.Live(box);
-        Frames(1);
-        box.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        WalkTo(Player.transform, UnityEngine.Object.FindObjectOfType<UO_Chest>().transform.position);
         gm.UseButton.onClick.Invoke();
         ChestContainer chest = gm.Chest;
         Assert.True(chest.UI.activeInHierarchy);
         Assert.True(gm.GoldAndGems.activeSelf);
 
-        chest.slots[0].Btn_PutOrGetItem();
+        Click(chest.slots[0].GetItemButton);
         Assert.True(gm.Inventory.gameObject.activeSelf);
-        gm.Inventory.OnSlotDown(0);
+        Click(gm.Inventory.slots[0]);
         Assert.Empty(Player.inventory);
         Assert.Equal("Items/Sword:e:1:", FileBasedPrefs.GetString("chest0", ""));
         Assert.Equal("Sword", chest.slots[0].GetItem().Name);
 
-        chest.slots[0].Btn_PutOrGetItem();
+        Click(chest.slots[0].GetItemButton);
         Assert.Equal(new[] { "Sword" }, Player.inventory.Select(i => i.Name));
         Assert.Equal("", FileBasedPrefs.GetString("chest0", "x"));
 
         gm.curMoney = 4999;
-        chest.slots[5].BuyNewCell();
+        Click(chest.slots[5].GetItemButton);
         Assert.True(chest.warningGO.activeSelf);
         Assert.False(chest.BtnSlot_Gold.interactable);
+        Click(GameObject.Find("WarningClose").transform);
+        Frames(10);
+        Assert.False(chest.warningGO.activeSelf);
         gm.curMoney = 5000;
-        chest.slots[5].BuyNewCell();
-        Assert.True(chest.BtnSlot_Gold.interactable);
-        chest.BuySlot_Gold();
+        Click(chest.slots[5].GetItemButton);
+        Click(chest.BtnSlot_Gold);
         Assert.Equal(0, gm.curMoney + gm.moneyMod);
         Assert.Equal(6, FileBasedPrefs.GetInt("chestSlots", 5));
+        Frames(10);
+        Assert.False(chest.warningGO.activeSelf);
+
+        // Closing the chest hides it and lets time run again.
+        Click(GameObject.Find("ChestClose").transform);
+        Frames(10);
+        Assert.False(chest.UI.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
         NoErrors();
     }
 
@@ -243,8 +255,7 @@ public class ItemsAndMobsTests : GameTest
         SettingsManager.Instance.main_autoEquip.isOn = false;
         Player.AddItem(Prefabs.Bone);
         Player.AddItem(Prefabs.Idol);
-        UsableObject trader = UnityEngine.Object.FindObjectOfType<UO_Shop>().GetComponent<UsableObject>();
-        trader.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        WalkTo(Player.transform, UnityEngine.Object.FindObjectOfType<UO_Shop>().transform.position + new Vector3(0, -0.5f, 0));
         gm.UseButton.onClick.Invoke();
         Frames(1);
         BuyButton[] cards = gm.ShopContainer.GetComponentsInChildren<BuyButton>();

@@ -200,26 +200,32 @@ public class PlayerTests : GameTest
         return GameManager.Instance.StatsScreen.GetComponent<CharacterStatsManager>();
     }
 
+    static void Click(string button) => GameObject.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
     [Fact]
     public void StatsScreen_SpendsPointsAppliesAndDiscards()
     {
         Character p = Enter(() => FileBasedPrefs.SetInt("curPoints0", 5));
         CharacterStatsManager stats = OpenStats();
-        stats.UpgradeAttribute(1);
-        stats.UpgradeAttribute(1);
+        Click("stats_StrButton");
+        Click("stats_StrButton");
         Assert.Equal(2, p._attStrength);
         Assert.Equal(2, p.lvl);
         SkillContainer skill = stats.GetComponentsInChildren<SkillContainer>()[0];
         int skillLvl = skill.skill.lvl;
-        skill.UpgradeSkill();
+        skill.Upgrade.onClick.Invoke();
         Assert.Equal(skillLvl + 1, skill.skill.lvl);
         Assert.Equal(2 - Mathf.FloorToInt(skillLvl * 1.5f), p.lvl);
-        stats.ApplyUpgrades();
+        Click("ButtonApply");
         Assert.Equal(2, FileBasedPrefs.GetInt("WARRIOR_strength"));
         Assert.Equal(p.lvl, FileBasedPrefs.GetInt("curPoints0"));
         Assert.Equal(skillLvl + 1, FileBasedPrefs.GetInt("skill_" + skill.skill.nameID));
 
-        stats.UpgradeAttribute(0);
+        Click("stats_EndButton");
+        Assert.Equal(1, p._attEndurance);
+        Click("ButtonReset");
+        Assert.Equal(0, p._attEndurance);
+        Click("stats_EndButton");
         GameManager.Instance.ChangeState(GameManager.ScreenStates.GAME);
         Assert.Equal(0, p._attEndurance);
         Assert.Equal(FileBasedPrefs.GetInt("curPoints0"), p.lvl);
@@ -228,11 +234,17 @@ public class PlayerTests : GameTest
     [Fact]
     public void StartClass_ArcherReplacesThePlayerKeepingLevelXpAndInventory()
     {
-        Character p = Enter();
+        Host.RegisterAll();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("_tutorial_light");
+        Frames(5);
+        Character p = GameManager.Instance.Player_Mine();
         p.lvl = 3;
         p.xp_cur = 40f;
         p.AddItem(Prefabs.Bone);
-        PassiveSkillsUI.Instance.SelectStartClass(2);
+        // The class buttons stand in the picker, which the tutorial's stairs show.
+        Assert.Null(GameObject.Find("Archer"));
+        PassiveSkillsUI.Instance.ShowUI();
+        GameObject.Find("Archer").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Frames(60);
         Character a = GameManager.Instance.Player_Mine();
         Assert.Equal(1, FileBasedPrefs.GetInt("curChar"));
@@ -260,7 +272,8 @@ public class PlayerTests : GameTest
         Vector3 from = arrow.transform.position;
         Frames(3);
         Assert.True((arrow.transform.position - mob.transform.position).sqrMagnitude < (from - mob.transform.position).sqrMagnitude);
-        arrow.gameObject.SendMessage("OnTriggerEnter2D", mob.GetComponent<Collider2D>());
+        for (int i = 0; i < 30 && mob.HP_cur == hp; i++)
+            Frames(1);
         Assert.True(mob.HP_cur < hp);
         Assert.Empty(EngineHost.Errors);
     }

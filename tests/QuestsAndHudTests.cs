@@ -59,8 +59,8 @@ public class QuestsAndHudTests : GameTest
         return n;
     }
 
-    [Fact]
-    public void Dialogue_AnswerSetsFlagSendsEventAndMovesOn_WalkingAwayCloses()
+    // The shop room's trader given a talk trigger and a three-answer dialogue; the player walks in and presses E.
+    static (NPC trader, DialogueListener listener) TalkToTrader()
     {
         LoadRoom();
         DialogueListener listener = new GameObject("Gate").AddComponent<DialogueListener>();
@@ -78,12 +78,17 @@ public class QuestsAndHudTests : GameTest
         talk.AddComponent<UO_Dialogue>();
         talk.AddComponent<UsableObject>();
         Kit.Live(talk);
-        Player.transform.position = trader.transform.position + new Vector3(0, -1, 0);
-        Frames(2);
-
-        // The player steps into the talk trigger and presses the use key.
-        talk.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        // This trader only talks.
+        trader.GetComponentInChildren<UO_Shop>().gameObject.SetActive(false);
+        WalkTo(Player.transform, trader.transform.position + new Vector3(0, -0.5f, 0));
         Press(KeyCode.E);
+        return (trader, listener);
+    }
+
+    [Fact]
+    public void Dialogue_AnswerSetsFlagSendsEventAndMovesOn_WalkingAwayCloses()
+    {
+        var (trader, listener) = TalkToTrader();
         DialogueSystem ds = DialogueSystem.Instance;
         Assert.True(ds.show);
         Assert.Equal("Want the gate open?", ds.NPC_Text.text);
@@ -96,29 +101,32 @@ public class QuestsAndHudTests : GameTest
         Assert.Equal("Safe travels.", ds.NPC_Text.text);
         Assert.True(ds.show);
 
-        // Walking off more than 2 units closes it.
+        // Walking out of the talk trigger closes it.
         Input.SetKey(KeyCode.S, true);
         for (int i = 0; i < 100 && ds.show; i++)
             Frames(1);
         Input.SetKey(KeyCode.S, false);
         Assert.False(ds.show);
-        Assert.True((Player.transform.position - trader.transform.position).magnitude > 2f);
+        Assert.True((Player.transform.position - trader.transform.position).magnitude > 0.7f);
         NoErrors();
     }
 
-    static void Walk(KeyCode key, Func<bool> until)
+    [Fact]
+    public void Dialogue_OnAGamepadTheFirstAnswerIsHighlighted_AndConfirmTakesIt()
     {
-        Input.SetKey(key, true);
-        for (int i = 0; i < 300 && !until(); i++)
-            Frames(1);
-        Input.SetKey(key, false);
-        Frames(1);
+        PlayerPrefs.SetInt("input", 2);
+        TalkToTrader();
+        DialogueButton[] answers = DialogueSystem.Instance.AnswersContainer.GetComponentsInChildren<DialogueButton>();
+        Assert.Equal(new[] { Color.white, Color.grey }, answers.Select(b => b.GetComponent<Image>().color));
+        Press(KeyCode.E);
+        Assert.Equal(1, FileBasedPrefs.GetInt("gateAsked", 0));
+        NoErrors();
     }
 
-    // Steps into the mentor's use trigger, presses E to talk and 1 to answer.
+    // Steps into the mentor's range, presses E to talk and 1 to answer.
     static void TalkAndAnswer(NPC mentor)
     {
-        mentor.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        WalkTo(Player.transform, mentor.transform.position + new Vector3(-0.5f, 0, 0));
         Press(KeyCode.E);
         Assert.True(DialogueSystem.Instance.show);
         Press(KeyCode.Alpha1);
@@ -137,12 +145,11 @@ public class QuestsAndHudTests : GameTest
         // Three pages of the mentor's greeting, each closed with E; then the player may walk.
         for (int i = 0; i < 3; i++) { Press(KeyCode.E); Frames(12); }
         Assert.Equal(LocationManager_TutorialLight.States.MoveToMe, lm.state);
-        Walk(KeyCode.D, () => lm.Mentor.transform.position.x - Player.transform.position.x < 1f);
         TalkAndAnswer(lm.Mentor);
         Assert.Equal(LocationManager_TutorialLight.States.FightLightStrike, lm.state);
 
         // Up to the dummy, aim at it and quick-attack (LMB) until it has lost 9 HP.
-        Walk(KeyCode.W, () => lm.Dummy.transform.position.y - Player.transform.position.y < 0.9f);
+        WalkTo(Player.transform, lm.Dummy.transform.position + new Vector3(0, -0.9f, 0));
         for (int i = 0; i < 20 && lm.state == LocationManager_TutorialLight.States.FightLightStrike; i++)
         {
             Input.SetMousePosition(Camera.main.WorldToScreenPoint(lm.Dummy.transform.position));
@@ -155,20 +162,18 @@ public class QuestsAndHudTests : GameTest
         Assert.Equal(LocationManager_TutorialLight.States.ReturnAfterLightStrike, lm.state);
         Assert.True(lm.Dummy.HP_cur <= lm.Dummy.HP_max - 9);
 
-        // Back to the mentor: he drops the axe; its pickup relay hands the player's touch on.
-        Walk(KeyCode.S, () => Player.transform.position.y < 15.3f);
+        // Back to the mentor: he drops the axe, and the player walks onto it.
         TalkAndAnswer(lm.Mentor);
         Assert.Equal(LocationManager_TutorialLight.States.GiveAxe, lm.state);
         Assert.True(lm.AxeDrop.activeSelf);
         Frames(30);
-        lm.AxeDrop.SendMessage("OnTriggerEnter2D_Function", Player.GetComponent<Collider2D>());
-        Frames(2);
+        WalkTo(Player.transform, lm.AxeDrop.transform.position);
         Assert.Equal(LocationManager_TutorialLight.States.EquipAxeShowInventory, lm.state);
 
         // The inventory (Tab) opens with the axe in slot 0 selected; equipping it ends the lesson.
         Press(KeyCode.Tab);
         Assert.Equal(LocationManager_TutorialLight.States.EquipAxeEquip, lm.state);
-        GameManager.Instance.Inventory.EquipThisItemButton();
+        GameObject.Find("ButtonEquip").GetComponent<Button>().onClick.Invoke();
         Frames(2);
         Assert.Equal("Axe", Player.Weapon.Name);
         Assert.Equal(LocationManager_TutorialLight.States.KillMobs, lm.state);
@@ -203,26 +208,34 @@ public class QuestsAndHudTests : GameTest
     [Fact]
     public void HelpSigns_ShowLocalizedTextPaused_TipsInOrder_TutorialPagesShownOnce()
     {
-        LoadRoom();
-        GameManager gm = GameManager.Instance;
-        UO_TableTutorial sign = Sign(Player.transform.position, "tuts_attack0");
-        UO_TableTutorial tipA = Sign(Player.transform.position + new Vector3(3, 0, 0), "", "tuts_move0", "tuts_move1");
-        UO_TableTutorial tipB = Sign(Player.transform.position + new Vector3(5, 0, 0), "", "tuts_move0", "tuts_move1");
-        Frames(2);
-
-        sign.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        // The tutorial's first sign, read after the mentor's greeting: the help box pauses the game until it is closed.
+        Host.RegisterAll();
+        SceneManager.LoadScene("_tutorial_light");
+        Frames(5);
+        for (int i = 0; i < 3; i++) { Press(KeyCode.E); Frames(12); }
+        WalkTo(Player.transform, GameObject.Find("SignMove").transform.position);
         Press(KeyCode.E);
-        Assert.True(gm.HelpPanel.activeSelf);
-        Assert.Equal("Left click for a fast attack.", gm.HelpText.text);
+        Help help = Help.Instance;
+        Assert.True(help.TextBox.activeInHierarchy);
+        Assert.Equal("Move with W, A, S, D or the left stick.", help.text.text);
         Assert.Equal(0f, Time.timeScale);
+        GameObject.Find("HelpClose").GetComponent<Button>().onClick.Invoke();
+        Frames(10);
+        Assert.False(help.TextBox.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
 
         // Signs without an id show the tips in order, whichever sign is read.
-        tipB.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        LoadRoom();
+        GameManager gm = GameManager.Instance;
+        UO_TableTutorial tipA = Sign(Player.transform.position + new Vector3(3, 0, 0), "", "tuts_move0", "tuts_move1");
+        UO_TableTutorial tipB = Sign(Player.transform.position + new Vector3(5, 0, 0), "", "tuts_move0", "tuts_move1");
+        WalkTo(Player.transform, tipB.transform.position);
         gm.UseButton.onClick.Invoke();
-        Assert.Equal("Move with W, A, S, D or the left stick.", gm.HelpText.text);
-        tipA.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Assert.Equal("Move with W, A, S, D or the left stick.", Help.Instance.text.text);
+        GameObject.Find("HelpClose").GetComponent<Button>().onClick.Invoke();
+        WalkTo(Player.transform, tipA.transform.position);
         gm.UseButton.onClick.Invoke();
-        Assert.Equal("Hold Shift to run.", gm.HelpText.text);
+        Assert.Equal("Hold Shift to run.", Help.Instance.text.text);
         Assert.Equal(2, PlayerPrefs.GetInt("tutIndx", 0));
 
         // The one-time pop-up: its animator's "Update" state turns the page.
@@ -403,8 +416,7 @@ public class QuestsAndHudTests : GameTest
         table.AddComponent<UO_TableMap>();
         table.AddComponent<UsableObject>();
         Kit.Live(table);
-        Frames(1);
-        table.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Frames(2);
         Press(KeyCode.E);
         Assert.False(bar.FOW_go.activeSelf);
         Assert.True(bar.MapFullscreen.activeSelf);

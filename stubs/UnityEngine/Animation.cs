@@ -53,7 +53,7 @@ namespace UnityEngine
 
         public void AddEvent(AnimationEvent evt) => events = new List<AnimationEvent>(events) { evt }.ToArray();
 
-        // A curve on a script's field: the clip sets the field to each key's value at its time.
+        // A curve on a script's field (or on the GameObject's "m_IsActive"): the clip sets it to each key's value at its time.
         public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve) => curves.Add((relativePath, type, propertyName, curve));
     }
 
@@ -144,18 +144,21 @@ namespace UnityEngine
                 if (clip.name != name)
                     continue;
                 foreach (AnimationEvent evt in clip.events)
-                    pending.Add((this, Time.time + evt.time / rate, () => Fire(evt)));
+                    pending.Add((this, Now + evt.time / rate, () => Fire(evt)));
                 foreach (var c in clip.curves)
                     foreach (Keyframe key in c.curve.keys)
-                        pending.Add((this, Time.time + key.time / rate, () => SetValue(c.path, c.type, c.property, key.value)));
+                        pending.Add((this, Now + key.time / rate, () => SetValue(c.path, c.type, c.property, key.value)));
             }
         }
+
+        // An animator in UnscaledTime mode plays on while the game is paused.
+        float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
 
         static void FireDue()
         {
             foreach (var p in pending.ToArray())
             {
-                if (p.animator == null || p.due > Time.time)
+                if (p.animator == null || p.due > p.animator.Now)
                     continue;
                 pending.Remove(p);
                 if (p.animator.isActiveAndEnabled)
@@ -182,6 +185,11 @@ namespace UnityEngine
         void SetValue(string path, System.Type type, string property, float value)
         {
             Transform target = string.IsNullOrEmpty(path) ? transform : transform.Find(path);
+            if (type == typeof(GameObject) && property == "m_IsActive")
+            {
+                target?.gameObject.SetActive(value != 0f);
+                return;
+            }
             Component c = target ? target.GetComponent(type) : null;
             System.Reflection.FieldInfo f = c ? type.GetField(property) : null;
             if (f != null)
