@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI controls Selectable, Navigation, Button, Toggle, Slider, Scrollbar, Dropdown and InputField (engine not rebuilt): value holders; a Button runs its onClick listeners when clicked.
+// Stand-in for Unity's UI controls Selectable, Navigation, Button, Toggle, Slider, Scrollbar, Dropdown and InputField (engine not rebuilt): value holders; a Button runs its onClick listeners when clicked, a Toggle or Slider its onValueChanged listeners when its value changes.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -76,7 +76,26 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public bool isOn { get; set; }
+        [System.Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        bool on;
+
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        public bool isOn
+        {
+            get => on;
+            set
+            {
+                if (on == value)
+                    return;
+                on = value;
+                onValueChanged.Invoke(value);
+            }
+        }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -93,7 +112,26 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float value { get; set; }
+        [System.Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        float current;
+
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+        public float value
+        {
+            get => current;
+            set
+            {
+                if (current == value)
+                    return;
+                current = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class Scrollbar : Selectable
