@@ -395,6 +395,7 @@ public static class Dungeon
 
         GameObject settings = Kit.Obj("SettingsManager");
         Fill(settings.AddComponent<SettingsManager>(), settings.transform);
+        SettingsScreen.Build(settings);
         Kit.Live(settings);
 
         GameObject dialogue = Kit.Obj("DialogueSystem");

@@ -27,6 +27,7 @@ public class SoundManager : MonoBehaviour {
 
     void OnEnable()
     {
+        LoadSoundVolume();
     }
 
     void OnDisable()
@@ -35,9 +36,9 @@ public class SoundManager : MonoBehaviour {
 
     private void LoadSoundVolume()
     {
-        // Defaults apply when nothing is saved: sound at full volume, music at 0.65.
-        soundSlider.value = PlayerPrefs.GetFloat("sound", 1f);
-        musicSlider.value = PlayerPrefs.GetFloat("music", 0.65f);
+        // Defaults apply when nothing is saved: sound at full volume, music at 0.65. Both are read
+        // before either slider moves, since a moved slider saves both volumes.
+        (soundSlider.value, musicSlider.value) = (PlayerPrefs.GetFloat("sound", 1f), PlayerPrefs.GetFloat("music", 0.65f));
     }
 
     private void SaveSoundVolume()

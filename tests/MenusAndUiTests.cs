@@ -12,8 +12,8 @@ using UnityEngine.Tilemaps;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs that need no dungeon scene: room dressing (J10), scene change (J5), key binding (J42),
-// language (J43), settings UI (J44), leaderboards without Steam (J47) and the small UI helpers (J50).
+// Room dressing (J10), scene change (J5), key binding (J42) and settings UI (J44) on the dungeon's
+// settings screen, language (J43), leaderboards without Steam (J47) and the small UI helpers (J50).
 public class MenusAndUiTests : GameTest
 {
     static void NoErrors() => Assert.Empty(EngineHost.Errors);
@@ -319,31 +319,18 @@ public class MenusAndUiTests : GameTest
         NoErrors();
     }
 
-    static void KeyBindingObject() => Kit.Live(Kit.Obj("KeyBinding")).AddComponent<KeyBinding>();
+    static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
 
-    static Button BindingButton(string name, Transform row)
+    // A floor of the host's with the player, its settings screen opened by its button.
+    static void OpenSettings()
     {
-        Button b = Kit.Button(name, row, null);
-        Kit.Ui<Text>("label", b.transform);
-        return b;
-    }
-
-    // The settings screen: one KeyContainer row per action, made from the row prefab.
-    static KeyBinding_UI BindingScreen()
-    {
-        GameObject row = Kit.Prefab("KeyContainer");
-        KeyContainer kc = row.AddComponent<KeyContainer>();
-        kc.title = Kit.Ui<Text>("title", row.transform);
-        (kc.but1, kc.but2, kc.but3) = (BindingButton("b1", row.transform), BindingButton("b2", row.transform), BindingButton("b3", row.transform));
-        GameObject go = Kit.Obj("KeyBinding_UI");
-        KeyBinding_UI ui = go.AddComponent<KeyBinding_UI>();
-        (ui.KeyContainer_Prefab, ui.ContainerTransform) = (row, Kit.Ui<RectTransform>("rows", go.transform));
-        Kit.Live(go);
+        PlayerTests.Enter();
+        Click("ButtonSettings");
         Frames(1);
-        return ui;
     }
 
-    static KeyContainer Row(KeyBinding_UI ui, AllButtons action) => ui.ContainerTransform.GetChild((int)action).GetComponent<KeyContainer>();
+    static KeyContainer Row(AllButtons action) =>
+        UnityEngine.Object.FindObjectOfType<KeyBinding_UI>().ContainerTransform.GetChild((int)action).GetComponent<KeyContainer>();
 
     static void Press(KeyCode key)
     {
@@ -356,18 +343,17 @@ public class MenusAndUiTests : GameTest
     [Fact]
     public void KeyBinding_AReboundKeyIsSavedAndReadBackAfterARelaunch()
     {
-        KeyBindingObject();
-        KeyBinding_UI ui = BindingScreen();
-        KeyContainer confirm = Row(ui, AllButtons.Confirm);
+        OpenSettings();
+        KeyContainer confirm = Row(AllButtons.Confirm);
         Assert.Equal("Use / Confirm", confirm.title.text);
-        confirm.SetNewKey(0);
+        confirm.but1.onClick.Invoke();
         Frames(4);
         Press(KeyCode.Q);
         Frames(2);
         Assert.Equal("Q", confirm.but1.GetComponentInChildren<Text>().text);
-        KeyBinding.Instance.SaveBindings();
+        Click("ButtonSaveKeys");
         Relaunch();
-        KeyBindingObject();
+        PlayerTests.Enter();
         Input.SetKey(KeyCode.Q, true);
         Frames(1);
         Assert.True(KeyBinding.GetButtonDown((int)AllButtons.Confirm));
@@ -378,27 +364,27 @@ public class MenusAndUiTests : GameTest
     [Fact]
     public void KeyBinding_AKeyTakenFromAnotherActionLeavesIt_EscCancels_ResetRestoresDefaults()
     {
-        KeyBindingObject();
-        KeyBinding_UI ui = BindingScreen();
+        OpenSettings();
         PlayerActions actions = KeyBinding.Instance.playerActions;
         var space = new KeyBindingSource(Key.Space);
-        Row(ui, AllButtons.Confirm).SetNewKey(0);
+        Row(AllButtons.Confirm).but1.onClick.Invoke();
         Frames(4);
         Press(KeyCode.Space);
         Assert.Contains(space, actions.Confirm.Bindings);
         Assert.DoesNotContain(space, actions.Roll.Bindings);
 
         // Esc stops listening and binds nothing.
-        Row(ui, AllButtons.Run).SetNewKey(2);
+        Row(AllButtons.Run).but3.onClick.Invoke();
         Frames(4);
         Press(KeyCode.Escape);
         Frames(2);
         Assert.False(actions.Run.IsListeningForBinding);
         Assert.DoesNotContain(new KeyBindingSource(Key.Escape), actions.Run.Bindings);
-        Assert.Equal("", Row(ui, AllButtons.Run).but3.GetComponentInChildren<Text>().text);
-        KeyBinding.Instance.Button_RemoveBinding();
+        Assert.Equal("", Row(AllButtons.Run).but3.GetComponentInChildren<Text>().text);
+        Click("ButtonResetKeys");
         Assert.Contains(space, actions.Roll.Bindings);
         Assert.Equal(new[] { "E", "Action1" }, actions.Confirm.Bindings.Select(b => b.Name));
+        Assert.Equal("E", Row(AllButtons.Confirm).but1.GetComponentInChildren<Text>().text);
         NoErrors();
     }
 
@@ -429,74 +415,70 @@ public class MenusAndUiTests : GameTest
     }
 
     [Fact]
-    public void SoundManager_ChangeVolume_ReachesMusicAndSfx_AndPreviewsOnlyOnRelease()
+    public void SoundManager_SlidersReachMusicAndSfx_PreviewOnlyOnRelease_AndShowTheSavedVolumeAfterARelaunch()
     {
-        GameObject cam = Kit.Live(Kit.Obj("CAMERA"));
-        MusicController mc = cam.AddComponent<MusicController>();
-        SFXController sc = cam.AddComponent<SFXController>();
-        GameObject go = Kit.Obj("Sound");
-        SoundManager sm = go.AddComponent<SoundManager>();
-        (sm.soundSlider, sm.musicSlider, sm.sound) = (Kit.Ui<Slider>("sound", go.transform), Kit.Ui<Slider>("music", go.transform), Kit.Clip("preview"));
-        Kit.Live(go);
-        Input.SetMouseButton(0, true);
-        (sm.soundSlider.value, sm.musicSlider.value) = (0.3f, 0.4f);
-        sm.ChangeVolume();
+        OpenSettings();
+        SoundManager sm = UnityEngine.Object.FindObjectOfType<SoundManager>();
+        SFXController sc = SFXController.Instance;
         Frames(5);
-        Assert.Equal((0.4f, 0.3f, 0.4f), (mc.volume, sc.volume, PlayerPrefs.GetFloat("music")));
+        sc.lastClip = null;
+        Input.SetMouseButton(0, true);
+        (sm.soundSlider.value, sm.musicSlider.value) = (0.3f, 0.8f);
+        Frames(5);
+        Assert.Equal((0.8f, 0.3f, 0.8f), (MusicController.Instance.volume, sc.volume, PlayerPrefs.GetFloat("music")));
         Assert.Null(sc.lastClip);
         Input.SetMouseButton(0, false);
-        sm.ChangeVolume();
+        sm.soundSlider.value = 0.4f;
         Frames(5);
-        Assert.Equal("preview", sc.lastClip.name);
+        Assert.Same(sm.sound, sc.lastClip);
+
+        // The reopened screen shows the saved volumes, and the next nudge keeps the music's.
+        Relaunch();
+        OpenSettings();
+        sm = UnityEngine.Object.FindObjectOfType<SoundManager>();
+        Assert.Equal((0.4f, 0.8f), (sm.soundSlider.value, sm.musicSlider.value));
+        sm.soundSlider.value = 0.5f;
+        Assert.Equal(0.8f, MusicController.Instance.volume);
         NoErrors();
     }
 
     [Fact]
     public void UIMove_DragIsClampedAndSaved_RestoredScaledOnEnable_ResetGoesBackToDefault()
     {
-        GameObject go = Kit.Obj("attackButton");
-        go.AddComponent<RectTransform>();
-        UI_move ui = go.AddComponent<UI_move>();
-        (ui.id, ui.defaultPosition) = ("butt_attack", new Vector2(1100, 150));
-        (ui.clampPositionMin, ui.clampPositionMax) = (new Vector2(100, 100), new Vector2(1200, 700));
-        Kit.Live(go);
-        RectTransform rt = go.GetComponent<RectTransform>();
+        OpenSettings();
+        UI_move ui = GameObject.Find("MovableAttackButton").GetComponent<UI_move>();
+        RectTransform rt = ui.GetComponent<RectTransform>();
         Assert.Equal(new Vector3(1100, 150, 0), rt.position);
-        var drag = new PointerEventData(null) { position = new Vector2(50, 900) };
-        ui.OnDrag(drag);
-        Assert.Equal(new Vector3(1100, 150, 0), rt.position);
-        ui.moveUI = true;
-        ui.OnDrag(drag);
+        ui.OnDrag(new PointerEventData(null) { position = new Vector2(50, 900) });
         Assert.Equal(new Vector3(100, 700, 0), rt.position);
         Assert.Equal((100f, 700f), (PlayerPrefs.GetFloat("butt_attack_x"), PlayerPrefs.GetFloat("butt_attack_y")));
 
         // Saved in 1280x800 space and scaled by the chosen resolution.
         PlayerPrefs.SetInt("set_resX", 2560);
         PlayerPrefs.SetInt("set_resY", 1600);
-        go.SetActive(false);
-        go.SetActive(true);
+        Click("ButtonCloseSettings");
+        Click("ButtonSettings");
         Assert.Equal(new Vector3(200, 700, 0), rt.position);
-        ui.Reset();
+        Click("ButtonResetLayout");
         Assert.Equal((1100f, 150f), (PlayerPrefs.GetFloat("butt_attack_x"), PlayerPrefs.GetFloat("butt_attack_y")));
         NoErrors();
     }
 
     [Fact]
-    public void ActiveIfGamepad_ShowsGamepadHints_AndDeactiveInverts()
+    public void SettingsScreen_PausesInInputSettings_ShowsTheHintsOfTheInput_AndItsToggleSavesAutoTarget()
     {
-        Image Hint(bool deactive)
-        {
-            GameObject go = Kit.Obj("hint");
-            Image img = go.AddComponent<Image>();
-            go.AddComponent<ActiveIfGamepad>().deactive = deactive;
-            Kit.Live(go);
-            return img;
-        }
-        Image pad = Hint(false), keyboard = Hint(true);
+        OpenSettings();
+        Assert.Equal((GameManager.ScreenStates.INPUT_SETTINGS, 0f), (GameManager.Instance.screenState, Time.timeScale));
+        Image pad = GameObject.Find("GamepadHint").GetComponent<Image>();
+        Text keys = GameObject.Find("KeyboardHint").GetComponent<Text>();
+        Assert.Equal((false, true), (pad.enabled, keys.enabled));
+        SettingsManager.Instance.main_autoTarget.OnPointerClick(new PointerEventData(null));
+        Assert.Equal((1, true), (PlayerPrefs.GetInt("autoTarget"), GameManager.Instance.autoTarget));
+        Click("ButtonCloseSettings");
+        Assert.Equal((GameManager.ScreenStates.GAME, 1f), (GameManager.Instance.screenState, Time.timeScale));
         PlayerPrefs.SetInt("input", 2);
-        Image pad2 = Hint(false), keyboard2 = Hint(true);
-        Frames(1);
-        Assert.Equal(new[] { false, true, true, false }, new[] { pad, keyboard, pad2, keyboard2 }.Select(i => i.enabled));
+        Click("ButtonSettings");
+        Assert.Equal((true, false), (pad.enabled, keys.enabled));
         NoErrors();
     }
 
