@@ -259,6 +259,19 @@ public class MenusAndUiTests : GameTest
         NoErrors();
     }
 
+    [Fact]
+    public void LoadingScreen_ASceneNotInTheBuildFallsBackToTheBackupLocation()
+    {
+        EngineHost.RegisterScene("_loadingScreen", LoadingScreen);
+        EngineHost.RegisterScene("world", () => new GameObject("marker"));
+        FileBasedPrefs.SetString("sceneName", "floor_nowhere");
+        FileBasedPrefs.SetString("locationStringBckp", "world");
+        SceneManager.LoadScene("_loadingScreen");
+        Assert.Equal("world", RunUntilScene("world"));
+        // The engine's refusal of the unknown scene.
+        Assert.Single(EngineHost.Errors);
+    }
+
     // The share of LoadScene calls that took a detour (a detour keeps PP "prevLocation").
     static double DetourShare(string target, int traderLevel, int calls = 300)
     {

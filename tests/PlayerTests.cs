@@ -46,6 +46,14 @@ public class PlayerTests : GameTest
         Input.SetKey(KeyCode.D, false);
         Vector3 d = p.transform.position - start;
         Assert.True(d.x > 0.8f && Mathf.Abs(d.y) < 0.2f);
+        // Shift (the HUD's sprint panel) runs faster.
+        start = p.transform.position;
+        Input.SetKey(KeyCode.LeftShift, true);
+        Input.SetKey(KeyCode.D, true);
+        Frames(25);
+        Input.SetKey(KeyCode.D, false);
+        Input.SetKey(KeyCode.LeftShift, false);
+        Assert.True(p.transform.position.x - start.x > d.x * 1.1f);
         Face(p.transform.position + Vector3.up * 3);
         Assert.True(p.transform.right.y > 0.9f);
     }
