@@ -90,7 +90,7 @@ public class WorldManager : MonoBehaviour
             if (FileBasedPrefs.GetInt("Ultimate", 0) == 1 && PlayerPrefs.GetInt("oldCurDeep") > 0)
             {
 
-                ButtonStartDeep(PlayerPrefs.GetInt("oldCurDeep"));
+                StartCoroutine(StartDeepAfterFade(PlayerPrefs.GetInt("oldCurDeep")));
                 return;
             }
 
@@ -407,6 +407,13 @@ public class WorldManager : MonoBehaviour
 			}
 		}
 	}
+
+    // Waits a frame so Fading.Start has begun the scene's fade, which the load then stops.
+    IEnumerator StartDeepAfterFade(int floor)
+    {
+        yield return null;
+        ButtonStartDeep(floor);
+    }
 
     public void ButtonStartDeep(int floor)
     {

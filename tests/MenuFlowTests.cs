@@ -143,12 +143,17 @@ public class MenuFlowTests : GameTest
         NoErrors();
     }
 
-    [Fact]
-    public void PlayersDeath_ReloadsTheDungeonThroughTheWorldMap_ChargingTheFeeAgain()
+    // Ultimate restarts from the floor its run began at (charged by ButContinue); otherwise floor 1, charged again.
+    [Theory]
+    [InlineData(0, 0, 1)]
+    [InlineData(1, 3, 3)]
+    public void PlayersDeath_ReloadsTheDungeonThroughTheWorldMap_ChargingTheFeeAgain(int ultimate, int oldCurDeep, int deep)
     {
         FileBasedPrefs.SetInt("catacombs", 1);
         FileBasedPrefs.SetInt("money", 1000);
         FileBasedPrefs.SetInt("CurLocation", 0);
+        FileBasedPrefs.SetInt("Ultimate", ultimate);
+        PlayerPrefs.SetInt("oldCurDeep", oldCurDeep);
         Open("floor_catacombs");
         for (int i = 0; i < 300 && GameManager.Instance.Player_Mine() == null; i++)
             Frames(1);
@@ -163,10 +168,10 @@ public class MenuFlowTests : GameTest
         }
         Assert.Equal(1, PlayerPrefs.GetInt("reloadDung"));
         Assert.Equal("world", RunUntilScene("world"));
-        Assert.Equal((1, 0, 850), (PlayerPrefs.GetInt("curDeep"), PlayerPrefs.GetInt("newDungeon", -1), FileBasedPrefs.GetInt("money")));
+        Assert.Equal(0, PlayerPrefs.GetInt("newDungeon", -1));
         Assert.Equal("floor_catacombs", RunUntilScene("floor_catacombs"));
         Frames(1);
-        Assert.Equal(0, PlayerPrefs.GetInt("reloadDung"));
+        Assert.Equal((0, deep, deep, 850), (PlayerPrefs.GetInt("reloadDung"), PlayerPrefs.GetInt("curDeep"), GameManager.Instance.curDungLvl, FileBasedPrefs.GetInt("money")));
         NoErrors();
     }
 
