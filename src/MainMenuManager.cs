@@ -190,6 +190,7 @@ public class MainMenuManager : MonoBehaviour
     public void LoadDungCancel()
     {
         LoadDungWarn.SetActive(false);
+        FileBasedPrefs.SetInt("NeedLoading", 0);
         LoadNormal();
     }
 

@@ -84,6 +84,33 @@ public class MenuFlowTests : GameTest
         NoErrors();
     }
 
+    // The edition is the menu's own flag, which Start writes to the prefs.
+    static MainMenuManager OpenUltimateMenu()
+    {
+        Host.RegisterAll();
+        SceneManager.LoadScene("mainMenu");
+        MainMenuManager mm = Object.FindObjectOfType<MainMenuManager>();
+        mm.ULTIMATE = true;
+        Frames(1);
+        return mm;
+    }
+
+    [Fact]
+    public void ResumePrompt_InUltimate_DeclinedGoesToTheBase_AndIsNotAskedAgain()
+    {
+        FileBasedPrefs.SetInt("bld_base", 1);
+        FileBasedPrefs.SetInt("NeedLoading", 1);
+        FileBasedPrefs.SetString("loc", "floor_crypt");
+        Assert.True(OpenUltimateMenu().LoadDungWarn.activeSelf);
+        Click("ButtonDungCancel");
+        Assert.Equal("base", RunUntilScene("base"));
+        Assert.Equal(0, FileBasedPrefs.GetInt("NeedLoading", 0));
+
+        Assert.False(OpenUltimateMenu().LoadDungWarn.activeSelf);
+        Assert.Equal("base", RunUntilScene("base"));
+        NoErrors();
+    }
+
     [Fact]
     public void LoadWarning_RestoresTheBackedUpSave_AndReloadsTheMenu()
     {
