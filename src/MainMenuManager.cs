@@ -73,13 +73,13 @@ public class MainMenuManager : MonoBehaviour
                 {
                     if (FileBasedPrefs.GetInt(((PetsDB.Pets)j).ToString() + i, 0) != 0)
                     {
-                        FileBasedPrefs.SetInt(((PetsDB.Pets)j).ToString() + i.ToString() + "_hp", FileBasedPrefs.GetInt((PetsDB.Pets)(j + i) + "_hp", 0));
-                        FileBasedPrefs.SetInt(((PetsDB.Pets)j).ToString() + i.ToString() + "_dmg", FileBasedPrefs.GetInt((PetsDB.Pets)(j + i) + "_dmg", 0));
-                        if (FileBasedPrefs.GetInt((PetsDB.Pets)(j + i) + "_spd", 0) > 0)
+                        FileBasedPrefs.SetInt(((PetsDB.Pets)j).ToString() + i.ToString() + "_hp", FileBasedPrefs.GetInt((PetsDB.Pets)j + "_hp", 0));
+                        FileBasedPrefs.SetInt(((PetsDB.Pets)j).ToString() + i.ToString() + "_dmg", FileBasedPrefs.GetInt((PetsDB.Pets)j + "_dmg", 0));
+                        if (FileBasedPrefs.GetInt((PetsDB.Pets)j + "_spd", 0) > 0)
                         {
                             // For a speed value s, the loop adds s + (s-1) + ... + 1 points back
                             // to the slot, e.g. s = 3 gives 6.
-                            for (int p = FileBasedPrefs.GetInt((PetsDB.Pets)(j + i) + "_spd", 0); p > 0; p--)
+                            for (int p = FileBasedPrefs.GetInt((PetsDB.Pets)j + "_spd", 0); p > 0; p--)
                             {
                                 FileBasedPrefs.SetInt("curPoints" + i, FileBasedPrefs.GetInt("curPoints" + i, 0) + p);
                             }

@@ -30,8 +30,9 @@ public class MenuFlowTests : GameTest
     [Fact]
     public void MainMenu_FirstStart_SetsUp_KeepsUltimateOff_AndRepairsAnOldSaveOnlyOnce()
     {
-        // An old save: a dog in slot 0 with its stats under the old keys, a GhostBoss past the cap, a base.
-        foreach (var (key, value) in new[] { ("dog0", 1), ("dog_hp", 3), ("dog_dmg", 2), ("dog_spd", 3), ("GhostBoss", 20), ("bld_base", 1) })
+        // An old save: a dog in slot 0 and a lynx in slot 1 with their stats under the old keys, a GhostBoss past the cap, a base.
+        foreach (var (key, value) in new[] { ("dog0", 1), ("dog_hp", 3), ("dog_dmg", 2), ("dog_spd", 3), ("lynx1", 1), ("lynx_hp", 4), ("lynx_dmg", 5), ("lynx_spd", 1),
+            ("golem_hp", 9), ("golem_dmg", 8), ("GhostBoss", 20), ("bld_base", 1) })
             FileBasedPrefs.SetInt(key, value);
         PlayerPrefs.SetInt("curDeep", 9);
         Open("mainMenu");
@@ -39,6 +40,7 @@ public class MenuFlowTests : GameTest
         Assert.Equal(Screen.currentResolution.width, PlayerPrefs.GetInt("defRes_X"));
         Assert.Single(Object.FindObjectsOfType<MusicController>());
         Assert.Equal((3, 2, 6), (FileBasedPrefs.GetInt("dog0_hp"), FileBasedPrefs.GetInt("dog0_dmg"), FileBasedPrefs.GetInt("curPoints0")));
+        Assert.Equal((4, 5, 1), (FileBasedPrefs.GetInt("lynx1_hp"), FileBasedPrefs.GetInt("lynx1_dmg"), FileBasedPrefs.GetInt("curPoints1")));
         Assert.Equal((5, 2), (FileBasedPrefs.GetInt("GhostBoss"), FileBasedPrefs.GetInt("bld_veterans")));
         Assert.Equal("base", RunUntilScene("base"));
 
