@@ -54,7 +54,7 @@ public class RoomContainer : MonoBehaviour{
 
     public void JoinRoom() {
 
-        if (room.PlayerCount < 4) {
+        if (room.PlayerCount < room.MaxPlayers) {
             Photon.Pun.PhotonNetwork.JoinRoom(room.Name);
             WorldNetworkManager.Instance.ShowProgressText("Подключение к комнате");
         } else join.gameObject.SetActive(false);

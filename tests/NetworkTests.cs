@@ -47,12 +47,12 @@ public class NetworkTests : GameTest, IDisposable
     }
 
     // A room another client opened earlier in a location's lobby, still holding that client.
-    static string RoomOfAnotherClient(string location, int players = 1)
+    static string RoomOfAnotherClient(string location, int players = 1, byte seats = 4)
     {
         string name = Unique("Far room");
         PhotonNetwork.ConnectUsingSettings();
         var props = new Hashtable { { "C0", location }, { "pass", "" }, { "hostGuildLvl", 3 }, { "hostCharLvl", 7 }, { "hostClass", 2 }, { "minJoinLvl", 0 }, { "startFloor", 1 } };
-        PhotonNetwork.CreateRoom(name, new RoomOptions { MaxPlayers = 4, CustomRoomProperties = props }, new TypedLobby(location, LobbyType.SqlLobby));
+        PhotonNetwork.CreateRoom(name, new RoomOptions { MaxPlayers = seats, CustomRoomProperties = props }, new TypedLobby(location, LobbyType.SqlLobby));
         for (int i = 0; i < players; i++)
             OtherPlayer(PhotonNetwork.CurrentRoom, 2 + i);
         PhotonNetwork.Disconnect();
@@ -161,7 +161,7 @@ public class NetworkTests : GameTest, IDisposable
     public void RoomList_ShowsOnlyOccupiedRoomsOfThisLocation_AndAFullRoomIsNotJoined()
     {
         string here = RoomOfAnotherClient("catacombs"), elsewhere = RoomOfAnotherClient("crypt");
-        string empty = RoomOfAnotherClient("catacombs", 0), full = RoomOfAnotherClient("catacombs", 4);
+        string empty = RoomOfAnotherClient("catacombs", 0), full = RoomOfAnotherClient("catacombs", 2, 2);
         ConnectOnTheWorldMap();
         var rows = Find<Transform>("RoomRows").GetComponentsInChildren<RoomContainer>();
         var titles = rows.Select(r => r.title.text).ToList();
@@ -170,6 +170,7 @@ public class NetworkTests : GameTest, IDisposable
         Assert.DoesNotContain(elsewhere, titles);
         Assert.DoesNotContain(empty, titles);
         RoomContainer fullRow = rows.Single(r => r.title.text == full);
+        Assert.Equal("2/2", fullRow.places.text);
         fullRow.join.onClick.Invoke();
         Frames(2);
         Assert.False(PhotonNetwork.InRoom);
