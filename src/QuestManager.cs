@@ -61,7 +61,6 @@ public class QuestManager : MonoBehaviour
     {
         Quest q = ScriptableObject.CreateInstance<Quest>();
 
-        float r = UnityEngine.Random.value;
         int id = 0;
 
         q.rewardStr = "gems";
@@ -109,6 +108,7 @@ public class QuestManager : MonoBehaviour
 
         do
         {
+            float r = UnityEngine.Random.value;
             if (r < 0.55f) //Kill Monsters 
             {
                 if (UnityEngine.Random.value < mobsName_mobClassesCHANCE) // Kill someone

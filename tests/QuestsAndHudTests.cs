@@ -464,6 +464,8 @@ public class QuestsAndHudTests : GameTest
             FileBasedPrefs.DeleteKey(q.questID);
             return q;
         }
+        // A new save has met no mob and opened no endless floor: each try draws its type anew until one may be given.
+        Assert.All(Enumerable.Range(1, 30).Select(sd => Roll(sd, 2).QType), t => Assert.Contains(t, new[] { QuestTypes.KILLING_MONSTERS_CLASS, QuestTypes.FIND_ITEM }));
         int seed = Enumerable.Range(1, 200).First(sd => Roll(sd, 2).conditionValue is >= 6 and <= 8);
         Quest normal = Roll(seed, 2);
         Assert.Equal(Math.Max(normal.conditionValue / 2, 3), Roll(seed, 0).conditionValue);
