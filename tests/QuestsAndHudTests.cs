@@ -335,11 +335,15 @@ public class QuestsAndHudTests : GameTest
 
         ui.SelectQuest(q);
         Assert.True(ui.FollowButton.activeSelf);
+        Text follow = ui.FollowButton.GetComponentInChildren<Text>(true);
+        Assert.Equal("Follow", follow.text);
         ui.FollowButton.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Unfollow", follow.text);
         Assert.Equal("mq_rats", FileBasedPrefs.GetString("questInList0", ""));
         Text line = GameObject.Find("Followed0").GetComponentInChildren<Text>(true);
         GameObject ready = GameObject.Find("Followed0").transform.GetChild(0).GetChild(0).gameObject;
         Assert.True(line.gameObject.activeInHierarchy);
+        Assert.StartsWith("Kill 2 monster(s): ", line.text);
         Assert.EndsWith("(0/2)", line.text);
         Assert.False(ready.activeSelf);
 
