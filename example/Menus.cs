@@ -105,6 +105,8 @@ public static class Menus
         Btn("ButtonGamepad", mm.CheckInput.transform, () => mm.ChoseInputButton(1));
 
         Btn("ButtonLoad", go.transform, () => mm.ShowLoadWarning(true));
+        Btn("ButtonStartTutorial", go.transform, mm.ButtonStartTutorial);
+        Btn("ButtonSkipTutorial", go.transform, mm.ButtonSkipTutorial);
         mm.LoadWarning = Panel("LoadWarning", go.transform);
         Btn("ButtonLoadConfirm", mm.LoadWarning.transform, mm.LoadComplete);
         Btn("ButtonLoadCancel", mm.LoadWarning.transform, () => mm.ShowLoadWarning(false));

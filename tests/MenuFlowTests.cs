@@ -72,6 +72,19 @@ public class MenuFlowTests : GameTest
         NoErrors();
     }
 
+    [Theory]
+    [InlineData("ButtonStartTutorial", "_tutorial_light")]
+    [InlineData("ButtonSkipTutorial", "base")]
+    public void TutorialButtons_StartOrSkipTheTutorial(string button, string scene)
+    {
+        PlayerPrefs.SetInt("Endless", 1);
+        Open("mainMenu");
+        Click(button);
+        Assert.Equal(scene, RunUntilScene(scene));
+        Assert.Equal((1, scene == "base" ? 1 : 0), (FileBasedPrefs.GetInt("tutorialCheck"), PlayerPrefs.GetInt("Endless")));
+        NoErrors();
+    }
+
     [Fact]
     public void ResumePrompt_StaysClosedWithoutUltimate_TheRunIsResetAndTheBaseLoads()
     {
