@@ -130,7 +130,7 @@ public static class Menus
         Kit.Live(go);
     }
 
-    // The world map: three locations (a paid one, an endless one, a boss arena), tabs, rooms, leaderboard and help.
+    // The world map: every location with a scene, tabs, rooms, leaderboard and help.
     static void World()
     {
         Common();
@@ -156,22 +156,28 @@ public static class Menus
         WorldManager wm = go.AddComponent<WorldManager>();
         GameObject textObj = EngineHost.Prefab("LocationRecord");
         textObj.AddComponent<Text>();
-        (Locations loc, int price, bool endless, bool boss)[] locs =
+        // Opened by FBP <location>, an endless entry by <location>Endless (the keys the stairs set); a boss
+        // arena shows its kill counter.
+        (Locations loc, int price, bool endless, string bossCounter)[] locs =
         {
-            (Locations.catacombs, 15, false, false), (Locations.crypt, 20, true, false), (Locations.catacombsBoss, 0, false, true)
+            (Locations.catacombs, 15, false, null), (Locations.crypt, 20, true, null), (Locations.catacombsBoss, 0, false, "GhostBoss"),
+            (Locations.catacombs, 15, true, null), (Locations.prison, 20, false, null), (Locations.prisonBoss, 0, false, "prisonBoss"),
+            (Locations.prison, 20, true, null), (Locations.tomb, 25, false, null), (Locations.waterDung, 25, true, null),
+            (Locations.waterDungBoss, 0, false, "waterDungBoss"), (Locations.ruins, 30, false, null), (Locations.ruins, 30, true, null),
+            (Locations.altarOfLight, 35, false, null)
         };
         wm.locationsList = new LocationsClass[locs.Length];
         wm.worldButtons = new Image[locs.Length];
         for (int i = 0; i < locs.Length; i++)
         {
             int index = i;
-            Button b = Btn("Location_" + locs[i].loc, go.transform, () => wm.ButtonLocation(index));
+            Button b = Btn("Location_" + locs[i].loc + (locs[i].endless ? "Endless" : ""), go.transform, () => wm.ButtonLocation(index));
             LocationsClass lc = b.gameObject.AddComponent<LocationsClass>();
             lc.location = locs[i].loc;
             lc.pricePercents = locs[i].price;
             lc.Endless = locs[i].endless;
-            lc.BossArena = locs[i].boss;
-            lc.bossCustomString = locs[i].boss ? "GhostBoss" : "";
+            lc.BossArena = locs[i].bossCounter != null;
+            lc.bossCustomString = locs[i].bossCounter ?? "";
             lc.icon = Kit.Sprite("icon_" + locs[i].loc);
             lc.iconImage = Kit.Ui<Image>("Icon", b.transform);
             lc.textRoot = b.transform;

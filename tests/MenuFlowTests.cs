@@ -149,21 +149,27 @@ public class MenuFlowTests : GameTest
     }
 
     [Fact]
-    public void WorldMap_AFeeOf500OrMoreAsksFirst_ThenChargesItAndEntersTheLocation()
+    public void WorldMap_ShowsTheOpenedLocations_AFeeOf500OrMoreAsksFirst_ThenChargesItAndEntersThePalace()
     {
         FileBasedPrefs.SetInt("catacombs", 1);
+        FileBasedPrefs.SetInt("altarOfLight", 1);
         FileBasedPrefs.SetInt("money", 4000);
         Open("world");
-        Click("Location_catacombs");
+        Assert.Null(GameObject.Find("Location_prison"));
+        Click("Location_altarOfLight");
         Click("ButtonNext");
         WorldManager wm = Object.FindObjectOfType<WorldManager>();
-        Assert.StartsWith("-15% ", wm.locationPrice.text);
+        Assert.Equal("Altar of Light", wm.locationTitle.text);
+        Assert.StartsWith("-35% ", wm.locationPrice.text);
         Assert.True(wm.WarningGo.activeSelf);
         Assert.Equal(4000, FileBasedPrefs.GetInt("money"));
         Click("ButtonContinue");
-        Assert.Equal((3400, 0), (FileBasedPrefs.GetInt("money"), FileBasedPrefs.GetInt("CurLocation", -1)));
-        Assert.Equal(("floor_catacombs", "floor_catacombs"), (FileBasedPrefs.GetString("locationStringBckp", ""), FileBasedPrefs.GetString("loc", "")));
-        Assert.Equal("floor_catacombs", RunUntilScene("floor_catacombs"));
+        Assert.Equal((2600, wm.locationIndex), (FileBasedPrefs.GetInt("money"), FileBasedPrefs.GetInt("CurLocation", -1)));
+        Assert.Equal(("floor_altarOfLight", "floor_altarOfLight"), (FileBasedPrefs.GetString("locationStringBckp", ""), FileBasedPrefs.GetString("loc", "")));
+        Assert.Equal("floor_altarOfLight", RunUntilScene("floor_altarOfLight"));
+        Frames(5);
+        Assert.Equal(Locations.altarOfLight, GameManager.Instance.location);
+        Assert.NotNull(GameManager.Instance.Player_Mine());
         NoErrors();
     }
 
@@ -173,7 +179,7 @@ public class MenuFlowTests : GameTest
         FileBasedPrefs.SetInt("catacombs", 1);
         FileBasedPrefs.SetInt("cryptEndless", 60);
         Open("world");
-        Click("Location_crypt");
+        Click("Location_cryptEndless");
         string upsell = SmartLocalization.LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate");
         foreach (string name in new[] { "Floor5", "Floor10", "Floor25", "Floor50" })
         {
@@ -224,7 +230,7 @@ public class MenuFlowTests : GameTest
         FileBasedPrefs.SetInt("cryptEndless", 1);
         FileBasedPrefs.SetInt("money", 5000);
         Open("world");
-        Click("Location_crypt");
+        Click("Location_cryptEndless");
         Click("ButtonNext");
         Assert.False(Object.FindObjectOfType<WorldManager>().WarningGo.activeSelf);
         Assert.Equal((5000, 1, 1), (FileBasedPrefs.GetInt("money"), PlayerPrefs.GetInt("Endless"), FileBasedPrefs.GetInt("CurLocation")));
