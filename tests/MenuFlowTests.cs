@@ -30,8 +30,9 @@ public class MenuFlowTests : GameTest
     [Fact]
     public void MainMenu_FirstStart_SetsUp_KeepsUltimateOff_AndRepairsAnOldSaveOnlyOnce()
     {
-        // An old save: a dog in slot 0 with its stats under the old keys, a GhostBoss past the cap, a base.
-        foreach (var (key, value) in new[] { ("dog0", 1), ("dog_hp", 3), ("dog_dmg", 2), ("dog_spd", 3), ("GhostBoss", 20), ("bld_base", 1) })
+        // An old save: a dog in slot 0 and a lynx in slot 1 with their stats under the old keys, a GhostBoss past the cap, a base.
+        foreach (var (key, value) in new[] { ("dog0", 1), ("dog_hp", 3), ("dog_dmg", 2), ("dog_spd", 3), ("lynx1", 1), ("lynx_hp", 4), ("lynx_dmg", 5), ("lynx_spd", 1),
+            ("golem_hp", 9), ("golem_dmg", 8), ("GhostBoss", 20), ("bld_base", 1) })
             FileBasedPrefs.SetInt(key, value);
         PlayerPrefs.SetInt("curDeep", 9);
         Open("mainMenu");
@@ -39,6 +40,7 @@ public class MenuFlowTests : GameTest
         Assert.Equal(Screen.currentResolution.width, PlayerPrefs.GetInt("defRes_X"));
         Assert.Single(Object.FindObjectsOfType<MusicController>());
         Assert.Equal((3, 2, 6), (FileBasedPrefs.GetInt("dog0_hp"), FileBasedPrefs.GetInt("dog0_dmg"), FileBasedPrefs.GetInt("curPoints0")));
+        Assert.Equal((4, 5, 1), (FileBasedPrefs.GetInt("lynx1_hp"), FileBasedPrefs.GetInt("lynx1_dmg"), FileBasedPrefs.GetInt("curPoints1")));
         Assert.Equal((5, 2), (FileBasedPrefs.GetInt("GhostBoss"), FileBasedPrefs.GetInt("bld_veterans")));
         Assert.Equal("base", RunUntilScene("base"));
 
@@ -70,6 +72,19 @@ public class MenuFlowTests : GameTest
         NoErrors();
     }
 
+    [Theory]
+    [InlineData("ButtonStartTutorial", "_tutorial_light")]
+    [InlineData("ButtonSkipTutorial", "base")]
+    public void TutorialButtons_StartOrSkipTheTutorial(string button, string scene)
+    {
+        PlayerPrefs.SetInt("Endless", 1);
+        Open("mainMenu");
+        Click(button);
+        Assert.Equal(scene, RunUntilScene(scene));
+        Assert.Equal((1, scene == "base" ? 1 : 0), (FileBasedPrefs.GetInt("tutorialCheck"), PlayerPrefs.GetInt("Endless")));
+        NoErrors();
+    }
+
     [Fact]
     public void ResumePrompt_StaysClosedWithoutUltimate_TheRunIsResetAndTheBaseLoads()
     {
@@ -80,6 +95,33 @@ public class MenuFlowTests : GameTest
         Open("mainMenu");
         Assert.False(GameObject.Find("MainMenu").GetComponent<MainMenuManager>().LoadDungWarn.activeSelf);
         Assert.Equal((0, 1), (FileBasedPrefs.GetInt("Ultimate", -1), PlayerPrefs.GetInt("curDeep")));
+        Assert.Equal("base", RunUntilScene("base"));
+        NoErrors();
+    }
+
+    // The edition is the menu's own flag, which Start writes to the prefs.
+    static MainMenuManager OpenUltimateMenu()
+    {
+        Host.RegisterAll();
+        SceneManager.LoadScene("mainMenu");
+        MainMenuManager mm = Object.FindObjectOfType<MainMenuManager>();
+        mm.ULTIMATE = true;
+        Frames(1);
+        return mm;
+    }
+
+    [Fact]
+    public void ResumePrompt_InUltimate_DeclinedGoesToTheBase_AndIsNotAskedAgain()
+    {
+        FileBasedPrefs.SetInt("bld_base", 1);
+        FileBasedPrefs.SetInt("NeedLoading", 1);
+        FileBasedPrefs.SetString("loc", "floor_crypt");
+        Assert.True(OpenUltimateMenu().LoadDungWarn.activeSelf);
+        Click("ButtonDungCancel");
+        Assert.Equal("base", RunUntilScene("base"));
+        Assert.Equal(0, FileBasedPrefs.GetInt("NeedLoading", 0));
+
+        Assert.False(OpenUltimateMenu().LoadDungWarn.activeSelf);
         Assert.Equal("base", RunUntilScene("base"));
         NoErrors();
     }
@@ -107,21 +149,27 @@ public class MenuFlowTests : GameTest
     }
 
     [Fact]
-    public void WorldMap_AFeeOf500OrMoreAsksFirst_ThenChargesItAndEntersTheLocation()
+    public void WorldMap_ShowsTheOpenedLocations_AFeeOf500OrMoreAsksFirst_ThenChargesItAndEntersThePalace()
     {
         FileBasedPrefs.SetInt("catacombs", 1);
+        FileBasedPrefs.SetInt("altarOfLight", 1);
         FileBasedPrefs.SetInt("money", 4000);
         Open("world");
-        Click("Location_catacombs");
+        Assert.Null(GameObject.Find("Location_prison"));
+        Click("Location_altarOfLight");
         Click("ButtonNext");
         WorldManager wm = Object.FindObjectOfType<WorldManager>();
-        Assert.StartsWith("-15% ", wm.locationPrice.text);
+        Assert.Equal("Altar of Light", wm.locationTitle.text);
+        Assert.StartsWith("-35% ", wm.locationPrice.text);
         Assert.True(wm.WarningGo.activeSelf);
         Assert.Equal(4000, FileBasedPrefs.GetInt("money"));
         Click("ButtonContinue");
-        Assert.Equal((3400, 0), (FileBasedPrefs.GetInt("money"), FileBasedPrefs.GetInt("CurLocation", -1)));
-        Assert.Equal(("floor_catacombs", "floor_catacombs"), (FileBasedPrefs.GetString("locationStringBckp", ""), FileBasedPrefs.GetString("loc", "")));
-        Assert.Equal("floor_catacombs", RunUntilScene("floor_catacombs"));
+        Assert.Equal((2600, wm.locationIndex), (FileBasedPrefs.GetInt("money"), FileBasedPrefs.GetInt("CurLocation", -1)));
+        Assert.Equal(("floor_altarOfLight", "floor_altarOfLight"), (FileBasedPrefs.GetString("locationStringBckp", ""), FileBasedPrefs.GetString("loc", "")));
+        Assert.Equal("floor_altarOfLight", RunUntilScene("floor_altarOfLight"));
+        Frames(5);
+        Assert.Equal(Locations.altarOfLight, GameManager.Instance.location);
+        Assert.NotNull(GameManager.Instance.Player_Mine());
         NoErrors();
     }
 
@@ -131,7 +179,7 @@ public class MenuFlowTests : GameTest
         FileBasedPrefs.SetInt("catacombs", 1);
         FileBasedPrefs.SetInt("cryptEndless", 60);
         Open("world");
-        Click("Location_crypt");
+        Click("Location_cryptEndless");
         string upsell = SmartLocalization.LanguageManager.Instance.GetTextValue("ui_exitSaveUltimate");
         foreach (string name in new[] { "Floor5", "Floor10", "Floor25", "Floor50" })
         {
@@ -143,12 +191,17 @@ public class MenuFlowTests : GameTest
         NoErrors();
     }
 
-    [Fact]
-    public void PlayersDeath_ReloadsTheDungeonThroughTheWorldMap_ChargingTheFeeAgain()
+    // Ultimate restarts from the floor its run began at (charged by ButContinue); otherwise floor 1, charged again.
+    [Theory]
+    [InlineData(0, 0, 1)]
+    [InlineData(1, 3, 3)]
+    public void PlayersDeath_ReloadsTheDungeonThroughTheWorldMap_ChargingTheFeeAgain(int ultimate, int oldCurDeep, int deep)
     {
         FileBasedPrefs.SetInt("catacombs", 1);
         FileBasedPrefs.SetInt("money", 1000);
         FileBasedPrefs.SetInt("CurLocation", 0);
+        FileBasedPrefs.SetInt("Ultimate", ultimate);
+        PlayerPrefs.SetInt("oldCurDeep", oldCurDeep);
         Open("floor_catacombs");
         for (int i = 0; i < 300 && GameManager.Instance.Player_Mine() == null; i++)
             Frames(1);
@@ -163,10 +216,10 @@ public class MenuFlowTests : GameTest
         }
         Assert.Equal(1, PlayerPrefs.GetInt("reloadDung"));
         Assert.Equal("world", RunUntilScene("world"));
-        Assert.Equal((1, 0, 850), (PlayerPrefs.GetInt("curDeep"), PlayerPrefs.GetInt("newDungeon", -1), FileBasedPrefs.GetInt("money")));
+        Assert.Equal(0, PlayerPrefs.GetInt("newDungeon", -1));
         Assert.Equal("floor_catacombs", RunUntilScene("floor_catacombs"));
         Frames(1);
-        Assert.Equal(0, PlayerPrefs.GetInt("reloadDung"));
+        Assert.Equal((0, deep, deep, 850), (PlayerPrefs.GetInt("reloadDung"), PlayerPrefs.GetInt("curDeep"), GameManager.Instance.curDungLvl, FileBasedPrefs.GetInt("money")));
         NoErrors();
     }
 
@@ -177,7 +230,7 @@ public class MenuFlowTests : GameTest
         FileBasedPrefs.SetInt("cryptEndless", 1);
         FileBasedPrefs.SetInt("money", 5000);
         Open("world");
-        Click("Location_crypt");
+        Click("Location_cryptEndless");
         Click("ButtonNext");
         Assert.False(Object.FindObjectOfType<WorldManager>().WarningGo.activeSelf);
         Assert.Equal((5000, 1, 1), (FileBasedPrefs.GetInt("money"), PlayerPrefs.GetInt("Endless"), FileBasedPrefs.GetInt("CurLocation")));

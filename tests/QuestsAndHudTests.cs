@@ -348,11 +348,15 @@ public class QuestsAndHudTests : GameTest
 
         ui.SelectQuest(q);
         Assert.True(ui.FollowButton.activeSelf);
+        Text follow = ui.FollowButton.GetComponentInChildren<Text>(true);
+        Assert.Equal("Follow", follow.text);
         ui.FollowButton.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Unfollow", follow.text);
         Assert.Equal("mq_rats", FileBasedPrefs.GetString("questInList0", ""));
         Text line = GameObject.Find("Followed0").GetComponentInChildren<Text>(true);
         GameObject ready = GameObject.Find("Followed0").transform.GetChild(0).GetChild(0).gameObject;
         Assert.True(line.gameObject.activeInHierarchy);
+        Assert.StartsWith("Kill 2 monster(s): ", line.text);
         Assert.EndsWith("(0/2)", line.text);
         Assert.False(ready.activeSelf);
 
@@ -476,6 +480,8 @@ public class QuestsAndHudTests : GameTest
             FileBasedPrefs.DeleteKey(q.questID);
             return q;
         }
+        // A new save has met no mob and opened no endless floor: each try draws its type anew until one may be given.
+        Assert.All(Enumerable.Range(1, 30).Select(sd => Roll(sd, 2).QType), t => Assert.Contains(t, new[] { QuestTypes.KILLING_MONSTERS_CLASS, QuestTypes.FIND_ITEM }));
         int seed = Enumerable.Range(1, 200).First(sd => Roll(sd, 2).conditionValue is >= 6 and <= 8);
         Quest normal = Roll(seed, 2);
         Assert.Equal(Math.Max(normal.conditionValue / 2, 3), Roll(seed, 0).conditionValue);
