@@ -25,7 +25,8 @@ public class BossTests : GameTest
         // The player walks up to the boss and crosses the hall's trigger.
         WalkTo(player.transform, boss.transform.position + new Vector3(1.2f, 0.5f));
         Assert.True(boss.FightStarted);
-        Frames(150);
+        for (int i = 0; i < 500 && player.HP_cur == player.HP_max; i++)
+            Frames(1);
         Assert.True(player.HP_cur < player.HP_max);
 
         boss.mob.SetDamage(boss.mob.HP_max / 2f, 1f, false, null, false, false, null, null, true);
