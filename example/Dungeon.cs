@@ -31,6 +31,21 @@ public static class Dungeon
     static void BuildFloor(MapTypes type)
     {
         BuildGameController(type);
+        // Once a location's boss has been reached, each of its floors holds a gate to the boss's lair
+        // where the player starts (the restored floor puts the player back at it).
+        string boss = GameManager.Instance.location + "Boss";
+        if (Enum.IsDefined(typeof(Locations), boss))
+            Gate(GameManager.Instance.Player_Mine().transform.position, "floor_" + boss, boss, 1, false);
+    }
+
+    static UO_Move_to_Location Gate(Vector3 position, string target, string conditionKey, int conditionValue, bool back)
+    {
+        UO_Move_to_Location gate = UnityEngine.Object.Instantiate(Prefabs.Gate, position, Quaternion.identity).GetComponent<UO_Move_to_Location>();
+        gate.targetSceneID = target;
+        gate.condition_str = conditionKey;
+        gate.condition_int = conditionValue;
+        gate._returnToDungeon = back;
+        return gate;
     }
 
     // A lair whose hall holds the boss (a skeleton given the boss's AI); the stairs out show up
@@ -44,6 +59,8 @@ public static class Dungeon
         }).GetComponentInChildren<GenerationManager>();
         GameObject stairs = gm.GEN.stairsOnThisFloor;
         stairs.SetActive(false);
+        // The way back for a player who came through a floor's gate (a floor save is then pending).
+        Gate(GameManager.Instance.Player_Mine().transform.position, "", "NeedLoading", 1, true);
 
         GameObject holder = Kit.Obj("Arena");
         GameObject boss = UnityEngine.Object.Instantiate(Prefabs.Mobs[0], stairs.transform.position, Quaternion.identity, holder.transform);
@@ -134,6 +151,8 @@ public static class Dungeon
             if (type == MapTypes._AMBUSH)
                 for (int i = 0; i < 3; i++)
                     RandomMob(new Vector3(4 + 3 * i, 8));
+            if (type == MapTypes._TREASURY)
+                TreasuryChests(gm.transform.parent.GetComponent<TempSavingManager>());
         });
         Generation gen = gc.GetComponentInChildren<Generation>();
         var floor = new Floor(16, 12);
@@ -144,6 +163,7 @@ public static class Dungeon
         gen.BuildFloor(floor, true);
         gen.stairsOnThisFloor = UnityEngine.Object.Instantiate(gen.stairs, new Vector3(12, 3), Quaternion.identity);
         gen.stairsOnThisFloor.tag = "Stairs";
+        gen.stairsOnThisFloor.GetComponent<UO_Stairs>().TSM = gc.GetComponent<TempSavingManager>();
 
         if (type == MapTypes._SHOP)
         {
@@ -162,6 +182,8 @@ public static class Dungeon
             use.AddComponent<UsableObject>();
             use.AddComponent<UO_Shop>();
             Kit.Live(Prefabs.Serialized(npc));
+            // A sellsword waits in the tavern for hire.
+            UnityEngine.Object.Instantiate(Prefabs.Mercenary, new Vector3(11, 8), Quaternion.identity);
         }
         else if (type == MapTypes._TREASURY)
         {
@@ -170,7 +192,32 @@ public static class Dungeon
             treasury.doorLeft = Door(new Vector3(3, 8));
             treasury.doorRight = Door(new Vector3(12, 8));
             Kit.Live(lm);
+            // A plate in each lower corner unlocks the door above it.
+            Plate(new Vector3(2, 3), treasury, nameof(LM_TreasuryManager.OpenDoorLeft));
+            Plate(new Vector3(9, 3), treasury, nameof(LM_TreasuryManager.OpenDoorRight));
         }
+    }
+
+    // The treasure behind each door; a chest broken before a detour or gate stays gone on the way back.
+    static void TreasuryChests(TempSavingManager tsm)
+    {
+        foreach ((string key, float x) in new[] { ("treasuryChestLeft", 3f), ("treasuryChestRight", 12f) })
+        {
+            GameObject chest = UnityEngine.Object.Instantiate(Prefabs.LootChest, new Vector3(x, 9), Quaternion.identity);
+            tsm.objects.Add(new TempSavingManager.TempSavingObject { key = key, go = chest });
+        }
+    }
+
+    static void Plate(Vector3 position, MonoBehaviour target, string message)
+    {
+        GameObject go = Kit.Obj("Plate");
+        go.transform.position = position;
+        go.AddComponent<CircleCollider2D>().radius = 0.4f;
+        go.GetComponent<CircleCollider2D>().isTrigger = true;
+        TriggerEvent plate = go.AddComponent<TriggerEvent>();
+        plate.ScriptObj = target;
+        plate.Event = message;
+        Kit.Live(go);
     }
 
     static UO_Door Door(Vector3 position)
@@ -279,10 +326,12 @@ public static class Dungeon
             rtb.bars[i] = Kit.Ui<Image>("Bar" + i, bar.transform).gameObject;
         rtb.MapFullscreen = Panel<PRUI_Controller>("MapFullscreen", hud).gameObject;
         rtb.FOW_go = new GameObject("FOW");
+        rtb.FOW_go.AddComponent<SpriteRenderer>().sharedMaterial = Prefabs.FogOfWar;
 
         PetUI_container pets = Kit.Ui<PetUI_container>("PetUI", gc.transform);
         pets.PetUI_prefab = Widget<PetUI_stats>("PetUI_stats").gameObject;
         pets.container = pets.transform;
+        gm.PetUI = pets;
 
         GenerationManager generator = BuildGenerator(type, gc.transform);
         setup?.Invoke(generator);
@@ -359,6 +408,12 @@ public static class Dungeon
         gen.stairs = Prefabs.Stairs;
         gen.characters = Prefabs.Characters;
         gen.GenerateOnAnyFloor.mobsList.AddRange(Prefabs.Mobs);
+        gen.decorations.AddRange(new[] { Prefabs.Bones, Prefabs.SpikeTrap, Prefabs.Spawner });
+        gen.decorOnWalls.Add(Prefabs.Torch);
+        gen.destrObjects1.Add(Prefabs.Barrel);
+        gen.destrObjects2.Add(Prefabs.LootChest);
+        gen.destrObjects3.Add(Prefabs.AmbushBarrel);
+        gen.Altars.AddRange(new[] { Prefabs.Altar, Prefabs.SummoningAltar });
         return gm;
     }
 

@@ -28,6 +28,12 @@ public static class Prefabs
     public static ItemsDataBase ItemsDB;
     public static SkillsDataBase SkillsDB;
 
+    // What the generator scatters (props, hazards, altars, wall torches), the tavern's mercenary, the
+    // gate, the gem drop, and the minimap's icon and the fog's material.
+    public static GameObject Bones, SpikeTrap, Spawner, Torch, LootChest, AmbushBarrel, SummoningAltar, Mercenary, Gate, Gem, MinimapIcon;
+    public static SO_ItemTrash TorchItem;
+    public static Material FogOfWar;
+
     public static SO_ItemWeapon Sword, Bow, Staff;
     public static SO_ItemHead Helmet;
     public static SO_ItemBody Armour;
@@ -473,6 +479,144 @@ public static class Prefabs
         Sprite wall = Kit.Sprite("Wall");
         edge.defaults = edge.TopLeftSprites = edge.TopSprites = edge.TopRightSprites = edge.LeftSprites = edge.RightSprites
             = edge.DownLeftSprites = edge.DownSprites = edge.DownRightSprites = edge.SingleSprites = new[] { wall };
+        BuildProps();
+        BuildMinimapMarks();
+    }
+
+    // The generator's lists: a plain decoration, spikes and a mob spawner (decorations), a torch on
+    // the walls, a barrel, a chest with a gem and an ambush barrel hiding rats (destructible, from
+    // common to rare), the buff and summoning altars; the tavern's mercenary and the gate.
+    static void BuildProps()
+    {
+        Gem = Drop("Gem", global::ItemDrop.DropEffect.ADD_CRYSTALL, 1, 100);
+
+        Bones = Kit.Prefab("Bones");
+        Bones.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Bones");
+
+        SpikeTrap = Kit.Prefab("SpikeTrap");
+        SpikeTrap.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Spikes");
+        Trigger(SpikeTrap, 0.4f);
+        SpikeTrap.AddComponent<TrapSpikesTrigger>().damage = 4f;
+        SpikeTrap.GetComponent<TrapSpikesTrigger>().debuff = Slowly;
+        Serialized(SpikeTrap);
+
+        Spawner = Kit.Prefab("Spawner");
+        Spawner.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Spawner");
+        SpawnerByLocation spawner = Spawner.AddComponent<SpawnerByLocation>();
+        spawner.mobsCatacombs = spawner.mobsCrypt = new[] { Mobs[0] };
+        spawner.mobsPrison = new[] { Mobs[2] };
+        spawner.mobsGarden = spawner.mobsHill = spawner.mobsBorderlands = new[] { Mobs[1] };
+        spawner.timer = 10f;
+        spawner.spawnChance = 0.5f;
+        spawner.range = 1.5f;
+        spawner.maxCreatures_OneTime = 2;
+        spawner.maxCreatures_All = 4;
+        spawner.obstacles = 1 << WallLayer;
+
+        TorchItem = Item<SO_ItemTrash>("Torch", "Torch", "Факел", 10);
+        Torch = Kit.Prefab("Torch");
+        Child(Torch, "Sprite").AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Torch");
+        Trigger(Torch, 0.75f);
+        UO_Torch torch = Torch.AddComponent<UO_Torch>();
+        torch.activeTorch = Child(Torch, "Flame");
+        torch.torchItem = TorchItem;
+        Torch.AddComponent<UsableObject>().Icon = Kit.Sprite("Torch");
+        Serialized(Torch);
+
+        LootChest = Kit.Prefab("LootChest");
+        LootChest.layer = ObjectLayer;
+        Child(LootChest, "Sprite").AddComponent<SpriteRenderer>();
+        LootChest.AddComponent<CircleCollider2D>().radius = 0.35f;
+        Container chest = LootChest.AddComponent<Container>();
+        chest.hp = 4;
+        chest.price = 120f;
+        chest.coins = Coins;
+        chest.loot = new[] { Gem, HealOrb };
+        chest.DamageParticles = Fx;
+        LootChest.AddComponent<SavingObject>().path = "LootChest";
+
+        AmbushBarrel = Kit.Prefab("AmbushBarrel");
+        AmbushBarrel.layer = ObjectLayer;
+        Child(AmbushBarrel, "Sprite").AddComponent<SpriteRenderer>();
+        AmbushBarrel.AddComponent<CircleCollider2D>().radius = 0.3f;
+        Container ambush = AmbushBarrel.AddComponent<Container>();
+        ambush.hp = 2;
+        ambush.price = 10f;
+        ambush.coins = Coins;
+        ambush.DamageParticles = Fx;
+        SpawnOnDestroy rats = AmbushBarrel.AddComponent<SpawnOnDestroy>();
+        rats.obj = new[] { Mobs[1] };
+        rats.minMobsCount = 2;
+        rats.maxMobsCount = 4;
+        rats.range = 1.5f;
+        rats.obstacles = 1 << WallLayer;
+        AmbushBarrel.AddComponent<SavingObject>().path = "AmbushBarrel";
+
+        // Two risen skeletons, or the golem from floor 4 on, on the player's side for half a minute.
+        SummoningAltar = Kit.Prefab("SummoningAltar");
+        Child(SummoningAltar, "Sprite").AddComponent<SpriteRenderer>();
+        Trigger(SummoningAltar, 0.6f);
+        UO_AltarSpawnCreature summon = SummoningAltar.AddComponent<UO_AltarSpawnCreature>();
+        summon.creatures = new[]
+        {
+            new RandomCreature { creatures = new[] { Minion.GetComponent<global::Mob>(), Minion.GetComponent<global::Mob>() }, minFloor = 0, time = 30f },
+            new RandomCreature { creatures = new[] { Pets[2].GetComponent<global::Mob>() }, minFloor = 3, time = 30f },
+        };
+        summon.creatureFaction = c.Factions.PLAYER;
+        summon.buff = DamageBuff;
+        summon.rangeAroundTarget = 1.5f;
+        summon.timeUseOffset = 60f;
+        SummoningAltar.AddComponent<UsableObject>().Icon = Kit.Sprite("Altar");
+        SummoningAltar.AddComponent<SavingObject>().path = "SummoningAltar";
+        Serialized(SummoningAltar);
+
+        // A sellsword on the humans' side (hired, only its layer changes); the hire spot is a child.
+        Mercenary = Mob("Mercenary", global::Mob.MobClassess.humanoid, 60f, 5f, AIController.BEHAVIORS.COMBAT_MELEE);
+        Mercenary.GetComponent<global::Mob>().faction = c.Factions.Human;
+        Mercenary.GetComponent<global::Mob>().mobPrice = 1000;
+        Mercenary.GetComponent<AIController>().targets = (1 << 8) | (1 << 11);
+        Mercenary.AddComponent<MercenaryController>();
+        GameObject hire = Child(Mercenary, "Hire");
+        Trigger(hire, 1f);
+        hire.AddComponent<UsableObject>().Icon = Kit.Sprite("Hire");
+        hire.AddComponent<UO_Hiring>();
+        Serialized(Mercenary);
+
+        Gate = Kit.Prefab("Gate");
+        Child(Gate, "Sprite").AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Gate");
+        Trigger(Gate, 0.6f);
+        Gate.AddComponent<UO_Move_to_Location>();
+        Gate.AddComponent<UsableObject>().Icon = Kit.Sprite("Gate");
+        Serialized(Gate);
+    }
+
+    // Minimap icons on mobs (enemies), pets and the mercenary (friends), the players (characters)
+    // and the props; the players feed the fog of war's material.
+    static void BuildMinimapMarks()
+    {
+        MinimapIcon = Kit.Prefab("MinimapIcon");
+        MinimapIcon.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("MinimapIcon");
+        FogOfWar = new Material { name = "FogOfWar" };
+        foreach (GameObject go in Mobs)
+            Mark(go, MinimapTarget.MinimapTypes.enemy);
+        foreach (GameObject go in new List<GameObject>(Pets) { Minion, Mercenary })
+            Mark(go, MinimapTarget.MinimapTypes.friendly);
+        foreach (GameObject go in new[] { Stairs, Altar, SummoningAltar, Barrel, LootChest, AmbushBarrel })
+            Mark(go, MinimapTarget.MinimapTypes.environment);
+        foreach (GameObject go in Characters)
+        {
+            Mark(go, MinimapTarget.MinimapTypes.character);
+            SpriteMask fog = Child(go, "FogOfWar").AddComponent<SpriteMask>();
+            fog.sharedMaterial = FogOfWar;
+            go.AddComponent<FogOfWarPlayer>().FogOfWarRenderer = fog;
+        }
+    }
+
+    static void Mark(GameObject go, MinimapTarget.MinimapTypes type)
+    {
+        MinimapTarget target = go.AddComponent<MinimapTarget>();
+        target.MinimapIcon = MinimapIcon;
+        target.minimapType = type;
     }
 
     static void Body(GameObject go, float radius)

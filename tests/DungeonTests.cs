@@ -36,28 +36,33 @@ public class DungeonTests : GameTest
         Frames(5);
     }
 
-    // As the engine does when the player walks into the object's trigger, then the use button.
+    // Walks onto the object, stepping off the floor first so its trigger is entered anew, then the use button.
     static void Use(Component usable)
     {
-        usable.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Walk(usable.transform.position);
         Assert.True(GameManager.Instance.UseButton.gameObject.activeSelf);
         GameManager.Instance.UseButton.onClick.Invoke();
     }
 
-    static T Usable<T>(Vector3 position) where T : IUO
+    static void Walk(Vector3 to)
     {
-        GameObject go = Kit.Obj(typeof(T).Name);
-        go.transform.position = position;
-        go.AddComponent<CircleCollider2D>().isTrigger = true;
-        go.AddComponent<UsableObject>();
-        return go.AddComponent<T>();
+        Player.transform.position = to + new Vector3(0, 100);
+        Frames(1);
+        Player.transform.position = to;
+        Frames(1);
     }
 
-    static GameObject Child(Component parent, string name)
+    // Loads the floor with seeds 1, 2, ... until its generator has placed a T.
+    static T Generated<T>(string scene = "floor_catacombs") where T : Component
     {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
+        for (int seed = 1; seed < 40; seed++)
+        {
+            Random.InitState(seed);
+            Load(scene);
+            if (Object.FindObjectOfType<T>() is T found)
+                return found;
+        }
+        throw new Xunit.Sdk.XunitException("no " + typeof(T).Name + " generated");
     }
 
     static GenerationManager Gen => GenerationManager.Instance;
@@ -119,6 +124,11 @@ public class DungeonTests : GameTest
         AssertFloorPlayable();
         var mobs = GameManager.Instance.mobsGo;
         Assert.InRange(mobs.Count, 1, Gen.maxMobsDefault);
+        // Breakables, decorations and wall torches (on a wall over a floor cell); no gate before the boss is reached.
+        Assert.NotEmpty(Object.FindObjectsOfType<Container>());
+        Assert.NotEmpty(Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.sprite && r.sprite.name == "Bones"));
+        Assert.All(Object.FindObjectsOfType<UO_Torch>(), t => Assert.Equal(c.TileTypes.floor, Gen.GEN.floor.GetTile(Cell(t.transform).x, Cell(t.transform).y - 1)));
+        Assert.Null(Object.FindObjectOfType<UO_Move_to_Location>());
         NoErrors();
     }
 
@@ -159,7 +169,7 @@ public class DungeonTests : GameTest
         ItemDrop drop = Assert.Single(Object.FindObjectsOfType<ItemDrop>());
         Assert.Equal(stairs, Cell(drop.transform));
         Assert.Equal("Helmet", drop.item.Name);
-        Assert.True(Assert.Single(Object.FindObjectsOfType<UO_Altar>()).used);
+        Assert.True(Object.FindObjectsOfType<UO_Altar>().Single(a => Cell(a.transform) == stairs).used);
         Assert.False(DungeonSaving.HaveSave());
         Assert.Equal(0, FileBasedPrefs.GetInt("NeedLoading", 0));
         AssertFloorPlayable();
@@ -220,12 +230,14 @@ public class DungeonTests : GameTest
 
         PlayerPrefs.SetInt("curDeep", 5);
         Load("floor_catacombs");
+        Random.InitState(0);
         Use(Gen.GEN.stairsOnThisFloor.GetComponent<UsableObject>());
         RunUntil("floor_catacombsBoss");
         Assert.True(GameManager.Instance.BossArena);
         Assert.Equal(1, PlayerPrefs.GetInt("curDeep", 0));
         Assert.Equal(1, FileBasedPrefs.GetInt("realDeep", 0));
         Assert.Equal(1, FileBasedPrefs.GetInt("catacombsBoss", 0));
+        Assert.Null(Object.FindObjectOfType<UO_Move_to_Location>());
 
         GameObject exit = Gen.GEN.stairsOnThisFloor;
         exit.SetActive(true);
@@ -259,41 +271,37 @@ public class DungeonTests : GameTest
         Assert.Equal(2, PlayerPrefs.GetInt("curDeep", 0));
         Assert.Equal(1, FileBasedPrefs.GetInt("realDeep", 0));
         AssertFloorPlayable();
+
+        // The treasury's doors are locked until the plate below each is walked on.
+        Load("_treasury1");
+        LM_TreasuryManager treasury = Object.FindObjectOfType<LM_TreasuryManager>();
+        Walk(treasury.doorLeft.transform.position);
+        Assert.False(GameManager.Instance.UseButton.gameObject.activeSelf);
+        Walk(Object.FindObjectsOfType<TriggerEvent>().Single(t => t.Event == "OpenDoorLeft").transform.position);
+        Assert.False(treasury.doorLeft.needKey);
+        Assert.True(treasury.doorRight.needKey);
+        Use(treasury.doorLeft);
+        Assert.True(treasury.doorLeft.Opened.activeSelf);
+        Assert.False(treasury.doorLeft.Closed.activeSelf);
         NoErrors();
     }
 
     [Fact]
-    public void J13_AGateOutSavesTheFloor_AndTheGateBackRestoresIt()
+    public void J13_TheGateToTheLairSavesTheFloor_AndTheWayBackRestoresIt()
     {
-        // A room without a generator (one would restore the saved floor there).
-        EngineHost.RegisterScene("gate_room", () =>
-        {
-            GameObject fading = Kit.Obj("Fading");
-            Fading fade = fading.AddComponent<Fading>();
-            (fade.fadeImage, fade.duration) = (Kit.Ui<Image>("Fade", fading.transform), 1f);
-            Kit.Live(fading);
-            GameObject gc = Kit.Obj("GameController");
-            GameManager gm = gc.AddComponent<GameManager>();
-            (gm.UseButton, gm.MoneyText, gm.GemsText) = (Kit.Button("Use", gc.transform, null), Kit.Ui<Text>("Money", gc.transform), Kit.Ui<Text>("Gems", gc.transform));
-            Kit.Live(gc);
-            Kit.Live(Usable<UO_Move_to_Location>(Vector3.zero).gameObject).GetComponent<UO_Move_to_Location>()._returnToDungeon = true;
-        });
+        FileBasedPrefs.SetInt("catacombsBoss", 1);
         Load("floor_catacombs");
         bool[,] cells = Gen.GEN.floor.GetBoolMap();
         Vector2Int at = Cell(Player.transform);
         int mobs = GameManager.Instance.mobsCount;
-        UO_Move_to_Location gate = Usable<UO_Move_to_Location>(Player.transform.position);
-        gate.targetSceneID = "gate_room";
-        Kit.Live(gate.gameObject);
-        Frames(1);
+        UO_Move_to_Location gate = Object.FindObjectOfType<UO_Move_to_Location>();
         Random.InitState(0);
         Use(gate);
         Assert.True(DungeonSaving.HaveSave());
-        RunUntil("gate_room");
+        RunUntil("floor_catacombsBoss");
         Assert.Equal("floor_catacombs", PlayerPrefs.GetString("prevLocation"));
         Assert.Equal(1, PlayerPrefs.GetInt("helloFromGates", 0));
 
-        Random.InitState(0);
         Use(Object.FindObjectOfType<UO_Move_to_Location>());
         RunUntil("floor_catacombs");
         Assert.Equal(cells, Gen.GEN.floor.GetBoolMap());
@@ -305,148 +313,108 @@ public class DungeonTests : GameTest
     }
 
     [Fact]
-    public void J14_TheUseButtonTogglesADoor_RefusesALockedOne_AndALeverCyclesItsObjects()
+    public void J14_ALitTorchComesDownAsADrop_AndIsRelitFromTheInventory()
     {
-        Load("_shop");
-        Vector3 at = Player.transform.position;
-        UO_Door door = Usable<UO_Door>(at);
-        (door.Opened, door.Closed) = (Child(door, "Opened"), Child(door, "Closed"));
-        UO_Door locked = Usable<UO_Door>(at);
-        (locked.Opened, locked.Closed, locked.needKey) = (Child(locked, "Opened"), Child(locked, "Closed"), true);
-        UO_Switch lever = Usable<UO_Switch>(at);
-        (lever.LeverAct, lever.LeverDeact) = (Child(lever, "Act"), Child(lever, "Deact"));
-        lever.objects = new[] { Child(lever, "A"), Child(lever, "B") };
-        foreach (IUO iuo in new IUO[] { door, locked, lever })
-            Kit.Live(iuo.gameObject);
-        Frames(1);
+        UO_Torch torch = null;
+        for (int seed = 1; !torch; seed++)
+        {
+            Random.InitState(seed);
+            Load("floor_catacombs");
+            torch = Object.FindObjectsOfType<UO_Torch>().FirstOrDefault(t => t.activeTorch.activeSelf);
+        }
+        Use(torch);
+        Assert.False(torch.activeTorch.activeSelf);
+        ItemDrop drop = Object.FindObjectsOfType<ItemDrop>().Single(d => d.item == Prefabs.TorchItem);
+        Assert.Equal(Cell(torch.transform), Cell(drop.transform));
 
-        Use(door);
-        Assert.True(door.Opened.activeSelf);
-        Assert.False(door.Closed.activeSelf);
+        // Unlit, the torch offers no use until the player carries one.
+        Walk(torch.transform.position);
         Assert.False(GameManager.Instance.UseButton.gameObject.activeSelf);
-        Use(door);
-        Assert.False(door.Opened.activeSelf);
-        Assert.True(door.Closed.activeSelf);
-
-        locked.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
-        Assert.False(GameManager.Instance.UseButton.gameObject.activeSelf);
-
-        Assert.DoesNotContain(lever.objects, o => o.activeSelf);
-        Use(lever);
-        Assert.Equal(new[] { true, false }, lever.objects.Select(o => o.activeSelf));
-        Assert.True(lever.LeverDeact.activeSelf);
-        Use(lever);
-        Assert.Equal(new[] { false, true }, lever.objects.Select(o => o.activeSelf));
-        Assert.True(lever.LeverAct.activeSelf);
+        Player.AddItem(Prefabs.TorchItem);
+        Use(torch);
+        Assert.True(torch.activeTorch.activeSelf);
+        Assert.DoesNotContain(Player.inventory, i => i.Name == "Torch");
         NoErrors();
     }
 
     [Fact]
     public void J15_TheAltarBuffsItsUserUntilItsCooldown_AndTheSummoningAltarGivesPets()
     {
-        Load("_shop");
-        Vector3 at = Player.transform.position;
-        UO_Altar altar = Object.Instantiate(Prefabs.Altar, at, Quaternion.identity).GetComponent<UO_Altar>();
+        UO_Altar altar = Generated<UO_Altar>();
         altar.timeUseOffset = 1f;
-        Frames(1);
         Use(altar);
         Assert.True(Player.BuffsContains(Prefabs.DamageBuff));
-        altar.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Walk(altar.transform.position);
         Assert.False(GameManager.Instance.UseButton.gameObject.activeSelf);
         Frames(60);
         Use(altar);
 
+        // Floor 2: only the first group (from floor 0) qualifies: two risen skeletons for 30 s.
         PlayerPrefs.SetInt("curDeep", 2);
-        UO_AltarSpawnCreature summon = Usable<UO_AltarSpawnCreature>(at);
-        summon.creatures = new[]
-        {
-            new RandomCreature { creatures = new[] { Prefabs.Pets[0].GetComponent<Mob>() }, minFloor = 0, time = 10f },
-            new RandomCreature { creatures = new[] { Prefabs.Mobs[0].GetComponent<Mob>() }, minFloor = 2, time = 10f },
-        };
-        summon.creatureFaction = c.Factions.PLAYER;
-        summon.buff = ((PlayerController)Player.ctrl).BersRage;
-        Kit.Live(summon.gameObject);
-        Frames(1);
-        at = Player.transform.position;
+        UO_AltarSpawnCreature summon = Generated<UO_AltarSpawnCreature>();
         Use(summon);
-        Mob dog = Object.FindObjectsOfType<Mob>().Single(m => m.creatureID == "dog");
-        Assert.True(Vector2.Distance(dog.transform.position, at) <= 2.5f);
+        List<Mob> risen = Object.FindObjectsOfType<Mob>().Where(m => m.creatureID == "NecroSkeleton").ToList();
+        Assert.Equal(2, risen.Count);
+        Assert.All(risen, m => Assert.True(Vector2.Distance(m.transform.position, summon.transform.position) <= 1.6f));
+        Assert.All(risen, m => Assert.Equal(LayerMask.NameToLayer("Pets"), m.gameObject.layer));
+        Assert.All(risen, m => Assert.Equal(0, m.mobPrice));
         Assert.True(((PlayerController)Player.ctrl).HasPets());
-        Assert.Equal(LayerMask.NameToLayer("Pets"), dog.gameObject.layer);
-        Assert.Equal(0, dog.mobPrice);
-        Assert.Contains(Player.buffsList, e => e is Buff b && b.buffType == BuffTypes.Rage && b.time == 10f);
+        Assert.Contains(Player.buffsList, e => e is Buff b && b.buffType == BuffTypes.damageMod && b.time == 30f);
         NoErrors();
     }
 
     [Fact]
     public void J16_SpikesHurtACreatureByItsShareOfHp_AndApplyTheirDebuff()
     {
-        Load("_shop");
-        GameObject trap = Kit.Obj("Spikes");
-        trap.transform.position = Player.transform.position;
-        TrapSpikesTrigger spikes = trap.AddComponent<TrapSpikesTrigger>();
-        (spikes.damage, spikes.debuff) = (5f, Prefabs.Stun);
-        Kit.Live(trap);
-        Frames(1);
+        TrapSpikesTrigger spikes = Generated<TrapSpikesTrigger>();
         float hp = Player.HP_cur;
-        trap.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
-        Assert.Equal(hp - (Player.HP_max * 0.08f + 5f * 0.9f), Player.HP_cur, 3);
-        Assert.True(Player.BuffsContainsType(DebuffTypes.Stun));
+        Walk(spikes.transform.position);
+        Assert.Equal(hp - (Player.HP_max * 0.08f + 4f * 0.9f), Player.HP_cur, 3);
+        Assert.True(Player.BuffsContainsType(DebuffTypes.Slowly));
         NoErrors();
     }
 
     [Fact]
-    public void J17_SpawnersAddMobsNearThePlayerUpToTheirLimit_ByLocationFallingBackToPrison()
+    public void J17_TheSpawnerAddsMobsOfItsLocationBesideIt_TwoAtATime()
     {
-        Load("_shop");
-        Vector3 at = Player.transform.position + new Vector3(2, 0);
-        GameObject go = Kit.Obj("Spawner");
-        go.transform.position = at;
-        Spawner spawner = go.AddComponent<Spawner>();
-        (spawner.mobs, spawner.timer, spawner.spawnChance, spawner.range) = (new[] { Prefabs.Mobs[1] }, 0.1f, 1f, 1f);
-        (spawner.maxCreatures_OneTime, spawner.obstacles) = (2, 1 << Prefabs.WallLayer);
-        Kit.Live(go);
-        GameObject go2 = Kit.Obj("SpawnerByLocation");
-        go2.transform.position = at;
-        SpawnerByLocation byLocation = go2.AddComponent<SpawnerByLocation>();
-        GameObject[] skeleton = { Prefabs.Mobs[0] };
-        (byLocation.mobsCatacombs, byLocation.mobsCrypt, byLocation.mobsGarden, byLocation.mobsHill, byLocation.mobsBorderlands) = (skeleton, skeleton, skeleton, skeleton, skeleton);
-        byLocation.mobsPrison = new[] { Prefabs.Mobs[2] };
-        (byLocation.timer, byLocation.spawnChance, byLocation.range, byLocation.chanceToGenerateFromOtherLocation) = (0.1f, 1f, 1f, 0f);
-        (byLocation.maxCreatures_All, byLocation.obstacles) = (1, 1 << Prefabs.WallLayer);
-        Kit.Live(go2);
-        Frames(100);
-
-        List<Mob> mobs = GameManager.Instance.mobsGo.Select(m => m.GetComponent<Mob>()).ToList();
-        Assert.Equal(new[] { "BanditArcher", "Rat", "Rat" }, mobs.Select(m => m.creatureID).OrderBy(n => n));
-        Assert.All(mobs, m => Assert.True(Vector2.Distance(m.transform.position, at) <= 1.5f));
-        Assert.Equal(c.Factions.Monster, mobs.First(m => m.creatureID == "BanditArcher").faction);
-        NoErrors();
-    }
-
-    [Fact]
-    public void J41_ObjectsRemovedBeforeAGateStayRemovedWhenTheRoomReloads()
-    {
-        EngineHost.RegisterScene("vault", () =>
+        SpawnerByLocation spawner = Generated<SpawnerByLocation>();
+        Player.transform.position = spawner.transform.position + new Vector3(10, 0);
+        int before = GameManager.Instance.mobsGo.Count;
+        // Each spawn waits out the timer; at two alive the spawner waits for one to go.
+        for (int i = 0; i < 3; i++)
         {
-            GameObject tsm = Kit.Obj("TSM");
-            tsm.AddComponent<TempSavingManager>().objects.Add(new TempSavingManager.TempSavingObject { key = "chest", go = new GameObject("Chest") });
-            Kit.Live(tsm);
-        });
-        Load("vault");
-        Object.Destroy(GameObject.Find("Chest"));
-        Frames(1);
-        PlayerPrefs.SetInt("helloFromGates", 1);
-        Object.FindObjectOfType<TempSavingManager>().OnDestroyFunction();
-        Assert.Equal(-1, PlayerPrefs.GetInt("tso_chest", 0));
+            spawner.next = 0f;
+            Frames(25);
+        }
+        List<Mob> spawned = GameManager.Instance.mobsGo.Skip(before).Select(m => m.GetComponent<Mob>()).ToList();
+        Assert.Equal(2, spawned.Count);
+        Assert.All(spawned, m => Assert.True(Vector2.Distance(m.transform.position, spawner.transform.position) <= 2.2f));
+        Assert.All(spawned, m => Assert.Equal(c.Factions.Monster, m.faction));
+        NoErrors();
+    }
 
-        Load("vault");
-        Assert.False(Object.FindObjectOfType<TempSavingManager>().objects[0].go.activeSelf);
-        Assert.Equal("chest:", PlayerPrefs.GetString("tso__LIST"));
+    [Fact]
+    public void J41_ATreasuryChestBrokenAfterAGateStaysGoneWhenTheRoomReloads()
+    {
+        // As after a gate: the way out's stairs keep the removal for the way back.
+        PlayerPrefs.SetInt("helloFromGates", 1);
+        PlayerPrefs.SetString("prevLocation", "floor_catacombs");
+        Load("_treasury1");
+        Object.FindObjectsOfType<Container>().Single(c => c.transform.position.x < 7).SetDamage(1f, false, true);
+        Frames(1);
+        Random.InitState(0);
+        Use(GameObject.FindGameObjectWithTag("Stairs").GetComponent<UsableObject>());
+        Assert.Equal(-1, PlayerPrefs.GetInt("tso_treasuryChestLeft", 0));
+        Assert.Equal(0, PlayerPrefs.GetInt("tso_treasuryChestRight", -1));
+
+        PlayerPrefs.SetInt("helloFromGates", 1);
+        Load("_treasury1");
+        Assert.Single(Object.FindObjectsOfType<Container>());
+        Assert.Equal("treasuryChestLeft:treasuryChestRight:", PlayerPrefs.GetString("tso__LIST"));
         PlayerPrefs.SetInt("helloFromGates", 0);
-        Load("vault");
-        Assert.True(GameObject.Find("Chest").activeSelf);
-        Assert.Equal(0, PlayerPrefs.GetInt("tso_chest", -1));
+        Load("_treasury1");
+        Assert.Equal(2, Object.FindObjectsOfType<Container>().Length);
+        Assert.Equal(0, PlayerPrefs.GetInt("tso_treasuryChestLeft", -1));
         NoErrors();
     }
 
