@@ -126,7 +126,7 @@ public class DungeonTests : GameTest
         Assert.InRange(mobs.Count, 1, Gen.maxMobsDefault);
         // Breakables, decorations and wall torches (on a wall over a floor cell); no gate before the boss is reached.
         Assert.NotEmpty(Object.FindObjectsOfType<Container>());
-        Assert.NotEmpty(Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.sprite && r.sprite.name == "Bones"));
+        Assert.Contains(Object.FindObjectsOfType<SpriteRenderer>(), r => r.sprite && r.sprite.name == "Bones");
         Assert.All(Object.FindObjectsOfType<UO_Torch>(), t => Assert.Equal(c.TileTypes.floor, Gen.GEN.floor.GetTile(Cell(t.transform).x, Cell(t.transform).y - 1)));
         Assert.Null(Object.FindObjectOfType<UO_Move_to_Location>());
         NoErrors();

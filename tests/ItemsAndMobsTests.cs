@@ -57,6 +57,15 @@ public class ItemsAndMobsTests : GameTest
 
     static void Pickup(ItemDrop drop) => drop.OnTriggerEnter2D_Function(Player.GetComponent<Collider2D>());
 
+    // Steps off the floor, then onto the spot, so its trigger is entered anew.
+    static void Walk(Vector3 to)
+    {
+        Player.transform.position = to + new Vector3(0, 100);
+        Frames(1);
+        Player.transform.position = to;
+        Frames(1);
+    }
+
     [Fact]
     public void J25_MobScalesByLevel_UpperAddsRealDeep_DeathReleasesLootAndClearsTheFloor()
     {
@@ -259,21 +268,39 @@ public class ItemsAndMobsTests : GameTest
     }
 
     [Fact]
-    public void J32_BreakingABarrelScattersCoinsWorthItsPriceAndItsLoot()
+    public void J32_TwoSwordHitsBreakABarrel_ItScattersCoinsWorthItsPriceAndItsLoot()
     {
-        GameManager gm = Floor();
-        Container barrel = UnityEngine.Object.Instantiate(Prefabs.Barrel, Player.transform.position + Vector3.right * 3, Quaternion.identity).GetComponent<Container>();
+        UnityEngine.Random.InitState(3);
+        Floor();
+        Container[] props = UnityEngine.Object.FindObjectsOfType<Container>();
+        Container barrel = props.First(b => b.name == "Barrel(Clone)" && props.All(o => o == b || Vector2.Distance(o.transform.position, b.transform.position) > 2f));
+        Floor floor = GenerationManager.Instance.GEN.floor;
+        Vector3 side = new[] { Vector3.right, Vector3.up, -Vector3.right, -Vector3.up }
+            .First(d => floor.GetTile(Mathf.RoundToInt(barrel.transform.position.x + d.x), Mathf.RoundToInt(barrel.transform.position.y + d.y)) == c.TileTypes.floor);
+        Player.transform.position = barrel.transform.position + side * 0.6f;
+        // The camera catches up with the player before the mouse aims.
+        Frames(60);
+        PlayerTests.Face(barrel.transform.position);
         int before = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Length;
-        barrel.SetDamage();
-        Frames(1);
-        Assert.True(barrel);
-        barrel.SetDamage();
-        Frames(2);
+        for (int hit = 0; hit < 2; hit++)
+        {
+            Assert.True(barrel);
+            Input.SetMouseButton(0, true);
+            Frames(3);
+            Input.SetMouseButton(0, false);
+            Frames(30);
+        }
         Assert.False(barrel);
         ItemDrop[] drops = UnityEngine.Object.FindObjectsOfType<ItemDrop>().Skip(before).ToArray();
         // Price 30: a gold coin (25) and a silver (5), then the heal orb.
         Assert.Equal(30, drops.Where(d => d.effect == ItemDrop.DropEffect.ADD_GOLD).Sum(d => d.Value * d.PricePerUnit));
         Assert.Single(drops, d => d.effect == ItemDrop.DropEffect.ADD_HP);
+
+        // A chest holds a gem besides its coins; picked up, it counts toward the gems.
+        props.First(b => b.name == "LootChest(Clone)").SetDamage(1f, false, true);
+        Frames(90);
+        Pickup(UnityEngine.Object.FindObjectsOfType<ItemDrop>().Single(d => d.effect == ItemDrop.DropEffect.ADD_CRYSTALL));
+        Assert.Equal(1, FileBasedPrefs.GetInt("gems", 0));
         NoErrors();
     }
 
@@ -308,38 +335,45 @@ public class ItemsAndMobsTests : GameTest
     }
 
     [Fact]
-    public void J39_HiringAMercenary_IsRefusedWithoutGold_ThenPaidAndItJoinsAsAPet()
+    public void J39_TheTavernsMercenary_IsRefusedWithoutGold_ThenPaidAndItJoinsAsAPet()
     {
+        // Past water dungeon, and four misses in a row: this time it stays.
         FileBasedPrefs.SetInt("waterDung", 1);
-        GameManager gm = Floor();
-        Mob rat = UnityEngine.Object.Instantiate(Prefabs.Mobs[1], Player.transform.position + Vector3.right, Quaternion.identity).GetComponent<Mob>();
-        rat.mobPrice = 1000;
-        MercenaryController merc = rat.gameObject.AddComponent<MercenaryController>();
-        (merc.minFloor, merc.chanceAfterMinFloor) = (0, 1f);
-        GameObject hire = new GameObject("Hire");
-        hire.SetActive(false);
-        hire.transform.SetParent(rat.transform, false);
-        hire.AddComponent<CircleCollider2D>().isTrigger = true;
-        hire.AddComponent<UsableObject>();
-        hire.AddComponent<UO_Hiring>();
-        hire.SetActive(true);
+        FileBasedPrefs.SetInt("mercenary_Mercenary", 4);
+        Host();
+        SceneManager.LoadScene("_shop");
         Frames(10);
-        Assert.Equal(1000, rat.mobPrice);
+        GameManager gm = GameManager.Instance;
+        Mob merc = UnityEngine.Object.FindObjectOfType<MercenaryController>().GetComponent<Mob>();
+        Assert.Equal(0, FileBasedPrefs.GetInt("mercenary_Mercenary", -1));
+        Assert.Equal(1000, merc.mobPrice);
+        UsableObject hire = merc.GetComponentInChildren<UsableObject>();
 
         gm.curMoney = 999;
-        hire.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Walk(hire.transform.position);
         gm.UseButton.onClick.Invoke();
-        Assert.False(((PlayerController)Player.ctrl).HasPet("Rat"));
+        Assert.False(((PlayerController)Player.ctrl).HasPet("Mercenary"));
         Assert.True(gm.MessagePanel.activeSelf);
 
         gm.curMoney = 1200;
-        hire.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
+        Walk(hire.transform.position);
         gm.UseButton.onClick.Invoke();
         Assert.Equal(200, gm.curMoney + gm.moneyMod);
-        Assert.True(((PlayerController)Player.ctrl).HasPet("Rat"));
-        Assert.Equal(LayerMask.NameToLayer("Pets"), rat.gameObject.layer);
-        Assert.False(hire.activeSelf);
-        Assert.True(rat.GetComponent<SavingObject>().active);
+        Assert.True(((PlayerController)Player.ctrl).HasPet("Mercenary"));
+        Assert.Equal(LayerMask.NameToLayer("Pets"), merc.gameObject.layer);
+        Assert.False(hire.gameObject.activeSelf);
+        Assert.True(merc.GetComponent<SavingObject>().active);
+        NoErrors();
+    }
+
+    [Fact]
+    public void J39_BeforeTheWaterDungeonTheMercenaryLeaves_AndTheMissIsCounted()
+    {
+        Host();
+        SceneManager.LoadScene("_shop");
+        Frames(10);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MercenaryController>());
+        Assert.Equal(1, FileBasedPrefs.GetInt("mercenary_Mercenary", 0));
         NoErrors();
     }
 
@@ -348,13 +382,12 @@ public class ItemsAndMobsTests : GameTest
     {
         Floor();
         PlayerController pc = (PlayerController)Player.ctrl;
-        pc.Skeletons = new[] { Prefabs.Mobs[0] };
         float st = Player.ST_cur;
         pc.Necr_SpawnPet();
         Assert.Equal(st - 14f, Player.ST_cur, 3);
         Frames(2);
-        Assert.True(pc.HasPet("Skeleton"));
-        Mob skeleton = UnityEngine.Object.FindObjectsOfType<Mob>().Single(m => m.creatureID == "Skeleton");
+        Assert.True(pc.HasPet("NecroSkeleton"));
+        Mob skeleton = UnityEngine.Object.FindObjectsOfType<Mob>().Single(m => m.creatureID == "NecroSkeleton");
         Assert.Equal(Player.faction, skeleton.faction);
         Assert.Same(Player.transform, skeleton.GetComponent<AIController>().followTarget);
         Assert.Single(GameManager.Instance.PetUI.GetComponentsInChildren<PetUI_stats>());

@@ -362,7 +362,10 @@ public class QuestsAndHudTests : GameTest
     {
         FileBasedPrefs.SetInt("bld_map", 2);
         FileBasedPrefs.SetInt("maxRaids", 6);
-        LoadRoom();
+        Host.RegisterAll();
+        UnityEngine.Random.InitState(1);
+        SceneManager.LoadScene("floor_catacombs");
+        Frames(5);
         UI_RightTopBar bar = UnityEngine.Object.FindObjectOfType<UI_RightTopBar>();
         Assert.True(bar.buttons[1].gameObject.activeSelf);
         Assert.True(bar.buttons[2].gameObject.activeSelf);
@@ -378,23 +381,12 @@ public class QuestsAndHudTests : GameTest
         bar.MinimapZoom(true);
         Assert.Equal(fov - 1, FileBasedPrefs.GetFloat("currentFov", 0f));
 
-        // Map level 2 marks enemies (red) but not props.
-        GameObject icon = Kit.Prefab("MinimapIcon");
-        icon.AddComponent<SpriteRenderer>();
-        MinimapTarget Target(MinimapTarget.MinimapTypes type)
-        {
-            GameObject go = Kit.Obj("Marked");
-            MinimapTarget t = go.AddComponent<MinimapTarget>();
-            t.MinimapIcon = icon;
-            t.minimapType = type;
-            Kit.Live(go);
-            return t;
-        }
-        MinimapTarget enemy = Target(MinimapTarget.MinimapTypes.enemy);
-        MinimapTarget prop = Target(MinimapTarget.MinimapTypes.environment);
-        Frames(1);
-        Assert.Equal(Color.red, enemy.GetComponentInChildren<SpriteRenderer>().color);
-        Assert.Null(prop.GetComponentInChildren<SpriteRenderer>());
+        // Map level 2 marks the player and the enemies (red) but not the props.
+        SpriteRenderer Icon(Component c) => c.GetComponentsInChildren<SpriteRenderer>().FirstOrDefault(r => r.sprite == Prefabs.MinimapIcon.GetComponent<SpriteRenderer>().sprite);
+        Assert.NotNull(Icon(Player));
+        Assert.NotEmpty(GameManager.Instance.mobsGo);
+        Assert.All(GameManager.Instance.mobsGo, m => Assert.Equal(Color.red, Icon(m.transform).color));
+        Assert.All(UnityEngine.Object.FindObjectsOfType<Container>(), c => Assert.Null(Icon(c)));
 
         // The map table clears the fog and opens the full map, zoomed out four steps.
         GameObject table = Kit.Obj("MapTable");
@@ -404,7 +396,6 @@ public class QuestsAndHudTests : GameTest
         table.AddComponent<UsableObject>();
         Kit.Live(table);
         Frames(1);
-        table.SendMessage("OnTriggerEnter2D", Player.GetComponent<Collider2D>());
         Press(KeyCode.E);
         Assert.False(bar.FOW_go.activeSelf);
         Assert.True(bar.MapFullscreen.activeSelf);
