@@ -34,8 +34,9 @@ public static class Dungeon
         // Once a location's boss has been reached, each of its floors holds a gate to the boss's lair
         // where the player starts (the restored floor puts the player back at it).
         string boss = GameManager.Instance.location + "Boss";
-        if (Enum.IsDefined(typeof(Locations), boss))
-            Gate(GameManager.Instance.Player_Mine().transform.position, "floor_" + boss, boss, 1, false);
+        Character player = GameManager.Instance.Player_Mine();
+        if (player && Enum.IsDefined(typeof(Locations), boss))
+            Gate(player.transform.position, "floor_" + boss, boss, 1, false);
     }
 
     static UO_Move_to_Location Gate(Vector3 position, string target, string conditionKey, int conditionValue, bool back)
@@ -60,7 +61,8 @@ public static class Dungeon
         GameObject stairs = gm.GEN.stairsOnThisFloor;
         stairs.SetActive(false);
         // The way back for a player who came through a floor's gate (a floor save is then pending).
-        Gate(GameManager.Instance.Player_Mine().transform.position, "", "NeedLoading", 1, true);
+        if (GameManager.Instance.Player_Mine())
+            Gate(GameManager.Instance.Player_Mine().transform.position, "", "NeedLoading", 1, true);
 
         GameObject holder = Kit.Obj("Arena");
         GameObject boss = UnityEngine.Object.Instantiate(Prefabs.Mobs[0], stairs.transform.position, Quaternion.identity, holder.transform);

@@ -52,14 +52,14 @@ public class DungeonTests : GameTest
         Frames(1);
     }
 
-    // Loads the floor with seeds 1, 2, ... until its generator has placed a T.
-    static T Generated<T>(string scene = "floor_catacombs") where T : Component
+    // Loads the catacombs floor with seeds 1, 2, ... until its generator has placed a T (one that matches).
+    static T Generated<T>(System.Func<T, bool> which = null) where T : Component
     {
         for (int seed = 1; seed < 40; seed++)
         {
             Random.InitState(seed);
-            Load(scene);
-            if (Object.FindObjectOfType<T>() is T found)
+            Load("floor_catacombs");
+            if (Object.FindObjectsOfType<T>().FirstOrDefault(which ?? (_ => true)) is T found)
                 return found;
         }
         throw new Xunit.Sdk.XunitException("no " + typeof(T).Name + " generated");
@@ -147,29 +147,28 @@ public class DungeonTests : GameTest
     [Fact]
     public void J41_SavedFloorIsRestoredByTheGeneratorAndTheSaveRemoved()
     {
-        Load("floor_catacombs");
+        UO_Altar altar = Generated<UO_Altar>();
         bool[,] cells = Gen.GEN.floor.GetBoolMap();
-        Vector2Int stairs = Cell(Gen.GEN.stairsOnThisFloor.transform);
-        Player.transform.position = new Vector3(stairs.x, stairs.y);
-        int mobs = GameManager.Instance.mobsCount;
-        Prefabs.Helmet.CreateDrop(new Vector3(stairs.x, stairs.y)).GetComponent<ItemDrop>().Init(0f);
-        UO_Altar altar = Object.Instantiate(Prefabs.Altar, new Vector3(stairs.x, stairs.y), Quaternion.identity).GetComponent<UO_Altar>();
-        Frames(10);
+        Vector2Int at = Cell(altar.transform), stairs = Cell(Gen.GEN.stairsOnThisFloor.transform);
+        int mobs = GameManager.Instance.mobsCount, props = Object.FindObjectsOfType<Container>().Length;
         Use(altar);
+        Prefabs.Helmet.CreateDrop(altar.transform.position).GetComponent<ItemDrop>().Init(0f);
+        Frames(10);
         Object.FindObjectOfType<DungeonSaving>().SaveFloor(true);
         FileBasedPrefs.SetInt("NeedLoading", 1);
         Assert.True(DungeonSaving.HaveSave());
 
         Load("floor_catacombs");
         Assert.Equal(cells, Gen.GEN.floor.GetBoolMap());
-        Assert.Equal(stairs, Cell(Player.transform));
+        Assert.Equal(at, Cell(Player.transform));
         Assert.Equal(stairs, Cell(Gen.GEN.stairsOnThisFloor.transform));
         Assert.Equal(mobs, GameManager.Instance.mobsCount);
         Assert.Equal(mobs, GameManager.Instance.mobsGo.Count);
+        Assert.Equal(props, Object.FindObjectsOfType<Container>().Length);
         ItemDrop drop = Assert.Single(Object.FindObjectsOfType<ItemDrop>());
-        Assert.Equal(stairs, Cell(drop.transform));
+        Assert.Equal(at, Cell(drop.transform));
         Assert.Equal("Helmet", drop.item.Name);
-        Assert.True(Object.FindObjectsOfType<UO_Altar>().Single(a => Cell(a.transform) == stairs).used);
+        Assert.True(Assert.Single(Object.FindObjectsOfType<UO_Altar>()).used);
         Assert.False(DungeonSaving.HaveSave());
         Assert.Equal(0, FileBasedPrefs.GetInt("NeedLoading", 0));
         AssertFloorPlayable();
@@ -315,13 +314,7 @@ public class DungeonTests : GameTest
     [Fact]
     public void J14_ALitTorchComesDownAsADrop_AndIsRelitFromTheInventory()
     {
-        UO_Torch torch = null;
-        for (int seed = 1; !torch; seed++)
-        {
-            Random.InitState(seed);
-            Load("floor_catacombs");
-            torch = Object.FindObjectsOfType<UO_Torch>().FirstOrDefault(t => t.activeTorch.activeSelf);
-        }
+        UO_Torch torch = Generated<UO_Torch>(t => t.activeTorch.activeSelf);
         Use(torch);
         Assert.False(torch.activeTorch.activeSelf);
         ItemDrop drop = Object.FindObjectsOfType<ItemDrop>().Single(d => d.item == Prefabs.TorchItem);
@@ -396,13 +389,12 @@ public class DungeonTests : GameTest
     [Fact]
     public void J41_ATreasuryChestBrokenAfterAGateStaysGoneWhenTheRoomReloads()
     {
-        // As after a gate: the way out's stairs keep the removal for the way back.
+        // Come through a gate (helloFromGates), the stairs out record what is gone for the way back.
         PlayerPrefs.SetInt("helloFromGates", 1);
         PlayerPrefs.SetString("prevLocation", "floor_catacombs");
         Load("_treasury1");
         Object.FindObjectsOfType<Container>().Single(c => c.transform.position.x < 7).SetDamage(1f, false, true);
         Frames(1);
-        Random.InitState(0);
         Use(GameObject.FindGameObjectWithTag("Stairs").GetComponent<UsableObject>());
         Assert.Equal(-1, PlayerPrefs.GetInt("tso_treasuryChestLeft", 0));
         Assert.Equal(0, PlayerPrefs.GetInt("tso_treasuryChestRight", -1));

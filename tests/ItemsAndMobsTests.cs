@@ -367,7 +367,7 @@ public class ItemsAndMobsTests : GameTest
     }
 
     [Fact]
-    public void J39_BeforeTheWaterDungeonTheMercenaryLeaves_AndTheMissIsCounted()
+    public void Mercenary_LeavesBeforeTheWaterDungeon_AndTheMissIsCounted()
     {
         Host();
         SceneManager.LoadScene("_shop");
