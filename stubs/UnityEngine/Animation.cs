@@ -134,9 +134,10 @@ namespace UnityEngine
             EngineHost.FrameStarted += FireDue;
         }
 
+        // An animator on an inactive object plays nothing, as Unity's.
         void PlayClip(string name)
         {
-            if (runtimeAnimatorController == null)
+            if (runtimeAnimatorController == null || !isActiveAndEnabled)
                 return;
             float rate = speed > 0f ? speed : 1f;
             foreach (AnimationClip clip in runtimeAnimatorController.animationClips)

@@ -1,4 +1,5 @@
-// Stand-in for Unity's Rigidbody2D (engine not rebuilt): a body moved by its velocity in each fixed step (no gravity, no collision response), with its enums.
+// Stand-in for Unity's Rigidbody2D (engine not rebuilt): a body moved by its velocity in each fixed step, slowed by its linear drag
+// (no gravity, no collision response), with its enums.
 using System;
 
 namespace UnityEngine
@@ -37,6 +38,7 @@ namespace UnityEngine
         public bool simulated { get; set; } = true;
         public bool useAutoMass { get; set; }
         public float gravityScale { get; set; } = 1f;
+        public float drag { get; set; }
 
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
@@ -53,6 +55,8 @@ namespace UnityEngine
             {
                 if (!(c is Rigidbody2D rb) || !c.live || c.destroyed || !rb.simulated || rb.bodyType == RigidbodyType2D.Static)
                     continue;
+                if (rb.drag > 0f)
+                    rb.velocity *= 1f / (1f + dt * rb.drag);
                 Vector2 v = rb.velocity;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0)
                     v.x = 0f;
