@@ -382,8 +382,8 @@ public static class Prefabs
         ch.faction = c.Factions.Player;
         ch.charClass = cls;
         ch.weaponType = weapon;
-        ch.HP_max = ch.HP_cur = hp;
-        ch.ST_max = ch.ST_cur = st;
+        ch.HP_max = hp;
+        ch.ST_max = st;
         ch.attackDamage = 3f;
         ch.attackDistance = 0.4f;
         ch.stuning = Stun;

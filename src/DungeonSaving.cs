@@ -239,8 +239,8 @@ public class DungeonSaving : MonoBehaviour {
         // only from a full save; a partial save keeps the current values and drops the pet flag.
         GM.Player_Mine().transform.position = dung.position;
         GM.Player_Mine().transform.rotation = dung.rotation;
-        GM.Player_Mine().FullHP = false;
         if (dung.fullSaving) {
+            GM.Player_Mine().FullHP = false;
             GM.Player_Mine().checkPet = dung.petAlive;
             GM.Player_Mine().HP_cur = dung.hp_cur;
             GM.Player_Mine().ST_cur = dung.mp_cur;

@@ -25,6 +25,16 @@ public abstract class GameTest : IDisposable
 
     protected static void Frames(int n) => EngineHost.RunFrames(n);
 
+    // What a new launch sees: the engine rebuilt and the prefs files read back from disk.
+    protected void Relaunch()
+    {
+        EngineHost.Quit();
+        EngineHost.Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(dataDir, "elsewhere"));
+        FileBasedPrefs.HasKey("x");
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+    }
+
     // The player walks there: the movement keys are held toward the spot until it is reached.
     protected static void WalkTo(Transform player, Vector2 to)
     {

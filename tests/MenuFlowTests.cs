@@ -127,6 +127,28 @@ public class MenuFlowTests : GameTest
     }
 
     [Fact]
+    public void ResumePrompt_InUltimate_ConfirmedAfterARelaunch_RestoresTheFloorAndTheLivingPlayer()
+    {
+        Open("floor_catacombs");
+        Frames(10);
+        Vector3 at = GameManager.Instance.Player_Mine().transform.position;
+        Object.FindObjectOfType<DungeonSaving>().SaveFloor(false);
+        FileBasedPrefs.SetInt("bld_base", 1);
+        FileBasedPrefs.SetInt("NeedLoading", 1);
+        FileBasedPrefs.SetString("loc", "floor_catacombs");
+        Relaunch();
+        Assert.True(OpenUltimateMenu().LoadDungWarn.activeSelf);
+        Click("ButtonDungConfirm");
+        Assert.Equal("floor_catacombs", RunUntilScene("floor_catacombs"));
+        Frames(30);
+        Character player = GameManager.Instance.Player_Mine();
+        Assert.Equal(at, player.transform.position);
+        Assert.True(player.alive);
+        Assert.Equal(player.HP_max, player.HP_cur);
+        NoErrors();
+    }
+
+    [Fact]
     public void LoadWarning_RestoresTheBackedUpSave_AndReloadsTheMenu()
     {
         var backup = new SavingDataClass();

@@ -18,16 +18,6 @@ public class MenusAndUiTests : GameTest
 {
     static void NoErrors() => Assert.Empty(EngineHost.Errors);
 
-    // What a new launch sees: the engine rebuilt and the prefs files read back from disk.
-    void Relaunch()
-    {
-        EngineHost.Quit();
-        EngineHost.Reset();
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", System.IO.Path.Combine(dataDir, "elsewhere"));
-        FileBasedPrefs.HasKey("x");
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-    }
-
     static Sprite[] One(string name) => new[] { Kit.Sprite(name) };
 
     static SpriteOverride EdgeTile(float x, float y)
