@@ -46,7 +46,7 @@ namespace UnityEngine
         }
 
         // The pairs that touched at the last step, in the order they began; true for a trigger pair.
-        static readonly List<(Collider2D a, Collider2D b, bool trigger)> touching = new List<(Collider2D, Collider2D, bool)>();
+        static List<(Collider2D a, Collider2D b, bool trigger)> touching = new List<(Collider2D, Collider2D, bool)>();
 
         // After the bodies move: a pair touches when the shapes overlap, one side has a simulated body (not the
         // same one), and either one of them is a trigger or, for a solid pair, one of the bodies is dynamic.
@@ -78,24 +78,20 @@ namespace UnityEngine
                         now.Add((a.col, b.col, trigger));
                 }
             }
-            var before = new HashSet<(Collider2D, Collider2D)>();
-            foreach (var p in touching)
-                before.Add((p.a, p.b));
-            var exits = new List<(Collider2D a, Collider2D b, bool trigger)>(touching);
-            touching.Clear();
-            touching.AddRange(now);
-            var after = new HashSet<(Collider2D, Collider2D)>();
+            var before = touching;
+            touching = now;
+            var was = new HashSet<(Collider2D, Collider2D)>(before.ConvertAll(p => (p.a, p.b)));
+            var still = new HashSet<(Collider2D, Collider2D)>(now.ConvertAll(p => (p.a, p.b)));
             foreach (var pair in now)
             {
-                after.Add((pair.a, pair.b));
-                bool stays = before.Contains((pair.a, pair.b));
+                bool stays = was.Contains((pair.a, pair.b));
                 if (pair.trigger)
                     Tell(pair.a, pair.b, stays ? "OnTriggerStay2D" : "OnTriggerEnter2D");
                 else if (!stays)
                     Tell(pair.a, pair.b, "OnCollisionEnter2D");
             }
-            foreach (var pair in exits)
-                if (pair.trigger && !after.Contains((pair.a, pair.b)))
+            foreach (var pair in before)
+                if (pair.trigger && !still.Contains((pair.a, pair.b)))
                     Tell(pair.a, pair.b, "OnTriggerExit2D");
         }
 
