@@ -39,17 +39,9 @@ public class DungeonTests : GameTest
     // Walks onto the object, stepping off the floor first so its trigger is entered anew, then the use button.
     static void Use(Component usable)
     {
-        Walk(usable.transform.position);
+        StepOnto(Player.transform, usable.transform.position);
         Assert.True(GameManager.Instance.UseButton.gameObject.activeSelf);
         GameManager.Instance.UseButton.onClick.Invoke();
-    }
-
-    static void Walk(Vector3 to)
-    {
-        Player.transform.position = to + new Vector3(0, 100);
-        Frames(1);
-        Player.transform.position = to;
-        Frames(1);
     }
 
     // Loads the catacombs floor with seeds 1, 2, ... until its generator has placed a T (one that matches).
@@ -274,9 +266,9 @@ public class DungeonTests : GameTest
         // The treasury's doors are locked until the plate below each is walked on.
         Load("_treasury1");
         LM_TreasuryManager treasury = Object.FindObjectOfType<LM_TreasuryManager>();
-        Walk(treasury.doorLeft.transform.position);
+        StepOnto(Player.transform, treasury.doorLeft.transform.position);
         Assert.False(GameManager.Instance.UseButton.gameObject.activeSelf);
-        Walk(Object.FindObjectsOfType<TriggerEvent>().Single(t => t.Event == "OpenDoorLeft").transform.position);
+        StepOnto(Player.transform, Object.FindObjectsOfType<TriggerEvent>().Single(t => t.Event == "OpenDoorLeft").transform.position);
         Assert.False(treasury.doorLeft.needKey);
         Assert.True(treasury.doorRight.needKey);
         Use(treasury.doorLeft);
@@ -321,7 +313,7 @@ public class DungeonTests : GameTest
         Assert.Equal(Cell(torch.transform), Cell(drop.transform));
 
         // Unlit, the torch offers no use until the player carries one.
-        Walk(torch.transform.position);
+        StepOnto(Player.transform, torch.transform.position);
         Assert.False(GameManager.Instance.UseButton.gameObject.activeSelf);
         Player.AddItem(Prefabs.TorchItem);
         Use(torch);
@@ -337,7 +329,7 @@ public class DungeonTests : GameTest
         altar.timeUseOffset = 1f;
         Use(altar);
         Assert.True(Player.BuffsContains(Prefabs.DamageBuff));
-        Walk(altar.transform.position);
+        StepOnto(Player.transform, altar.transform.position);
         Assert.False(GameManager.Instance.UseButton.gameObject.activeSelf);
         Frames(60);
         Use(altar);
@@ -361,7 +353,7 @@ public class DungeonTests : GameTest
     {
         TrapSpikesTrigger spikes = Generated<TrapSpikesTrigger>();
         float hp = Player.HP_cur;
-        Walk(spikes.transform.position);
+        StepOnto(Player.transform, spikes.transform.position);
         Assert.Equal(hp - (Player.HP_max * 0.08f + 4f * 0.9f), Player.HP_cur, 3);
         Assert.True(Player.BuffsContainsType(DebuffTypes.Slowly));
         NoErrors();

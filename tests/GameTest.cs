@@ -35,6 +35,15 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
     }
 
+    // Steps off the floor, then onto the spot, so its trigger is entered anew.
+    protected static void StepOnto(Transform player, Vector3 to)
+    {
+        player.position = to + new Vector3(0, 100);
+        Frames(1);
+        player.position = to;
+        Frames(1);
+    }
+
     // The player walks there: the movement keys are held toward the spot until it is reached.
     protected static void WalkTo(Transform player, Vector2 to)
     {

@@ -61,15 +61,6 @@ public class ItemsAndMobsTests : GameTest
 
     static void Pickup(ItemDrop drop) => WalkTo(Player.transform, drop.transform.position);
 
-    // Steps off the floor, then onto the spot, so its trigger is entered anew.
-    static void Walk(Vector3 to)
-    {
-        Player.transform.position = to + new Vector3(0, 100);
-        Frames(1);
-        Player.transform.position = to;
-        Frames(1);
-    }
-
     [Fact]
     public void J25_MobScalesByLevel_UpperAddsRealDeep_DeathReleasesLootAndClearsTheFloor()
     {
@@ -361,13 +352,13 @@ public class ItemsAndMobsTests : GameTest
         UsableObject hire = merc.GetComponentInChildren<UsableObject>();
 
         gm.curMoney = 999;
-        Walk(hire.transform.position);
+        StepOnto(Player.transform, hire.transform.position);
         gm.UseButton.onClick.Invoke();
         Assert.False(((PlayerController)Player.ctrl).HasPet("Mercenary"));
         Assert.True(gm.MessagePanel.activeSelf);
 
         gm.curMoney = 1200;
-        Walk(hire.transform.position);
+        StepOnto(Player.transform, hire.transform.position);
         gm.UseButton.onClick.Invoke();
         Assert.Equal(200, gm.curMoney + gm.moneyMod);
         Assert.True(((PlayerController)Player.ctrl).HasPet("Mercenary"));
