@@ -457,7 +457,7 @@ public static class Dungeon
         {
             if (!Menus.CameraPrefab)
                 Menus.Register();
-            Prefabs.Serialized(UnityEngine.Object.Instantiate(Menus.CameraPrefab));
+            UnityEngine.Object.Instantiate(Menus.CameraPrefab);
         }
         if (!KeyBinding.Instance)
             new GameObject("KeyBinding").AddComponent<KeyBinding>();

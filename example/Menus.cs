@@ -23,6 +23,7 @@ public static class Menus
         CameraPrefab.AddComponent<MusicController>();
         CameraPrefab.AddComponent<SFXController>();
         CameraPrefab.AddComponent<KeyBinding>();
+        Prefabs.Serialized(CameraPrefab);
 
         Resources.Register("Save", ScriptableObject.CreateInstance<SavingData>());
 
@@ -256,6 +257,7 @@ public static class Menus
         Btn("ButtonRefresh", net.roomsContainerScreen.transform, net.GetRoomList);
         Dropdown regions = Kit.Ui<Dropdown>("Regions", net.roomsContainerScreen.transform);
         Set(net, "regionsDropdown", regions);
+        regions.onValueChanged.AddListener(_ => net.DD_ChangeRegion());
         Set(net, "regionTitle", Txt("RegionTitle", net.roomsContainerScreen.transform));
         net._tryConnectGo = Panel("TryConnect", go.transform);
 
@@ -274,6 +276,7 @@ public static class Menus
         Set(net, "createRoomGO", create);
         InputField title = Kit.Ui<InputField>("RoomTitle", create.transform);
         Set(net, "crw_roomTitle", title);
+        title.onValueChanged.AddListener(_ => net.InputFieldChanged_RoomTitle());
         Set(net, "crw_password", Kit.Ui<InputField>("Password", create.transform));
         Set(net, "crw_usePassword", Kit.Ui<Toggle>("UsePassword", create.transform));
         Set(net, "crw_showPassword", Kit.Ui<Toggle>("ShowPassword", create.transform));

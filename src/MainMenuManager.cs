@@ -179,7 +179,7 @@ public class MainMenuManager : MonoBehaviour
     {
         // prevLocation is read before loading and written back after, so the stored previous
         // location is kept across the scene change.
-        string prevLoc = FileBasedPrefs.GetString("prevLocation", "");
+        string prevLoc = PlayerPrefs.GetString("prevLocation", "");
         Debug.Log("loc: " + FileBasedPrefs.GetString("loc", ""));
         Debug.Log("prevLoc: " + prevLoc);
         Fading.LoadScene(FileBasedPrefs.GetString("loc", ""), false, true, false);

@@ -150,7 +150,8 @@ public class ItemsAndMobsTests : GameTest
         SettingsManager.Instance.main_autoEquip.isOn = false;
         Player.AddItem(Prefabs.Armour);
         float bare = Player.ArmorDefence;
-        gm.ChangeState(GameManager.ScreenStates.INVENTORY);
+        PressTab();
+        Assert.Equal(GameManager.ScreenStates.INVENTORY, gm.screenState);
         Click(gm.Inventory.slots[0]);
         Click(GameObject.Find("ButtonEquip").transform);
         Assert.Equal("Armour", Player.Body.Name);
@@ -167,7 +168,19 @@ public class ItemsAndMobsTests : GameTest
         Assert.Equal(new[] { "Armour" }, Player.inventory.Select(i => i.Name));
         Assert.Equal(100, FileBasedPrefs.GetInt("Armour", 0));
         Assert.Same(Player.BodyDefault, Player.BodySprite.sprite);
+        // Closing the screen resets the sheet's unapplied upgrades and skill labels.
+        PressTab();
+        Assert.Equal(GameManager.ScreenStates.GAME, gm.screenState);
+        Assert.False(gm.Inventory.gameObject.activeSelf);
         NoErrors();
+    }
+
+    static void PressTab()
+    {
+        Input.SetKey(KeyCode.Tab, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Tab, false);
+        Frames(2);
     }
 
     [Fact]
@@ -393,6 +406,12 @@ public class ItemsAndMobsTests : GameTest
         Assert.Equal(Player.faction, skeleton.faction);
         Assert.Same(Player.transform, skeleton.GetComponent<AIController>().followTarget);
         Assert.Single(GameManager.Instance.PetUI.GetComponentsInChildren<PetUI_stats>());
+
+        // A rat comes near: the skeleton turns to it and strikes.
+        Mob rat = Spawn(Prefabs.Mobs[1], new Vector3(3f, 0f), 1);
+        for (int i = 0; i < 600 && rat.HP_cur == rat.HP_max; i++)
+            Frames(1);
+        Assert.True(rat.HP_cur < rat.HP_max);
         NoErrors();
     }
 

@@ -149,6 +149,30 @@ public class MenuFlowTests : GameTest
     }
 
     [Fact]
+    public void ResumePrompt_InUltimate_IntoABossLair_ItsWayBackLeadsToTheSavedFloor()
+    {
+        FileBasedPrefs.SetInt("catacombsBoss", 1);
+        Open("floor_catacombs");
+        Frames(10);
+        Transform player = GameManager.Instance.Player_Mine().transform;
+        StepOnto(player, Object.FindObjectOfType<UO_Move_to_Location>().transform.position);
+        GameManager.Instance.UseButton.onClick.Invoke();
+        Assert.Equal("floor_catacombsBoss", RunUntilScene("floor_catacombsBoss"));
+        FileBasedPrefs.SetInt("bld_base", 1);
+        Relaunch();
+        Assert.True(OpenUltimateMenu().LoadDungWarn.activeSelf);
+        Click("ButtonDungConfirm");
+        Assert.Equal("floor_catacombsBoss", RunUntilScene("floor_catacombsBoss"));
+        Frames(30);
+        player = GameManager.Instance.Player_Mine().transform;
+        StepOnto(player, Object.FindObjectOfType<UO_Move_to_Location>().transform.position);
+        GameManager.Instance.UseButton.onClick.Invoke();
+        Assert.Equal("floor_catacombs", RunUntilScene("floor_catacombs"));
+        Frames(30);
+        NoErrors();
+    }
+
+    [Fact]
     public void LoadWarning_RestoresTheBackedUpSave_AndReloadsTheMenu()
     {
         var backup = new SavingDataClass();

@@ -101,12 +101,10 @@ public class NetworkTests : GameTest, IDisposable
         Button create = Find<Button>("ButtonCreate");
         Assert.Equal("Tester's Room", title.text);
         title.text = "Hall";
-        net.InputFieldChanged_RoomTitle();
         create.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
         Frames(2);
         Assert.False(PhotonNetwork.InRoom);
         title.text = Unique("Hall");
-        net.InputFieldChanged_RoomTitle();
         Assert.True(create.interactable);
         create.onClick.Invoke();
         Frames(2);
@@ -186,7 +184,6 @@ public class NetworkTests : GameTest, IDisposable
         Assert.Equal(13, regions.options.Count);
         Assert.Equal("Europe (eu)", regions.options[regions.value].text);
         regions.value = regions.options.FindIndex(o => o.text == "Russia, East (rue)");
-        net.DD_ChangeRegion();
         Frames(4);
         Assert.Equal(("rue", true), (PhotonNetwork.CloudRegion, PhotonNetwork.InLobby));
         Assert.Equal("Russia, East (rue)", regions.options[regions.value].text);

@@ -1,4 +1,4 @@
-// Stand-in for A* Pathfinding's AIBase/AIPath: no graph; the agent moves its transform straight toward its destination at maxSpeed.
+// Stand-in for A* Pathfinding's AIBase/AIPath: no graph; the agent moves its transform straight toward its destination at maxSpeed, turning toward it at rotationSpeed while enableRotation is on.
 using UnityEngine;
 
 namespace Pathfinding
@@ -51,6 +51,14 @@ namespace Pathfinding
                 return;
             velocity = offset.normalized * maxSpeed;
             transform.position += (Vector3)(offset.normalized * step);
+            if (enableRotation)
+            {
+                // Turns about z toward the travel direction, transform.right leading.
+                Vector3 right = transform.right;
+                float turn = Vector2.SignedAngle(new Vector2(right.x, right.y), offset);
+                float maxTurn = rotationSpeed * Time.deltaTime;
+                transform.rotation = Quaternion.Euler(0f, 0f, System.Math.Clamp(turn, -maxTurn, maxTurn)) * transform.rotation;
+            }
         }
     }
 }

@@ -123,17 +123,18 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> found = new List<T>();
-            Collect(this, includeInactive, found);
+            Collect(this, true, includeInactive, found);
             return found.ToArray();
         }
 
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> found)
+        // As Unity: the object called on is always searched; includeInactive decides only for its children.
+        static void Collect<T>(GameObject go, bool self, bool includeInactive, List<T> found)
         {
-            if (!includeInactive && !go.activeInHierarchy)
+            if (!self && !includeInactive && !go.activeInHierarchy)
                 return;
             found.AddRange(go.GetComponents<T>());
             foreach (Transform child in go.tr.children)
-                Collect(child.gameObject, includeInactive, found);
+                Collect(child.gameObject, false, includeInactive, found);
         }
 
         public T GetComponentInParent<T>()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI controls Selectable, Navigation, Button, Toggle, Slider, Scrollbar, Dropdown and InputField (engine not rebuilt): value holders; a Button runs its onClick listeners when clicked, a Toggle or Slider its onValueChanged listeners when its value changes.
+// Stand-in for Unity's UI controls Selectable, Navigation, Button, Toggle, Slider, Scrollbar, Dropdown and InputField (engine not rebuilt): value holders; a Button runs its onClick listeners when clicked, a Toggle, Slider, Dropdown or InputField its onValueChanged listeners when its value or text changes.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -151,8 +151,27 @@ namespace UnityEngine.UI
             public string text { get; set; }
         }
 
+        [System.Serializable]
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
+        int current;
+
         public List<OptionData> options { get; set; } = new List<OptionData>();
-        public int value { get; set; }
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+
+        public int value
+        {
+            get => current;
+            set
+            {
+                if (current == value)
+                    return;
+                current = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class InputField : Selectable
@@ -163,7 +182,26 @@ namespace UnityEngine.UI
             Password = 7
         }
 
-        public string text { get; set; } = "";
+        [System.Serializable]
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        string current = "";
+
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public ContentType contentType { get; set; }
+
+        public string text
+        {
+            get => current;
+            set
+            {
+                if (current == value)
+                    return;
+                current = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 }
