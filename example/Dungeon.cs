@@ -78,7 +78,10 @@ public static class Dungeon
         ai.speed_move = mobAI.speed_move;
         ai.enableOnDeath = new[] { stairs };
         if (ai is BossAI_Ghost ghost)
+        {
             ghost.circleOrb = Prefabs.Fx;
+            ghost.counterKey = "GhostBoss";
+        }
         if (ai is BossAI_M_PumpkinHead pumpkin)
         {
             pumpkin.pumpkinPrefab = Prefabs.Mobs[1];
@@ -192,7 +195,7 @@ public static class Dungeon
             stash.AddComponent<UO_Chest>();
             Kit.Live(Prefabs.Serialized(stash));
             // A sellsword waits in the tavern for hire.
-            UnityEngine.Object.Instantiate(Prefabs.Mercenary, new Vector3(11, 8), Quaternion.identity);
+            UnityEngine.Object.Instantiate(Prefabs.Mercenary, new Vector3(4, 8), Quaternion.identity);
         }
         else if (type == MapTypes._TREASURY)
         {
@@ -241,6 +244,7 @@ public static class Dungeon
         door.Closed = new GameObject("Closed");
         door.Opened.transform.SetParent(go.transform);
         door.Closed.transform.SetParent(go.transform);
+        door.Opened.SetActive(false);
         Kit.Live(go);
         return door;
     }
@@ -250,8 +254,10 @@ public static class Dungeon
         GameObject go = new GameObject("RandomMob");
         go.transform.position = position;
         RandomMob r = go.AddComponent<RandomMob>();
-        var mobs = new List<GameObject>(Prefabs.Mobs);
-        r.catacombsMobs = r.cryptMobs = r.prisonMobs = r.tombMobs = r.waterDungMobs = r.ruinsMobs = mobs;
+        // Each location's own mobs, as its spawners hold them.
+        r.catacombsMobs = r.cryptMobs = new List<GameObject> { Prefabs.Mobs[0] };
+        r.prisonMobs = new List<GameObject> { Prefabs.Mobs[2] };
+        r.tombMobs = r.waterDungMobs = r.ruinsMobs = new List<GameObject> { Prefabs.Mobs[1] };
     }
 
     // The whole dungeon scene around the generator: settings, camera, HUD and the GameController
@@ -299,6 +305,7 @@ public static class Dungeon
         gm.ShowLevelClearedSound = Kit.Clip("LevelCleared");
         gm.ShowQuestNameSound = Kit.Clip("QuestName");
         gm.UseStairsSFX = Kit.Clip("UseStairs");
+        gm.HealButton = Kit.Button("HealButton", hud, gm.HealMe).gameObject;
         Fill(gm, hud);
         foreach (GameObject go in new[] { gm.UseButton.gameObject, gm.DeathScreen, gm.MessagePanel, gm.HealButton, gm.PortalButton, gm.GoldAndGems })
             go.SetActive(false);

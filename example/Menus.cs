@@ -158,12 +158,12 @@ public static class Menus
         GameObject textObj = EngineHost.Prefab("LocationRecord");
         textObj.AddComponent<Text>();
         // Opened by FBP <location>, an endless entry by <location>Endless (the keys the stairs set); a boss
-        // arena shows its kill counter.
+        // arena shows its kill counter. A leaderboard's location stands at the index SteamLeaderboards opens it by.
         (Locations loc, int price, bool endless, string bossCounter)[] locs =
         {
-            (Locations.catacombs, 15, false, null), (Locations.crypt, 20, true, null), (Locations.catacombsBoss, 0, false, "GhostBoss"),
-            (Locations.catacombs, 15, true, null), (Locations.prison, 20, false, null), (Locations.prisonBoss, 0, false, "prisonBoss"),
-            (Locations.prison, 20, true, null), (Locations.tomb, 25, false, null), (Locations.waterDung, 25, true, null),
+            (Locations.catacombs, 15, false, null), (Locations.crypt, 20, true, null), (Locations.catacombs, 15, true, null),
+            (Locations.catacombsBoss, 0, false, "GhostBoss"), (Locations.prison, 20, false, null), (Locations.prison, 20, true, null),
+            (Locations.prisonBoss, 0, false, "prisonBoss"), (Locations.tomb, 25, false, null), (Locations.waterDung, 25, true, null),
             (Locations.waterDungBoss, 0, false, "waterDungBoss"), (Locations.ruins, 30, false, null), (Locations.ruins, 30, true, null),
             (Locations.altarOfLight, 35, false, null)
         };

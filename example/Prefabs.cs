@@ -320,12 +320,13 @@ public static class Prefabs
 
         Mob mob = go.AddComponent<Mob>();
         mob.creatureID = name;
-        mob.faction = cls == global::Mob.MobClassess.undead ? c.Factions.Undead : c.Factions.Monster;
+        mob.faction = c.Factions.Monster;
         mob.mobClass = cls;
         mob.HP_max = hp;
         mob.ST_max = 20f;
         mob.attackDamage = damage;
         mob.attackDistance = combat == AIController.BEHAVIORS.COMBAT_DISTANCE ? 4f : 0.3f;
+        mob.attackCD = 1f;
         mob.normalLvl = 1;
         mob.XP_price = 20;
         mob.mobPrice = 40;
@@ -347,6 +348,7 @@ public static class Prefabs
         ai.obstaclesLayer = 1 << WallLayer;
         ai.arrowGo = Arrow;
         ai.speed_move = 3f;
+        ai.AttackDebuff = Effect<Debuff>("Poison", d => d.debuffType = DebuffTypes.Poison, 3f, 6f);
         return Serialized(go);
     }
 
@@ -625,6 +627,7 @@ public static class Prefabs
         go.AddComponent<PhotonView>();
         Rigidbody2D rb = go.AddComponent<Rigidbody2D>();
         rb.gravityScale = 0f;
+        rb.drag = 5f;
         go.AddComponent<CircleCollider2D>().radius = radius;
         go.AddComponent<Animator>().runtimeAnimatorController = Clips;
     }

@@ -14,6 +14,7 @@ public class BossTests : GameTest
     [InlineData("floor_waterDungBoss", "waterDungBoss")]
     public void J26_FightStartsInTheHall_BossHitsThePlayer_DamageShowsOnThePanel_DeathOpensTheStairs(string scene, string counterKey)
     {
+        Random.InitState(1);
         Host.RegisterAll();
         SceneManager.LoadScene(scene);
         Frames(50);
@@ -23,7 +24,7 @@ public class BossTests : GameTest
         Assert.False(boss.FightStarted);
 
         // The player walks up to the boss and crosses the hall's trigger.
-        WalkTo(player.transform, boss.transform.position + new Vector3(1.2f, 0.5f));
+        WalkAround(player.transform, boss.transform.position);
         Assert.True(boss.FightStarted);
         for (int i = 0; i < 500 && player.HP_cur == player.HP_max; i++)
             Frames(1);

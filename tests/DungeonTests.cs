@@ -192,6 +192,10 @@ public class DungeonTests : GameTest
         GameObject rat = Assert.Single(GameManager.Instance.mobsGo);
         Assert.Equal("Rat", rat.GetComponent<Mob>().creatureID);
         Assert.Equal(new Vector2Int(7, 6), Cell(Player.transform));
+        // The host's own ambush room holds the prison's mobs.
+        Load("_ambush2");
+        Assert.Equal(3, GameManager.Instance.mobsGo.Count);
+        Assert.All(GameManager.Instance.mobsGo, m => Assert.Equal("BanditArcher", m.GetComponent<Mob>().creatureID));
 
         Load("floor_catacombs");
         Floor floor = Gen.GEN.floor;
@@ -266,6 +270,7 @@ public class DungeonTests : GameTest
         // The treasury's doors are locked until the plate below each is walked on.
         Load("_treasury1");
         LM_TreasuryManager treasury = Object.FindObjectOfType<LM_TreasuryManager>();
+        Assert.False(treasury.doorLeft.Opened.activeSelf);
         StepOnto(Player.transform, treasury.doorLeft.transform.position);
         Assert.False(GameManager.Instance.UseButton.gameObject.activeSelf);
         StepOnto(Player.transform, Object.FindObjectsOfType<TriggerEvent>().Single(t => t.Event == "OpenDoorLeft").transform.position);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -59,6 +60,31 @@ public abstract class GameTest : IDisposable
         foreach (KeyCode key in new[] { KeyCode.D, KeyCode.A, KeyCode.W, KeyCode.S })
             Input.SetKey(key, false);
         Frames(2);
+    }
+
+    // The player walks round the walls and props: from cell to cell over the floor's open cells (4 sides) that
+    // hold no solid collider without a body, then to the spot.
+    protected static void WalkAround(Transform player, Vector2 to)
+    {
+        bool[,] open = GameManager.Instance.WG.passageMap;
+        (int, int) Cell(Vector2 p) => (Mathf.RoundToInt(p.x), Mathf.RoundToInt(p.y));
+        (int x, int y) from = Cell(player.position), goal = Cell(to);
+        var back = new Dictionary<(int, int), (int, int)> { [from] = from };
+        var todo = new Queue<(int x, int y)>(new[] { from });
+        while (todo.Count > 0 && !back.ContainsKey(goal))
+        {
+            var (x, y) = todo.Dequeue();
+            foreach (var n in new[] { (x + 1, y), (x - 1, y), (x, y + 1), (x, y - 1) })
+                if (open[n.Item1, n.Item2] && !Array.Exists(Physics2D.OverlapCircleAll(new Vector2(n.Item1, n.Item2), 0.3f), c => !c.isTrigger && !c.GetComponentInParent<Rigidbody2D>())
+                    && back.TryAdd(n, (x, y)))
+                    todo.Enqueue(n);
+        }
+        var path = new List<(int x, int y)>();
+        for (var c = goal; back.ContainsKey(c) && c != from; c = back[c])
+            path.Insert(0, c);
+        foreach (var (x, y) in path)
+            WalkTo(player, new Vector2(x, y));
+        WalkTo(player, to);
     }
 
     public void Dispose()

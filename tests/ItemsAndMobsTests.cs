@@ -59,7 +59,7 @@ public class ItemsAndMobsTests : GameTest
         return d;
     }
 
-    static void Pickup(ItemDrop drop) => WalkTo(Player.transform, drop.transform.position);
+    static void Pickup(ItemDrop drop) => WalkAround(Player.transform, drop.transform.position);
 
     [Fact]
     public void J25_MobScalesByLevel_UpperAddsRealDeep_DeathReleasesLootAndClearsTheFloor()
@@ -88,10 +88,20 @@ public class ItemsAndMobsTests : GameTest
         Assert.All(loot, d => Assert.True(d.activeSelf));
         Assert.False(plain.gameObject.activeSelf);
         Assert.False(gm.floorWasCleared);
+        // A poison mob's blows hurt and fill the player's poison meter.
+        Mob poisoner = Spawn(Prefabs.Mobs[1], new Vector3(0.5f, 0f), 1, m => m.upper = Mob.MobUppers.poison_1);
+        for (int i = 0; i < 300 && Player.PoisonCur == 0f; i++)
+            Frames(1);
+        Assert.True(Player.PoisonCur > 0f);
+        Assert.True(Player.HP_cur < Player.HP_max);
         big.SetDamage(1000f);
+        poisoner.SetDamage(1000f);
         Assert.True(gm.floorWasCleared);
-        Assert.True(gm.HealButton.activeSelf);
         Assert.Equal(1, FileBasedPrefs.GetInt("clearFloors", 0));
+        // The heal button shown for a cleared floor restores the player.
+        Click(gm.HealButton.transform);
+        Assert.Equal(Player.HP_max, Player.HP_cur);
+        Assert.False(gm.HealButton.activeSelf);
         Frames(3);
         NoErrors();
     }
@@ -117,7 +127,17 @@ public class ItemsAndMobsTests : GameTest
         Frames(2);
         Assert.True(stairs.activeSelf);
         Assert.False(ghost.statsPanel.activeSelf);
-        Assert.Equal(1, FileBasedPrefs.GetInt("catacombsBoss", 0));
+        Assert.Equal(1, FileBasedPrefs.GetInt("GhostBoss", 0));
+
+        // The next fight is a level up, and its kill counts on.
+        float hp = boss.HP_max;
+        Floor("floor_catacombsBoss", false);
+        ghost = UnityEngine.Object.FindObjectOfType<BossAI_Ghost>();
+        Frames(100);
+        Assert.Equal((1, hp * 1.5f), (ghost.mob.lvl, ghost.mob.HP_max));
+        ghost.mob.SetDamage(ghost.mob.HP_max * 10f, 1f, false, null, false, false, null, null, true);
+        Frames(2);
+        Assert.Equal(2, FileBasedPrefs.GetInt("GhostBoss", 0));
         NoErrors();
     }
 
@@ -365,7 +385,8 @@ public class ItemsAndMobsTests : GameTest
         UsableObject hire = merc.GetComponentInChildren<UsableObject>();
 
         gm.curMoney = 999;
-        StepOnto(Player.transform, hire.transform.position);
+        WalkTo(Player.transform, hire.transform.position);
+        Assert.True(gm.UseButton.gameObject.activeSelf);
         gm.UseButton.onClick.Invoke();
         Assert.False(((PlayerController)Player.ctrl).HasPet("Mercenary"));
         Assert.True(gm.MessagePanel.activeSelf);
@@ -395,7 +416,7 @@ public class ItemsAndMobsTests : GameTest
     [Fact]
     public void J40_NecromancerSummonsASkeletonThatFollowsOnThePlayersSide()
     {
-        Floor();
+        GameManager gm = Floor();
         PlayerController pc = (PlayerController)Player.ctrl;
         float st = Player.ST_cur;
         pc.Necr_SpawnPet();
@@ -407,8 +428,11 @@ public class ItemsAndMobsTests : GameTest
         Assert.Same(Player.transform, skeleton.GetComponent<AIController>().followTarget);
         Assert.Single(GameManager.Instance.PetUI.GetComponentsInChildren<PetUI_stats>());
 
-        // A rat comes near: the skeleton turns to it and strikes.
-        Mob rat = Spawn(Prefabs.Mobs[1], new Vector3(3f, 0f), 1);
+        // A rat comes near, two open cells away: the skeleton turns to it and strikes.
+        bool[,] open = gm.WG.passageMap;
+        int x = Mathf.RoundToInt(Player.transform.position.x), y = Mathf.RoundToInt(Player.transform.position.y);
+        var (dx, dy) = new[] { (1, 0), (-1, 0), (0, 1), (0, -1) }.First(d => open[x + d.Item1, y + d.Item2] && open[x + 2 * d.Item1, y + 2 * d.Item2]);
+        Mob rat = Spawn(Prefabs.Mobs[1], new Vector3(x + 2 * dx, y + 2 * dy) - Player.transform.position, 1);
         for (int i = 0; i < 600 && rat.HP_cur == rat.HP_max; i++)
             Frames(1);
         Assert.True(rat.HP_cur < rat.HP_max);

@@ -510,21 +510,23 @@ public class MenusAndUiTests : GameTest
     }
 
     [Fact]
-    public void Leaderboard_OpensTheBoardWithNoScores_WhenSteamIsAbsent()
+    public void Leaderboard_TheRatingButtonOfAnEndlessEntryOpensItsBoard_WithNoScoresWhenSteamIsAbsent()
     {
-        GameObject popups = Kit.Live(Kit.Obj("PopupManager"));
-        popups.AddComponent<uMyGUI_PopupManager>();
-        GameObject board = Kit.Obj("steam_leaderboard", popups.transform);
-        board.AddComponent<SteamLeaderboardsPopup>().userData = board.AddComponent<SteamLeaderboardsScoreEntryNode>();
-        Kit.Live(Kit.Obj("board", board.transform)).AddComponent<SteamLeaderboardsUI>();
-        GameObject loading = Kit.Live(Kit.Obj("loading", popups.transform));
-        Kit.Live(Kit.Obj("Leaderboards")).AddComponent<SteamLeaderboards>();
-        Frames(1);
-        SteamLeaderboards.UpdateScore(3);
-        Assert.False(board.activeSelf);
-        SteamLeaderboards.UpdateScore(1);
-        Frames(3);
-        Assert.Equal((true, true, 0), (board.activeSelf, loading.activeSelf, SteamLeaderboards.playerNumber));
+        FileBasedPrefs.SetInt("catacombsEndless", 1);
+        FileBasedPrefs.SetInt("prisonEndless", 1);
+        Host.RegisterAll();
+        SceneManager.LoadScene("world");
+        Frames(2);
+        GameObject board = UnityEngine.Object.FindObjectOfType<uMyGUI_PopupManager>().transform.Find("steam_leaderboard").gameObject;
+        foreach (string entry in new[] { "Location_catacombsEndless", "Location_prisonEndless" })
+        {
+            board.SetActive(false);
+            GameObject.Find(entry).GetComponent<Button>().onClick.Invoke();
+            GameObject.Find("ButtonRating").GetComponent<Button>().onClick.Invoke();
+            Frames(3);
+            Assert.True(board.activeSelf, entry);
+        }
+        Assert.Equal(0, SteamLeaderboards.playerNumber);
         NoErrors();
     }
 

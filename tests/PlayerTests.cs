@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using MapTypes = Constants.MapTypes;
@@ -98,6 +99,11 @@ public class PlayerTests : GameTest
         // The clip's AttackEvent lands a moment later.
         Frames(8);
         Assert.True(mob.HP_cur < hp);
+        // The blow pushes the mob back; it comes to rest.
+        Frames(100);
+        Vector3 at = mob.transform.position;
+        Frames(50);
+        Assert.True((mob.transform.position - at).magnitude < 0.01f);
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -200,6 +206,55 @@ public class PlayerTests : GameTest
         Assert.Equal(lvl + 1, p.lvl);
         Assert.Equal(p.lvl, FileBasedPrefs.GetInt("curPoints0"));
         Assert.Equal(1, FileBasedPrefs.GetInt("LvlUp"));
+    }
+
+    // A catacombs floor as the generator makes it, mobs and all; the player at the start.
+    static Character FloorWithMobs()
+    {
+        UnityEngine.Random.InitState(7);
+        Host.RegisterAll();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("floor_catacombs");
+        Frames(10);
+        return GameManager.Instance.Player_Mine();
+    }
+
+    static Mob NearestMob(Character p) => UnityEngine.Object.FindObjectsOfType<Mob>().Where(m => m.alive && m.faction != p.faction)
+        .OrderBy(m => (m.transform.position - p.transform.position).sqrMagnitude).FirstOrDefault();
+
+    [Fact]
+    public void J21_StandingAmongTheFloorsMobs_ThePlayerIsHurtAndDies()
+    {
+        Character p = FloorWithMobs();
+        WalkAround(p.transform, NearestMob(p).transform.position);
+        float hp = p.HP_cur;
+        Frames(100);
+        Assert.True(p.HP_cur < hp);
+        for (int i = 0; i < 3000 && p.alive; i++)
+            Frames(1);
+        Assert.False(p.alive);
+        Assert.Equal(GameManager.ScreenStates.DEATHSCREEN, GameManager.Instance.screenState);
+    }
+
+    [Fact]
+    public void J22_TheWarriorKillsTheFloorsMobsOneByOne_AndGainsALevel()
+    {
+        Character p = FloorWithMobs();
+        int lvl = p.lvl;
+        for (Mob mob = NearestMob(p); mob && p.lvl == lvl && p.alive && Time.time < 300f; mob = NearestMob(p))
+        {
+            for (int i = 0; i < 100 && mob.alive && p.alive; i++)
+            {
+                if ((mob.transform.position - p.transform.position).magnitude > 0.7f)
+                    WalkAround(p.transform, mob.transform.position);
+                Face(mob.transform.position);
+                Input.SetMouseButton(0, true);
+                Frames(1);
+                Input.SetMouseButton(0, false);
+            }
+        }
+        Assert.True(p.alive);
+        Assert.Equal(lvl + 1, p.lvl);
+        Assert.Empty(EngineHost.Errors);
     }
 
     static CharacterStatsManager OpenStats()

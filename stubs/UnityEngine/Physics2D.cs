@@ -1,5 +1,6 @@
 // Stand-in for Unity's Physics2D (engine not rebuilt): overlap and ray queries over the active, enabled circle and box colliders,
-// and the contact messages of each fixed step (trigger enter/stay/exit, collision enter); no collision response.
+// and the contact messages of each fixed step (trigger enter/stay/exit, collision enter); a dynamic body's circle is kept out of
+// the solid colliders that have no body.
 using System;
 using System.Collections.Generic;
 
@@ -109,6 +110,58 @@ namespace UnityEngine
                 Rigidbody2D body = self.Body;
                 if (body != null && body.go != self.go)
                     body.go.SendMessage(message, arg);
+            }
+        }
+
+        // The solid colliders with no body (walls, props), which the solver keeps dynamic bodies out of.
+        internal static List<Collider2D> Statics()
+        {
+            List<Collider2D> found = new List<Collider2D>();
+            foreach (Collider2D c in Colliders(AllLayers))
+                if (!c.isTrigger && c.Body == null)
+                    found.Add(c);
+            return found;
+        }
+
+        // As the solver does: a dynamic body's solid circle is moved back out of the static colliders along the shortest way.
+        internal static void PushOut(Rigidbody2D rb, List<Collider2D> statics)
+        {
+            foreach (CircleCollider2D c in rb.GetComponents<CircleCollider2D>())
+            {
+                if (!c.live || c.isTrigger)
+                    continue;
+                foreach (Collider2D s in statics)
+                {
+                    if ((s.Center - c.Center).magnitude >= s.Reach + c.WorldRadius)
+                        continue;
+                    Vector2 p = c.Center, dir;
+                    float depth;
+                    if (s is BoxCollider2D b)
+                    {
+                        Vector2 l = p - b.Center, h = b.Half;
+                        float lx = Collider2D.Dot(l, b.AxisX), ly = Collider2D.Dot(l, b.AxisY);
+                        if (Math.Abs(lx) < h.x && Math.Abs(ly) < h.y)
+                        {
+                            bool xSide = h.x - Math.Abs(lx) < h.y - Math.Abs(ly);
+                            dir = xSide ? b.AxisX * Math.Sign(lx) : b.AxisY * Math.Sign(ly);
+                            depth = (xSide ? h.x - Math.Abs(lx) : h.y - Math.Abs(ly)) + c.WorldRadius;
+                        }
+                        else
+                        {
+                            Vector2 away = p - (b.Center + b.AxisX * Math.Clamp(lx, -h.x, h.x) + b.AxisY * Math.Clamp(ly, -h.y, h.y));
+                            dir = away.normalized;
+                            depth = c.WorldRadius - away.magnitude;
+                        }
+                    }
+                    else
+                    {
+                        Vector2 away = p - s.Center;
+                        dir = away.magnitude > 0f ? away.normalized : Vector2.up;
+                        depth = c.WorldRadius + ((CircleCollider2D)s).WorldRadius - away.magnitude;
+                    }
+                    if (depth > 0f)
+                        rb.transform.position += (Vector3)(dir * depth);
+                }
             }
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for Unity's Rigidbody2D (engine not rebuilt): a body moved by its velocity in each fixed step, slowed by its linear drag
-// (no gravity, no collision response), with its enums.
+// (no gravity; Physics2D keeps its circle out of the static colliders), with its enums.
 using System;
+
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -51,6 +53,7 @@ namespace UnityEngine
         internal static void Simulate()
         {
             float dt = Time.fixedDeltaTime;
+            List<Collider2D> statics = Physics2D.Statics();
             foreach (Component c in EngineHost.components.ToArray())
             {
                 if (!(c is Rigidbody2D rb) || !c.live || c.destroyed || !rb.simulated || rb.bodyType == RigidbodyType2D.Static)
@@ -64,6 +67,8 @@ namespace UnityEngine
                     v.y = 0f;
                 if (v.x != 0f || v.y != 0f)
                     rb.transform.position += (Vector3)(v * dt);
+                if (rb.bodyType == RigidbodyType2D.Dynamic)
+                    Physics2D.PushOut(rb, statics);
                 if (rb.angularVelocity != 0f && (rb.constraints & RigidbodyConstraints2D.FreezeRotation) == 0)
                     rb.transform.Rotate(new Vector3(0f, 0f, rb.angularVelocity * dt));
             }
