@@ -272,6 +272,8 @@ public class QuestManager : MonoBehaviour
         if (index > FileBasedPrefs.GetInt("questMainIndex", 0))
         {
             QL.AddQuest(QL.questsMainList[index]);
+            // The journal lists its rows when it starts, and main quests come later: list them anew.
+            QUI.LoadQuestsUI();
         }
     }
 

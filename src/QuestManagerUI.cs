@@ -54,7 +54,7 @@ public class QuestManagerUI : MonoBehaviour
     }
 
     #region Methods
-    void LoadQuestsUI()
+    public void LoadQuestsUI()
     {
         QL.LoadRadiantQuests();
 
