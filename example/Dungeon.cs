@@ -357,11 +357,13 @@ public static class Dungeon
     }
 
     // Picked-up items report to the quests (GameManager.QM), which update the followed-quest lines of the journal.
+    // Two main quests: the scene's quest button sends the second (index 0 is never above questMainIndex); a click on a journal row selects it.
     static void Quests()
     {
         GameObject go = Kit.Obj("Quests");
-        go.AddComponent<QuestList>();
-        go.AddComponent<QuestManager>();
+        go.AddComponent<QuestList>().questsMainList = new List<Quest> { MainQuest("mainQuest_skeletons", "Skeleton", 5), MainQuest("mainQuest_rats", "Rat", 2) };
+        QuestManager qm = go.AddComponent<QuestManager>();
+        Kit.Button("ButtonTakeQuest", go.transform, () => qm.SendMainQuest(1));
         QuestManagerUI ui = go.AddComponent<QuestManagerUI>();
         ui.MainQuestsContainer = Kit.Ui<Image>("MainQuests", go.transform).transform;
         ui.RadiantQuestsContainer = Kit.Ui<Image>("RadiantQuests", go.transform).transform;
@@ -369,6 +371,7 @@ public static class Dungeon
         ui.QuestButton_Prefab.AddComponent<QuestButton>().Title = Kit.Ui<Text>("Title", ui.QuestButton_Prefab.transform);
         ui.QuestButton_Prefab.GetComponent<QuestButton>().Description = Kit.Ui<Text>("Description", ui.QuestButton_Prefab.transform);
         ui.QuestButton_Prefab.GetComponent<QuestButton>().Icon = Kit.Ui<Image>("Icon", ui.QuestButton_Prefab.transform);
+        ui.QuestButton_Prefab.AddComponent<Button>().onClick.AddListener(ui.QuestButton_Prefab.GetComponent<QuestButton>().SelectQuestButton);
         ui.QuestTitle = Kit.Ui<Text>("QuestTitle", go.transform);
         ui.QuestGoal = Kit.Ui<Text>("QuestGoal", go.transform);
         ui.QuestReward = Kit.Ui<Text>("QuestReward", go.transform);
@@ -384,6 +387,18 @@ public static class Dungeon
         }
         typeof(QuestManagerUI).GetField("questTexts", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, lines);
         Kit.Live(Prefabs.Serialized(go));
+    }
+
+    static Quest MainQuest(string id, string mob, int count)
+    {
+        Quest q = ScriptableObject.CreateInstance<Quest>();
+        q.questID = id;
+        q.QType = QuestTypes.KILLING_MONSTERS;
+        q.conditionString = mob;
+        q.conditionValue = count;
+        q.rewardStr = "gems";
+        q.rewardValue = 10;
+        return q;
     }
 
     // The generator object: GenerationManager with the Generation kind its map type dispatches to,

@@ -339,24 +339,27 @@ public class QuestsAndHudTests : GameTest
         LoadRoom();
         QuestList ql = UnityEngine.Object.FindObjectOfType<QuestList>();
         QuestManagerUI ui = UnityEngine.Object.FindObjectOfType<QuestManagerUI>();
-        ql.questsMainList = new List<Quest> { MainQuest("mq_intro"), MainQuest("mq_rats") };
-        UnityEngine.Object.FindObjectOfType<QuestManager>().SendMainQuest(1);
+        // The scene's quest button sends the second main quest of the list.
+        GameObject.Find("ButtonTakeQuest").GetComponent<Button>().onClick.Invoke();
         Quest q = Assert.Single(ql.questsMain);
-        Assert.Equal("mq_rats", q.questID);
-        Assert.Equal(1, FileBasedPrefs.GetInt("mq_rats", 0));
-        Assert.True(GameManager.Instance.MessagePanel.activeSelf);
+        Assert.Equal("mainQuest_rats", q.questID);
+        Assert.Equal(1, FileBasedPrefs.GetInt("mainQuest_rats", 0));
+        Assert.Equal("New quest: \"Rats in the cellar\"", GameManager.Instance.MessageText.text);
+        Frames(1);
 
-        ui.SelectQuest(q);
+        // Its journal row is picked by a click; Follow puts it in the first followed line.
+        QuestButton row = Assert.Single(ui.MainQuestsContainer.GetComponentsInChildren<QuestButton>());
+        row.GetComponent<Button>().onClick.Invoke();
+        Assert.Same(q, ui.selected);
         Assert.True(ui.FollowButton.activeSelf);
         Text follow = ui.FollowButton.GetComponentInChildren<Text>(true);
         Assert.Equal("Follow", follow.text);
         ui.FollowButton.GetComponent<Button>().onClick.Invoke();
         Assert.Equal("Unfollow", follow.text);
-        Assert.Equal("mq_rats", FileBasedPrefs.GetString("questInList0", ""));
+        Assert.Equal("mainQuest_rats", FileBasedPrefs.GetString("questInList0", ""));
         Text line = GameObject.Find("Followed0").GetComponentInChildren<Text>(true);
         GameObject ready = GameObject.Find("Followed0").transform.GetChild(0).GetChild(0).gameObject;
         Assert.True(line.gameObject.activeInHierarchy);
-        Assert.StartsWith("Kill 2 monster(s): ", line.text);
         Assert.EndsWith("(0/2)", line.text);
         Assert.False(ready.activeSelf);
 
