@@ -127,6 +127,12 @@ public static class TutorialScene
         Object.Instantiate(Prefabs.Stairs, new Vector2(72.5f, 25f), Quaternion.identity);
         Sign("SignMove", new Vector2(21f, 13.5f), "tuts_move0");
         lm.MentorHelpTable = Sign("MentorHelpTable", new Vector2(37.5f, 38.5f), "tuts_attack1");
+        // Left of the start: a sign of tips (no id), read in order, and a sign with its own text.
+        Sign("SignTips", new Vector2(19f, 15f), "").GetComponent<UO_TableTutorial>().randomTutorials = new[] { "tuts_move1", "tuts_attack0" };
+        UO_TableTutorial note = Sign("SignNote", new Vector2(19f, 17f), "").GetComponent<UO_TableTutorial>();
+        note.customTxt_EN = "The stairs down wait past the last door.";
+        note.customTxt_RU = "Лестница вниз ждет за последней дверью.";
+        TutorialPopup(ui);
 
         Kit.Live(Prefabs.Serialized(lm.gameObject));
     }
@@ -200,6 +206,25 @@ public static class TutorialScene
         go.AddComponent<UsableObject>();
         go.AddComponent<UO_TableTutorial>().tutorialID = tutorialID;
         return Live(go.transform).gameObject;
+    }
+
+    // The one-time pop-up: its Animator's clips show it, turn its page and hide it; the hint button shows it, a tap on it goes on.
+    static void TutorialPopup(Transform ui)
+    {
+        GameObject go = Kit.Obj("TutorialManager", ui);
+        TutorialManager tm = go.AddComponent<TutorialManager>();
+        Button popup = Kit.Button("Popup", go.transform, tm.TutorialTap);
+        popup.gameObject.SetActive(false);
+        tm.tutorialTextObj = Kit.Ui<Text>("Text", popup.transform);
+        tm.tuts = new[] { new Tutorial { tutID = "attack", tutTexts = new[] { "Левая кнопка мыши - быстрая атака.", "Правая кнопка мыши - сильная атака." } } };
+        tm.show = true;
+        AnimationClip show = new AnimationClip { name = "Show" }, update = new AnimationClip { name = "Update" }, hide = new AnimationClip { name = "Hide" };
+        show.SetCurve("Popup", typeof(GameObject), "m_IsActive", new AnimationCurve(new Keyframe(0f, 1f)));
+        update.AddEvent(new AnimationEvent { functionName = "ChangeText", time = 0f });
+        hide.SetCurve("Popup", typeof(GameObject), "m_IsActive", new AnimationCurve(new Keyframe(0f, 0f)));
+        go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { show, update, hide } };
+        Kit.Button("TutorialButton", ui, () => tm.ShowTutorial("attack"));
+        Kit.Live(go);
     }
 
     // The mentor's talks by dialogueIndex; answers send their event to the LocationManager object.

@@ -191,18 +191,10 @@ public class QuestsAndHudTests : GameTest
         Assert.Equal(5, lm.Mentor.dialogueIndex);
     }
 
-    static UO_TableTutorial Sign(Vector3 at, string id, params string[] random)
+    static void CloseHelp()
     {
-        GameObject go = Kit.Obj("Sign");
-        go.transform.position = at;
-        go.AddComponent<BoxCollider2D>().isTrigger = true;
-        UO_TableTutorial table = go.AddComponent<UO_TableTutorial>();
-        table.tutorialID = id;
-        table.customTxt_EN = table.customTxt_RU = "";
-        table.randomTutorials = random;
-        go.AddComponent<UsableObject>();
-        Kit.Live(go);
-        return table;
+        GameObject.Find("HelpClose").GetComponent<Button>().onClick.Invoke();
+        Frames(10);
     }
 
     [Fact]
@@ -219,55 +211,41 @@ public class QuestsAndHudTests : GameTest
         Assert.True(help.TextBox.activeInHierarchy);
         Assert.Equal("Move with W, A, S, D or the left stick.", help.text.text);
         Assert.Equal(0f, Time.timeScale);
-        GameObject.Find("HelpClose").GetComponent<Button>().onClick.Invoke();
-        Frames(10);
+        CloseHelp();
         Assert.False(help.TextBox.activeSelf);
         Assert.Equal(1f, Time.timeScale);
 
-        // Signs without an id show the tips in order, whichever sign is read.
-        LoadRoom();
-        GameManager gm = GameManager.Instance;
-        UO_TableTutorial tipA = Sign(Player.transform.position + new Vector3(3, 0, 0), "", "tuts_move0", "tuts_move1");
-        UO_TableTutorial tipB = Sign(Player.transform.position + new Vector3(5, 0, 0), "", "tuts_move0", "tuts_move1");
-        WalkTo(Player.transform, tipB.transform.position);
-        gm.UseButton.onClick.Invoke();
-        Assert.Equal("Move with W, A, S, D or the left stick.", Help.Instance.text.text);
-        GameObject.Find("HelpClose").GetComponent<Button>().onClick.Invoke();
-        WalkTo(Player.transform, tipA.transform.position);
-        gm.UseButton.onClick.Invoke();
-        Assert.Equal("Hold Shift to run.", Help.Instance.text.text);
-        Assert.Equal(2, PlayerPrefs.GetInt("tutIndx", 0));
+        // The sign without an id shows the next tip in order; the other shows its own text.
+        WalkTo(Player.transform, GameObject.Find("SignTips").transform.position);
+        GameManager.Instance.UseButton.onClick.Invoke();
+        Assert.Equal("Hold Shift to run.", help.text.text);
+        Assert.Equal(1, PlayerPrefs.GetInt("tutIndx", 0));
+        CloseHelp();
+        WalkTo(Player.transform, GameObject.Find("SignNote").transform.position);
+        Press(KeyCode.E);
+        Assert.Equal("The stairs down wait past the last door.", help.text.text);
+        CloseHelp();
 
-        // The one-time pop-up: its animator's "Update" state turns the page.
-        GameObject go = Kit.Obj("TutorialManager");
-        AnimationClip update = new AnimationClip { name = "Update" };
-        update.AddEvent(new AnimationEvent { functionName = "ChangeText", time = 0f });
-        go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { update } };
-        TutorialManager tm = go.AddComponent<TutorialManager>();
-        tm.tutorialTextObj = Kit.Ui<Text>("Text", go.transform);
-        // The game's Tutorial entry type shares its name with the example's scene kit.
-        Type entry = typeof(TutorialManager).GetField("tuts").FieldType.GetElementType();
-        object move = Activator.CreateInstance(entry);
-        entry.GetField("tutID").SetValue(move, "move");
-        entry.GetField("tutTexts").SetValue(move, new[] { "Move.", "Run." });
-        Array tuts = Array.CreateInstance(entry, 1);
-        tuts.SetValue(move, 0);
-        typeof(TutorialManager).GetField("tuts").SetValue(tm, tuts);
-        tm.show = true;
-        Kit.Live(go);
-        Time.timeScale = 1;
-        tm.ShowTutorial("move");
-        Assert.Equal("Move with W, A, S, D or the left stick.", tm.tutorialTextObj.text);
-        Assert.Equal(0f, Time.timeScale);
-        tm.TutorialTap();
+        // The one-time pop-up: the hint button shows it paused, taps turn its pages and close it; it never shows again.
+        TutorialManager tm = UnityEngine.Object.FindObjectOfType<TutorialManager>();
+        GameObject popup = tm.tutorialTextObj.transform.parent.gameObject;
+        Button hint = GameObject.Find("TutorialButton").GetComponent<Button>();
+        hint.onClick.Invoke();
         Frames(1);
-        Assert.Equal("Hold Shift to run.", tm.tutorialTextObj.text);
-        tm.TutorialTap();
+        Assert.True(popup.activeSelf);
+        Assert.Equal("Left click for a fast attack.", tm.tutorialTextObj.text);
+        Assert.Equal(0f, Time.timeScale);
+        popup.GetComponent<Button>().onClick.Invoke();
+        Frames(1);
+        Assert.Equal("Right click for a strong attack.", tm.tutorialTextObj.text);
+        popup.GetComponent<Button>().onClick.Invoke();
+        Frames(1);
+        Assert.False(popup.activeSelf);
         Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(1, FileBasedPrefs.GetInt("move", 0));
-        tm.tutorialTextObj.text = "";
-        tm.ShowTutorial("move");
-        Assert.Equal("", tm.tutorialTextObj.text);
+        Assert.Equal(1, FileBasedPrefs.GetInt("attack", 0));
+        hint.onClick.Invoke();
+        Frames(1);
+        Assert.False(popup.activeSelf);
         Assert.Equal(1f, Time.timeScale);
         NoErrors();
     }
