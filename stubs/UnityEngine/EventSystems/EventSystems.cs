@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems (engine not rebuilt): the selection holder, event data and handler interfaces; the host calls the handlers.
+// Stand-in for Unity's UnityEngine.EventSystems (engine not rebuilt): the selection holder (selecting sends the select and deselect events to every handler on the object), event data and handler interfaces; the host calls the pointer handlers.
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
@@ -29,10 +29,13 @@ namespace UnityEngine.EventSystems
             BaseEventData data = new BaseEventData(this);
             GameObject previous = currentSelectedGameObject;
             currentSelectedGameObject = selected;
+            // As ExecuteEvents does, every handler on the object gets the event.
             if (previous != null)
-                previous.GetComponent<IDeselectHandler>()?.OnDeselect(data);
+                foreach (IDeselectHandler h in previous.GetComponents<IDeselectHandler>())
+                    h.OnDeselect(data);
             if (selected != null)
-                selected.GetComponent<ISelectHandler>()?.OnSelect(data);
+                foreach (ISelectHandler h in selected.GetComponents<ISelectHandler>())
+                    h.OnSelect(data);
         }
     }
 
