@@ -335,11 +335,22 @@ public static class Dungeon
         rtb.MinimapPrefab = minimap;
         rtb.buttons = new Button[4];
         for (int i = 0; i < 4; i++)
-            rtb.buttons[i] = Kit.Button("Tab" + i, bar.transform, null);
+        {
+            int index = i;
+            rtb.buttons[i] = Kit.Button("Tab" + i, bar.transform, () => rtb.ChangeTab(index));
+        }
         rtb.bars = new GameObject[4];
         for (int i = 0; i < 4; i++)
             rtb.bars[i] = Kit.Ui<Image>("Bar" + i, bar.transform).gameObject;
+        // The minimap tab: its zoom buttons and the texture map drawn from the walkable cells.
+        Kit.Button("ZoomIn", rtb.bars[1].transform, () => rtb.MinimapZoom(true));
+        Kit.Button("ZoomOut", rtb.bars[1].transform, () => rtb.MinimapZoom(false));
+        Minimap texture = Kit.Ui<RawImage>("MinimapTexture", rtb.bars[1].transform).gameObject.AddComponent<Minimap>();
+        (texture.BG_color, texture.Floor_color, texture.Wall_color) = (Color.black, Color.grey, Color.white);
+        // The full map: dragged to pan, closed by its button.
         rtb.MapFullscreen = Panel<PRUI_Controller>("MapFullscreen", hud).gameObject;
+        rtb.MapFullscreen.AddComponent<MinimapMove>().translateSpeed = 0.05f;
+        Kit.Button("MapClose", rtb.MapFullscreen.transform, () => rtb.ShowMapScreen(false));
         rtb.FOW_go = new GameObject("FOW");
         rtb.FOW_go.AddComponent<SpriteRenderer>().sharedMaterial = Prefabs.FogOfWar;
 
@@ -423,7 +434,7 @@ public static class Dungeon
         gen.stairs = Prefabs.Stairs;
         gen.characters = Prefabs.Characters;
         gen.GenerateOnAnyFloor.mobsList.AddRange(Prefabs.Mobs);
-        gen.decorations.AddRange(new[] { Prefabs.Bones, Prefabs.SpikeTrap, Prefabs.Spawner });
+        gen.decorations.AddRange(new[] { Prefabs.Bones, Prefabs.SpikeTrap, Prefabs.Spawner, Prefabs.MapTable });
         gen.decorOnWalls.Add(Prefabs.Torch);
         gen.destrObjects1.Add(Prefabs.Barrel);
         gen.destrObjects2.Add(Prefabs.LootChest);

@@ -31,6 +31,7 @@ public static class Prefabs
     // What the generator scatters (props, hazards, altars, wall torches), the tavern's mercenary, the
     // gate, the gem drop, and the minimap's icon and the fog's material.
     public static GameObject Bones, SpikeTrap, Spawner, Torch, LootChest, AmbushBarrel, SummoningAltar, Mercenary, Gate, Gem, MinimapIcon;
+    public static GameObject MapTable;
     public static SO_ItemTrash TorchItem;
     public static Material FogOfWar;
 
@@ -493,6 +494,14 @@ public static class Prefabs
 
         Bones = Kit.Prefab("Bones");
         Bones.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Bones");
+
+        // A decoration too: the table whose use clears the fog and opens the full map.
+        MapTable = Kit.Prefab("MapTable");
+        Child(MapTable, "Sprite").AddComponent<SpriteRenderer>().sprite = Kit.Sprite("MapTable");
+        Trigger(MapTable, 0.6f);
+        MapTable.AddComponent<UO_TableMap>();
+        MapTable.AddComponent<UsableObject>().Icon = Kit.Sprite("MapTable");
+        Serialized(MapTable);
 
         SpikeTrap = Kit.Prefab("SpikeTrap");
         SpikeTrap.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Spikes");

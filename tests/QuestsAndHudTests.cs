@@ -380,23 +380,30 @@ public class QuestsAndHudTests : GameTest
         FileBasedPrefs.SetInt("bld_map", 2);
         FileBasedPrefs.SetInt("maxRaids", 6);
         Host.RegisterAll();
-        UnityEngine.Random.InitState(1);
-        SceneManager.LoadScene("floor_catacombs");
-        Frames(5);
+        for (int seed = 1; seed < 40 && !UnityEngine.Object.FindObjectOfType<UO_TableMap>(); seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            SceneManager.LoadScene("floor_catacombs");
+            Frames(5);
+        }
         UI_RightTopBar bar = UnityEngine.Object.FindObjectOfType<UI_RightTopBar>();
         Assert.True(bar.buttons[1].gameObject.activeSelf);
         Assert.True(bar.buttons[2].gameObject.activeSelf);
-        bar.ChangeTab(2);
+        bar.buttons[2].onClick.Invoke();
         Assert.Equal(UI_RightTopBar.States.quests, bar.cur_state);
         Assert.Equal(2, FileBasedPrefs.GetInt("RTB_state", 0));
         Assert.True(bar.bars[2].activeSelf);
         Assert.False(bar.bars[1].activeSelf);
-        bar.ChangeTab(2);
+        bar.buttons[2].onClick.Invoke();
         Assert.Equal(0, FileBasedPrefs.GetInt("RTB_state", -1));
 
+        // The minimap tab: its zoom buttons and the map drawn from the floor's cells.
+        bar.buttons[1].onClick.Invoke();
         float fov = MinimapController.Instance.GetFOV();
-        bar.MinimapZoom(true);
+        GameObject.Find("ZoomIn").GetComponent<Button>().onClick.Invoke();
         Assert.Equal(fov - 1, FileBasedPrefs.GetFloat("currentFov", 0f));
+        Frames(1);
+        Assert.NotNull(bar.bars[1].GetComponentInChildren<RawImage>().texture);
 
         // Map level 2 marks the player and the enemies (red) but not the props.
         SpriteRenderer Icon(Component c) => c.GetComponentsInChildren<SpriteRenderer>().FirstOrDefault(r => r.sprite == Prefabs.MinimapIcon.GetComponent<SpriteRenderer>().sprite);
@@ -405,19 +412,22 @@ public class QuestsAndHudTests : GameTest
         Assert.All(GameManager.Instance.mobsGo, m => Assert.Equal(Color.red, Icon(m.transform).color));
         Assert.All(UnityEngine.Object.FindObjectsOfType<Container>(), c => Assert.Null(Icon(c)));
 
-        // The map table clears the fog and opens the full map, zoomed out four steps.
-        GameObject table = Kit.Obj("MapTable");
-        table.transform.position = Player.transform.position;
-        table.AddComponent<BoxCollider2D>().isTrigger = true;
-        table.AddComponent<UO_TableMap>();
-        table.AddComponent<UsableObject>();
-        Kit.Live(table);
-        Frames(2);
+        // The generator's map table clears the fog and opens the full map, zoomed out four steps;
+        // dragging pans it, its button closes it.
+        StepOnto(Player.transform, UnityEngine.Object.FindObjectOfType<UO_TableMap>().transform.position);
         Press(KeyCode.E);
         Assert.False(bar.FOW_go.activeSelf);
         Assert.True(bar.MapFullscreen.activeSelf);
         Assert.Equal(GameManager.ScreenStates.MAP, GameManager.Instance.screenState);
         Assert.Equal(fov + 3, FileBasedPrefs.GetFloat("currentFov", 0f));
+        Transform map = MinimapController.Instance.transform;
+        Vector3 at = map.position;
+        bar.MapFullscreen.GetComponent<MinimapMove>().OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(0, 20) });
+        Assert.True(map.position.y < at.y);
+        GameObject.Find("MapClose").GetComponent<Button>().onClick.Invoke();
+        Frames(10);
+        Assert.False(bar.MapFullscreen.activeSelf);
+        Assert.Equal(GameManager.ScreenStates.GAME, GameManager.Instance.screenState);
         NoErrors();
     }
 
