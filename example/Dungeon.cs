@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Photon.Pun;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using MapTypes = Constants.MapTypes;
 
@@ -287,6 +288,20 @@ public static class Dungeon
         InventoryUI inventory = gm.Inventory;
         OnPress(inventory.slots, i => inventory.OnSlotDown(i));
         OnPress(inventory.equipSlots, k => inventory.OnSlotDown(-k - 2));
+        // A right click on an inventory slot picks its item and puts it on.
+        for (int i = 0; i < inventory.slots.Length; i++)
+        {
+            int index = i;
+            RightClick rc = inventory.slots[i].gameObject.AddComponent<RightClick>();
+            (rc.leftClick, rc.middleClick, rc.rightClick) = (new UnityEvent(), new UnityEvent(), new UnityEvent());
+            rc.rightClick.AddListener(() => inventory.OnSlotDown(index));
+            rc.rightClick.AddListener(inventory.EquipThisItemButton);
+        }
+        // The worn gear's slots name their place in a tip, shown on select, hover or a tap.
+        (string en, string ru)[] gear = { ("Head", "Голова"), ("Body", "Тело"), ("Shield", "Щит"), ("Second weapon", "Второе оружие"),
+            ("Weapon", "Оружие"), ("Artifact", "Артефакт"), ("Artifact", "Артефакт"), ("Artifact", "Артефакт") };
+        for (int k = 0; k < gear.Length; k++)
+            Tip(inventory.equipSlots[k].gameObject, gear[k].en, gear[k].ru, true);
         Kit.Button("ButtonEquip", inventory.transform, inventory.EquipThisItemButton);
         gm.StatsScreen = StatsScreen(hud);
         gm.Chest = ChestScreen(hud);
@@ -312,6 +327,7 @@ public static class Dungeon
             Kit.Ui<Image>("Icon", pim.usSlots[i].transform);
             Kit.Ui<Text>("Count", pim.usSlots[i].transform);
             Kit.Ui<Image>("Frame", pim.usSlots[i].transform);
+            Tip(pim.usSlots[i].gameObject, "Quick slot", "Быстрый слот", false);
         }
         foreach (string name in new[] { "SpeedAttack", "StrengthAttack", "SpecialAttack", "SpeedAttackMin", "StrengthAttackMin", "SpecialAttackMin" })
             typeof(PlayerInputManager).GetField(name).SetValue(pim, Kit.Ui<Image>(name, Kit.Ui<Image>(name + "Bg", hud).transform));
@@ -504,6 +520,17 @@ public static class Dungeon
         tm.canvasTransform = tips.transform;
         Kit.Live(tips);
 
+        // The on-screen debug console: the newest lines on top, its buttons step its size.
+        GameObject console = Kit.Obj("Console");
+        InEditor_Console ic = console.AddComponent<InEditor_Console>();
+        ic.maxConsoleLines = 10;
+        ic.consoleRect = UiObject("ConsoleRect", console.transform).GetComponent<RectTransform>();
+        ic.consoleContainer = UiObject("Lines", ic.consoleRect).transform;
+        ic.consoleLinePrefab = Widget<Text>("ConsoleLine").gameObject;
+        ic.btn_changeState_up = Kit.Button("ConsoleUp", ic.consoleRect, () => ic.ChangeConsoleSize(true)).gameObject;
+        ic.btn_changeState_down = Kit.Button("ConsoleDown", ic.consoleRect, () => ic.ChangeConsoleSize(false)).gameObject;
+        Kit.Live(console);
+
         GameObject passive = Kit.Obj("PassiveSkillsUI");
         passive.AddComponent<Animator>();
         PassiveSkillsUI ps = passive.AddComponent<PassiveSkillsUI>();
@@ -531,7 +558,7 @@ public static class Dungeon
             Kit.Ui<Text>("Plus", skill.Upgrade.transform);
             typeof(CharacterStatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, skill);
         }
-        typeof(CharacterStatsManager).GetField("EffectPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, Prefabs.EffectIcon);
+        typeof(CharacterStatsManager).GetField("EffectPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(stats, Widget<ItemEffectContainer>("EffectRow").gameObject);
         // Each attribute row: the value text on a slider, and the "+" button whose second child shows the sign.
         string[] attributes = { "End", "Str", "Agl", "Int" };
         foreach (string a in attributes)
@@ -576,6 +603,13 @@ public static class Dungeon
         Kit.Button("ChestClose", chest.transform, screen.Hide);
         Fill(chest, chest.transform);
         return chest;
+    }
+
+    // A tip in both languages on the widget; byClick lets a click or a tap show it too.
+    static void Tip(GameObject go, string en, string ru, bool byClick)
+    {
+        TipOnSelect tip = go.AddComponent<TipOnSelect>();
+        (tip.text_EN, tip.text_RU, tip.canBeShowedByClick) = (en, ru, byClick);
     }
 
     // A closed screen: an inactive panel with an Animator (its PRUI_Controller plays on it).

@@ -115,6 +115,15 @@ public static class Menus
         mm.LoadDungWarn = Panel("LoadDungWarn", go.transform);
         Btn("ButtonDungConfirm", mm.LoadDungWarn.transform, mm.LoadDungConfirm);
         Btn("ButtonDungCancel", mm.LoadDungWarn.transform, mm.LoadDungCancel);
+
+        // The seasons' decorations, the October XP event and the November sale banners: each keeps to its dates.
+        foreach (var (name, startMonth, startDay, endMonth, endDay) in new[] { ("Halloween", 10, 15, 11, 5), ("NewYear", 12, 20, 1, 10) })
+        {
+            SeasonsObject season = Panel(name, go.transform).AddComponent<SeasonsObject>();
+            (season.startMonth, season.startDay, season.endMonth, season.endDay) = (startMonth, startDay, endMonth, endDay);
+        }
+        Panel("XPBonus", go.transform).AddComponent<TempXP_Bonus>();
+        Panel("Discount", go.transform).AddComponent<Temp_Nov2017_discount>();
         Kit.Live(go);
     }
 

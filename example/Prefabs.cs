@@ -54,6 +54,8 @@ public static class Prefabs
         ZombieStench = Effect<Debuff>("ZombieStenchDebuff", d => d.debuffType = DebuffTypes.ZombieStenchDebuff, 3f, 1f);
         HealBuff = Effect<Buff>("HealBuff", b => b.buffType = BuffTypes.HP_add, 0.1f, 30f);
         DamageBuff = Effect<Buff>("DamageBuff", b => b.buffType = BuffTypes.damageMod, 60f, 0.2f);
+        // The character sheet lists the effects that carry a title: the altars' blessing.
+        (DamageBuff.Custom_TitleEN, DamageBuff.Custom_TitleRU, DamageBuff.Custom_DescrEN, DamageBuff.Custom_DescrRU) = ("Blessing", "Благословение", "More damage", "Больше урона");
 
         Fx = Kit.Prefab("Fx");
         Slowly = Effect<Debuff>("Slowly", d => d.debuffType = DebuffTypes.Slowly, 2f, 0.5f);

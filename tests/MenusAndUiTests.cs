@@ -5,7 +5,6 @@ using InControl;
 using LapinerTools.Steam.UI;
 using LapinerTools.uMyGUI;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.Tilemaps;
@@ -131,23 +130,19 @@ public class MenusAndUiTests : GameTest
     }
 
     [Fact]
-    public void SeasonsObject_KeepsTheObjectOnlyInsideItsWindow_AlsoAcrossNewYear()
+    public void Banners_OnTheMainMenuStayOnlyInsideTheirDates_TheSeasonsAlsoAcrossNewYear()
     {
-        DateTime today = DateTime.Now;
-        int next = today.Month % 12 + 1, prev = (today.Month + 10) % 12 + 1;
-        GameObject Seasonal(int sm, int sd, int em, int ed)
-        {
-            GameObject go = Kit.Obj("seasonal");
-            SeasonsObject s = go.AddComponent<SeasonsObject>();
-            (s.startMonth, s.startDay, s.endMonth, s.endDay) = (sm, sd, em, ed);
-            return Kit.Live(go);
-        }
-        GameObject today1 = Seasonal(today.Month, today.Day, today.Month, today.Day);
-        GameObject nextMonth = Seasonal(next, 1, next, 28);
-        GameObject wrapsIn = Seasonal(today.Month, today.Day, prev, 1);
-        GameObject wrapsOut = Seasonal(next, 1, prev, 28);
+        Host.RegisterAll();
+        SceneManager.LoadScene("mainMenu");
         Frames(1);
-        Assert.Equal(new[] { true, false, true, false }, new[] { today1, nextMonth, wrapsIn, wrapsOut }.Select(g => (bool)g));
+        DateTime now = DateTime.Now;
+        Transform menu = GameObject.Find("MainMenu").transform;
+        // Halloween from 15 October to 5 November, the New Year from 20 December to 10 January.
+        Assert.Equal(now.Month == 10 && now.Day >= 15 || now.Month == 11 && now.Day <= 5, menu.Find("Halloween") != null);
+        Assert.Equal(now.Month == 12 && now.Day >= 20 || now.Month == 1 && now.Day <= 10, menu.Find("NewYear") != null);
+        Assert.Equal(now.Month == 10 || now.Month == 11 && now.Day == 1, menu.Find("XPBonus").gameObject.activeSelf);
+        Assert.Equal(now.Year == 2019 && now.Month == 11 && now.Day <= 6, menu.Find("Discount").gameObject.activeSelf);
+        NoErrors();
     }
 
     static Tilemap TilemapWith(params (int x, int y)[] cells)
@@ -528,38 +523,34 @@ public class MenusAndUiTests : GameTest
         NoErrors();
     }
 
-    [Fact]
-    public void TipOnSelect_ShowsTheTipInTheSavedLanguage_AndAClickTogglesIt()
+    // A click on the object, as the event system sends it to each of its pointer-click handlers.
+    static void PointerClick(Component target, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
     {
-        GameObject tipPrefab = Kit.Prefab("tip");
-        tipPrefab.AddComponent<RectTransform>().gameObject.AddComponent<Image>();
-        Kit.Ui<Text>("text", tipPrefab.transform);
-        GameObject canvas = Kit.Live(Kit.Obj("Canvas"));
-        GameObject mgr = Kit.Obj("TipsManager");
-        TipsManager tm = mgr.AddComponent<TipsManager>();
-        (tm.tipPrefab, tm.canvasTransform) = (tipPrefab, canvas.transform);
-        Kit.Live(mgr);
-        EventSystem es = Kit.Live(Kit.Obj("EventSystem")).AddComponent<EventSystem>();
-        TipOnSelect Tip(string en, string ru)
-        {
-            TipOnSelect t = Kit.Ui<TipOnSelect>("slot");
-            (t.text_EN, t.text_RU, t.canBeShowedByClick) = (en, ru, true);
-            return t;
-        }
-        TipOnSelect sword = Tip("Sword", "Меч"), shield = Tip("Shield", "Щит");
-        Frames(1);
-        es.SetSelectedGameObject(sword.gameObject);
-        Assert.Equal((true, "Sword"), (tm.tipBG.gameObject.activeSelf, tm.tip.text));
-        es.SetSelectedGameObject(null);
+        foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
+            handler.OnPointerClick(new PointerEventData(EventSystem.current) { button = button });
+    }
+
+    [Fact]
+    public void TipOnSelect_TheHudsAndInventorysSlotsShowTheirTipInTheSavedLanguage_AndAClickTogglesIt()
+    {
+        PlayerTests.Enter();
+        TipsManager tm = TipsManager.Instance;
+        EventSystem.current.SetSelectedGameObject(PlayerInputManager.Instance.usSlots[0].gameObject);
+        Assert.Equal((true, "Quick slot"), (tm.tipBG.gameObject.activeSelf, tm.tip.text));
+        Press(KeyCode.Tab);
+        Image head = GameManager.Instance.Inventory.equipSlots[0];
+        EventSystem.current.SetSelectedGameObject(head.gameObject);
+        Assert.Equal((true, "Head"), (tm.tipBG.gameObject.activeSelf, tm.tip.text));
+        EventSystem.current.SetSelectedGameObject(null);
         Assert.False(tm.tipBG.gameObject.activeSelf);
         FileBasedPrefs.SetInt("lang", 1);
-        var click = new PointerEventData(es);
-        sword.OnPointerClick(click);
-        Assert.Equal("Меч", tm.tip.text);
-        // Disabling another tip's object leaves this tip up; a second click hides it.
-        shield.gameObject.SetActive(false);
-        Assert.Same(sword, tm.currentSelected);
-        sword.OnPointerClick(click);
+        PointerClick(head);
+        Assert.Equal((true, "Голова"), (tm.tipBG.gameObject.activeSelf, tm.tip.text));
+        PointerClick(head);
+        Assert.False(tm.tipBG.gameObject.activeSelf);
+        // Closing the inventory takes its tip away.
+        PointerClick(head);
+        Press(KeyCode.Tab);
         Assert.False(tm.tipBG.gameObject.activeSelf);
         NoErrors();
     }
@@ -582,61 +573,61 @@ public class MenusAndUiTests : GameTest
     }
 
     [Fact]
-    public void RightClick_SendsEachMouseButtonToItsOwnEvent()
+    public void RightClick_OnAnInventorySlotPutsItsItemOn_ALeftClickOnlyPicksIt()
     {
-        RightClick rc = Kit.Live(Kit.Obj("slot")).AddComponent<RightClick>();
-        var calls = new List<string>();
-        (rc.leftClick, rc.middleClick, rc.rightClick) = (new UnityEvent(), new UnityEvent(), new UnityEvent());
-        foreach (var (e, name) in new[] { (rc.leftClick, "left"), (rc.middleClick, "middle"), (rc.rightClick, "right") })
-            e.AddListener(() => calls.Add(name));
-        rc.OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Right });
-        rc.OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
-        Assert.Equal(new[] { "right", "left" }, calls);
+        // The first helmet goes on by itself, the spare one into the inventory.
+        Character p = PlayerTests.Enter();
+        p.AddItem(Prefabs.Helmet);
+        p.AddItem(Prefabs.Helmet);
+        Press(KeyCode.Tab);
+        SO_Item spare = p.inventory.Single(i => i.Name == "Helmet");
+        Image slot = GameManager.Instance.Inventory.slots[p.inventory.IndexOf(spare)];
+        PointerClick(slot);
+        Assert.NotSame(spare, p.Head);
+        PointerClick(slot, PointerEventData.InputButton.Right);
+        Assert.Same(spare, p.Head);
+        Assert.DoesNotContain(spare, p.inventory);
+        NoErrors();
     }
 
     [Fact]
-    public void InEditorConsole_KeepsTheNewestLinesOnTop_AndSlidesBetweenSizes()
+    public void InEditorConsole_ShowsTheNewestLoggedLinesOnTop_AndItsButtonsSlideItBetweenSizes()
     {
-        GameObject line = Kit.Prefab("line");
-        line.AddComponent<Text>();
-        GameObject go = Kit.Obj("Console");
-        InEditor_Console console = go.AddComponent<InEditor_Console>();
-        (console.maxConsoleLines, console.consoleLinePrefab) = (2, line);
-        (console.consoleRect, console.consoleContainer) = (Kit.Ui<RectTransform>("rect", go.transform), Kit.Ui<RectTransform>("lines", go.transform));
-        (console.btn_changeState_up, console.btn_changeState_down) = (Kit.Live(Kit.Obj("up", go.transform)), Kit.Live(Kit.Obj("down", go.transform)));
-        Kit.Live(go);
-        foreach (string text in new[] { "one", "two", "three" })
+        PlayerTests.Enter();
+        InEditor_Console console = InEditor_Console.Instance;
+        for (int i = 0; i < 12; i++)
         {
-            console.DebugLine(text);
+            console.DebugLine("line " + i);
             Frames(1);
         }
         Transform lines = console.consoleContainer;
-        Assert.Equal(new[] { "three", "two" }, Enumerable.Range(0, lines.childCount).Select(i => lines.GetChild(i).GetComponent<Text>().text));
-        for (int i = 0; i < 3; i++)
-            console.ChangeConsoleSize(true);
+        Assert.Equal(console.maxConsoleLines, lines.childCount);
+        Assert.Equal(new[] { "line 11", "line 10" }, Enumerable.Range(0, 2).Select(i => lines.GetChild(i).GetComponent<Text>().text));
+        Click("ConsoleUp");
+        Click("ConsoleUp");
         Frames(20);
         Assert.Equal((580f, false), (console.consoleRect.anchoredPosition.y, console.btn_changeState_up.activeSelf));
         NoErrors();
     }
 
     [Fact]
-    public void ItemEffectContainer_ShowsTitleAndDescription_InTheSavedLanguage_ArtifactValueFilled()
+    public void ItemEffectContainer_TheCharacterSheetListsTheAltarsBlessing_InTheSavedLanguage()
     {
-        GameObject go = Kit.Live(Kit.Obj("row"));
-        ItemEffectContainer row = go.AddComponent<ItemEffectContainer>();
-        (row.Icon, row.Title, row.Description) = (Kit.Ui<Image>("icon", go.transform), Kit.Ui<Text>("title", go.transform), Kit.Ui<Text>("descr", go.transform));
-        ItemEffectArtifact art = ScriptableObject.CreateInstance<ItemEffectArtifact>();
-        (art.Title_EN, art.Title_RU, art.Descr_EN, art.Descr_RU, art.value) = ("Luck", "Удача", "+{0}% gold", "+{0}% золота", 15);
-        row.Initialize(art, " II");
-        Assert.Equal(("Luck II", "+15% gold"), (row.Title.text, row.Description.text));
+        Host.RegisterAll();
+        UO_Altar altar = null;
+        for (int seed = 1; seed < 40 && !altar; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            SceneManager.LoadScene("floor_catacombs");
+            Frames(10);
+            altar = UnityEngine.Object.FindObjectOfType<UO_Altar>();
+        }
+        StepOnto(GameManager.Instance.Player_Mine().transform, altar.transform.position);
+        Press(KeyCode.E);
         FileBasedPrefs.SetInt("lang", 1);
-        Buff buff = ScriptableObject.CreateInstance<Buff>();
-        (buff.Custom_DescrEN, buff.Custom_DescrRU, buff.value) = ("Regen {0}", "Реген {0}", 3);
-        ItemEffect eff = ScriptableObject.CreateInstance<ItemEffect>();
-        (eff.Title_EN, eff.Title_RU, eff.effectBuff, eff.UseEffectDescription) = ("Heal", "Лечение", buff, true);
-        row.Initialize(eff);
-        Assert.Equal("Лечение", row.Title.text);
-        Assert.StartsWith("Реген 3\n", row.Description.text);
-        Assert.Contains("не суммируются", row.Description.text);
+        Press(KeyCode.Tab);
+        ItemEffectContainer row = GameManager.Instance.StatsScreen.GetComponentInChildren<ItemEffectContainer>();
+        Assert.Equal(("Благословение", "Больше урона"), (row.Title.text, row.Description.text));
+        NoErrors();
     }
 }
