@@ -31,6 +31,7 @@ public static class Prefabs
     // What the generator scatters (props, hazards, altars, wall torches), the tavern's mercenary, the
     // gate, the gem drop, and the minimap's icon and the fog's material.
     public static GameObject Bones, SpikeTrap, Spawner, Torch, LootChest, AmbushBarrel, SummoningAltar, Mercenary, Gate, Gem, MinimapIcon;
+    public static GameObject MapTable;
     public static SO_ItemTrash TorchItem;
     public static Material FogOfWar;
 
@@ -53,6 +54,8 @@ public static class Prefabs
         ZombieStench = Effect<Debuff>("ZombieStenchDebuff", d => d.debuffType = DebuffTypes.ZombieStenchDebuff, 3f, 1f);
         HealBuff = Effect<Buff>("HealBuff", b => b.buffType = BuffTypes.HP_add, 0.1f, 30f);
         DamageBuff = Effect<Buff>("DamageBuff", b => b.buffType = BuffTypes.damageMod, 60f, 0.2f);
+        // The character sheet lists the effects that carry a title: the altars' blessing.
+        (DamageBuff.Custom_TitleEN, DamageBuff.Custom_TitleRU, DamageBuff.Custom_DescrEN, DamageBuff.Custom_DescrRU) = ("Blessing", "Благословение", "More damage", "Больше урона");
 
         Fx = Kit.Prefab("Fx");
         Slowly = Effect<Debuff>("Slowly", d => d.debuffType = DebuffTypes.Slowly, 2f, 0.5f);
@@ -495,6 +498,14 @@ public static class Prefabs
 
         Bones = Kit.Prefab("Bones");
         Bones.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Bones");
+
+        // A decoration too: the table whose use clears the fog and opens the full map.
+        MapTable = Kit.Prefab("MapTable");
+        Child(MapTable, "Sprite").AddComponent<SpriteRenderer>().sprite = Kit.Sprite("MapTable");
+        Trigger(MapTable, 0.6f);
+        MapTable.AddComponent<UO_TableMap>();
+        MapTable.AddComponent<UsableObject>().Icon = Kit.Sprite("MapTable");
+        Serialized(MapTable);
 
         SpikeTrap = Kit.Prefab("SpikeTrap");
         SpikeTrap.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("Spikes");
