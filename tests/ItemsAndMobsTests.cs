@@ -59,6 +59,18 @@ public class ItemsAndMobsTests : GameTest
         return d;
     }
 
+    // A rat two open cells from the player: the player's companion turns to it and strikes it.
+    static void AssertARatNearbyIsStruck()
+    {
+        bool[,] open = GameManager.Instance.WG.passageMap;
+        int x = Mathf.RoundToInt(Player.transform.position.x), y = Mathf.RoundToInt(Player.transform.position.y);
+        var (dx, dy) = new[] { (1, 0), (-1, 0), (0, 1), (0, -1) }.First(d => open[x + d.Item1, y + d.Item2] && open[x + 2 * d.Item1, y + 2 * d.Item2]);
+        Mob rat = Spawn(Prefabs.Mobs[1], new Vector3(x + 2 * dx, y + 2 * dy) - Player.transform.position, 1);
+        for (int i = 0; i < 600 && rat.HP_cur == rat.HP_max; i++)
+            Frames(1);
+        Assert.True(rat.HP_cur < rat.HP_max);
+    }
+
     static void Pickup(ItemDrop drop) => WalkAround(Player.transform, drop.transform.position);
 
     [Fact]
@@ -366,6 +378,7 @@ public class ItemsAndMobsTests : GameTest
         Assert.Equal(40f * 1.14f, dog.HP_max, 3);
         Assert.Same(Player.transform, dog.GetComponent<AIController>().followTarget);
         Assert.Single(GameManager.Instance.PetUI.GetComponentsInChildren<PetUI_stats>());
+        AssertARatNearbyIsStruck();
         NoErrors();
     }
 
@@ -399,6 +412,7 @@ public class ItemsAndMobsTests : GameTest
         Assert.Equal(LayerMask.NameToLayer("Pets"), merc.gameObject.layer);
         Assert.False(hire.gameObject.activeSelf);
         Assert.True(merc.GetComponent<SavingObject>().active);
+        AssertARatNearbyIsStruck();
         NoErrors();
     }
 
@@ -416,7 +430,7 @@ public class ItemsAndMobsTests : GameTest
     [Fact]
     public void J40_NecromancerSummonsASkeletonThatFollowsOnThePlayersSide()
     {
-        GameManager gm = Floor();
+        Floor();
         PlayerController pc = (PlayerController)Player.ctrl;
         float st = Player.ST_cur;
         pc.Necr_SpawnPet();
@@ -428,14 +442,8 @@ public class ItemsAndMobsTests : GameTest
         Assert.Same(Player.transform, skeleton.GetComponent<AIController>().followTarget);
         Assert.Single(GameManager.Instance.PetUI.GetComponentsInChildren<PetUI_stats>());
 
-        // A rat comes near, two open cells away: the skeleton turns to it and strikes.
-        bool[,] open = gm.WG.passageMap;
-        int x = Mathf.RoundToInt(Player.transform.position.x), y = Mathf.RoundToInt(Player.transform.position.y);
-        var (dx, dy) = new[] { (1, 0), (-1, 0), (0, 1), (0, -1) }.First(d => open[x + d.Item1, y + d.Item2] && open[x + 2 * d.Item1, y + 2 * d.Item2]);
-        Mob rat = Spawn(Prefabs.Mobs[1], new Vector3(x + 2 * dx, y + 2 * dy) - Player.transform.position, 1);
-        for (int i = 0; i < 600 && rat.HP_cur == rat.HP_max; i++)
-            Frames(1);
-        Assert.True(rat.HP_cur < rat.HP_max);
+        // A rat comes near: the skeleton turns to it and strikes.
+        AssertARatNearbyIsStruck();
         NoErrors();
     }
 
