@@ -156,6 +156,7 @@ public class ItemsAndMobsTests : GameTest
     [Fact]
     public void J27_PickingUpACoinAddsGold_AnItemGoesToTheInventory()
     {
+        UnityEngine.Random.InitState(1);
         GameManager gm = Floor();
         ItemDrop coin = DropAtPlayer(UnityEngine.Object.Instantiate(Prefabs.Coins[2]));
         Pickup(coin);
@@ -451,6 +452,7 @@ public class ItemsAndMobsTests : GameTest
     public void Stacks_HoldThreePlusBldStacks_AndAFullInventoryTakesOnlyWhatStacks()
     {
         FileBasedPrefs.SetInt("bld_stacks", 1);
+        UnityEngine.Random.InitState(1);
         Floor();
         for (int i = 0; i < 5; i++)
             Player.AddItem(Prefabs.HpPotion);
