@@ -1,7 +1,6 @@
 // Stand-in for Unity's Rigidbody2D (engine not rebuilt): a body moved by its velocity in each fixed step, slowed by its linear drag
 // (no gravity; Physics2D keeps its circle out of the static colliders), with its enums.
 using System;
-
 using System.Collections.Generic;
 
 namespace UnityEngine

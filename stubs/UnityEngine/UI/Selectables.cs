@@ -50,6 +50,15 @@ namespace UnityEngine.UI
         public virtual void OnDeselect(BaseEventData eventData)
         {
         }
+
+        // A control's value: stored, and its onValueChanged listeners told, only when it changes.
+        protected static void Change<T>(ref T field, T value, UnityEvent<T> changed)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return;
+            field = value;
+            changed.Invoke(value);
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -88,13 +97,7 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get => on;
-            set
-            {
-                if (on == value)
-                    return;
-                on = value;
-                onValueChanged.Invoke(value);
-            }
+            set => Change(ref on, value, onValueChanged);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -124,13 +127,7 @@ namespace UnityEngine.UI
         public float value
         {
             get => current;
-            set
-            {
-                if (current == value)
-                    return;
-                current = value;
-                onValueChanged.Invoke(value);
-            }
+            set => Change(ref current, value, onValueChanged);
         }
     }
 
@@ -164,13 +161,7 @@ namespace UnityEngine.UI
         public int value
         {
             get => current;
-            set
-            {
-                if (current == value)
-                    return;
-                current = value;
-                onValueChanged.Invoke(value);
-            }
+            set => Change(ref current, value, onValueChanged);
         }
     }
 
@@ -195,13 +186,7 @@ namespace UnityEngine.UI
         public string text
         {
             get => current;
-            set
-            {
-                if (current == value)
-                    return;
-                current = value;
-                onValueChanged.Invoke(value);
-            }
+            set => Change(ref current, value, onValueChanged);
         }
     }
 }
