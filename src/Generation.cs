@@ -206,10 +206,11 @@ public class Generation : MonoBehaviour
 
         if (decorOnWalls.Count == 0)
             return;
+        // On the wall's face toward the floor cell below, where the player can reach what they drop.
         for (int x = 0; x < area.width; x++)
             for (int y = 1; y < area.height; y++)
                 if (floor.GetTile(x, y) == TileTypes.wall && floor.GetTile(x, y - 1) == TileTypes.floor && Random.value < 0.1f)
-                    Instantiate(decorOnWalls[Random.Range(0, decorOnWalls.Count)], new Vector3(x, y), Quaternion.identity);
+                    Instantiate(decorOnWalls[Random.Range(0, decorOnWalls.Count)], new Vector3(x, y - 0.5f), Quaternion.identity);
     }
 
     // Shadow casters (SFSS) follow the shadows setting once the floor exists.

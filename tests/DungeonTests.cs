@@ -116,10 +116,11 @@ public class DungeonTests : GameTest
         AssertFloorPlayable();
         var mobs = GameManager.Instance.mobsGo;
         Assert.InRange(mobs.Count, 1, Gen.maxMobsDefault);
-        // Breakables, decorations and wall torches (on a wall over a floor cell); no gate before the boss is reached.
+        // Breakables, decorations and wall torches (on the face of a wall over a floor cell); no gate before the boss is reached.
         Assert.NotEmpty(Object.FindObjectsOfType<Container>());
         Assert.Contains(Object.FindObjectsOfType<SpriteRenderer>(), r => r.sprite && r.sprite.name == "Bones");
-        Assert.All(Object.FindObjectsOfType<UO_Torch>(), t => Assert.Equal(c.TileTypes.floor, Gen.GEN.floor.GetTile(Cell(t.transform).x, Cell(t.transform).y - 1)));
+        Assert.All(Object.FindObjectsOfType<UO_Torch>(), t => Assert.Equal((c.TileTypes.wall, c.TileTypes.floor),
+            (Gen.GEN.floor.GetTile((int)t.transform.position.x, (int)(t.transform.position.y + 0.5f)), Gen.GEN.floor.GetTile((int)t.transform.position.x, (int)(t.transform.position.y - 0.5f)))));
         Assert.Null(Object.FindObjectOfType<UO_Move_to_Location>());
         NoErrors();
     }
@@ -309,18 +310,17 @@ public class DungeonTests : GameTest
     }
 
     [Fact]
-    public void J14_ALitTorchComesDownAsADrop_AndIsRelitFromTheInventory()
+    public void J14_ALitTorchComesDownAsADrop_PickedUpAndRelitFromTheInventory()
     {
         UO_Torch torch = Generated<UO_Torch>(t => t.activeTorch.activeSelf);
-        Use(torch);
+        WalkAround(Player.transform, torch.transform.position + new Vector3(0, -0.5f));
+        Press(KeyCode.E);
         Assert.False(torch.activeTorch.activeSelf);
         ItemDrop drop = Object.FindObjectsOfType<ItemDrop>().Single(d => d.item == Prefabs.TorchItem);
-        Assert.Equal(Cell(torch.transform), Cell(drop.transform));
+        WalkTo(Player.transform, drop.transform.position);
+        Assert.Contains(Player.inventory, i => i.Name == "Torch");
 
-        // Unlit, the torch offers no use until the player carries one.
-        StepOnto(Player.transform, torch.transform.position);
-        Assert.False(GameManager.Instance.UseButton.gameObject.activeSelf);
-        Player.AddItem(Prefabs.TorchItem);
+        // Carried, the torch is put back and lit.
         Use(torch);
         Assert.True(torch.activeTorch.activeSelf);
         Assert.DoesNotContain(Player.inventory, i => i.Name == "Torch");

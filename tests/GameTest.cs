@@ -26,6 +26,15 @@ public abstract class GameTest : IDisposable
 
     protected static void Frames(int n) => EngineHost.RunFrames(n);
 
+    // A key pressed for one frame and released.
+    protected static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Frames(1);
+        Input.SetKey(key, false);
+        Frames(1);
+    }
+
     // What a new launch sees: the engine rebuilt and the prefs files read back from disk.
     protected void Relaunch()
     {

@@ -330,14 +330,6 @@ public class MenusAndUiTests : GameTest
     static KeyContainer Row(AllButtons action) =>
         UnityEngine.Object.FindObjectOfType<KeyBinding_UI>().ContainerTransform.GetChild((int)action).GetComponent<KeyContainer>();
 
-    static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        Frames(1);
-        Input.SetKey(key, false);
-        Frames(1);
-    }
-
     [Fact]
     public void KeyBinding_AReboundKeyIsSavedAndReadBackAfterARelaunch()
     {

@@ -19,14 +19,6 @@ public class QuestsAndHudTests : GameTest
 {
     static void NoErrors() => Assert.Empty(EngineHost.Errors);
 
-    static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        Frames(1);
-        Input.SetKey(key, false);
-        Frames(1);
-    }
-
     static Character Player => GameManager.Instance.Player_Mine();
 
     // The shop room (player at 7,5.5) with nothing else running.
