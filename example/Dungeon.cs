@@ -180,7 +180,9 @@ public static class Dungeon
             npc.AddComponent<CircleCollider2D>().radius = 0.2f;
             npc.AddComponent<Animator>();
             npc.AddComponent<Pathfinding.AIPath>();
-            npc.AddComponent<AIController>().behaviorsList = new List<AIController.BEHAVIORS>();
+            // The trader stands: with no speed its pathfinder leaves the turning to it.
+            AIController trader = npc.AddComponent<AIController>();
+            (trader.behaviorsList, trader.speed_move) = (new List<AIController.BEHAVIORS>(), 0f);
             npc.AddComponent<NPC>().faction = c.Factions.Human;
             GameObject use = new GameObject("Use");
             use.transform.SetParent(npc.transform, false);
@@ -311,8 +313,11 @@ public static class Dungeon
         Kit.Button("ButtonEquip", inventory.transform, inventory.EquipThisItemButton);
         gm.StatsScreen = StatsScreen(hud);
         gm.Chest = ChestScreen(hud);
-        gm.ShopScreen = Panel<PRUI_Controller>("ShopScreen", hud).gameObject;
-        gm.ShopContainer = gm.ShopScreen.transform;
+        // The sale cards sit in a child that each sale refills, beside the screen's close button.
+        PRUI_Controller shop = Panel<PRUI_Controller>("ShopScreen", hud);
+        gm.ShopScreen = shop.gameObject;
+        gm.ShopContainer = Kit.Ui<RectTransform>("Cards", shop.transform);
+        Kit.Button("ShopClose", shop.transform, shop.Hide);
         gm.ShopCardPrefab = Widget<BuyButton>("ShopCard");
         gm.ShopCardPrefab.gameObject.AddComponent<Button>();
         gm.DirArrowPrefab = Widget<UIArrowToTarget>("DirArrow").gameObject;

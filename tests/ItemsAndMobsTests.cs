@@ -292,7 +292,7 @@ public class ItemsAndMobsTests : GameTest
     }
 
     [Fact]
-    public void J31_TraderListsTheCarriedItems_SellingOnePaysItsPrice()
+    public void J31_TheTraderFacesThePlayer_ListsTheCarriedItems_SellingOnePaysItsPrice_CloseResumes()
     {
         Host();
         SceneManager.LoadScene("_shop");
@@ -301,17 +301,24 @@ public class ItemsAndMobsTests : GameTest
         SettingsManager.Instance.main_autoEquip.isOn = false;
         Player.AddItem(Prefabs.Bone);
         Player.AddItem(Prefabs.Idol);
-        WalkTo(Player.transform, UnityEngine.Object.FindObjectOfType<UO_Shop>().transform.position + new Vector3(0, -0.5f, 0));
-        gm.UseButton.onClick.Invoke();
-        Frames(1);
+        Transform trader = UnityEngine.Object.FindObjectOfType<UO_Shop>().transform.root;
+        WalkTo(Player.transform, trader.position + new Vector3(0, -0.5f, 0));
+        Frames(30);
+        Assert.True(Vector2.Dot(trader.right, (Player.transform.position - trader.position).normalized) > 0.9f);
+        Press(KeyCode.E);
         BuyButton[] cards = gm.ShopContainer.GetComponentsInChildren<BuyButton>();
         Assert.Equal(new[] { "40", "400" }, cards.Select(c => c.Price.text));
+        Assert.Equal(0f, Time.timeScale);
 
         cards[1].GetComponent<Button>().onClick.Invoke();
         Frames(1);
         Assert.Equal(400, gm.moneyMod);
         Assert.Equal(new[] { "Bone" }, Player.inventory.Select(i => i.Name));
         Assert.Single(gm.ShopContainer.GetComponentsInChildren<BuyButton>());
+        gm.ShopScreen.transform.Find("ShopClose").GetComponent<Button>().onClick.Invoke();
+        Frames(20);
+        Assert.False(gm.ShopScreen.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
         NoErrors();
     }
 
