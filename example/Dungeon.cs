@@ -2,6 +2,7 @@
 // screens, the generator, and the floor_*, boss, _shop, _ambush and _treasury1 scene builders.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Photon.Pun;
 using UnityEngine;
@@ -80,8 +81,14 @@ public static class Dungeon
         ai.enableOnDeath = new[] { stairs };
         if (ai is BossAI_Ghost ghost)
         {
-            ghost.circleOrb = Prefabs.Fx;
+            // The ghost turns itself, not its pathfinder; its orb ring is of arrows, and its explosion and
+            // ring come from the boss clips' events beside the skeleton's attack and volley clips.
+            boss.GetComponent<Pathfinding.AIPath>().enableRotation = false;
+            ghost.circleOrb = Prefabs.Arrow;
             ghost.counterKey = "GhostBoss";
+            Animator animator = boss.GetComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController
+                { animationClips = animator.runtimeAnimatorController.animationClips.Concat(BossClips().animationClips).ToArray() };
         }
         if (ai is BossAI_M_PumpkinHead pumpkin)
         {
@@ -134,6 +141,8 @@ public static class Dungeon
         Clip(new[] { "atckSpikes" }, ("GenerateSpikes", 0.3f, 0f, 0));
         Clip(new[] { "pumpkins" }, ("SpawnPumpkins", 0.3f, 0f, 0));
         Clip(new[] { "changePhase_Killer" }, ("EnableLeftKillerHand_Go", 0.2f, 0f, 0));
+        Clip(new[] { "Expl" }, ("InstanceExpl", 0.1f, 0f, 0), ("ExplEffect", 0.4f, 0f, 0));
+        Clip(new[] { "Skill" }, ("UseSkill", 0.2f, 0f, 0));
         return new RuntimeAnimatorController { animationClips = clips.ToArray() };
     }
 

@@ -154,6 +154,39 @@ public class ItemsAndMobsTests : GameTest
     }
 
     [Fact]
+    public void J26_TheGhostFacesThePlayer_ItsVolleyFliesAtHim_AndItsExplosionHurtsHim()
+    {
+        UnityEngine.Random.InitState(3);
+        Floor("floor_catacombsBoss");
+        Frames(100);
+        BossAI_Ghost ghost = UnityEngine.Object.FindObjectOfType<BossAI_Ghost>();
+        Vector2 at = ghost.transform.position;
+        WalkAround(Player.transform, at + ((Vector2)Player.transform.position - at).normalized * 3);
+        Vector2 ToPlayer() => (Player.transform.position - ghost.transform.position).normalized;
+        // Beyond its blows' reach the ghost stands, turns to the player as he walks round it, and fires volleys at him.
+        Frames(50);
+        Vector2 side = Quaternion.Euler(0, 0, 60) * (Player.transform.position - ghost.transform.position);
+        WalkTo(Player.transform, (Vector2)ghost.transform.position + side);
+        Frames(10);
+        Assert.True(Vector2.Dot(ghost.transform.right, ToPlayer()) > 0.9f);
+        bool volley = false;
+        float hp = Player.HP_cur;
+        for (int i = 0; i < 1500 && !ghost.transform.Find("fireExpl(Clone)"); i++)
+        {
+            Frames(1);
+            volley |= UnityEngine.Object.FindObjectsOfType<Rigidbody2D>().Any(b => b.GetComponent<ArrowController>() && Vector2.Dot(b.velocity.normalized, ToPlayer()) > 0.95f);
+        }
+        Assert.True(volley);
+        Assert.True(Player.HP_cur < hp);
+        // Its explosion hurts him.
+        Assert.True(ghost.transform.Find("fireExpl(Clone)"));
+        hp = Player.HP_cur;
+        Frames(25);
+        Assert.True(Player.HP_cur < hp);
+        NoErrors();
+    }
+
+    [Fact]
     public void J27_PickingUpACoinAddsGold_AnItemGoesToTheInventory()
     {
         UnityEngine.Random.InitState(1);
