@@ -161,6 +161,8 @@ public static class Dungeon
     {
         GameObject gc = BuildGameController(type, gm =>
         {
+            // A side room is an arena: the camera keeps within its bounds.
+            gm.maxPosition = new Vector2(14, 10);
             gm.useCustomCP = true;
             gm.customCharacterPosition = new Vector2(7, 5.5f);
             if (type == MapTypes._AMBUSH)

@@ -86,11 +86,12 @@ public class GameManager : MonoBehaviour
     {
         Instance = this;
 
-        // The scene name tells the location (detours keep the planned floor in "loc"), and a
-        // boss arena is a location named ...Boss.
+        // The scene name tells the location (detours keep the planned floor in "loc"). A boss
+        // arena is a location named ...Boss; the side rooms (_shop, _ambush, _treasury) are arenas
+        // too, so they leave a pending floor save to the way back and roll no further detour.
         if (!TryLocation(SceneManager.GetActiveScene().name, out location))
             TryLocation(FileBasedPrefs.GetString("loc", ""), out location);
-        BossArena = location.ToString().EndsWith("Boss");
+        BossArena = location.ToString().EndsWith("Boss") || location.ToString().StartsWith("_");
         curDungLvl = PlayerPrefs.GetInt("curDeep", 1);
         curBossLvl = BossArena ? FileBasedPrefs.GetInt(location.ToString(), 0) : 0;
         isConnected = PhotonNetwork.IsConnected;

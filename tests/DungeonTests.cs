@@ -310,6 +310,28 @@ public class DungeonTests : GameTest
     }
 
     [Fact]
+    public void J13_AGateThatRollsASideRoom_KeepsTheFloorSave_AndTheRoomsStairsBringTheFloorBack()
+    {
+        FileBasedPrefs.SetInt("catacombsBoss", 1);
+        Load("floor_catacombs");
+        bool[,] cells = Gen.GEN.floor.GetBoolMap();
+        UO_Move_to_Location gate = Object.FindObjectOfType<UO_Move_to_Location>();
+        Vector2Int at = Cell(gate.transform);
+        Random.InitState(14);
+        Use(gate);
+        RunUntil("_shop");
+        // The trader's room is built as itself, the player in it, and the floor's save waits.
+        Assert.Equal(new Vector2Int(7, 6), Cell(Player.transform));
+        Assert.True(DungeonSaving.HaveSave());
+
+        Use(GameObject.FindGameObjectWithTag("Stairs").GetComponent<UsableObject>());
+        RunUntil("floor_catacombs");
+        Assert.Equal(cells, Gen.GEN.floor.GetBoolMap());
+        Assert.Equal(at, Cell(Player.transform));
+        NoErrors();
+    }
+
+    [Fact]
     public void J14_ALitTorchComesDownAsADrop_PickedUpAndRelitFromTheInventory()
     {
         UO_Torch torch = Generated<UO_Torch>(t => t.activeTorch.activeSelf);
