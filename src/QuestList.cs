@@ -37,6 +37,7 @@ public class QuestList : MonoBehaviour
             }
             else
             {
+                q.InitBaseDescr();
                 questsMain.Add(q);
                 FileBasedPrefs.SetInt(q.questID, 1);
 

@@ -304,7 +304,7 @@ public class QuestsAndHudTests : GameTest
     }
 
     [Fact]
-    public void MainQuest_AddedFollowedAndMarkedReadyWhenDone()
+    public void MainQuest_AddedFollowedWithItsGoal_AndMarkedReadyWhenDone()
     {
         LoadRoom();
         QuestList ql = UnityEngine.Object.FindObjectOfType<QuestList>();
@@ -330,7 +330,7 @@ public class QuestsAndHudTests : GameTest
         Text line = GameObject.Find("Followed0").GetComponentInChildren<Text>(true);
         GameObject ready = GameObject.Find("Followed0").transform.GetChild(0).GetChild(0).gameObject;
         Assert.True(line.gameObject.activeInHierarchy);
-        Assert.EndsWith("(0/2)", line.text);
+        Assert.Equal("Kill 2 monster(s): \"Rat\" (0/2)", line.text);
         Assert.False(ready.activeSelf);
 
         // Two rats die on the floor: the followed line counts them and shows the ready mark.
