@@ -439,7 +439,7 @@ public static class Dungeon
         Kit.Live(Prefabs.Serialized(go));
     }
 
-    static Quest MainQuest(string id, string mob, int count)
+    public static Quest MainQuest(string id, string mob, int count)
     {
         Quest q = ScriptableObject.CreateInstance<Quest>();
         q.questID = id;

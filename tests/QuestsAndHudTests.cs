@@ -292,13 +292,7 @@ public class QuestsAndHudTests : GameTest
 
     static Quest MainQuest(string id)
     {
-        Quest q = ScriptableObject.CreateInstance<Quest>();
-        q.questID = id;
-        q.QType = QuestTypes.KILLING_MONSTERS;
-        q.conditionString = "Rat";
-        q.conditionValue = 2;
-        q.rewardStr = "gems";
-        q.rewardValue = 10;
+        Quest q = Dungeon.MainQuest(id, "Rat", 2);
         q.InitBaseDescr();
         return q;
     }
