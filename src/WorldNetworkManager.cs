@@ -173,7 +173,9 @@ public class WorldNetworkManager : MonoBehaviourPunCallbacks{
 
         initialized = false;
         Debug.Log("HELLO, I'M YOUT REGION: " + PhotonNetwork.CloudRegion);
-        regionsDropdown.value = RegionsIndex[PhotonNetwork.CloudRegion];
+        int regionIndex;
+        if (RegionsIndex.TryGetValue(PhotonNetwork.CloudRegion.Split('/')[0], out regionIndex))
+            regionsDropdown.value = regionIndex;
 
         Debug.Log("OnConnectedToMaster() was called by WorldNetworkManager");
         ShowProgressText("Подлючение к лобби ("+WManager.locationsList[WManager.locationIndex].location.ToString()+")");
@@ -369,12 +371,12 @@ public class WorldNetworkManager : MonoBehaviourPunCallbacks{
     public void Btn_CRW_CreateRoomConfirm() {
 
         RoomOptions roomOptions = new RoomOptions() { MaxPlayers = crw_playersCount, IsOpen = true, IsVisible = true };
-        roomOptions.CustomRoomPropertiesForLobby = new string[] { "C0", "pass", "hostGuildLvl", "hostCharLvl", "hostClass", "minJoinLvl", "startFloor" };
+        roomOptions.CustomRoomPropertiesForLobby = new string[] { "C0", "hostGuildLvl", "hostCharLvl", "hostClass", "minJoinLvl", "startFloor" };
 
         ExitGames.Client.Photon.Hashtable data2Set = new ExitGames.Client.Photon.Hashtable();
 
         data2Set.Add("C0", WManager.locationsList[WManager.locationIndex].location.ToString());
-        data2Set.Add("pass", crw_password.text);
+        data2Set.Add("pass", crw_usePassword.isOn ? crw_password.text : "");
 
         data2Set.Add("hostGuildLvl", FileBasedPrefs.GetInt("guildLvl", 0));
         data2Set.Add("hostCharLvl", FileBasedPrefs.GetInt("realLvl_" + FileBasedPrefs.GetInt("curChar", 0), 0));

@@ -52,7 +52,8 @@ public class NetworkTests : GameTest, IDisposable
         string name = Unique("Far room");
         PhotonNetwork.ConnectUsingSettings();
         var props = new Hashtable { { "C0", location }, { "pass", "" }, { "hostGuildLvl", 3 }, { "hostCharLvl", 7 }, { "hostClass", 2 }, { "minJoinLvl", 0 }, { "startFloor", 1 } };
-        PhotonNetwork.CreateRoom(name, new RoomOptions { MaxPlayers = seats, CustomRoomProperties = props }, new TypedLobby(location, LobbyType.SqlLobby));
+        var listed = new[] { "C0", "hostGuildLvl", "hostCharLvl", "hostClass", "minJoinLvl", "startFloor" };
+        PhotonNetwork.CreateRoom(name, new RoomOptions { MaxPlayers = seats, CustomRoomProperties = props, CustomRoomPropertiesForLobby = listed }, new TypedLobby(location, LobbyType.SqlLobby));
         for (int i = 0; i < players; i++)
             OtherPlayer(PhotonNetwork.CurrentRoom, 2 + i);
         PhotonNetwork.Disconnect();
@@ -89,6 +90,55 @@ public class NetworkTests : GameTest, IDisposable
         Assert.Equal((far, 2), (PhotonNetwork.CurrentRoom.Name, PhotonNetwork.CurrentRoom.PlayerCount));
         Assert.True(net.roomScreen.activeSelf);
         Assert.False(net.roomsContainerScreen.activeSelf);
+        NoErrors();
+    }
+
+    // A region code carrying a cluster suffix, as the name server may answer: the lobby is still joined.
+    [Fact]
+    public void Lobby_IsJoinedWhenTheServersRegionCarriesAClusterSuffix()
+    {
+        FileBasedPrefs.SetInt("catacombs", 1);
+        Host.RegisterAll();
+        SceneManager.LoadScene("world");
+        Frames(1);
+        PhotonNetwork.ConnectToRegion("eu/*");
+        Frames(4);
+        Dropdown regions = Field<Dropdown>(WorldNetworkManager.Instance, "regionsDropdown");
+        Assert.Equal((true, "Europe (eu)"), (PhotonNetwork.InLobby, regions.options[regions.value].text));
+        NoErrors();
+    }
+
+    // The Create window with a password typed in: the room holds it, the lobby's list does not carry it
+    // to the clients browsing it; switched off before Create, the room gets none.
+    [Fact]
+    public void CreateRoom_APasswordStaysOutOfTheLobbyList_AndIsDroppedWhenUsePasswordIsSwitchedOff()
+    {
+        ConnectOnTheWorldMap();
+        Click("ButtonCreateRoom");
+        string locked = Unique("Locked");
+        Find<InputField>("RoomTitle").text = locked;
+        Find<Toggle>("UsePassword").isOn = true;
+        Find<InputField>("Password").text = "secret";
+        Click("ButtonCreate");
+        Frames(2);
+        Assert.Equal("secret", PhotonNetwork.CurrentRoom.CustomProperties["pass"]);
+        OtherPlayer(PhotonNetwork.CurrentRoom, 2);
+        Frames(1);
+        PhotonNetwork.Disconnect();
+        Frames(1);
+        ConnectOnTheWorldMap();
+        RoomContainer row = Find<Transform>("RoomRows").GetComponentsInChildren<RoomContainer>().Single(r => r.title.text == locked);
+        Assert.False(Field<RoomInfo>(row, "room").CustomProperties.ContainsKey("pass"));
+
+        Click("ButtonCreateRoom");
+        Find<InputField>("RoomTitle").text = Unique("Open");
+        Find<Toggle>("UsePassword").isOn = true;
+        Find<InputField>("Password").text = "secret";
+        Find<Toggle>("UsePassword").isOn = false;
+        Click("ButtonCreate");
+        Frames(2);
+        Assert.Equal("", PhotonNetwork.CurrentRoom.CustomProperties["pass"]);
+        Assert.Equal(new Color(0f, 1f, 0f, 0.8f), PhotonRoom.Instance.ButtonLock_Color.color);
         NoErrors();
     }
 

@@ -102,7 +102,7 @@ namespace Photon.Pun
             return true;
         }
 
-        // Answers the rooms of that lobby whose properties match every "key = 'value'" of the filter (joined by AND).
+        // Answers the rooms of that lobby whose lobby-listed properties match every "key = 'value'" of the filter (joined by AND).
         public static bool GetCustomRoomList(TypedLobby typedLobby, string sqlLobbyFilter)
         {
             if (!IsConnected)
@@ -110,9 +110,9 @@ namespace Photon.Pun
             var conditions = (sqlLobbyFilter ?? "").Split(new[] { " AND ", " and " }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(c => c.Split('=')).Where(c => c.Length == 2)
                 .Select(c => (key: c[0].Trim(), value: c[1].Trim().Trim('\'', '"'))).ToList();
-            List<RoomInfo> list = rooms.Where(r => r.IsVisible && r.Lobby?.Name == typedLobby.Name
-                && conditions.All(c => r.CustomProperties.TryGetValue(c.key, out object v) && Convert.ToString(v) == c.value))
-                .Cast<RoomInfo>().ToList();
+            List<RoomInfo> list = rooms.Where(r => r.IsVisible && r.Lobby?.Name == typedLobby.Name).Select(r => r.ForLobby())
+                .Where(r => conditions.All(c => r.CustomProperties.TryGetValue(c.key, out object v) && Convert.ToString(v) == c.value))
+                .ToList();
             Post(t => t.OnRoomListUpdate(list));
             return true;
         }
@@ -128,7 +128,7 @@ namespace Photon.Pun
                 return false;
             }
             roomOptions = roomOptions ?? new RoomOptions();
-            var room = new Room { Name = roomName, MaxPlayers = roomOptions.MaxPlayers, IsOpen = roomOptions.IsOpen, IsVisible = roomOptions.IsVisible, Lobby = typedLobby ?? CurrentLobby };
+            var room = new Room { Name = roomName, MaxPlayers = roomOptions.MaxPlayers, IsOpen = roomOptions.IsOpen, IsVisible = roomOptions.IsVisible, Lobby = typedLobby ?? CurrentLobby, LobbyProperties = roomOptions.CustomRoomPropertiesForLobby };
             if (roomOptions.CustomRoomProperties != null)
                 room.SetCustomProperties(roomOptions.CustomRoomProperties);
             rooms.Add(room);

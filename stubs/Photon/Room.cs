@@ -14,6 +14,18 @@ namespace Photon.Realtime
         internal bool IsVisible = true;
         internal TypedLobby Lobby;
         internal readonly List<Player> Players = new List<Player>();
+        internal string[] LobbyProperties;
+
+        // What the lobby's room list carries, as Photon sends it: a copy holding only the properties listed for the lobby.
+        internal RoomInfo ForLobby()
+        {
+            var info = new RoomInfo { Name = Name, IsOpen = IsOpen, MaxPlayers = MaxPlayers, IsVisible = IsVisible, Lobby = Lobby };
+            info.Players.AddRange(Players);
+            foreach (string key in LobbyProperties ?? new string[0])
+                if (CustomProperties.TryGetValue(key, out object value))
+                    info.CustomProperties[key] = value;
+            return info;
+        }
     }
 
     public class Room : RoomInfo
