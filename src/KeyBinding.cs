@@ -19,10 +19,11 @@ public class KeyBinding : MonoBehaviour
         LoadBindings();
 
         // This runs once per save file. The first time, it clears the bindings just loaded back to
-        // the defaults and sets the key so that later enables keep the player's bindings.
+        // the defaults, saves them and sets the key so that later enables keep the player's bindings.
         if ( !FileBasedPrefs.HasKey( "resetKeys_1.23.1b" ) )
         {
             Button_RemoveBinding();
+            SaveBindings();
             FileBasedPrefs.SetInt( "resetKeys_1.23.1b", 1 );
         }
     }

@@ -40,11 +40,12 @@ public class UI_move : MonoBehaviour, IDragHandler
         if (moveUI)
         {
             // Clamps the pointer position to bounds scaled from 1280x800 to the current
-            // resolution, then saves the result in reference units.
+            // resolution, then saves the result in reference units of the saved resolution, as
+            // OnEnable and Reset read them.
             GetComponent<RectTransform>().position = new Vector2(Mathf.Clamp(eventData.position.x, clampPositionMin.x * Screen.currentResolution.width / 1280f, clampPositionMax.x * Screen.currentResolution.width / 1280f),
                                                                 Mathf.Clamp(eventData.position.y, clampPositionMin.y * Screen.currentResolution.height / 800f, clampPositionMax.y * Screen.currentResolution.height / 800f));
-            PlayerPrefs.SetFloat(id + "_x", (GetComponent<RectTransform>().position.x / Screen.currentResolution.width) * 1280f);
-            PlayerPrefs.SetFloat(id + "_y", (GetComponent<RectTransform>().position.y / Screen.currentResolution.height) * 800f);
+            PlayerPrefs.SetFloat(id + "_x", (GetComponent<RectTransform>().position.x / PlayerPrefs.GetInt("set_resX", Screen.currentResolution.width)) * 1280f);
+            PlayerPrefs.SetFloat(id + "_y", (GetComponent<RectTransform>().position.y / PlayerPrefs.GetInt("set_resY", Screen.currentResolution.height)) * 800f);
         }
 	}
 }

@@ -351,6 +351,26 @@ public class MenusAndUiTests : GameTest
         NoErrors();
     }
 
+    // An older save holds rebound keys and not the key of the one-time reset: the reset's defaults are
+    // what the next launches read.
+    [Fact]
+    public void KeyBinding_TheOneTimeResetOfAnOldSavesBindings_IsKeptAtTheNextLaunch()
+    {
+        OpenSettings();
+        Row(AllButtons.Confirm).but1.onClick.Invoke();
+        Frames(4);
+        Press(KeyCode.Q);
+        Click("ButtonSaveKeys");
+        FileBasedPrefs.DeleteKey("resetKeys_1.23.1b");
+        for (int launch = 0; launch < 2; launch++)
+        {
+            Relaunch();
+            PlayerTests.Enter();
+            Assert.Equal(new[] { "E", "Action1" }, KeyBinding.Instance.playerActions.Confirm.Bindings.Select(b => b.Name));
+        }
+        NoErrors();
+    }
+
     [Fact]
     public void KeyBinding_AKeyTakenFromAnotherActionLeavesIt_EscCancels_ResetRestoresDefaults()
     {
@@ -451,6 +471,21 @@ public class MenusAndUiTests : GameTest
         Assert.Equal(new Vector3(200, 700, 0), rt.position);
         Click("ButtonResetLayout");
         Assert.Equal((1100f, 150f), (PlayerPrefs.GetFloat("butt_attack_x"), PlayerPrefs.GetFloat("butt_attack_y")));
+        NoErrors();
+    }
+
+    // A window smaller than the monitor: the dragged button comes back where it was left.
+    [Fact]
+    public void UIMove_ADragAtAChosenResolution_IsRestoredAtTheSameSpot()
+    {
+        PlayerPrefs.SetInt("set_resX", 640);
+        PlayerPrefs.SetInt("set_resY", 400);
+        OpenSettings();
+        RectTransform rt = GameObject.Find("MovableAttackButton").GetComponent<RectTransform>();
+        rt.GetComponent<UI_move>().OnDrag(new PointerEventData(null) { position = new Vector2(300, 200) });
+        Click("ButtonCloseSettings");
+        Click("ButtonSettings");
+        Assert.Equal(new Vector3(300, 200, 0), rt.position);
         NoErrors();
     }
 
