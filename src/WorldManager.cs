@@ -193,14 +193,14 @@ public class WorldManager : MonoBehaviour
     public void GamepadSelectLocation(float yPos)
     {
         // StopAllCoroutines ends any earlier scroll, so only one lerp runs. Dividing by 10 maps a
-        // location position to the 0..1 scrollbar range, so 4 gives 0.4.
+        // location position to the 0..1 scrollbar range (clamped to it), so 4 gives 0.4.
         StopAllCoroutines();
-        StartCoroutine(VerticalLerp(yPos/ 10.0f)); //at start, index0 = 0, end index_n = 1
+        StartCoroutine(VerticalLerp(Mathf.Clamp01(yPos/ 10.0f))); //at start, index0 = 0, end index_n = 1
     }
 
     IEnumerator VerticalLerp(float yPos)
     {
-        while (VerticalMap.value != yPos)
+        while (Mathf.Abs(VerticalMap.value - yPos) > 0.001f)
         {
             VerticalMap.value = Mathf.Lerp(VerticalMap.value, yPos, 5f * Time.deltaTime);
             yield return new WaitForEndOfFrame();
@@ -284,7 +284,7 @@ public class WorldManager : MonoBehaviour
         }
         else
         {
-            if (locationsList[locationIndex].Opened)
+            if (parent.GetComponent<LocationsClass>().Opened)
             {
                 parent.GetComponent<LocationsClass>().iconImage.color = new Color(0.8f, 0.8f, 0.8f, 0.8f);
                 parent.GetComponent<LocationsClass>().iconImage.sprite = icon;

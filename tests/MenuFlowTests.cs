@@ -220,6 +220,28 @@ public class MenuFlowTests : GameTest
         NoErrors();
     }
 
+    // A gamepad's selection scrolls the map to the location (as the location button's select event calls
+    // GamepadSelectLocation), then the scroll ends: the player's own scrolling is kept, also after a location
+    // whose place lies past the bar's end.
+    [Fact]
+    public void WorldMap_AGamepadSelectionScrollsToTheLocation_ThenLeavesTheBarToThePlayer()
+    {
+        FileBasedPrefs.SetInt("catacombs", 1);
+        Open("world");
+        WorldManager wm = Object.FindObjectOfType<WorldManager>();
+        foreach ((float place, float reached) in new[] { (4f, 0.4f), (12f, 1f) })
+        {
+            wm.VerticalMap.value = 0f;
+            wm.GamepadSelectLocation(place);
+            Frames(150);
+            Assert.Equal(reached, wm.VerticalMap.value, 0.01f);
+            wm.VerticalMap.value = 0.7f;
+            Frames(5);
+            Assert.Equal(0.7f, wm.VerticalMap.value);
+        }
+        NoErrors();
+    }
+
     [Fact]
     public void WorldMap_DeepFloorButtonsStayLockedWithoutUltimate_EvenWithAHighEndlessRecord()
     {

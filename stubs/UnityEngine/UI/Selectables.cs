@@ -131,9 +131,16 @@ namespace UnityEngine.UI
         }
     }
 
+    // As Unity's, the bar holds its value within 0..1.
     public class Scrollbar : Selectable
     {
-        public float value { get; set; }
+        float current;
+
+        public float value
+        {
+            get => current;
+            set => current = Mathf.Clamp01(value);
+        }
     }
 
     public class Dropdown : Selectable
