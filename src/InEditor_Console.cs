@@ -51,11 +51,11 @@ public class InEditor_Console : MonoBehaviour
         // Newest line goes first, so the oldest line is always the last child.
         tmp.transform.SetAsFirstSibling();
 
-        // Destroy is deferred, so childCount still counts a destroyed line until the frame ends;
-        // several calls in one frame can therefore remove more than one old line each.
+        // The oldest line is destroyed at once, so childCount drops before the next call of the
+        // same frame, which removes the next old line.
         if (consoleContainer.childCount > maxConsoleLines)
         {
-            Destroy(consoleContainer.GetChild(consoleContainer.childCount - 1).gameObject);
+            DestroyImmediate(consoleContainer.GetChild(consoleContainer.childCount - 1).gameObject);
         }
     }
 

@@ -92,9 +92,9 @@ public class KeyBinding_UI : MonoBehaviour
     IEnumerator VerticalLerp( float yPos )
     {
         Debug.Log( "Vertical: "+yPos );
-        // This loop stops only on exact equality. A fresh target stops the previous coroutine
-        // before starting a new one.
-        while (VerticalScroll.value != yPos)
+        // This loop stops once the bar is within a thousandth of the target. A fresh target stops
+        // the previous coroutine before starting a new one.
+        while (Mathf.Abs(VerticalScroll.value - yPos) > 0.001f)
         {
             VerticalScroll.value = Mathf.Lerp( VerticalScroll.value, yPos, 6.5f * Time.unscaledDeltaTime );
             yield return new WaitForEndOfFrame();

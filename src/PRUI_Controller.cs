@@ -12,8 +12,8 @@ public class PRUI_Controller : MonoBehaviour
     public bool show;
     public bool saveOnClose;
     public bool changeTimeScale_Hide = true;
-    // Start is called before the first frame update
-    void Start()
+    // Awake runs before the first OnEnable, so the first showing keeps show set
+    void Awake()
     {
         show = false;
     }

@@ -61,8 +61,8 @@ public class RightPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        // UJ is dereferenced here without a null check.
-        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.TOUCH_TWO_STICKS && !UJ.stickRun) || (GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.ARROWS))
+        // A stick not found yet counts as one without its own run control.
+        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.TOUCH_TWO_STICKS && !(UJ && UJ.stickRun)) || (GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.ARROWS))
         {
             panelPress = true;
         }
@@ -70,7 +70,7 @@ public class RightPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.TOUCH_TWO_STICKS && !UJ.stickRun) || (GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.ARROWS)) 
+        if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.TOUCH_TWO_STICKS && !(UJ && UJ.stickRun)) || (GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.ARROWS)) 
         {
           disableOnNoMana = false;
             panelPress = false;
