@@ -76,9 +76,8 @@ public class ChestItemSlot : MonoBehaviour
             GetItemButton.GetComponentInChildren<Text>().text = FileBasedPrefs.GetInt( "lang", 0 ) == 1 ? "СЛОЖИТЬ" : "PUT IN";
             GetItemButton.GetComponentInChildren<Text>().color = ColorEmpty;
 
-            // Uses the parameter as given, so a negative index writes to a key with a negative
-            // number.
-            FileBasedPrefs.SetString( "chest" + index, "" );
+            // The slot's index, so a negative parameter clears the slot's own saved entry.
+            FileBasedPrefs.SetString( "chest" + this.index, "" );
         }
 
         locked = false;

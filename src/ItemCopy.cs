@@ -8,13 +8,12 @@ public static class ItemCopy
     /// <param name="item">Предмет для копирования.</param>
     public static ItemEquip CopyBase(ItemEquip item)
     {
-        ItemEquip Item = new ItemEquip();
+        ItemEquip Item = (ItemEquip)new GameObject().AddComponent(item.GetType());
 
         Item.Name = item.Name;
         Item.Icon = item.Icon;
-        // Price is read with the shop multiplier applied and stored as the copy's base price, so
-        // 200 at bld_shop 2 becomes 220.
-        Item.Price = item.Price;
+        // The base price is copied without the shop multiplier, which Price applies on reading.
+        Item.Price = item.PriceNormal;
         Item.Quality = item.Quality;
         Item.EquipSlot = item.EquipSlot;
 

@@ -259,7 +259,7 @@ public class ItemDrop : MonoBehaviour
 			{
 				RigidUp(dir, str);
 			}
-			else if ((bool)GetComponent<PhotonView>() && (bool)GetComponent<PhotonView>().IsMine && (bool)rigid)
+			else if ((bool)GetComponent<PhotonView>() && !GetComponent<PhotonView>().IsMine && (bool)rigid)
 			{
 				rigid.bodyType = RigidbodyType2D.Kinematic;
 				rigid.simulated = false;
@@ -621,7 +621,7 @@ public class ItemDrop : MonoBehaviour
 				SFXController.Instance.PlaySFX(SFX_OnGet, base.transform.position, 0f);
 			}
 			component.ST_cur += (float)Value + component.art_spheresMod_mp;
-			ShowPopup("+" + ((float)Value * 0.5f + component.art_spheresMod_mp) + "MP", effect);
+			ShowPopup("+" + ((float)Value + component.art_spheresMod_mp) + "MP", effect);
 			break;
 		case DropEffect.ITEM_EQUIP:
 		case DropEffect.ITEM_USABLE:
@@ -769,7 +769,14 @@ public class ItemDrop : MonoBehaviour
 					{
 						GM.activeLoot--;
 					}
-					base.gameObject.SetActive(value: false);
+					if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+					{
+						GetComponent<PhotonView>().RPC("DisableMe", RpcTarget.All);
+					}
+					else
+					{
+						base.gameObject.SetActive(value: false);
+					}
 				}
 				else if (!SettingsManager.Instance.main_autoGetDrop.isOn)
 				{

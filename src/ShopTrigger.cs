@@ -3,14 +3,25 @@ using UnityEngine;
 public class ShopTrigger : MonoBehaviour {
 
     public GameObject ShopButton;
+    bool playerInside;
 
     private void FixedUpdate()
     {
     }
 
     /// <summary>
-    /// While the player stays inside, the merchant keeps turning toward them and the sell key is
-    /// polled every physics step.
+    /// The sell key is polled each frame while the player is inside, as a key press lasts one frame.
+    /// </summary>
+    private void Update()
+    {
+        if (playerInside && Input.GetKeyDown(KeyCode.JoystickButton3))
+        {
+            FindObjectOfType<GameManager>().DisplaySell();
+        }
+    }
+
+    /// <summary>
+    /// While the player stays inside, the merchant keeps turning toward them.
     /// </summary>
     public void OnTriggerStay2D(Collider2D coll)
     {
@@ -18,12 +29,7 @@ public class ShopTrigger : MonoBehaviour {
         {
             ShopButton.SetActive(true);
             GetComponentInParent<Controller>().Rotate(coll.transform.position-transform.parent.position);
-            // GetKeyDown inside a physics callback can miss presses or see them twice, depending
-            // on frame timing.
-            if(Input.GetKeyDown(KeyCode.JoystickButton3))
-            {
-                FindObjectOfType<GameManager>().DisplaySell();
-            }
+            playerInside = true;
         }
     }
 
@@ -32,6 +38,7 @@ public class ShopTrigger : MonoBehaviour {
         if (coll.tag == "Player")
         {
             ShopButton.SetActive(false);
+            playerInside = false;
         }
     }
 }

@@ -241,6 +241,20 @@ public class ItemsAndMobsTests : GameTest
         NoErrors();
     }
 
+    [Fact]
+    public void J28_ACopiedWeaponIsAWeaponOnItsOwnObject_AtTheOriginalsPrice()
+    {
+        FileBasedPrefs.SetInt("bld_shop", 2);
+        ItemWeapon axe = new GameObject("Axe").AddComponent<ItemWeapon>();
+        axe.Price = 200;
+        axe.Damage = 7f;
+        ItemWeapon copy = ItemCopy.Copy(axe);
+        Assert.NotNull(copy.gameObject);
+        Assert.Equal(7f, copy.Damage);
+        Assert.Equal(axe.Price, copy.Price);
+        NoErrors();
+    }
+
     static void PressTab()
     {
         Input.SetKey(KeyCode.Tab, true);
@@ -321,6 +335,19 @@ public class ItemsAndMobsTests : GameTest
         Frames(10);
         Assert.False(chest.UI.activeSelf);
         Assert.Equal(1f, Time.timeScale);
+        NoErrors();
+    }
+
+    [Fact]
+    public void J30_ASlotEmptiedKeepingItsIndex_ClearsItsOwnSavedEntry()
+    {
+        GameManager gm = Floor();
+        FileBasedPrefs.SetString("chest1", "Items/HpPotion:u:3");
+        gm.ShowChestScreen();
+        ChestItemSlot slot = gm.Chest.slots[1];
+        Assert.Equal("HpPotion", slot.GetItem().Name);
+        slot.Initialize(null, -1);
+        Assert.Null(slot.LoadItem(1));
         NoErrors();
     }
 
