@@ -46,12 +46,13 @@ public class DialogueNode : ScriptableObject
     {
         XmlSerializer serializer = new XmlSerializer(typeof(DialogueNode));
 
-        // The file is named after the English text, so two nodes with the same text overwrite each
-        // other.
-        FileStream stream = new FileStream(Application.dataPath + path + node.dialogueEN +".xml", FileMode.Create);
+        // The file is named after the English text, with each character a file name cannot hold
+        // made '_', so two nodes with the same text overwrite each other.
+        string file = Application.dataPath + path + string.Join("_", node.dialogueEN.Split(Path.GetInvalidFileNameChars())) + ".xml";
+        FileStream stream = new FileStream(file, FileMode.Create);
         serializer.Serialize(stream, node);
         stream.Close();
-        Debug.LogFormat("Saved Successfully ({0})", Application.dataPath + path + node.dialogueEN + ".xml");
+        Debug.LogFormat("Saved Successfully ({0})", file);
     }
 
 }

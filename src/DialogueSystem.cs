@@ -162,7 +162,10 @@ public class DialogueSystem : MonoBehaviour
         if (target == null || target.Dialogue == null) return;
         if (target.Nodes != null && target.Nodes.Length != 0)
         {
+            currentNode = null;
             NextDialogueNode(target.Nodes[target.dialogueIndex], target);
+            // A first node with no answers ends the dialogue before it opens.
+            if (currentNode == null) return;
         }
         show = true;
         anim.SetBool("show", show);
@@ -180,8 +183,8 @@ public class DialogueSystem : MonoBehaviour
         show = false;
         anim.SetBool("show", show);
         anim.SetTrigger("changeState");
-        // Expects CC to be set, either in Awake or by a previous StartDialogue.
-        CC.dialogueOffset = show;
+        // CC is unset only when no dialogue has opened yet, so there is no offset to clear.
+        if (CC) CC.dialogueOffset = show;
         EventSystem.current.SetSelectedGameObject(null);
     }
     
@@ -226,9 +229,9 @@ public class DialogueSystem : MonoBehaviour
             {
                 DialogueButton button = Instantiate(AnswerButtonPrefab, AnswersContainer).GetComponent<DialogueButton>();
                 button.clickSound = clickSound;
-                // The number shown is the answer's position in the full list, so hidden answers
-                // leave gaps in the numbering.
-                button.SetNode(node.answersList[i], i + 1);
+                // The number shown is the answer's position among the visible answers, the key
+                // that presses it.
+                button.SetNode(node.answersList[i], currentButtons.Count + 1);
                 currentButtons.Add(button);
                 if(GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
                 {

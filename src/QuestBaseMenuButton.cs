@@ -54,8 +54,8 @@ public class QuestBaseMenuButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Rebuilds "radiantToday" without this questID, keeping the '*' separator after each kept
-    /// entry.
+    /// Rebuilds "radiantToday" without this questID and the empty entry after the last '*',
+    /// keeping the '*' separator after each kept entry.
     /// </summary>
     public void GetReward(bool reload = true)
     {
@@ -64,7 +64,7 @@ public class QuestBaseMenuButton : MonoBehaviour
 
         foreach(string q in readyToday)
         {
-            if(q != this.q.questID)
+            if(q != "" && q != this.q.questID)
             {
                 str += q + "*";
             }

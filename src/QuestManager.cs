@@ -124,13 +124,13 @@ public class QuestManager : MonoBehaviour
                     q.conditionString = mobClasses[id].ToString();
                 }
 
-                // The tier is looked up in mobsNames even for class quests, where id indexes
-                // mobClasses.
-                if (mobsNames[id].mobPriority == Mob.MobPriority.elite)
+                // Only a named mob's tier lowers the target; a class quest counts any mob of its
+                // class and takes the first tier.
+                if (q.QType == QuestTypes.KILLING_MONSTERS && mobsNames[id].mobPriority == Mob.MobPriority.elite)
                 {
                     q.conditionValue = countsEnumKills3[UnityEngine.Random.Range(0, countsEnumKills3.Length)];
                 }
-                else if (mobsNames[id].normalLvl >= 10)
+                else if (q.QType == QuestTypes.KILLING_MONSTERS && mobsNames[id].normalLvl >= 10)
                 {
                     q.conditionValue = countsEnumKills2[UnityEngine.Random.Range(0, countsEnumKills2.Length)];
                 }

@@ -158,8 +158,8 @@ public class TutorialNew : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Position is given in a 1280x800 reference space and scaled to the current resolution; for
-	/// example, (640,400) on a 1920x1080 screen becomes (960,540). Rotate adds to the existing
+	/// Position is given in a 1280x800 reference space and scaled to the game window's size; for
+	/// example, (640,400) in a 1920x1080 window becomes (960,540). Rotate adds to the existing
 	/// rotation and does not replace it.
 	/// </summary>
 	public void SetHandPosition(Vector2 position, Vector3 angle)
@@ -167,8 +167,8 @@ public class TutorialNew : MonoBehaviour
 		position.x /= 1280f;
 		position.y /= 800f;
 		
-		position.x *= Screen.currentResolution.width;
-		position.y *= Screen.currentResolution.height;
+		position.x *= Screen.width;
+		position.y *= Screen.height;
 		
 		Hand.GetComponent<RectTransform>().localPosition = position;
 		Hand.GetComponent<RectTransform>().Rotate(angle);

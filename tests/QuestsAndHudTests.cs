@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -84,8 +85,8 @@ public class QuestsAndHudTests : GameTest
         DialogueSystem ds = DialogueSystem.Instance;
         Assert.True(ds.show);
         Assert.Equal("Want the gate open?", ds.NPC_Text.text);
-        // The keyed answer's condition fails: only two answers, numbered by their place in the list.
-        Assert.Equal(new[] { "1. Open it.", "3. Later." }, ds.AnswersContainer.GetComponentsInChildren<DialogueButton>().Select(b => b.answerText.text));
+        // The keyed answer's condition fails: only two answers, numbered as the keys that press them.
+        Assert.Equal(new[] { "1. Open it.", "2. Later." }, ds.AnswersContainer.GetComponentsInChildren<DialogueButton>().Select(b => b.answerText.text));
 
         Press(KeyCode.Alpha1);
         Assert.Equal(1, FileBasedPrefs.GetInt("gateAsked", 0));
@@ -101,6 +102,38 @@ public class QuestsAndHudTests : GameTest
         Assert.False(ds.show);
         Assert.True((Player.transform.position - trader.transform.position).magnitude > 0.7f);
         NoErrors();
+    }
+
+    [Fact]
+    public void Dialogue_AGreetingWithNoAnswers_LeavesItClosed()
+    {
+        var (trader, _) = TalkToTrader();
+        DialogueSystem ds = DialogueSystem.Instance;
+        Press(KeyCode.Alpha2);
+        Assert.False(ds.show);
+        trader.Nodes = new[] { Node("Welcome, traveller.") };
+        StepOnto(Player.transform, Player.transform.position);
+        Press(KeyCode.E);
+        Assert.False(ds.show);
+        Assert.False(Camera.main.GetComponent<CameraController>().dialogueOffset);
+        NoErrors();
+    }
+
+    [Fact]
+    public void DialogueNode_SavedUnderItsEnglishText_StaysInItsFolder()
+    {
+        string repo = Environment.GetEnvironmentVariable("GAME_REPO_DIR");
+        Environment.SetEnvironmentVariable("GAME_REPO_DIR", dataDir);
+        try
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(dataDir, "Assets", "Resources", "DialoguesData")).FullName;
+            DialogueNode.Save(Node("Open it?/Later", Answer("Bye.")));
+            Assert.Single(Directory.GetFiles(dir, "*.xml"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_REPO_DIR", repo);
+        }
     }
 
     [Fact]
@@ -483,6 +516,28 @@ public class QuestsAndHudTests : GameTest
         Assert.Equal(2, FileBasedPrefs.GetInt("todayCompleted", 0));
         Assert.Equal(1, FileBasedPrefs.GetInt("consecutive", 0));
         Assert.Equal(DateTime.Now.DayOfYear, FileBasedPrefs.GetInt("radiantQuest_DAY_COMPLETED", 0));
+        NoErrors();
+    }
+
+    [Fact]
+    public void DailyQuest_OfAMobClass_IsDrawnForEveryClass_ThoughTheyOutnumberTheMobs()
+    {
+        Host.RegisterAll();
+        SceneManager.LoadScene("base");
+        Frames(2);
+        QuestManager qm = UnityEngine.Object.FindObjectOfType<QuestManager>();
+        qm.mobClasses = Enum.GetValues<Mob.MobClassess>().ToList();
+        qm.mobsName_mobClassesCHANCE = 0.05f;
+        var drawn = new HashSet<string>();
+        for (int seed = 1; seed <= 60; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            Quest q = qm.GenerateQuest(2);
+            FileBasedPrefs.DeleteKey(q.questID);
+            if (q.QType == QuestTypes.KILLING_MONSTERS_CLASS)
+                drawn.Add(q.conditionString);
+        }
+        Assert.Contains("mechanism", drawn);
         NoErrors();
     }
 }
