@@ -23,7 +23,7 @@ public class SpawnOnDestroy : MonoBehaviour
         int mobsCount = Mathf.RoundToInt(Random.Range(minMobsCount, maxMobsCount));
         // Only instances carrying a Mob lower the count, so other picks are spawned and revealed
         // in addition to it.
-        while (mobsCount > 0)
+        while (mobsCount > 0 && obj.Length > 0)
         {
             int index = 0;
             Vector3 randomOffset = Vector3.zero;

@@ -87,7 +87,7 @@ public class TrapTeleport : MonoBehaviour
                     {
                         FindObjectOfType<SFXController>().PlaySFX(DestroySound, transform.position);
                     }
-                    Destroy(Instantiate(UseParticles, col.transform.position, Quaternion.identity));
+                    Destroy(Instantiate(UseParticles, col.transform.position, Quaternion.identity), 1.2f);
                 }
                 else
                 {

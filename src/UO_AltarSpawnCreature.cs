@@ -133,8 +133,7 @@ public class UO_AltarSpawnCreature : IUO
 					spawned.layer = LayerMask.NameToLayer("Pets");
 				}
 			}
-			Buff buff = ScriptableObject.CreateInstance<Buff>();
-			buff = new Buff(this.buff);
+			Buff buff = new Buff(this.buff);
 			// The buff lasts exactly as long as the summoned group.
 			buff.time = list[index].time;
 			buff.timeReal = list[index].time;

@@ -68,7 +68,7 @@ public class UsableObject : MonoBehaviour
         {
             if (DialogueSystem.Instance == null || !DialogueSystem.Instance.show)
             {
-                if (!AudioFromIUO && SFXController.Instance && SFX_OnUse)
+                if (!AudioFromIUO && SFXController.Instance && SFX_OnTriggerEnter)
                     SFXController.Instance.PlaySFX(SFX_OnTriggerEnter, SFXController.Instance.transform.position);
 
                 // Online, only the client that owns the entering player gets the use prompt. Every
