@@ -420,9 +420,9 @@ public class DungeonSaving : MonoBehaviour {
 
 
         if (GameManager.Instance) {
-            // This assumes an object tagged Stairs exists in the scene. The buttons and the
-            // direction arrow are restored only when the stairs are found.
-            GenerationManager.Instance.GEN.stairsOnThisFloor = GameObject.FindGameObjectWithTag("Stairs").gameObject;
+            // The portal button and the direction arrow are restored only when an object tagged
+            // Stairs is found.
+            GenerationManager.Instance.GEN.stairsOnThisFloor = GameObject.FindGameObjectWithTag("Stairs");
             GameManager.Instance.floorWasCleared = dung.wasCleared;
             GameManager.Instance.HealButton.SetActive(dung.healingAvailable);
             if (GenerationManager.Instance.GEN.stairsOnThisFloor) {

@@ -60,7 +60,8 @@ public class GenerateSync : MonoBehaviour, IOnEventCallback
                     rectangular = floorPoints[y].Split(',').Length == floorWidth;
                 if (!rectangular) break;
                 GetComponentInChildren<Generation>().floor = new Floor(0, 0);
-                bool[, ] boolMap = new bool[floorPoints.Length, floorWidth];
+                // Each row and each cell ends with its separator, so the last split piece is empty.
+                bool[, ] boolMap = new bool[floorPoints.Length - 1, floorWidth - 1];
                 ConsoleProDebug.Watch("Raise Event Get 3", "Array size:" + boolMap.GetLength(0) + "x" + boolMap.GetLength(1));
                 for (int y = 0; y < floorPoints.Length; y++)
                 {
@@ -93,7 +94,6 @@ public class GenerateSync : MonoBehaviour, IOnEventCallback
 
     public void OnDisable()
     {
-        if (PhotonNetwork.IsConnected)
-            PhotonNetwork.NetworkingClient.EventReceived -= OnEvent;
+        PhotonNetwork.NetworkingClient.EventReceived -= OnEvent;
     }
 }

@@ -81,8 +81,9 @@ public class Minimap : MonoBehaviour
                 _returnColor = Floor_color;
 
             // Player and mob world positions are truncated to ints to pick a cell. The player's
-            // green takes priority over the red of a mob on the same cell.
-            if ((int)PC.transform.position.x == position.x && (int)PC.transform.position.y == position.y)
+            // green takes priority over the red of a mob on the same cell; with no player, only
+            // the mobs are marked.
+            if (PC && (int)PC.transform.position.x == position.x && (int)PC.transform.position.y == position.y)
                 _returnColor = Color.green;
             else
                 foreach (GameObject mob in GM.mobsGo)

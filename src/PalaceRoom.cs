@@ -57,28 +57,26 @@ public class PalaceRoom : MonoBehaviour
     public WeightedRandom_GameObject[] ObjectsWithChance;
 
     /// <summary>
-    /// Copies only size, room, doors and neighbour links. The copy refers to the same neighbour
-    /// instances, and every other field keeps its default.
+    /// Copies only size, room, doors and neighbour links onto a new GameObject of the room's name.
+    /// The copy refers to the same neighbour instances, and every other field keeps its default.
     /// </summary>
     public R_Type CreateCopy()
     {
-        var result = new R_Type()
-        {
-            sizeX = this.sizeX,
-            sizeY = this.sizeY,
+        var result = new GameObject(name).AddComponent<R_Type>();
+        result.sizeX = this.sizeX;
+        result.sizeY = this.sizeY;
 
-            room = this.room,
+        result.room = this.room;
 
-            DoorNorth = this.DoorNorth,
-            DoorEst = this.DoorEst,
-            DoorSouth = this.DoorSouth,
-            DoorWest = this.DoorWest,
+        result.DoorNorth = this.DoorNorth;
+        result.DoorEst = this.DoorEst;
+        result.DoorSouth = this.DoorSouth;
+        result.DoorWest = this.DoorWest;
 
-            neighbr_N = this.neighbr_N,
-            neighbr_E = this.neighbr_E,
-            neighbr_S = this.neighbr_S,
-            neighbr_W = this.neighbr_W
-        };
+        result.neighbr_N = this.neighbr_N;
+        result.neighbr_E = this.neighbr_E;
+        result.neighbr_S = this.neighbr_S;
+        result.neighbr_W = this.neighbr_W;
         return result;
     }
 }

@@ -81,8 +81,8 @@ public class ManualRoomChances
     public int minFloor;
 
     /// <summary>
-    /// Only rooms with minFloor at or below curDeep and at least one door take part. At least one
-    /// room must qualify, because the last list entry is read.
+    /// Only rooms with minFloor at or below curDeep and at least one door take part; with none, it
+    /// returns null.
     /// </summary>
     public static R_type GetRandomItem(ManualRoomChances[] array)
     {
@@ -103,9 +103,9 @@ public class ManualRoomChances
                 }
             }
         }
-        // Example: weights 5, 3 and 4 give maxValue 13 and r in 0–8. Then r 0–4 picks the first
-        // room, 5–7 the second, and 8 the third.
-        int r = UnityEngine.Random.Range(0, (maxValue - list[list.Count - 1].value));
+        // Example: weights 5, 3 and 4 give maxValue 13 and r in 0–11. Then r 0–4 picks the first
+        // room, 5–7 the second, and 8–11 the third.
+        int r = UnityEngine.Random.Range(0, (maxValue - 1));
         maxValue = 0;
         for (int i = 0; i < list.Count; i++)
         {

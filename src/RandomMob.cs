@@ -39,8 +39,8 @@ public class RandomMob : MonoBehaviour {
             return;
         }
 
-        // next must be set before Init; an unlisted value, including floor_waterDungBoss, leaves
-        // location at its default enum value.
+        // next must be set before Init; an unlisted value leaves location at its default enum
+        // value.
         switch (next)
         {
             case "floor_catacombs":
@@ -61,6 +61,7 @@ public class RandomMob : MonoBehaviour {
                 break;
             
             case "floor_waterDung":
+            case "floor_waterDungBoss":
                 location = c.MapTypes.WATERDUNG;
                 break;
 

@@ -178,7 +178,7 @@ public class SpawnerByLocation : MonoBehaviour {
                 break;
         }
 
-        var mobGo = Instantiate(g[Random.Range(0, g.Length)], transform.position + rnd, Quaternion.identity);
+        var mobGo = Instantiate(g[Random.Range(0, g.Length)], transform.position + rnd.normalized * r + rnd, Quaternion.identity);
         mobGo.GetComponent<Mob>().HP_max *= 0.7f;
 
         mobsList.Add(mobGo);

@@ -50,43 +50,43 @@ public class SpriteOverride : MonoBehaviour {
         // With all four neighbours present, the tile is interior and uses defaults.
         if (HasLeftOverride && HasRightOverride && HasUpOverride && HasDownOverride)
         {
-			GetComponent<SpriteRenderer>().sprite = defaults.Length > 1 ? defaults[0] : defaults[Random.Range(0, defaults.Length)];
+			GetComponent<SpriteRenderer>().sprite = defaults.Length > 0 ? defaults[Random.Range(0, defaults.Length)] : GetComponent<SpriteRenderer>().sprite;
 		}
         else if (!HasLeftOverride && HasRightOverride && HasUpOverride && !HasDownOverride)
         {
-            GetComponent<SpriteRenderer>().sprite = TopLeftSprites.Length > 1 ? TopLeftSprites[0] : TopLeftSprites[Random.Range(0, TopLeftSprites.Length)];
+            GetComponent<SpriteRenderer>().sprite = TopLeftSprites.Length > 0 ? TopLeftSprites[Random.Range(0, TopLeftSprites.Length)] : GetComponent<SpriteRenderer>().sprite;
 		}
         else if (HasLeftOverride && HasRightOverride && HasUpOverride && !HasDownOverride)
         {
-            GetComponent<SpriteRenderer>().sprite = TopSprites.Length > 1 ? TopSprites[0] : TopSprites[Random.Range(0, TopSprites.Length)];
+            GetComponent<SpriteRenderer>().sprite = TopSprites.Length > 0 ? TopSprites[Random.Range(0, TopSprites.Length)] : GetComponent<SpriteRenderer>().sprite;
 		}
 		else if (HasLeftOverride && !HasRightOverride && HasUpOverride && !HasDownOverride)
 		{
-			GetComponent<SpriteRenderer>().sprite = TopRightSprites.Length > 1 ? TopRightSprites[0] : TopRightSprites[Random.Range(0, TopRightSprites.Length)];
+			GetComponent<SpriteRenderer>().sprite = TopRightSprites.Length > 0 ? TopRightSprites[Random.Range(0, TopRightSprites.Length)] : GetComponent<SpriteRenderer>().sprite;
         }
 		else if (!HasLeftOverride && HasRightOverride && HasUpOverride && HasDownOverride)
 		{
-			GetComponent<SpriteRenderer>().sprite = LeftSprites.Length > 1 ? LeftSprites[0] : LeftSprites[Random.Range(0, LeftSprites.Length)];
+			GetComponent<SpriteRenderer>().sprite = LeftSprites.Length > 0 ? LeftSprites[Random.Range(0, LeftSprites.Length)] : GetComponent<SpriteRenderer>().sprite;
 		}
 		else if (HasLeftOverride && !HasRightOverride && HasUpOverride && HasDownOverride)
 		{
-			GetComponent<SpriteRenderer>().sprite = RightSprites.Length > 1 ? RightSprites[0] : RightSprites[Random.Range(0, RightSprites.Length)];
+			GetComponent<SpriteRenderer>().sprite = RightSprites.Length > 0 ? RightSprites[Random.Range(0, RightSprites.Length)] : GetComponent<SpriteRenderer>().sprite;
 		}
 		else if (!HasLeftOverride && HasRightOverride && !HasUpOverride && HasDownOverride)
 		{
-			GetComponent<SpriteRenderer>().sprite = DownLeftSprites.Length > 1 ? DownLeftSprites[0] : DownLeftSprites[Random.Range(0, DownLeftSprites.Length)];
+			GetComponent<SpriteRenderer>().sprite = DownLeftSprites.Length > 0 ? DownLeftSprites[Random.Range(0, DownLeftSprites.Length)] : GetComponent<SpriteRenderer>().sprite;
 		}
 		else if (HasLeftOverride && HasRightOverride && !HasUpOverride && HasDownOverride)
 		{
-			GetComponent<SpriteRenderer>().sprite = DownSprites.Length > 1 ? DownSprites[0] : DownSprites[Random.Range(0, DownSprites.Length)];
+			GetComponent<SpriteRenderer>().sprite = DownSprites.Length > 0 ? DownSprites[Random.Range(0, DownSprites.Length)] : GetComponent<SpriteRenderer>().sprite;
 		}
 		else if (HasLeftOverride && !HasRightOverride && !HasUpOverride && HasDownOverride)
 		{
-			GetComponent<SpriteRenderer>().sprite = DownRightSprites.Length > 1 ? DownRightSprites[0] : DownRightSprites[Random.Range(0, DownRightSprites.Length)];
+			GetComponent<SpriteRenderer>().sprite = DownRightSprites.Length > 0 ? DownRightSprites[Random.Range(0, DownRightSprites.Length)] : GetComponent<SpriteRenderer>().sprite;
 		}
 		else
         {
-			GetComponent <SpriteRenderer>().sprite = SingleSprites.Length > 1 ? SingleSprites[0] : SingleSprites[Random.Range(0, SingleSprites.Length)];
+			GetComponent <SpriteRenderer>().sprite = SingleSprites.Length > 0 ? SingleSprites[Random.Range(0, SingleSprites.Length)] : GetComponent<SpriteRenderer>().sprite;
 		}
     }
 }

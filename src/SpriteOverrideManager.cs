@@ -15,8 +15,12 @@ public class SpriteOverrideManager : MonoBehaviour {
         {
             Instance = this;
         }
-        // Only tiles registered before this point are initialized here. Each one reads the
-        // dictionary to find its neighbours.
+    }
+
+    public void Start()
+    {
+        // Every tile of the scene has registered in its Awake by now, so each one finds all its
+        // neighbours in the dictionary.
         foreach (KeyValuePair<Vector2, SpriteOverride> p in dictionary)
         {
             p.Value.Initialize();

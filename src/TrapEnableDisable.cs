@@ -9,6 +9,12 @@ public class TrapEnableDisable : MonoBehaviour
     private float time;
     public GameObject ActivatedGo;
 
+    void OnEnable()
+    {
+        // The schedule starts from the moment the trap is spawned or enabled.
+        time = Time.time;
+    }
+
     void FixedUpdate()
     {
         if(Time.time > time)

@@ -138,6 +138,41 @@ public class DungeonTests : GameTest
     }
 
     [Fact]
+    public void J9_AFloorSentByTheMasterClient_IsTakenAtItsOwnSize()
+    {
+        Load("floor_catacombs");
+        bool[,] map = Gen.GEN.floor.GetBoolMap();
+        // The floor as SendFloor writes it: each cell followed by a comma, each row by a colon.
+        string sent = string.Concat(Enumerable.Range(0, map.GetLength(0))
+            .Select(y => string.Concat(Enumerable.Range(0, map.GetLength(1)).Select(x => map[y, x] ? "1," : "0,")) + ":"));
+        Load("floor_catacombs");
+        GameManager.Instance.GetComponent<GenerateSync>().OnEvent(new ExitGames.Client.Photon.EventData { Code = (byte)PR_RaiseEvents.event_sendFloor, CustomData = sent });
+        Assert.True(Gen.GEN.WasGetBoolMap);
+        Assert.Equal(map, Gen.GEN.floor.GetBoolMap());
+        NoErrors();
+    }
+
+    [Fact]
+    public void J9_ThePalacesManualRoomsArePickedByTheirWeights()
+    {
+        PalaceRoom Room(string name)
+        {
+            PalaceRoom room = new GameObject(name).AddComponent<PalaceRoom>();
+            room.DoorNorth = 2;
+            return room;
+        }
+        var rooms = new[]
+        {
+            new ManualRoomChances { ManualRoom = Room("Hall"), value = 5 },
+            new ManualRoomChances { ManualRoom = Room("Vault"), value = 3 }
+        };
+        Random.InitState(3);
+        int vaults = Enumerable.Range(0, 4000).Count(_ => ManualRoomChances.GetRandomItem(rooms).name == "Vault");
+        // 3 of 8.
+        Assert.InRange(vaults, 1350, 1650);
+    }
+
+    [Fact]
     public void J41_SavedFloorIsRestoredByTheGeneratorAndTheSaveRemoved()
     {
         UO_Altar altar = Generated<UO_Altar>();
@@ -165,6 +200,23 @@ public class DungeonTests : GameTest
         Assert.False(DungeonSaving.HaveSave());
         Assert.Equal(0, FileBasedPrefs.GetInt("NeedLoading", 0));
         AssertFloorPlayable();
+        NoErrors();
+    }
+
+    [Fact]
+    public void J41_AFloorSavedWithNoStairsLeft_GetsItsMobsBack()
+    {
+        Load("floor_catacombs");
+        int mobs = GameManager.Instance.mobsCount;
+        Object.Destroy(Gen.GEN.stairsOnThisFloor);
+        Frames(1);
+        Object.FindObjectOfType<DungeonSaving>().SaveFloor(true);
+        FileBasedPrefs.SetInt("NeedLoading", 1);
+
+        Load("floor_catacombs");
+        Assert.Null(GameObject.FindGameObjectWithTag("Stairs"));
+        Assert.Equal(mobs, GameManager.Instance.mobsCount);
+        Assert.Equal(mobs, GameManager.Instance.mobsGo.Count);
         NoErrors();
     }
 
@@ -197,6 +249,11 @@ public class DungeonTests : GameTest
         Load("_ambush2");
         Assert.Equal(3, GameManager.Instance.mobsGo.Count);
         Assert.All(GameManager.Instance.mobsGo, m => Assert.Equal("BanditArcher", m.GetComponent<Mob>().creatureID));
+        // Come from the water dungeon's boss floor, it holds the water dungeon's mobs.
+        FileBasedPrefs.SetString("loc", "floor_waterDungBoss");
+        Load("_ambush2");
+        Assert.Equal(3, GameManager.Instance.mobsGo.Count);
+        Assert.All(GameManager.Instance.mobsGo, m => Assert.Equal("Rat", m.GetComponent<Mob>().creatureID));
 
         Load("floor_catacombs");
         Floor floor = Gen.GEN.floor;
@@ -208,6 +265,39 @@ public class DungeonTests : GameTest
         Object.Destroy(breakable);
         Frames(1);
         Assert.Equal(c.TileTypes.floor, floor.GetTile(wall.x, wall.y));
+        NoErrors();
+    }
+
+    [Fact]
+    public void J10_EdgeTilesLaidInARoom_PickTheirSpritesOnceAllHaveWoken_AtRandomAmongTheirSides()
+    {
+        Sprite a = Kit.Sprite("EdgeA"), b = Kit.Sprite("EdgeB"), own = Kit.Sprite("Own");
+        SpriteOverride Tile(Vector3 at, Sprite[] single)
+        {
+            GameObject go = new GameObject("Edge");
+            go.transform.position = at;
+            go.AddComponent<SpriteRenderer>().sprite = own;
+            SpriteOverride tile = go.AddComponent<SpriteOverride>();
+            tile.defaults = tile.TopLeftSprites = tile.TopSprites = tile.TopRightSprites = tile.LeftSprites = tile.RightSprites
+                = tile.DownLeftSprites = tile.DownSprites = tile.DownRightSprites = new[] { a };
+            tile.SingleSprites = single;
+            return tile;
+        }
+        var tiles = new List<SpriteOverride>();
+        // The room's lone edge tiles lie in the scene beside the GameController; one has no sprites of its own kind.
+        EngineHost.RegisterScene("_ambush", () =>
+        {
+            Dungeon.BuildGameController(Constants.MapTypes._AMBUSH, g => (g.useCustomCP, g.customCharacterPosition) = (true, new Vector2(7, 5.5f)));
+            for (int x = 0; x < 8; x++)
+                tiles.Add(Tile(new Vector3(2 * x, 2), new[] { a, b }));
+            tiles.Add(Tile(new Vector3(2, 6), new Sprite[0]));
+        });
+        Random.InitState(5);
+        Load("_ambush");
+        List<Sprite> picked = tiles.Take(8).Select(t => t.GetComponent<SpriteRenderer>().sprite).ToList();
+        Assert.All(picked, p => Assert.Contains(p, new[] { a, b }));
+        Assert.Contains(b, picked);
+        Assert.Equal(own, tiles[8].GetComponent<SpriteRenderer>().sprite);
         NoErrors();
     }
 
@@ -387,6 +477,29 @@ public class DungeonTests : GameTest
     }
 
     [Fact]
+    public void J16_ATrapSpawnedLateInTheRun_TogglesByItsDurations()
+    {
+        Load("floor_catacombs");
+        Frames(250);
+        GameObject trap = new GameObject("Trap");
+        GameObject blades = new GameObject("Blades");
+        blades.transform.SetParent(trap.transform);
+        TrapEnableDisable toggle = trap.AddComponent<TrapEnableDisable>();
+        (toggle.timeEnabled, toggle.timeDisabled, toggle.ActivatedGo) = (1f, 1f, blades);
+        int flips = 0;
+        bool on = blades.activeSelf;
+        // 0.8 s: one flip as it starts, then it holds for its second.
+        for (int i = 0; i < 40; i++)
+        {
+            Frames(1);
+            if (blades.activeSelf != on)
+                (flips, on) = (flips + 1, blades.activeSelf);
+        }
+        Assert.Equal(1, flips);
+        NoErrors();
+    }
+
+    [Fact]
     public void J17_TheSpawnerAddsMobsOfItsLocationBesideIt_TwoAtATime()
     {
         SpawnerByLocation spawner = Generated<SpawnerByLocation>();
@@ -402,6 +515,28 @@ public class DungeonTests : GameTest
         Assert.Equal(2, spawned.Count);
         Assert.All(spawned, m => Assert.True(Vector2.Distance(m.transform.position, spawner.transform.position) <= 2.2f));
         Assert.All(spawned, m => Assert.Equal(c.Factions.Monster, m.faction));
+        NoErrors();
+    }
+
+    [Fact]
+    public void J17_ASpawnerWithABody_PutsItsMobsOutsideIt()
+    {
+        SpawnerByLocation spawner = Generated<SpawnerByLocation>();
+        spawner.gameObject.AddComponent<CircleCollider2D>().radius = 0.6f;
+        spawner.GetComponent<CircleCollider2D>().isTrigger = true;
+        (spawner.maxCreatures_OneTime, spawner.maxCreatures_All, spawner.spawnChance) = (0, 0, 1f);
+        Player.transform.position = spawner.transform.position + new Vector3(10, 0);
+        int before = GameManager.Instance.mobsGo.Count;
+        var at = new List<float>();
+        for (int i = 0; i < 15; i++)
+        {
+            spawner.next = 0f;
+            Frames(1);
+            at.AddRange(GameManager.Instance.mobsGo.Skip(before + at.Count).Select(m => Vector2.Distance(m.transform.position, spawner.transform.position)));
+        }
+        Assert.Equal(15, at.Count);
+        // Outside its edge plus 0.15, where the spot was checked (or on the spawner itself when no spot was found).
+        Assert.All(at, d => Assert.True(d < 0.001f || d >= 0.75f - 0.001f, "mob at " + d));
         NoErrors();
     }
 

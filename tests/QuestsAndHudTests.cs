@@ -399,6 +399,27 @@ public class QuestsAndHudTests : GameTest
     }
 
     [Fact]
+    public void MapBar_TheOpenMinimapKeepsDrawingWhenThePlayerDies()
+    {
+        FileBasedPrefs.SetInt("bld_map", 2);
+        Host.RegisterAll();
+        SceneManager.LoadScene("floor_catacombs");
+        Frames(5);
+        UnityEngine.Object.FindObjectOfType<UI_RightTopBar>().buttons[1].onClick.Invoke();
+        Frames(1);
+        // Hits until it dies (its last-chance rolls may spare it a few times); the fade to the world map follows.
+        Character player = Player;
+        for (int i = 0; i < 30 && player; i++)
+        {
+            player.SetDamage(1e6f, ignoreDefence: true);
+            Frames(10);
+        }
+        Assert.Null(UnityEngine.Object.FindObjectOfType<PlayerController>());
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<Minimap>());
+        NoErrors();
+    }
+
+    [Fact]
     public void Hud_BarsTargetPanelEffectIconsAndStairsArrowFollowThePlayer()
     {
         LoadRoom();
