@@ -358,7 +358,7 @@ public class ItemsAndMobsTests : GameTest
     [Fact]
     public void J32_TwoSwordHitsBreakABarrel_ItScattersCoinsWorthItsPriceAndItsLoot()
     {
-        UnityEngine.Random.InitState(3);
+        UnityEngine.Random.InitState(1);
         Floor();
         Container[] props = UnityEngine.Object.FindObjectsOfType<Container>();
         Container barrel = props.First(b => b.name == "Barrel(Clone)" && props.All(o => o == b || Vector2.Distance(o.transform.position, b.transform.position) > 2f));

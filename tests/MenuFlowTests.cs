@@ -129,6 +129,7 @@ public class MenuFlowTests : GameTest
     [Fact]
     public void ResumePrompt_InUltimate_ConfirmedAfterARelaunch_RestoresTheFloorAndTheLivingPlayer()
     {
+        Random.InitState(1);
         Open("floor_catacombs");
         Frames(10);
         Vector3 at = GameManager.Instance.Player_Mine().transform.position;

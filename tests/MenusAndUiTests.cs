@@ -46,6 +46,9 @@ public class MenusAndUiTests : GameTest
         SpriteOverride lone = EdgeTile(10, 10);
         EdgeTile(10.1f, 9.9f);
         gc.SetActive(true);
+        // The bare GameManager only lends its manager to the tiles; the manager's Start dresses them.
+        gc.GetComponent<GameManager>().enabled = false;
+        Frames(1);
         string Sprite(SpriteOverride so) => so.GetComponent<SpriteRenderer>().sprite.name;
         // "Up" is y - 1: the row with a neighbour beneath and none above is the top.
         Assert.Equal(new[] { "TopLeft", "Top", "TopRight", "Left", "defaults", "Right", "DownLeft", "Down", "DownRight" },
