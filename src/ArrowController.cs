@@ -70,11 +70,12 @@ public class ArrowController : MonoBehaviourPun
 		{
 			this.source = source;
 		}
-		// maxNeighbours is 0 when a hit handler re-inits after its chain ran out, so this is the
-		// "chain finished" case.
-		if (findNeighbours && maxNeighbours == 0)
+		// maxNeighbours is 0 when a hit handler re-inits after its chain ran out or its last target
+		// was hit, so this is the "finished" case. A copy on another client, which has no source,
+		// leaves the way back to the owner's.
+		if ((findNeighbours || returnToFather) && maxNeighbours == 0)
 		{
-			if (returnToFather)
+			if (returnToFather && this.source != null)
 			{
 				if(source is Transform) {
 					par = (Transform)source;
@@ -177,8 +178,9 @@ public class ArrowController : MonoBehaviourPun
 			transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
 		}
 		// Returning projectile: within 0.45 squared units (about 0.67 units) of the thrower it
-		// hands itself back, hides, and is destroyed 30 seconds later. Otherwise it flies toward
-		// the thrower at a fixed 12 units per second.
+		// hands itself back, hides, and is destroyed 30 seconds later (online at once over the
+		// network, as a hidden object runs no coroutine). Otherwise it flies toward the thrower at
+		// a fixed 12 units per second.
 		if(returnToFather && par) {
 			if((par.transform.position - transform.position).sqrMagnitude < 0.45f) {
 				par.GetComponent<Controller>().ShieldThrowGet();
@@ -189,7 +191,7 @@ public class ArrowController : MonoBehaviourPun
 					}
 					else
 					{
-						StartCoroutine(DestroyDelay(30));
+						PhotonNetwork.Destroy(gameObject);
 					}
 					
 					gameObject.SetActive(false);
@@ -269,12 +271,13 @@ public class ArrowController : MonoBehaviourPun
 		else
 		{
 			// Sticking in a wall: network sync, physics and collider are stripped so the arrow
-			// stays put as decoration until the delayed destroy.
+			// stays put as decoration until the delayed destroy. Online the view stays for the
+			// owner's network destroy.
 			if (GetComponent<PhotonRigidbody2DView>())
 			{
 				Destroy(GetComponent<PhotonRigidbody2DView>());
 			}
-			if (GetComponent<PhotonView>())
+			if (GetComponent<PhotonView>() && !GameManager.Instance.isConnected)
 			{
 				Destroy(GetComponent<PhotonView>());
 			}
@@ -446,7 +449,8 @@ public class ArrowController : MonoBehaviourPun
 				if (!coll.GetComponent<BossAI>() || !coll.GetComponent<BossAI>().NotGetArrows)
 				{
 					Destroy(GetComponent<PhotonRigidbody2DView>());
-					Destroy(GetComponent<PhotonView>());
+					if (!GameManager.Instance.isConnected)
+						Destroy(GetComponent<PhotonView>());
 					// The short delay lets the rest of this physics callback finish before the
 					// body and collider are gone.
 					Destroy(GetComponent<Rigidbody2D>(), 0.003f);
@@ -471,8 +475,8 @@ public class ArrowController : MonoBehaviourPun
 		}
 		
 		// Every hit that leaves targets remaining reduces later damage by 20 percent, e.g. 10,
-		// then 8, then 6.4.
-		if(maxTargets > 0) {
+		// then 8, then 6.4; a chaining projectile's hop already did so in Init.
+		if(maxTargets > 0 && !findNeighbours) {
 			dmg *= 0.8f;
 		}
 	}
@@ -562,7 +566,8 @@ public class ArrowController : MonoBehaviourPun
 			if (coll.transform != null)
 			{
 				Destroy(GetComponent<PhotonRigidbody2DView>());
-				Destroy(GetComponent<PhotonView>());
+				if (!GameManager.Instance.isConnected)
+					Destroy(GetComponent<PhotonView>());
 				Destroy(GetComponent<Rigidbody2D>());
 				Destroy(GetComponent<Collider2D>());
 

@@ -17,9 +17,7 @@ public class ArrowController_SpawnOnCollision : ArrowController
 
 	new private void OnTriggerEnter2D(Collider2D collision)
 	{
-		// && binds before ||, so any container contact spawns again, ignoring done and
-		// spawnObjectOnEnterWall.
-		if (!done && spawnObjectOnEnterWall && collision.tag == "Wall" && !collision.GetComponent<Creature>() || collision.GetComponent<Container>())
+		if (!done && spawnObjectOnEnterWall && (collision.tag == "Wall" && !collision.GetComponent<Creature>() || collision.GetComponent<Container>()))
 		{
 			// The object is spawned half a unit behind the tip along the flight direction, rotated
 			// by rotationMod degrees.
