@@ -258,7 +258,7 @@ public class Character : Creature
                     (byte) FileBasedPrefs.GetInt(this.charClass.ToString() + "_agility", 0),
                     (byte) FileBasedPrefs.GetInt(this.charClass.ToString() + "_intelegence", 0),
                     FileBasedPrefs.GetInt("curPoints" + (int)this.charClass, 0),
-                    (byte)this.hpMax * (1 + 0.03f * FileBasedPrefs.GetInt("bld_hsptl", 0)),
+                    this.hpMax * (1 + 0.03f * FileBasedPrefs.GetInt("bld_hsptl", 0)),
                     this.stMax * (1 + 0.03f * FileBasedPrefs.GetInt("bld_crit", 0)),
                     defAttackDamage * (1 + 0.03f * FileBasedPrefs.GetInt("bld_fght", 0)),
                     this.armorMod);
@@ -269,7 +269,7 @@ public class Character : Creature
                     (byte) FileBasedPrefs.GetInt(this.charClass.ToString() + "_agility", 0),
                     (byte) FileBasedPrefs.GetInt(this.charClass.ToString() + "_intelegence", 0),
                     FileBasedPrefs.GetInt("curPoints" + (int)this.charClass, 0),
-                    (byte)this.hpMax * (1 + 0.03f * FileBasedPrefs.GetInt("bld_hsptl", 0)),
+                    this.hpMax * (1 + 0.03f * FileBasedPrefs.GetInt("bld_hsptl", 0)),
                     this.stMax * (1 + 0.03f * FileBasedPrefs.GetInt("bld_crit", 0)),
                     defAttackDamage * (1 + 0.03f * FileBasedPrefs.GetInt("bld_fght", 0)),
                     this.armorMod);
@@ -655,11 +655,13 @@ public class Character : Creature
         // XP is not applied at once; it is queued in xp_mod and animated into xp_cur by
         // XPCoroutine.
         this.xp_mod += value;
-        // StopCoroutine is given a fresh enumerator here rather than the running one, so a
-        // coroutine already running is not stopped and two can drain xp_mod at once.
-        this.StopCoroutine(XPCoroutine());
-        this.StartCoroutine(XPCoroutine());
+        // A coroutine already running is stopped, so only one drains xp_mod at a time.
+        if (xpCoroutine != null)
+            this.StopCoroutine(xpCoroutine);
+        xpCoroutine = this.StartCoroutine(XPCoroutine());
     }
+
+    private Coroutine xpCoroutine;
 
     private int XP_Bonus(int i)
     {

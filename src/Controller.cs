@@ -131,10 +131,9 @@ public class Controller : MonoBehaviourPun
             if (controlled)
             {
                 LoadPrefs();
-            }
-            else
-            {
-                photonView.RPC("LoadPlayerPrefs_RPC", RpcTarget.AllBuffered, GetPlayerPrefsForRPC());
+                // The owner sends its own skill levels to the copies of its character.
+                if (GameManager.Instance.isConnected)
+                    photonView.RPC("LoadPlayerPrefs_RPC", RpcTarget.AllBuffered, GetPlayerPrefsForRPC());
             }
         }
 
@@ -1396,7 +1395,7 @@ public class Controller : MonoBehaviourPun
 
         if (multiArch > 1)
         {
-            damage *= 1 - multiArch/12;
+            damage *= 1 - multiArch/12f;
         }
 
         Vector2 vector = myTransform.position + myTransform.right / 8;
