@@ -366,6 +366,7 @@ public class CameraController : MonoBehaviour {
     public void Stop()
     {
         StopAllCoroutines();
+        tempCoroutineShake = null;
         controled = true;
     }
 
@@ -424,6 +425,7 @@ public class CameraController : MonoBehaviour {
             }
             controled = true;
         }
+        tempCoroutineShake = null;
     }
 
 }

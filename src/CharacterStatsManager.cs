@@ -186,8 +186,10 @@ public class CharacterStatsManager : MonoBehaviour
         // only points actually bought. The tooltip-style modifiers shown in UpdateAttributes are
         // left out.
         int realLVL = character._attEndurance + character._attStrength + character._attIntelegence + character._attAgility;
-            // The skill levels are added minus 2, the same rule ApplyUpgrades stores as
-            // "realLvl_". If one is changed, the other must be changed to match.
+        // The skill levels are added minus 2, the same rule ApplyUpgrades stores as
+        // "realLvl_". If one is changed, the other must be changed to match. The slots are empty
+        // while UpdateSkills has had no input manager to fill them.
+        if (skill_1.skill && skill_2.skill && skill_3.skill)
             realLVL += skill_1.skill.lvl + skill_2.skill.lvl + skill_3.skill.lvl - 2;
         txt_lvlValue.text = realLVL.ToString();
 

@@ -105,12 +105,12 @@ public class PlayerInputManager : MonoBehaviour
 
         RightTopBar = GetComponentInChildren<UI_RightTopBar>();
 
-        // A saved index is reused only when it lies strictly between 0 and Length-1 and its slot
+        // A saved index is reused only when it lies between 1 and Length-1 and its slot
         // holds an item. Any other saved value is replaced by the nearest filled slot around 0,
         // and that result is saved too. The result can be -1 when no filled slot is near.
         if (GameManager.Instance.Player_Mine().usables.Length > 0)
                 if (FileBasedPrefs.GetInt("curUsableIndex", 0) > 0
-                    && FileBasedPrefs.GetInt("curUsableIndex", 0) < GameManager.Instance.Player_Mine().usables.Length-1
+                    && FileBasedPrefs.GetInt("curUsableIndex", 0) < GameManager.Instance.Player_Mine().usables.Length
                     && GameManager.Instance.Player_Mine().usables[FileBasedPrefs.GetInt("curUsableIndex", 0)] != null)
                     curUsableIndex = FileBasedPrefs.GetInt("curUsableIndex", 0);
                 else
