@@ -23,7 +23,7 @@ public static class Prefabs
     public static GameObject ItemDrop, HealOrb, ManaOrb, RecipeBackground;
     public static GameObject[] Coins;
     public static GameObject Stairs, Barrel, Altar, FloorTile, WallTile, BgTile;
-    public static GameObject Arrow, SlowArrow, RuneBlood, RuneRessurection, Fx, TargetCursor, PopupText, EffectIcon, PetUI;
+    public static GameObject Arrow, SlowArrow, ThrownShield, RuneBlood, RuneRessurection, Fx, TargetCursor, PopupText, EffectIcon, PetUI;
     public static GameObject ItemsDBPrefab, SkillsDBPrefab, PetsDBPrefab;
     public static ItemsDataBase ItemsDB;
     public static SkillsDataBase SkillsDB;
@@ -62,6 +62,10 @@ public static class Prefabs
         Arrow = Projectile("Arrow");
         SlowArrow = Projectile("SlowArrow");
         SlowArrow.GetComponent<ArrowController>().debuff = Slowly;
+        // The warrior's thrown shield hops on to the nearest enemy and comes back to its thrower.
+        ThrownShield = Projectile("ThrownShield");
+        ThrownShield.GetComponent<ArrowController>().returnToFather = ThrownShield.GetComponent<ArrowController>().findNeighbours = true;
+        ThrownShield.GetComponent<ArrowController>().explParticles = Fx;
         RuneBlood = Rune("RuneBlood", DebuffTypes.NecroLife);
         RuneRessurection = Rune("RuneRessurection", DebuffTypes.NecroRessurection);
         TargetCursor = Kit.Prefab("TargetCursor");
@@ -421,6 +425,8 @@ public static class Prefabs
         p.arrowGoSlowly = SlowArrow;
         p.arrowGo = p.arrowGoKnive = p.fireball = p.lightball = p.lightsword = p.necroSoul = Arrow;
         p.necroArrows = new[] { Arrow };
+        if (cls == CharacterClasses.WARRIOR)
+            p.arrowGoKnive = ThrownShield;
         p.Skeletons = p.SkeletonArchers = p.Zombies = new[] { Minion };
         p.wizShield = wizShield;
         p.ctrl_icon = Kit.Sprite("Control");

@@ -144,6 +144,29 @@ public class PlayerTests : GameTest
         Assert.Equal(10f * 1.5f * 0.9f * 1.65f, hp - mob.HP_cur, 3);
     }
 
+    // A hero whose base max HP passes a byte (300) starts with all of it, scaled by the hospital
+    // (+3% a level), offline and in an online game alike.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void MaxHp_AboveAByteIsKeptAndScaledByTheHospital(bool online)
+    {
+        if (online)
+        {
+            Photon.Pun.PhotonNetwork.ConnectUsingSettings();
+            Frames(1);
+        }
+        FileBasedPrefs.SetInt("bld_hsptl", 10);
+        FileBasedPrefs.SetString("loc", "floor_catacombs");
+        Host.RegisterAll();
+        Prefabs.Characters[0].GetComponent<Character>().HP_max = 300f;
+        Dungeon.BuildGameController(MapTypes._LAIR, g => g.maxMobsDefault = 0);
+        Frames(3);
+        Character p = GameManager.Instance.Player_Mine();
+        Assert.Equal(online, GameManager.Instance.isConnected);
+        Assert.Equal(390f, p.HP_max, 2);
+    }
+
     static Buff DamageBuff(float percent, float time)
     {
         Buff b = ScriptableObject.CreateInstance<Buff>();
@@ -338,6 +361,62 @@ public class PlayerTests : GameTest
         for (int i = 0; i < 30 && mob.HP_cur == hp; i++)
             Frames(1);
         Assert.True(mob.HP_cur < hp);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    // The archer's third speed skill looses 3 arrows: the middle one carries 3/4 of the shot
+    // (1 + 0.03 a skill level), the side ones 0.7 of that.
+    [Fact]
+    public void ArcherMultiShot_TheMiddleArrowCarriesThreeQuartersOfTheShot()
+    {
+        Character p = Enter(() =>
+        {
+            FileBasedPrefs.SetInt("curChar", 1);
+            FileBasedPrefs.SetInt("curSkill1_spd", 2);
+            FileBasedPrefs.SetInt("skill_spdArchMulti", 1);
+        });
+        Face(p.transform.position + Vector3.right * 3);
+        float shot = p.Damage * 1.03f + p.WeaponDamage;
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Input.SetMouseButton(0, false);
+        Frames(8);
+        float[] dmg = UnityEngine.Object.FindObjectsOfType<ArrowController>().Select(a => a.dmg).OrderBy(d => d).ToArray();
+        Assert.Equal(3, dmg.Length);
+        Assert.Equal(shot * 0.75f, dmg[2], 3);
+        Assert.Equal(shot * 0.75f * 0.7f, dmg[0], 3);
+    }
+
+    // The warrior's thrown shield (third strength skill, at level 4 two targets) hits the mob it
+    // is thrown at, hops on to the next one with a fifth less damage, and comes back to the hand.
+    [Fact]
+    public void WarriorShieldThrow_HopsToTheNextMobWithAFifthLessDamageAndComesBack()
+    {
+        Character p = Enter(() =>
+        {
+            FileBasedPrefs.SetInt("curSkill0_str", 2);
+            FileBasedPrefs.SetInt("skill_strAtckRange", 4);
+        });
+        Mob first = Spawn(p, new Vector3(1.5f, 0.5f));
+        Mob next = Spawn(p, new Vector3(1.5f, -0.7f));
+        Face(first.transform.position);
+        float hp1 = first.HP_cur, hp2 = next.HP_cur;
+        Input.SetMouseButton(1, true);
+        Frames(1);
+        Input.SetMouseButton(1, false);
+        for (int i = 0; i < 60 && first.HP_cur == hp1; i++)
+            Frames(1);
+        float hit1 = hp1 - first.HP_cur;
+        Assert.True(hit1 > 0f);
+        Assert.Equal(Color.clear, p.RightHandSprite.color);
+        for (int i = 0; i < 60 && next.HP_cur == hp2; i++)
+            Frames(1);
+        Assert.Equal(hit1 * 0.8f, hp2 - next.HP_cur, 3);
+        for (int i = 0; i < 100 && p.RightHandSprite.color != Color.white; i++)
+            Frames(1);
+        Assert.Equal(Color.white, p.RightHandSprite.color);
+        Frames(2);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<ArrowController>());
         Assert.Empty(EngineHost.Errors);
     }
 
