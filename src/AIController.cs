@@ -347,15 +347,14 @@ public class AIController : Controller {
 							_creature.ST_cur-=0.25f;
 							run = true;
 						} else {
-							run = false;
-							speed_mod = 1f;
-							animSpeed = 1f;
-							// run was set to false just above, so this cooldown line is never
-							// reached.
+							// A sprint that ends starts the 10 s run cooldown.
 							if(run)
 							{
 								RA_mainCD = Time.time + 10f;
 							}
+							run = false;
+							speed_mod = 1f;
+							animSpeed = 1f;
 						}
 						MoveMain ((Vector2)_target.position, sqrDistance, true);
 					} else if (sqrDistance <= 7f && HasTarget () && nextAttack > Time.time) {
@@ -423,7 +422,7 @@ public class AIController : Controller {
 		{
 			if (GenerationManager.Instance.GEN.stairsOnThisFloor) {
 				stairs = GenerationManager.Instance.GEN.stairsOnThisFloor.transform;
-			} else {
+			} else if (GameObject.FindGameObjectWithTag ("Stairs")) {
 				stairs = GameObject.FindGameObjectWithTag ("Stairs").transform;
 			}
 		}
@@ -468,7 +467,7 @@ public class AIController : Controller {
                     {
                         // Once every batch has been scanned, the closest coin found is taken. The
                         // search then restarts from index 0.
-                        if (multiplyCheckIndex * 10 > GameManager.Instance.dropCoins.Count || secondTarget == null || !secondTarget.gameObject.activeInHierarchy)
+                        if (multiplyCheckIndex * 10 > GameManager.Instance.dropCoins.Count)
                         {
                             if (tempCheckIndex != -1 && tempCheckIndex < GameManager.Instance.dropCoins.Count && GameManager.Instance.dropCoins[tempCheckIndex].gameObject.activeInHierarchy)
                             {
@@ -560,7 +559,7 @@ public class AIController : Controller {
                 target_position = distace < startPosDistance;
                 // A turn back to the home angle is needed only when off by more than 10 degrees,
                 // and not while an NPC is in a fight.
-                target_position2 = (Quaternion.Angle(transform.rotation, startRotation) > 10 && (!(_creature is NPC) || !((NPC)_creature).atFight));
+                target_position2 = !(Quaternion.Angle(transform.rotation, startRotation) > 10 && (!(_creature is NPC) || !((NPC)_creature).atFight));
             }
             if (behaviorsList.Contains (BEHAVIORS.RETURN_HOME) && (!target_position || !target_position2)) {
 			if (!target_position) {
@@ -613,9 +612,8 @@ public class AIController : Controller {
 			return;
 		}
 		if (behaviorsList.Contains (BEHAVIORS.NO_BODY) || behaviorsList.Contains (BEHAVIORS.TELEPORTER)) {
-			// Here a squared distance is compared to a square root, so the threshold is not in the
-			// same units as distance.
-			if (distance > Mathf.Sqrt (_creature.attackDistance + _creature.attackRange * 0.4f)) {
+			// distance is squared, so its root is compared with the reach in units.
+			if (Mathf.Sqrt (distance) > _creature.attackDistance + _creature.attackRange * 0.4f) {
 				if (_ai != null) {
 					_ai.enableRotation = false;
 				}
@@ -1020,8 +1018,8 @@ public class AIController : Controller {
 			}
 			if (_hitsList.Count > 0) {
 				// The loop runs backwards so RemoveAt does not shift entries that have not been
-				// checked yet. It stops before index 0, so the first hit is never processed.
-				for (int i = _hitsList.Count - 1; i > 0; i--) {
+				// checked yet.
+				for (int i = _hitsList.Count - 1; i >= 0; i--) {
 					if (!ObstacleToTarget (_hitsList [i].transform.position, true)) {
 						if (CA_setDamage && _hitsList [i].GetComponent<Container> () != null && _hitsList [i].GetComponent<Container> ().canBeDestroyedByTrap) {
 							_hitsList [i].GetComponent<Container> ().SetDamage (1f);

@@ -227,6 +227,8 @@ public class BossAI_Ghost : BossAI {
             for (int i = circleParent.childCount - 1; i >= 0; i--)
             {
                 Destroy(circleParent.GetChild(i).gameObject);
+                // Destroy is deferred, so the old orb leaves the ring now.
+                circleParent.GetChild(i).SetParent(null);
             }
         }
 

@@ -453,9 +453,7 @@ public class BossAI_M_Butcher : BossAI
 
     public void RotateLegs(Vector2 movementDirection)
     {
-        // Subtracts a velocity from a position, so the result points from the velocity vector to
-        // the boss's world position.
-        Vector2 directionPoint = ((Vector2)myTransform.position - movementDirection).normalized;
+        Vector2 directionPoint = movementDirection.normalized;
 
         float angleToTarget = (Mathf.Atan2(directionPoint.x, -directionPoint.y) * Mathf.Rad2Deg);
         // The slerp factor scales with staing, so the legs do not turn while staing is 0.

@@ -502,7 +502,7 @@ public class BossAI_M_PumpkinHead : BossAI
 
         (Controller.photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, pos, Quaternion.identity) :
             GameObject.Instantiate(arrowGo, pos, Quaternion.identity)).
-            GetComponent<ArrowController>().Init(crossbowInHand.transform.right, Factions.Demons, damage * attackDamageMod,
+            GetComponent<ArrowController>().Init(crossbowInHand.transform.right, _creature.faction, damage * attackDamageMod,
             attackStunningMod, 1, 1f, 1f, 0f, 1, SFXController.Instance, true, this, null);
     }
 
@@ -576,7 +576,7 @@ public class BossAI_M_PumpkinHead : BossAI
         // position at that moment.
         for (int i = 0; i < 5; i++)
         {
-            if (Random.value < 0.6f)
+            if (Random.value < 0.6f && _target)
             {
                 pointVect = _target.position;
                 pointVect.x += Random.Range(-1f, 1f);

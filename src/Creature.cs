@@ -310,7 +310,7 @@ public class Creature : MonoBehaviourPun
                 }
                 else if (!ignoreDefence)
                 {
-                    if (source is PlayerController && ((Character)((PlayerController)source)._creature).eff_arrow_protection)
+                    if (this is Character && ((Character)this).eff_arrow_protection)
                         dmg *= 0.8f;
 
                     if ((transform.position - _source.transform.position).sqrMagnitude > 60)
@@ -1929,7 +1929,7 @@ public class Creature : MonoBehaviourPun
 
                     break;
                 case BuffTypes.LifeAura:
-                    HP_reg += effect.value;
+                    hp_reg += effect.value;
 
                     break;
 
@@ -2123,10 +2123,8 @@ public class Creature : MonoBehaviourPun
                     break;
 
                 case DebuffTypes.CantRegen:
-                    // CantRegen returns before the add, so it never appears in buffsList and only
-                    // RemoveEffect(DebuffTypes) can clear it.
                     canRegen = false;
-                    return;
+                    break;
 
                 case DebuffTypes.ZombieStenchDebuff:
                     ctrl.speed_modSlowly -= effect.value / 100f;
@@ -2293,7 +2291,7 @@ public class Creature : MonoBehaviourPun
                     break;
 
                 case BuffTypes.LifeAura:
-                    HP_reg -= effect.value;
+                    hp_reg -= effect.value;
 
                     break;
 
@@ -2424,7 +2422,7 @@ public class Creature : MonoBehaviourPun
 
                 case DebuffTypes.CantRegen:
                     canRegen = true;
-                    return;
+                    break;
 
                 case DebuffTypes.ZombieStenchDebuff:
                     ctrl.speed_modSlowly += effect.value / 100f;
@@ -2486,6 +2484,9 @@ public class Creature : MonoBehaviourPun
                 break;
 
             case DebuffTypes.Stun:
+                ctrl.Staing(1f);
+                if (stuningParticles) stuningParticles.SetActive(false);
+
                 ctrl.anim.SetBool("stun", false);
 
                 break;
@@ -2513,7 +2514,7 @@ public class Creature : MonoBehaviourPun
 
             case DebuffTypes.CantRegen:
                 canRegen = true;
-                return;
+                break;
 
             case DebuffTypes.ZombieStenchDebuff:
                 ctrl.speed_modSlowly = 1;
@@ -2573,7 +2574,7 @@ public class Creature : MonoBehaviourPun
                 break;
 
             case BuffTypes.XP_And_Armor_Temp:
-                damageMod = 0;
+                xpMod = 0;
                 armorMod = 0;
                 break;
 

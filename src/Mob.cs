@@ -173,16 +173,16 @@ public class Mob : Creature {
 					float _number = UnityEngine.Random.value;
 					// Tiers are checked from most to least valuable. A coin tier is skipped when
 					// its prefab is unassigned.
-					if (_number < mobPrice / 600 && Coin5) { // 5) алмаз
+					if (_number < mobPrice / 600f && Coin5) { // 5) алмаз
 						curValue += Coin5.GetComponent <ItemDrop> ().PricePerUnit * Coin5.GetComponent <ItemDrop> ().Value;
 						dropedGo.Add (PhotonNetwork.Instantiate (Coin5.name, transform.position, Quaternion.identity, 0));
-					} else if (_number < mobPrice / 400 && Coin4) { // 4) платик
+					} else if (_number < mobPrice / 400f && Coin4) { // 4) платик
 						curValue += Coin4.GetComponent <ItemDrop> ().PricePerUnit * Coin4.GetComponent <ItemDrop> ().Value;
 						dropedGo.Add (PhotonNetwork.Instantiate (Coin4.name, transform.position, Quaternion.identity, 0));
-					} else if (_number < mobPrice / 240 && Coin3) { // 3) золотой
+					} else if (_number < mobPrice / 240f && Coin3) { // 3) золотой
 						curValue += Coin3.GetComponent <ItemDrop> ().PricePerUnit * Coin3.GetComponent <ItemDrop> ().Value;
 						dropedGo.Add (PhotonNetwork.Instantiate (Coin3.name, transform.position, Quaternion.identity, 0));
-					} else if (_number < mobPrice / 115 && Coin2) { // 2) серебрянка
+					} else if (_number < mobPrice / 115f && Coin2) { // 2) серебрянка
 						curValue += Coin2.GetComponent <ItemDrop> ().PricePerUnit * Coin2.GetComponent <ItemDrop> ().Value;
 						dropedGo.Add (PhotonNetwork.Instantiate (Coin2.name, transform.position, Quaternion.identity, 0));
 					} else if (Coin1) { // 1) медяк
@@ -226,6 +226,7 @@ public class Mob : Creature {
 						}
 						if (!dropItems [healRnd]) {
 							Debug.Log ("DROP ITEM IS EMPTY : " + gameObject.name);
+							continue;
 						}
 						if (dropItems [healRnd].PriceNormal / 10 <= mobPrice &&
 						    !GameManager.ListContainsItem (_player.inventory, dropItems [healRnd])) {
@@ -253,6 +254,7 @@ public class Mob : Creature {
 							// twice. An item drop counts as 2 toward maxLoot.
 							GameManager.RemoveItemFromList (ref dropItems, dropItems [healRnd], true);
 							dropCount += 2;
+							dropedOther = true;
 						}
 					}
 				} else if (dropTrash.Count > 0 && UnityEngine.Random.value < 0.25f) {
