@@ -44,4 +44,26 @@ public class BossTests : GameTest
         foreach (string e in EngineHost.Errors) output.WriteLine(e);
         Assert.Empty(EngineHost.Errors);
     }
+
+    [Fact]
+    public void J26_APumpkinHeadOnThePlayersSide_ShootsPastHim()
+    {
+        Host.RegisterAll();
+        SceneManager.LoadScene("floor_waterDungBoss");
+        Frames(50);
+        BossAI_M_PumpkinHead boss = Object.FindObjectOfType<BossAI_M_PumpkinHead>();
+        Character player = GameManager.Instance.Player_Mine();
+        boss.mob.faction = player.faction;
+        // Its crossbow's bolt flies through the player.
+        boss.crossbowInHand.transform.position = player.transform.position + new Vector3(-2f, 0);
+        boss.crossbowInHand.transform.rotation = Quaternion.identity;
+        float hp = player.HP_cur;
+        boss.ArchEvent();
+        for (int i = 0; i < 60; i++)
+        {
+            Frames(1);
+            Assert.True(player.HP_cur >= hp);
+        }
+        Assert.Empty(EngineHost.Errors);
+    }
 }

@@ -118,6 +118,68 @@ public class ItemsAndMobsTests : GameTest
         NoErrors();
     }
 
+    // An open cell about dist cells from the player along one axis, with open cells between.
+    static Vector3 OpenCell(int dist)
+    {
+        bool[,] open = GameManager.Instance.WG.passageMap;
+        int x = Mathf.RoundToInt(Player.transform.position.x), y = Mathf.RoundToInt(Player.transform.position.y);
+        var (dx, dy) = new[] { (1, 0), (-1, 0), (0, 1), (0, -1) }.First(d => Enumerable.Range(1, dist).All(k => open[x + k * d.Item1, y + k * d.Item2]));
+        return new Vector3(x + dist * dx, y + dist * dy);
+    }
+
+    [Fact]
+    public void J25_AMobsCoinsComeInTiersByItsPrice()
+    {
+        UnityEngine.Random.InitState(2);
+        Floor();
+        // Price 40 x (1 + 0.06 x 5) = 52: each coin is silver with chance 52/115.
+        Mob mob = Spawn(Prefabs.Mobs[0], new Vector3(20, 20), 5);
+        Assert.Equal(52, mob.mobPrice);
+        Assert.Contains(mob.dropedGo, d => d.name.StartsWith("Coin_Silver"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void J25_ABeamMobsRaySlowsTheOnePlayerItTouches()
+    {
+        Floor();
+        Spawn(Prefabs.Mobs[0], OpenCell(2) - Player.transform.position, 1, m =>
+        {
+            AIController ai = m.GetComponent<AIController>();
+            ai.behaviorsList.Add(AIController.BEHAVIORS.CONTINUS_FIRE_COROUTINE);
+            ai.CA_effectGO = new GameObject("Beam");
+            ai.CA_effectGO.transform.SetParent(m.transform, false);
+            ai.CA_distance = 3f;
+            ai.CA_Debuffs = new List<Debuff> { Prefabs.Slowly };
+        });
+        for (int i = 0; i < 600 && !Player.BuffsContains(Prefabs.Slowly); i++)
+            Frames(1);
+        Assert.True(Player.BuffsContains(Prefabs.Slowly));
+        NoErrors();
+    }
+
+    [Fact]
+    public void J25_AHomeKeepingMobTurnsBackToItsPost_AndAnEscaperWithNoStairsStaysPut()
+    {
+        GameManager gm = Floor();
+        Mob guard = Spawn(Prefabs.Mobs[0], OpenCell(6) + new Vector3(0, 0.2f) - Player.transform.position, 1, m =>
+            m.GetComponent<AIController>().behaviorsList.Add(AIController.BEHAVIORS.RETURN_HOME));
+        guard.transform.rotation = Quaternion.Euler(0, 0, 90);
+        Frames(60);
+        Assert.True(Quaternion.Angle(guard.transform.rotation, Quaternion.identity) < 10f);
+
+        // The floor has lost its stairs: a hurt mob that would flee to them stays where it is.
+        UnityEngine.Object.Destroy(GameObject.FindGameObjectWithTag("Stairs"));
+        gm.GetComponentInChildren<GenerationManager>().GEN.stairsOnThisFloor = null;
+        Frames(1);
+        Mob runner = Spawn(Prefabs.Mobs[1], new Vector3(20, 20), 1, m =>
+            m.GetComponent<AIController>().behaviorsList.Add(AIController.BEHAVIORS.ESCAPE_HEALTH));
+        runner.HP_cur = runner.HP_max * 0.2f;
+        Frames(30);
+        Assert.True(runner.gameObject.activeSelf);
+        NoErrors();
+    }
+
     [Fact]
     public void J26_GhostFightStartsAfterTheIntro_DamageShowsOnThePanel_DeathOpensTheStairs()
     {
@@ -420,6 +482,39 @@ public class ItemsAndMobsTests : GameTest
         Assert.Same(Player.transform, dog.GetComponent<AIController>().followTarget);
         Assert.Single(GameManager.Instance.PetUI.GetComponentsInChildren<PetUI_stats>());
         AssertARatNearbyIsStruck();
+        NoErrors();
+    }
+
+    [Fact]
+    public void J38_AGoldFetchingPetFindsTheOneCoinNearAmongMoreThanTen()
+    {
+        GameManager gm = Floor();
+        Mob dog = Spawn(Prefabs.Pets[0], new Vector3(-0.5f, 0), 1, m =>
+        {
+            AIController ai = m.GetComponent<AIController>();
+            ai.additional_behaviorsList.Add(AIController.ADDITIONAL_BEHAVIORS.GOLD_COLLECT);
+            ai.followTarget = Player.transform;
+            // Enabled anew, it takes the fetcher's tag as a prefab with the behaviour does.
+            m.gameObject.SetActive(false);
+            m.gameObject.SetActive(true);
+        });
+        // Ten coins lie far off; the eleventh lies three cells from the player.
+        Vector3 near = OpenCell(3);
+        for (int i = 0; i < 11; i++)
+        {
+            ItemDrop coin = UnityEngine.Object.Instantiate(Prefabs.Coins[0]).GetComponent<ItemDrop>();
+            coin.transform.position = i < 10 ? Player.transform.position + new Vector3(30, 30 + i) : near;
+            coin.Init(0f);
+            // The end of its drop_jump clip lays it on the floor.
+            coin.Stop();
+        }
+        Frames(5);
+        Assert.Equal(11, gm.dropCoins.Count);
+        Transform last = gm.dropCoins[10];
+        for (int i = 0; i < 600 && last.gameObject.activeSelf; i++)
+            Frames(1);
+        Assert.False(last.gameObject.activeSelf);
+        Assert.True((dog.transform.position - near).magnitude < 1f);
         NoErrors();
     }
 

@@ -177,6 +177,79 @@ public class PlayerTests : GameTest
         Assert.Empty(EngineHost.Errors);
     }
 
+    static T Effect<T>(Action<T> kind, float value, float time) where T : ScriptableObject, IEffect
+    {
+        T e = ScriptableObject.CreateInstance<T>();
+        kind(e);
+        e.value = value;
+        e.time = e.timeReal = time;
+        return e;
+    }
+
+    [Fact]
+    public void Effects_LifeAuraLeavesRegenAsItWas_AndAnAntidoteFreesAStunnedPlayer()
+    {
+        Character p = Enter(() => FileBasedPrefs.SetInt("WARRIOR_endurance", 5));
+        float reg = p.HP_reg;
+        p.AddEffect(Effect<Buff>(b => b.buffType = BuffTypes.LifeAura, 1f, 0.5f));
+        Assert.Equal(reg + 1f, p.HP_reg, 3);
+        Frames(40);
+        Assert.Equal(reg, p.HP_reg, 3);
+
+        p.AddEffect(Effect<Debuff>(d => d.debuffType = DebuffTypes.Stun, 1f, 30f));
+        p.AddEffect(Effect<Buff>(b => b.buffType = BuffTypes.Antidot, 0f, 0f));
+        Vector3 at = p.transform.position;
+        Input.SetKey(KeyCode.D, true);
+        Frames(20);
+        Input.SetKey(KeyCode.D, false);
+        Assert.True(p.transform.position.x - at.x > 0.3f);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void Effects_AMurderersBlowStopsTheMobsRegenForThreeSeconds()
+    {
+        Character p = Enter();
+        p.AddEffect(Effect<Buff>(b => b.buffType = BuffTypes.WeaponEff_Murderer, 0f, 0f));
+        // A live skeleton, ticked by the floor as the generator's mobs are.
+        Mob mob = UnityEngine.Object.Instantiate(Prefabs.Mobs[0], p.transform.position + new Vector3(0.6f, 0), Quaternion.identity).GetComponent<Mob>();
+        GameManager.Instance.AddMob(mob.GetComponent<AIController>(), true);
+        Frames(1);
+        Face(mob.transform.position);
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Input.SetMouseButton(0, false);
+        Frames(8);
+        Assert.True(mob.BuffsContainsType(DebuffTypes.CantRegen));
+        // Three seconds on, the mark is gone and the mob heals again.
+        Frames(200);
+        Assert.False(mob.BuffsContainsType(DebuffTypes.CantRegen));
+        Assert.True(mob.canRegen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void Effects_ArrowProtectionWeakensAMobsArrowFromMidRange()
+    {
+        Character p = Enter();
+        Mob mob = Spawn(p, new Vector3(4f, 0));
+        float Shot()
+        {
+            Frames(20);
+            float hp = p.HP_cur;
+            ArrowController arrow = UnityEngine.Object.Instantiate(Prefabs.Arrow, mob.transform.position + new Vector3(-0.5f, 0), Quaternion.identity).GetComponent<ArrowController>();
+            arrow.Init(new Vector2(-1f, 0), mob.faction, 10f, source: mob.ctrl);
+            for (int i = 0; i < 120 && p.HP_cur == hp; i++)
+                Frames(1);
+            return hp - p.HP_cur;
+        }
+        float plain = Shot();
+        Assert.True(plain > 0f);
+        p.AddEffect(Effect<Buff>(b => b.buffType = BuffTypes.ItemEff_ArrowsDefence, 0f, 0f));
+        Assert.Equal(plain * 0.8f, Shot(), 3);
+        Assert.Empty(EngineHost.Errors);
+    }
+
     [Fact]
     public void Death_OfThePlayerReloadsTheDungeonFromTheWorldMap()
     {
