@@ -142,6 +142,7 @@ public class ItemsAndMobsTests : GameTest
     [Fact]
     public void J25_ABeamMobsRaySlowsTheOnePlayerItTouches()
     {
+        UnityEngine.Random.InitState(1);
         Floor();
         Spawn(Prefabs.Mobs[0], OpenCell(2) - Player.transform.position, 1, m =>
         {
@@ -161,8 +162,9 @@ public class ItemsAndMobsTests : GameTest
     [Fact]
     public void J25_AHomeKeepingMobTurnsBackToItsPost_AndAnEscaperWithNoStairsStaysPut()
     {
+        UnityEngine.Random.InitState(1);
         GameManager gm = Floor();
-        Mob guard = Spawn(Prefabs.Mobs[0], OpenCell(6) + new Vector3(0, 0.2f) - Player.transform.position, 1, m =>
+        Mob guard = Spawn(Prefabs.Mobs[0], OpenCell(6) - Player.transform.position, 1, m =>
             m.GetComponent<AIController>().behaviorsList.Add(AIController.BEHAVIORS.RETURN_HOME));
         guard.transform.rotation = Quaternion.Euler(0, 0, 90);
         Frames(60);
@@ -488,6 +490,7 @@ public class ItemsAndMobsTests : GameTest
     [Fact]
     public void J38_AGoldFetchingPetFindsTheOneCoinNearAmongMoreThanTen()
     {
+        UnityEngine.Random.InitState(1);
         GameManager gm = Floor();
         Mob dog = Spawn(Prefabs.Pets[0], new Vector3(-0.5f, 0), 1, m =>
         {
