@@ -307,7 +307,7 @@ public class PlayerTests : GameTest
     // A catacombs floor as the generator makes it, mobs and all; the player at the start.
     static Character FloorWithMobs()
     {
-        UnityEngine.Random.InitState(7);
+        UnityEngine.Random.InitState(1);
         Host.RegisterAll();
         UnityEngine.SceneManagement.SceneManager.LoadScene("floor_catacombs");
         Frames(10);
