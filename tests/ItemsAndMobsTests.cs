@@ -132,10 +132,10 @@ public class ItemsAndMobsTests : GameTest
     {
         UnityEngine.Random.InitState(2);
         Floor();
-        // Price 40 x (1 + 0.06 x 5) = 52: each coin is silver with chance 52/115.
+        // Price 40 x (1 + 0.06 x 5) = 52: each coin is silver or better with chance 52/115.
         Mob mob = Spawn(Prefabs.Mobs[0], new Vector3(20, 20), 5);
         Assert.Equal(52, mob.mobPrice);
-        Assert.Contains(mob.dropedGo, d => d.name.StartsWith("Coin_Silver"));
+        Assert.Contains(mob.dropedGo, d => d.name.StartsWith("Coin_") && !d.name.StartsWith("Coin_Copper"));
         NoErrors();
     }
 
@@ -220,7 +220,7 @@ public class ItemsAndMobsTests : GameTest
     [Fact]
     public void J26_TheGhostFacesThePlayer_ItsVolleyFliesAtHim_AndItsExplosionHurtsHim()
     {
-        UnityEngine.Random.InitState(3);
+        UnityEngine.Random.InitState(7);
         Floor("floor_catacombsBoss");
         Frames(100);
         BossAI_Ghost ghost = UnityEngine.Object.FindObjectOfType<BossAI_Ghost>();

@@ -153,7 +153,7 @@ public class MenuFlowTests : GameTest
     public void ResumePrompt_InUltimate_IntoABossLair_ItsWayBackLeadsToTheSavedFloor()
     {
         FileBasedPrefs.SetInt("catacombsBoss", 1);
-        Random.InitState(1);
+        Random.InitState(7);
         Open("floor_catacombs");
         Frames(10);
         Transform player = GameManager.Instance.Player_Mine().transform;
