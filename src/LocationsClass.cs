@@ -40,11 +40,11 @@ public class LocationsClass : MonoBehaviour
 		// arenas.
 		if (Opened && (Endless || BossArena))
 		{
-			myText = ((GameObject)Object.Instantiate(textObj, base.transform)).GetComponent<Text>();
+			myText = Instantiate(textObj, transform).GetComponent<Text>();
 			myText.transform.localPosition = textObj.transform.localPosition;
 			myText.transform.SetParent(textRoot);
 			if (BossArena)
-				MonoBehaviour.print(bossCustomString + ": " + FileBasedPrefs.GetInt(bossCustomString));
+				print(bossCustomString + ": " + FileBasedPrefs.GetInt(bossCustomString));
 			if (Endless && FileBasedPrefs.GetInt(location + "Endless") != 0)
 			{
 				myText.text = FileBasedPrefs.GetInt(location + "Endless").ToString();

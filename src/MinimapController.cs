@@ -39,14 +39,14 @@ public class MinimapController : MonoBehaviour
 		}
 		cam.orthographicSize = currentFov;
 		FileBasedPrefs.SetFloat("currentFov", currentFov);
-		if ((bool)_ffc)
+		if (_ffc)
 		{
 			_ffc.useBorder = true;
 			// The follow borders keep the view two units beyond the map origin and inside the far
 			// edge; for example, size 10 on a 40-wide map lets x range from 8 to 30.
 			_ffc.minBorder.x = cam.orthographicSize - 2f;
 			_ffc.minBorder.y = cam.orthographicSize - 2f;
-			if ((bool)GenM && (bool)GenM.GEN)
+			if (GenM && GenM.GEN)
 			{
 				_ffc.maxBorder.x = (float)GenM.GEN.sizeX - cam.orthographicSize;
 				_ffc.maxBorder.y = (float)GenM.GEN.sizeY - cam.orthographicSize;
@@ -56,7 +56,7 @@ public class MinimapController : MonoBehaviour
 
 	public void EnableFollow(bool b)
 	{
-		if ((bool)_ffc)
+		if (_ffc)
 			_ffc.stop = !b;
 	}
 
@@ -80,12 +80,12 @@ public class MinimapController : MonoBehaviour
 
 	public void SetFov()
 	{
-		if ((bool)GenM && (bool)GenM.GEN)
+		if (GenM && GenM.GEN)
 		{
 			// This fits the whole map, so the clamp is skipped and the stored zoom may fall
 			// outside its usual range.
 			currentFov = GenM.GEN.sizeX / 2;
-			base.transform.root.position = new Vector3(GenM.GEN.sizeX / 2, GenM.GEN.sizeY / 2, -10f);
+			transform.root.position = new Vector3(GenM.GEN.sizeX / 2, GenM.GEN.sizeY / 2, -10f);
 		}
 		UpdateMapBorder(false);
 	}

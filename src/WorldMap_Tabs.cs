@@ -50,9 +50,9 @@ public class WorldMap_Tabs : MonoBehaviour {
 		{
 			_tab = tabs.location;
 		}
-		Debug.Log((object)(i.ToString() + ": " + _tab));
+		Debug.Log(i.ToString() + ": " + _tab);
 		UpdateScreen();
-		if ((bool)SFXController.Instance)
+		if (SFXController.Instance)
 		{
 			SFXController.Instance.PlaySFX(SFX_click);
 		}
@@ -64,7 +64,7 @@ public class WorldMap_Tabs : MonoBehaviour {
 		// buttons.Length, which wraps to location.
 		if (Input.GetKeyDown(KeyCode.Backspace))
 		{
-			Debug.Log((object)_tab);
+			Debug.Log(_tab);
 			SelectTab((int)(_tab + 1));
 		}
 	}
