@@ -53,9 +53,9 @@ public class LocationsClass : MonoBehaviour
 			{
 				// The stored boss value is one higher than the number shown, and a result of one
 				// or less shows as blank, so a stored 3 displays "2".
-				int num = FileBasedPrefs.GetInt(bossCustomString) - 1;
-				if (num > 1)
-					myText.text = num.ToString();
+				int bossLevel = FileBasedPrefs.GetInt(bossCustomString) - 1;
+				if (bossLevel > 1)
+					myText.text = bossLevel.ToString();
 				else
 					myText.text = "";
 			}
@@ -66,12 +66,11 @@ public class LocationsClass : MonoBehaviour
 		}
 		// Any child Text whose object name is a localization key gets that key's text, including
 		// the label cloned above.
-		Text[] componentsInChildren = GetComponentsInChildren<Text>();
-		foreach (Text text in componentsInChildren)
+		foreach (Text label in GetComponentsInChildren<Text>())
 		{
-			if (LanguageManager.Instance.HasKey(text.name))
+			if (LanguageManager.Instance.HasKey(label.name))
 			{
-				text.text = LanguageManager.Instance.GetTextValue(text.name);
+				label.text = LanguageManager.Instance.GetTextValue(label.name);
 			}
 		}
 	}
