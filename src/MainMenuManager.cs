@@ -216,8 +216,8 @@ public class MainMenuManager : MonoBehaviour
     {
         // Buttons are disabled first so a second click cannot start another load while this one
         // runs.
-        Button[] but = LoadWarning.GetComponentsInChildren<Button>();
-        foreach (Button b in but) b.interactable = false;
+        Button[] buttons = LoadWarning.GetComponentsInChildren<Button>();
+        foreach (Button button in buttons) button.interactable = false;
 
         SavingData SD = Resources.Load("Save") as SavingData;
         SD.LoadData();
@@ -299,9 +299,9 @@ public class MainMenuManager : MonoBehaviour
             CheckInput.GetComponent<Animator>().SetBool("Show", true);
             // Static texts are refreshed by hand so the input panel shows the language just
             // chosen.
-            SimpleTextLanguage[] text = FindObjectsOfType<SimpleTextLanguage>();
-            foreach (var _text in text)
-                _text.ChangeLanguage();
+            SimpleTextLanguage[] texts = FindObjectsOfType<SimpleTextLanguage>();
+            foreach (var text in texts)
+                text.ChangeLanguage();
             EventSystem.current.SetSelectedGameObject(def_input);
         }
     }

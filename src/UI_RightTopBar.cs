@@ -84,9 +84,9 @@ public class UI_RightTopBar : MonoBehaviour
 
     void Start()
     {
-        GameObject pl = GameObject.FindGameObjectWithTag("Player");
-        if (pl)
-            HasPets(pl.GetComponent<PlayerController>().HasPets());
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        if (player)
+            HasPets(player.GetComponent<PlayerController>().HasPets());
     }
 
     /// <summary>

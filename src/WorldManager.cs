@@ -53,8 +53,7 @@ public class WorldManager : MonoBehaviour
         // itself is also set to 0.
         if (!string.IsNullOrEmpty(PlayerPrefs.GetString("tso__LIST")))
         {
-            var arr = PlayerPrefs.GetString("tso__LIST").Split(':');
-            foreach (var item in arr)
+            foreach (var item in PlayerPrefs.GetString("tso__LIST").Split(':'))
             {
                 PlayerPrefs.SetInt("tso_" + item, 0);
             }
@@ -297,14 +296,14 @@ public class WorldManager : MonoBehaviour
         var lang = FileBasedPrefs.GetInt("lang", 0);
         SmartLocalization.LanguageManager.Instance.ChangeLanguage(lang == 0 ? "en-US" : "ru-RU");
 
-        Text[] objs = GameObject.FindObjectsOfType<Text>();
-        for (int i = 0; i < objs.Length; i++)
+        Text[] texts = GameObject.FindObjectsOfType<Text>();
+        for (int i = 0; i < texts.Length; i++)
         {
             // Text objects named after a localization key get that key's text, and others keep
             // their own. Only active objects are found.
-            if (SmartLocalization.LanguageManager.Instance.HasKey(objs[i].name))
+            if (SmartLocalization.LanguageManager.Instance.HasKey(texts[i].name))
             {
-                objs[i].text = SmartLocalization.LanguageManager.Instance.GetTextValue(objs[i].name);
+                texts[i].text = SmartLocalization.LanguageManager.Instance.GetTextValue(texts[i].name);
             }
         }
     }
