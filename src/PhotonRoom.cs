@@ -169,23 +169,23 @@ public class PhotonRoom : MonoBehaviourPunCallbacks
 
     public void Btn_LeftRoom()
     {
-        string _text;
+        string message;
         WorldNetworkManager.WarningTypes _warningType;
 
         Debug.Log("TRY LEFT ROOM");
 
         if (PhotonNetwork.IsMasterClient && room.PlayerCount > 1)
         {
-            _text = "Вы являетесь создателем этой комнаты.\nЕсли вы покинете ее - остальные игроки также будут исключены.\n\nПродолжить?";
+            message = "Вы являетесь создателем этой комнаты.\nЕсли вы покинете ее - остальные игроки также будут исключены.\n\nПродолжить?";
         }
         else
         {
-            _text = "Покинуть эту комнату?";
+            message = "Покинуть эту комнату?";
         }
 
         _warningType = PhotonNetwork.IsMasterClient ? WorldNetworkManager.WarningTypes.LeftRoomIfMaster : WorldNetworkManager.WarningTypes.LeftRoom;
 
-        WorldNetworkManager.Instance.ShowWarning(_text, _warningType);
+        WorldNetworkManager.Instance.ShowWarning(message, _warningType);
     }
 
     public void LeftRoomConfirm()

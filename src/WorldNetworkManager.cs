@@ -80,12 +80,12 @@ public class WorldNetworkManager : MonoBehaviourPunCallbacks{
 
 
         RegionsIndex = new Dictionary<string, int>();
-        int RIindex = 0;
+        int regionIndex = 0;
         regionsDropdown.options = new List<Dropdown.OptionData>();
-        foreach (KeyValuePair<string, string> kp in Regions) {
-            regionsDropdown.options.Add(new Dropdown.OptionData(kp.Key + " (" + kp.Value + ")"));
-            RegionsIndex.Add(kp.Value, RIindex);
-            RIindex++;
+        foreach (KeyValuePair<string, string> region in Regions) {
+            regionsDropdown.options.Add(new Dropdown.OptionData(region.Key + " (" + region.Value + ")"));
+            RegionsIndex.Add(region.Value, regionIndex);
+            regionIndex++;
         }
     }
 
@@ -214,11 +214,11 @@ public class WorldNetworkManager : MonoBehaviourPunCallbacks{
 
         ShowRooms(true);
 
-        ExitGames.Client.Photon.Hashtable data2Set = new ExitGames.Client.Photon.Hashtable();
-        data2Set.Add("playerGuildLvl", FileBasedPrefs.GetInt("guildLvl", 0));
-        data2Set.Add("playerCharLvl", FileBasedPrefs.GetInt("realLvl_" + FileBasedPrefs.GetInt("curChar", 0), 0));
-        data2Set.Add("playerClass", FileBasedPrefs.GetInt("curChar", 0).ToString());
-        PhotonNetwork.LocalPlayer.SetCustomProperties(data2Set);
+        ExitGames.Client.Photon.Hashtable playerProperties = new ExitGames.Client.Photon.Hashtable();
+        playerProperties.Add("playerGuildLvl", FileBasedPrefs.GetInt("guildLvl", 0));
+        playerProperties.Add("playerCharLvl", FileBasedPrefs.GetInt("realLvl_" + FileBasedPrefs.GetInt("curChar", 0), 0));
+        playerProperties.Add("playerClass", FileBasedPrefs.GetInt("curChar", 0).ToString());
+        PhotonNetwork.LocalPlayer.SetCustomProperties(playerProperties);
 
         regionTitle.text = WManager.locationsList[WManager.locationIndex].Name;
         initialized = true;
@@ -303,8 +303,8 @@ public class WorldNetworkManager : MonoBehaviourPunCallbacks{
             for (int i = 0; i < roomList.Count; i++) {
 
                 if(roomList[i] != null && roomList[i].PlayerCount > 0) {
-                    GameObject temp = Instantiate(roomObjPREFAB, roomsContainerRoot);
-                    temp.GetComponent<RoomContainer>().Initialize(i, roomList[i]);
+                    GameObject roomObj = Instantiate(roomObjPREFAB, roomsContainerRoot);
+                    roomObj.GetComponent<RoomContainer>().Initialize(i, roomList[i]);
                 }
             }
         }
@@ -317,13 +317,13 @@ public class WorldNetworkManager : MonoBehaviourPunCallbacks{
 
         if(initialized && PhotonNetwork.IsConnected) {
 
-            string cRegion = regionsDropdown.options[regionsDropdown.value].text.Split(new string[] { " (" }, System.StringSplitOptions.None)[0];
+            string regionName = regionsDropdown.options[regionsDropdown.value].text.Split(new string[] { " (" }, System.StringSplitOptions.None)[0];
 
-            nextRegion = Regions[cRegion];
+            nextRegion = Regions[regionName];
             shouldChangeRegion = true;
             PhotonNetwork.Disconnect();
 
-            Debug.LogError("!!! : " + Regions[cRegion]);
+            Debug.LogError("!!! : " + Regions[regionName]);
         }
     }
 
@@ -373,17 +373,17 @@ public class WorldNetworkManager : MonoBehaviourPunCallbacks{
         RoomOptions roomOptions = new RoomOptions() { MaxPlayers = crw_playersCount, IsOpen = true, IsVisible = true };
         roomOptions.CustomRoomPropertiesForLobby = new string[] { "C0", "hostGuildLvl", "hostCharLvl", "hostClass", "minJoinLvl", "startFloor" };
 
-        ExitGames.Client.Photon.Hashtable data2Set = new ExitGames.Client.Photon.Hashtable();
+        ExitGames.Client.Photon.Hashtable roomProperties = new ExitGames.Client.Photon.Hashtable();
 
-        data2Set.Add("C0", WManager.locationsList[WManager.locationIndex].location.ToString());
-        data2Set.Add("pass", crw_usePassword.isOn ? crw_password.text : "");
+        roomProperties.Add("C0", WManager.locationsList[WManager.locationIndex].location.ToString());
+        roomProperties.Add("pass", crw_usePassword.isOn ? crw_password.text : "");
 
-        data2Set.Add("hostGuildLvl", FileBasedPrefs.GetInt("guildLvl", 0));
-        data2Set.Add("hostCharLvl", FileBasedPrefs.GetInt("realLvl_" + FileBasedPrefs.GetInt("curChar", 0), 0));
-        data2Set.Add("hostClass", FileBasedPrefs.GetInt("curChar", 0));
-        data2Set.Add("minJoinLvl", 0);
-        data2Set.Add("startFloor", 1);
-        roomOptions.CustomRoomProperties = data2Set;
+        roomProperties.Add("hostGuildLvl", FileBasedPrefs.GetInt("guildLvl", 0));
+        roomProperties.Add("hostCharLvl", FileBasedPrefs.GetInt("realLvl_" + FileBasedPrefs.GetInt("curChar", 0), 0));
+        roomProperties.Add("hostClass", FileBasedPrefs.GetInt("curChar", 0));
+        roomProperties.Add("minJoinLvl", 0);
+        roomProperties.Add("startFloor", 1);
+        roomOptions.CustomRoomProperties = roomProperties;
 
 
 
