@@ -46,10 +46,10 @@ public class InEditor_Console : MonoBehaviour
 
     public void DebugLine(string line)
     {
-        GameObject tmp = Instantiate(consoleLinePrefab, consoleContainer);
-        tmp.GetComponent<Text>().text = line;
+        GameObject lineObj = Instantiate(consoleLinePrefab, consoleContainer);
+        lineObj.GetComponent<Text>().text = line;
         // Newest line goes first, so the oldest line is always the last child.
-        tmp.transform.SetAsFirstSibling();
+        lineObj.transform.SetAsFirstSibling();
 
         // The oldest line is destroyed at once, so childCount drops before the next call of the
         // same frame, which removes the next old line.

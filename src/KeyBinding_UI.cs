@@ -56,15 +56,15 @@ public class KeyBinding_UI : MonoBehaviour
     /// <summary>
     /// Navigation is a struct, so each change is made on a copy and then assigned back.
     /// </summary>
-    private void Nav(int i, int index)
+    private void Nav(int row, int column)
     {
-        nav = ContainerTransform.GetChild( i ).GetChild( index ).GetComponent<Button>().navigation;
-        nav.selectOnUp = ContainerTransform.GetChild( i - 1 ).GetChild( index ).GetComponent<Button>();
-        ContainerTransform.GetChild( i ).GetChild( index ).GetComponent<Button>().navigation = nav;
+        nav = ContainerTransform.GetChild( row ).GetChild( column ).GetComponent<Button>().navigation;
+        nav.selectOnUp = ContainerTransform.GetChild( row - 1 ).GetChild( column ).GetComponent<Button>();
+        ContainerTransform.GetChild( row ).GetChild( column ).GetComponent<Button>().navigation = nav;
 
-        nav = ContainerTransform.GetChild( i - 1 ).GetChild( index ).GetComponent<Button>().navigation;
-        nav.selectOnDown = ContainerTransform.GetChild( i ).GetChild( index ).GetComponent<Button>();
-        ContainerTransform.GetChild( i - 1 ).GetChild( index ).GetComponent<Button>().navigation = nav;
+        nav = ContainerTransform.GetChild( row - 1 ).GetChild( column ).GetComponent<Button>().navigation;
+        nav.selectOnDown = ContainerTransform.GetChild( row ).GetChild( column ).GetComponent<Button>();
+        ContainerTransform.GetChild( row - 1 ).GetChild( column ).GetComponent<Button>().navigation = nav;
     }
 
     /// <summary>
