@@ -107,7 +107,7 @@ public class KeyBinding : MonoBehaviour
         // Action 0 counts as "A", and so does the gamepad's Action1 button. The gamepad button is
         // only accepted while a device was the last input, so a bound key and the gamepad face
         // button both confirm.
-        if (GetButtonUp(0, false))
+        if (GetButtonUp((int)AllButtons.Confirm, false))
             return true;
 
         if (Instance.playerActions.LastInputType == BindingSourceType.DeviceBindingSource && InputManager.ActiveDevice.GetControl(InControl.InputControlType.Action1).WasReleased)
@@ -120,7 +120,7 @@ public class KeyBinding : MonoBehaviour
         if (!Instance)
             return false;
 
-        if (GetButtonDown(0, false))
+        if (GetButtonDown((int)AllButtons.Confirm, false))
             return true;
 
         if (Instance.playerActions.LastInputType == BindingSourceType.DeviceBindingSource && InputManager.ActiveDevice.GetControl(InControl.InputControlType.Action1).WasPressed)

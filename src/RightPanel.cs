@@ -43,11 +43,11 @@ public class RightPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             // ignored.
             if (!GameManager.Instance || GameManager.Instance.inputType != GameManager.InputTypes.ARROWS)
             {
-                if (disableOnNoMana && KeyBinding.GetButtonUp(9, false))
+                if (disableOnNoMana && KeyBinding.GetButtonUp((int)AllButtons.Run, false))
                 {
                     disableOnNoMana = false;
                 }
-                panelPress = (KeyBinding.GetButton(9, false));
+                panelPress = (KeyBinding.GetButton((int)AllButtons.Run, false));
             }
         }
         // While the lock is set, every input path reports not pressed.

@@ -181,7 +181,7 @@ public class WorldManager : MonoBehaviour
                 ButBack();
             }
 
-            if (KeyBinding.GetButtonDown(10, true) && GameObject.Find("ButtonNext").GetComponent<Button>().interactable && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD)
+            if (KeyBinding.GetButtonDown((int)AllButtons.Pause, true) && GameObject.Find("ButtonNext").GetComponent<Button>().interactable && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD)
             {
                 ButStartGame();
             }
