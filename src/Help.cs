@@ -29,15 +29,15 @@ public class Help : MonoBehaviour
     /// An empty key falls back to the player's helpID. Time pauses only when there is no
     /// GameManager or it is not connected.
     /// </summary>
-    public void HelpShow(string s)
+    public void HelpShow(string key)
     {
         if (SFX)
             SFX.PlaySFX(ClickSound, SFX.transform.position);
         TextBox.SetActive(true);
-        if (s == "" && FindObjectOfType<Character>())
-            s = FindObjectOfType<Character>().helpID;
-        // s is a Smart Localization key, not display text.
-        text.text = LanguageManager.Instance.GetTextValue(s);
+        if (key == "" && FindObjectOfType<Character>())
+            key = FindObjectOfType<Character>().helpID;
+        // The key is a Smart Localization key, not display text.
+        text.text = LanguageManager.Instance.GetTextValue(key);
         if (!GameManager.Instance || !GameManager.Instance.isConnected)
             Time.timeScale = 0;
     }

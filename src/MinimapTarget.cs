@@ -17,9 +17,9 @@ public class MinimapTarget : MonoBehaviour {
 	{
 		// Map detail level from saved prefs; values below 1 are raised to 1, and each higher level
 		// reveals more icon types.
-		int map_prefs = FileBasedPrefs.GetInt ("bld_map", 1);
-		if (map_prefs < 1) {
-			map_prefs = 1;
+		int mapLevel = FileBasedPrefs.GetInt ("bld_map", 1);
+		if (mapLevel < 1) {
+			mapLevel = 1;
 		}
 		// Characters, friendlies and floor always get an icon. Enemies need level 2 and
 		// environment needs level 3.
@@ -32,14 +32,14 @@ public class MinimapTarget : MonoBehaviour {
 		case MinimapTypes.enemy:
 			// CreateIcon returns early if an icon already exists, so calling it here again is
 			// harmless.
-			if (map_prefs >= 2) {
+			if (mapLevel >= 2) {
 				CreateIcon ();
 				_minimapIcon.color = minimapType == MinimapTypes.enemy ? Color.red : Color.magenta;
 			}
 			// At level 4 and up, the red shade scales with XP_price. For example, a normal mob
 			// with XP_price 70 gets red 0.3 + 0.5 = 0.8. Stronger priorities start at 0.4 and
 			// reach full red at XP_price 100.
-			if (map_prefs >= 4 && GetComponentInChildren<Mob> ()) {
+			if (mapLevel >= 4 && GetComponentInChildren<Mob> ()) {
 				if (GetComponentInChildren<Mob> ().mobPriority == Mob.MobPriority.normal) {
 					_minimapIcon.color = new Color (0.3f + Mathf.Clamp01 (GetComponentInChildren<Mob> ().XP_price / 140f), 0, 0);
 				} else {
@@ -48,12 +48,12 @@ public class MinimapTarget : MonoBehaviour {
 			}
 			break;
 		case MinimapTypes.environment:
-			if (map_prefs >= 3) {
+			if (mapLevel >= 3) {
 				CreateIcon ();
 			}
 			// At level 5 and up, container icons turn bluer with price and reach full blue at
 			// price 1000. If level 5 is reached, level 3 already holds, so the icon exists here.
-			if (map_prefs >= 5 && GetComponentInChildren<Container> ()) {
+			if (mapLevel >= 5 && GetComponentInChildren<Container> ()) {
 				_minimapIcon.color = new Color (0, 0.1f, Mathf.Clamp01 (GetComponentInChildren<Container> ().price / 1000f));
 			}
 			break;

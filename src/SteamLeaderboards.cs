@@ -72,12 +72,12 @@ public class SteamLeaderboards : MonoBehaviour
     }
 
     /// <summary>
-    /// The score argument is a location index, since WorldManager passes locationIndex. Only 1, 2,
+    /// The argument is a location index, since WorldManager passes locationIndex. Only 1, 2,
     /// 5, 7, 9 and 12 have boards. Any other index does nothing, and the popup does not open.
     /// </summary>
-    public static void UpdateScore(int score, bool loadUser = true)
+    public static void UpdateScore(int locationIndex, bool loadUser = true)
     {
-        switch (score)
+        switch (locationIndex)
         {
             case 1:
                             // With loadUser, the around-user request for 12 entries runs alongside

@@ -33,10 +33,10 @@ public class TipsManager : MonoBehaviour {
 			Destroy(this);
 	}
 	
-	public void OnObjectSelected(Vector2 position, TipOnSelect tipObject, string s, bool left, bool showBG, Vector2 customSize)
+	public void OnObjectSelected(Vector2 position, TipOnSelect tipObject, string tipText, bool left, bool showBG, Vector2 customSize)
 	{
 		tipBG.enabled = showBG;
-		tip.text = s;
+		tip.text = tipText;
 		tipBG.transform.position = position;
 		// Pivot goes to the top corner on the side facing away from the element, so the tip grows
 		// away from the anchor.

@@ -69,34 +69,34 @@ public class TutorialNew : MonoBehaviour
 			this.right = right;
 			index = 0;
 
-			string which = "";
+			string hint = "";
 
 			if (canClose)
 			{
 				if (GameManager.Instance.inputType == GameManager.InputTypes.PC)
-					which = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press E to continue- </color>") : ("\n\n<color=white> -нажмите E чтобы продолжить- </color>");
+					hint = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press E to continue- </color>") : ("\n\n<color=white> -нажмите E чтобы продолжить- </color>");
 				else if (GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
-					which = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press A to continue- </color>") : ("\n\n<color=white> -нажмите A чтобы продолжить- </color>");
+					hint = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press A to continue- </color>") : ("\n\n<color=white> -нажмите A чтобы продолжить- </color>");
 				else
-					which = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press to continue- </color>") : ("\n\n<color=white> -нажмите чтобы продолжить- </color>");
+					hint = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press to continue- </color>") : ("\n\n<color=white> -нажмите чтобы продолжить- </color>");
 			}
 			else if (right)
 			{
 				if (GameManager.Instance.inputType == GameManager.InputTypes.PC)
-					which = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press TAB to continue- </color>") : ("\n\n<color=white> -нажмите TAB чтобы продолжить- </color>");
+					hint = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press TAB to continue- </color>") : ("\n\n<color=white> -нажмите TAB чтобы продолжить- </color>");
 				else if (GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
-					which = (FileBasedPrefs.GetInt("lang", 0) == 0 ? "\n\n<color=white> -press BACK to continue- </color>" : "\n\n<color=white> -нажмите BACK чтобы продолжить- </color>");
+					hint = (FileBasedPrefs.GetInt("lang", 0) == 0 ? "\n\n<color=white> -press BACK to continue- </color>" : "\n\n<color=white> -нажмите BACK чтобы продолжить- </color>");
 			}
 
 			if (right)
 			{
 				animator.Play(show);
-				tutorialText.text = strs[index] + which;
+				tutorialText.text = strs[index] + hint;
 			} else
 			{
 				print(showLeft);
 				animator.Play(showLeft);
-				tutorialTextLeft.text = strs[index] + which;
+				tutorialTextLeft.text = strs[index] + hint;
 			}
 			CC.dialogueOffset = true;
 			this.strs = strs;
@@ -185,21 +185,21 @@ public class TutorialNew : MonoBehaviour
 
 		showed = true;
 
-		string which = "";
+		string hint = "";
 		if (canClose)
 		{
 			if (GameManager.Instance.inputType == GameManager.InputTypes.PC)
-				which = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press E to continue- </color>") : ("\n\n<color=white> -нажмите E чтобы продолжить- </color>");
+				hint = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press E to continue- </color>") : ("\n\n<color=white> -нажмите E чтобы продолжить- </color>");
 			else if (GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
-				which = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press A to continue- </color>") : ("\n\n<color=white> -нажмите A чтобы продолжить- </color>");
+				hint = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press A to continue- </color>") : ("\n\n<color=white> -нажмите A чтобы продолжить- </color>");
 			else
-				which = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press to continue- </color>") : ("\n\n<color=white> -нажмите чтобы продолжить- </color>");
+				hint = FileBasedPrefs.GetInt("lang", 0) == 0 ? ("\n\n<color=white> -press to continue- </color>") : ("\n\n<color=white> -нажмите чтобы продолжить- </color>");
 		}
 
 		if (right)
-			tutorialText.text = strs[index] + (canClose ? which : "");
+			tutorialText.text = strs[index] + (canClose ? hint : "");
 
 		else
-			tutorialTextLeft.text = strs[index] + (canClose ? which : "");
+			tutorialTextLeft.text = strs[index] + (canClose ? hint : "");
 	}
 }
