@@ -46,9 +46,9 @@ public class SoundManager : MonoBehaviour {
         AudioVolume[] sounds = FindObjectsOfType<AudioVolume>();
         if (sounds.Length > 0)
         {
-            foreach (AudioVolume s in sounds)
+            foreach (AudioVolume volume in sounds)
             {
-                s.ChangeVolume(soundSlider.value);
+                volume.ChangeVolume(soundSlider.value);
             }
         }
 
