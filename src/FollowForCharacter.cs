@@ -22,7 +22,7 @@ public class FollowForCharacter : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		if (!target && (bool)Object.FindObjectOfType<PlayerController>())
+		if (!target && Object.FindObjectOfType<PlayerController>())
 			target = Object.FindObjectOfType<PlayerController>().transform;
 		if (target == null || Time.timeScale == 0f || stop)
 			return;
@@ -34,6 +34,6 @@ public class FollowForCharacter : MonoBehaviour
 			targetPos.x = Mathf.Clamp(targetPos.x, minBorder.x, maxBorder.x);
 			targetPos.y = Mathf.Clamp(targetPos.y, minBorder.y, maxBorder.y);
 		}
-		base.transform.position = targetPos;
+		transform.position = targetPos;
 	}
 }

@@ -20,7 +20,7 @@ public class MercenaryController : MonoBehaviour
 	{
 		// The short wait lets the creature finish setting up before its health is checked.
 		yield return new WaitForSeconds(0.1f);
-		Debug.Log((object)(base.gameObject.name + " has fullHP: " + GetComponent<Creature>().FullHP));
+		Debug.Log(gameObject.name + " has fullHP: " + GetComponent<Creature>().FullHP);
 		// A damaged mercenary is left alone.
 		if (!GetComponent<Creature>().FullHP)
 		{
@@ -31,36 +31,36 @@ public class MercenaryController : MonoBehaviour
 		bool destroy = false;
 		if (FileBasedPrefs.GetInt("waterDung", 0) < 1)
 		{
-			Debug.Log((object)(base.gameObject.name + " is destroyed because it's too early (WD lvl: " + FileBasedPrefs.GetInt("waterDung", 0) + ")"));
+			Debug.Log(gameObject.name + " is destroyed because it's too early (WD lvl: " + FileBasedPrefs.GetInt("waterDung", 0) + ")");
 			destroy = true;
 		}
 		else if (((PlayerController)GameManager.Instance.Player_Mine().ctrl).HasPet(GetComponent<Creature>().creatureID))
 		{
-			Debug.Log((object)(base.gameObject.name + " is destroyed because already exist"));
+			Debug.Log(gameObject.name + " is destroyed because already exist");
 			destroy = true;
 		}
 		else if (PlayerPrefs.GetInt("curDeep", 1) >= minFloor || FileBasedPrefs.GetInt("realDeep", 1) >= minFloor)
 		{
 			float random = UnityEngine.Random.value;
-			Debug.Log((object)(base.gameObject.name + " chance: " + random + " (need: " + chanceAfterMinFloor + ", so: " + (random > chanceAfterMinFloor) + ")"));
+			Debug.Log(gameObject.name + " chance: " + random + " (need: " + chanceAfterMinFloor + ", so: " + (random > chanceAfterMinFloor) + ")");
 			if (random > chanceAfterMinFloor)
 			{
-				Debug.Log((object)(base.gameObject.name + " is destroyed because haven't luck (after min floor)"));
+				Debug.Log(gameObject.name + " is destroyed because haven't luck (after min floor)");
 				destroy = true;
 			}
 		}
 		else
 		{
-			float random2 = UnityEngine.Random.value;
-			Debug.Log((object)(base.gameObject.name + " chance: " + random2 + " (need: " + chanceBeforeMinFloor + ", so: " + (random2 > chanceBeforeMinFloor) + ")"));
-			if (random2 > chanceBeforeMinFloor)
+			float random = UnityEngine.Random.value;
+			Debug.Log(gameObject.name + " chance: " + random + " (need: " + chanceBeforeMinFloor + ", so: " + (random > chanceBeforeMinFloor) + ")");
+			if (random > chanceBeforeMinFloor)
 			{
 				// Below minFloor, after more than 3 misses in a row, an unlucky roll still keeps
 				// the mercenary.
 				int missedCount = FileBasedPrefs.GetInt("mercenary_" + GetComponent<Creature>().creatureID, 0);
 				if (missedCount <= 3)
 				{
-					Debug.Log((object)(base.gameObject.name + " is destroyed because haven't luck (before min floor)"));
+					Debug.Log(gameObject.name + " is destroyed because haven't luck (before min floor)");
 					destroy = true;
 				}
 			}
@@ -70,7 +70,7 @@ public class MercenaryController : MonoBehaviour
 		if (destroy || DungeonSaving.HaveSave() || DungeonSaving.HaveStaticSave())
 		{
 			FileBasedPrefs.SetInt("mercenary_" + GetComponent<Creature>().creatureID, FileBasedPrefs.GetInt("mercenary_" + GetComponent<Creature>().creatureID, 0) + 1);
-			Object.Destroy(base.gameObject);
+			Object.Destroy(gameObject);
 			yield break;
 		}
 		// The miss counter resets only when a mercenary actually appears.
@@ -80,7 +80,7 @@ public class MercenaryController : MonoBehaviour
 		GetComponent<Creature>().lvl = (int)RoundToFraction(GameManager.Instance.curDungLvl, 5f);
 		GetComponent<Mob>().Init();
 		GetComponent<Mob>().mobPrice = (int)RoundToFraction(GetComponent<Mob>().mobPrice, 250f);
-		base.transform.localScale = Vector3.one;
+		transform.localScale = Vector3.one;
 	}
 
 	public static float RoundToFraction(float value, float fraction)
@@ -93,7 +93,7 @@ public class MercenaryController : MonoBehaviour
 	public static void SetAsMercenary(Creature hiringPet)
 	{
 		// Falls back to the tagged Player object when no GameManager player is available.
-		if ((bool)GameManager.Instance && (bool)GameManager.Instance.Player_Mine())
+		if (GameManager.Instance && GameManager.Instance.Player_Mine())
 		{
 			((PlayerController)GameManager.Instance.Player_Mine().ctrl).AddPet(hiringPet.gameObject, false);
 		}
@@ -103,7 +103,7 @@ public class MercenaryController : MonoBehaviour
 		}
 		hiringPet.gameObject.layer = LayerMask.NameToLayer("Pets");
 		hiringPet.GetComponent<Rigidbody2D>().useAutoMass = true;
-		if ((bool)hiringPet.GetComponentInChildren<UsableObject>())
+		if (hiringPet.GetComponentInChildren<UsableObject>())
 		{
 			// The hire prompt is turned off so a hired pet can't be hired again.
 			hiringPet.GetComponentInChildren<UsableObject>().gameObject.SetActive(false);

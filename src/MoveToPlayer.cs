@@ -10,10 +10,10 @@ public class MoveToPlayer : MonoBehaviour
 	{
 		if (!target)
 			target = Object.FindObjectOfType<PlayerController>().transform;
-		distance = (target.transform.position - base.transform.position).sqrMagnitude;
+		distance = (target.transform.position - transform.position).sqrMagnitude;
 		// The squared distance 4 means the parent drifts toward the player only within 2 units,
 		// moving faster the farther away it is.
 		if (distance < 4f)
-			base.transform.parent.Translate((target.transform.position - base.transform.position) * Time.deltaTime);
+			transform.parent.Translate((target.transform.position - transform.position) * Time.deltaTime);
 	}
 }

@@ -17,11 +17,11 @@ public class RangeTrigger : MonoBehaviour
 	/// </summary>
 	private IEnumerator Start()
 	{
-		if ((bool)GetComponentInParent<Creature>())
+		if (GetComponentInParent<Creature>())
 		{
 			faction = GetComponentInParent<Creature>().faction;
 		}
-		else if ((bool)AC)
+		else if (AC)
 		{
 			while (!AC.inited)
 			{
@@ -35,7 +35,7 @@ public class RangeTrigger : MonoBehaviour
 	{
 		// Enter and exit events are ignored until the arrow is ready, so targets that touch it
 		// earlier are never recorded.
-		if ((bool)AC && !AC.inited)
+		if (AC && !AC.inited)
 			return;
 		if (!coll.GetComponent<Creature>())
 			return;
@@ -48,7 +48,7 @@ public class RangeTrigger : MonoBehaviour
 
 	private void OnTriggerExit2D(Collider2D coll)
 	{
-		if ((bool)AC && !AC.inited)
+		if (AC && !AC.inited)
 			return;
 		if (targetsList.Contains(coll.transform))
 			targetsList.Remove(coll.transform);
@@ -61,10 +61,10 @@ public class RangeTrigger : MonoBehaviour
 			return;
 		// This walks backwards so RemoveAt does not skip entries; destroyed or inactive targets
 		// are dropped.
-		for (int num = targetsList.Count - 1; num >= 0; num--)
+		for (int i = targetsList.Count - 1; i >= 0; i--)
 		{
-			if (!targetsList[num] || !targetsList[num].gameObject.activeInHierarchy)
-				targetsList.RemoveAt(num);
+			if (!targetsList[i] || !targetsList[i].gameObject.activeInHierarchy)
+				targetsList.RemoveAt(i);
 		}
 	}
 }
