@@ -392,12 +392,12 @@ public class AIController : Controller {
 			// facing.
 			if (continusAttack && CA_effectGO.activeInHierarchy && LR != null) {
 				LR.SetPosition (0, CA_effectGO.transform.position);
-				Vector2 temp = myTransform.position + (myTransform.right * CA_distance);
+				Vector2 beamEnd = myTransform.position + (myTransform.right * CA_distance);
 				if(Physics2D.Raycast (transform.position, myTransform.right, CA_distance, obstaclesLayer))
 				{
-					temp = Physics2D.Raycast (transform.position, myTransform.right, CA_distance, obstaclesLayer).point;
+					beamEnd = Physics2D.Raycast (transform.position, myTransform.right, CA_distance, obstaclesLayer).point;
 				}
-				LR.SetPosition (1, temp);
+				LR.SetPosition (1, beamEnd);
 			}
 			// Summoned minions are updated from their summoner, not on their own.
 			if (spawnList.Count > 0) {
@@ -525,12 +525,12 @@ public class AIController : Controller {
                     return;
                 }
             }
-			float asd = (transform.position - followTarget.position).sqrMagnitude;
+			float followDistance = (transform.position - followTarget.position).sqrMagnitude;
 			// 1.3 is about 1.14 squared. Within that, the follower stops and turns to face its
 			// leader. Beyond 5 (about 2.24 squared) it runs faster.
-			if (asd > 1.3f) {
-                asd = (transform.position - followTarget.position).sqrMagnitude;
-                if (asd > 5f) {
+			if (followDistance > 1.3f) {
+                followDistance = (transform.position - followTarget.position).sqrMagnitude;
+                if (followDistance > 5f) {
 					runSpeed = 1.35f;
 				} else {
 					runSpeed = 0.95f;
@@ -548,21 +548,21 @@ public class AIController : Controller {
         }
         #region Return to start position (if BEHAVIOURS.RETURN_HOME)
 
-        bool target_position = true;
-        bool target_position2 = true;
+        bool atHome = true;
+        bool turnedHome = true;
         float distace = 0;
         if (behaviorsList.Contains(BEHAVIORS.RETURN_HOME))
             {
                 distace = ((Vector2)transform.position - startPosition).sqrMagnitude;
                 // startPosDistance is compared to a squared distance, so the default of 1 means 1
                 // unit.
-                target_position = distace < startPosDistance;
+                atHome = distace < startPosDistance;
                 // A turn back to the home angle is needed only when off by more than 10 degrees,
                 // and not while an NPC is in a fight.
-                target_position2 = !(Quaternion.Angle(transform.rotation, startRotation) > 10 && (!(_creature is NPC) || !((NPC)_creature).atFight));
+                turnedHome = !(Quaternion.Angle(transform.rotation, startRotation) > 10 && (!(_creature is NPC) || !((NPC)_creature).atFight));
             }
-            if (behaviorsList.Contains (BEHAVIORS.RETURN_HOME) && (!target_position || !target_position2)) {
-			if (!target_position) {
+            if (behaviorsList.Contains (BEHAVIORS.RETURN_HOME) && (!atHome || !turnedHome)) {
+			if (!atHome) {
 				MoveMain (startPosition, distace);
 				return;
 			} else {
@@ -909,11 +909,11 @@ public class AIController : Controller {
 	/// </summary>
 	public bool HasTarget()
 	{
-		bool a = _target != null && _target.gameObject.activeInHierarchy;
-		if (!a) {
+		bool hasTarget = _target != null && _target.gameObject.activeInHierarchy;
+		if (!hasTarget) {
 			_target = null;
 		}
-		return a;
+		return hasTarget;
 	}
 	/// <summary>
 	/// Called from an animation event of the "WizHeal" trigger. With both lists filled, there is a
@@ -922,26 +922,26 @@ public class AIController : Controller {
 	public void MagicEvent() {
 		if (behaviorsList.Contains (BEHAVIORS.USE_MAGIC_BUFF) && MagicBuffsList.Count>0) {
 			if (UnityEngine.Random.value < 0.5f || MagicDebuffsList.Count==0) {
-				int temp = 0;
+				int buffIndex = 0;
 				if (MagicBuffsList.Count > 1) {
-					temp = UnityEngine.Random.Range (0, MagicBuffsList.Count);
+					buffIndex = UnityEngine.Random.Range (0, MagicBuffsList.Count);
 				}
 				foreach (Collider2D hit in Physics2D.OverlapCircleAll((Vector2)transform.position, 6f, targets)) {
 					if (hit.GetComponent<Creature> () != null && hit.GetComponent<Creature> ().faction == _creature.faction && !ObstacleToTarget(hit.transform.position, true)) {
-						hit.GetComponent<Creature> ().AddEffect (MagicBuffsList[temp]);
+						hit.GetComponent<Creature> ().AddEffect (MagicBuffsList[buffIndex]);
 					}
 				}
 				return;
 			}
 		}
 		if (behaviorsList.Contains (BEHAVIORS.USE_MAGIC_DEBUFF) && MagicDebuffsList.Count>0) {
-			int temp = 0;
+			int debuffIndex = 0;
 			if (MagicDebuffsList.Count > 1) {
-				temp = UnityEngine.Random.Range (0, MagicDebuffsList.Count);
+				debuffIndex = UnityEngine.Random.Range (0, MagicDebuffsList.Count);
 			}
 			foreach (Collider2D hit in Physics2D.OverlapCircleAll((Vector2)transform.position, 6f, targets)) {
 				if (hit.GetComponent<Creature> () != null && hit.GetComponent<Creature> ().faction != _creature.faction && !ObstacleToTarget(hit.transform.position, true)) {
-					hit.GetComponent<Creature> ().AddEffect (MagicDebuffsList[temp]);
+					hit.GetComponent<Creature> ().AddEffect (MagicDebuffsList[debuffIndex]);
 				}
 			}
 		}
@@ -1031,16 +1031,16 @@ public class AIController : Controller {
 								_hitsList[i].GetComponent<Creature>().SetDamage(_hitsList[i].GetComponent<Creature>().faction != _creature.faction? _creature.Damage / 12 : 0.1f, 1f, false,this);
 							}
 							if (CA_Debuffs.Count > 0) {
-								int temp = (CA_Debuffs.Count == 1) ? 0 : UnityEngine.Random.Range (0, CA_Debuffs.Count);
+								int debuffIndex = (CA_Debuffs.Count == 1) ? 0 : UnityEngine.Random.Range (0, CA_Debuffs.Count);
 								// A debuff is added only if it is not already on the target, so it
 								// is not stacked every tick.
-								if (!_hitsList [i].GetComponent<Creature> ().BuffsContains(CA_Debuffs[temp])) {
-									if (CA_Debuffs [temp].debuffType == DebuffTypes.Pertification) {
-										_hitsList [i].GetComponent<Creature> ().AddPetrification (CA_Debuffs [temp]);
-									} else if (CA_Debuffs [temp].debuffType == DebuffTypes.Poison) {
-										_hitsList [i].GetComponent<Creature> ().AddPoison (CA_Debuffs [temp]);
+								if (!_hitsList [i].GetComponent<Creature> ().BuffsContains(CA_Debuffs[debuffIndex])) {
+									if (CA_Debuffs [debuffIndex].debuffType == DebuffTypes.Pertification) {
+										_hitsList [i].GetComponent<Creature> ().AddPetrification (CA_Debuffs [debuffIndex]);
+									} else if (CA_Debuffs [debuffIndex].debuffType == DebuffTypes.Poison) {
+										_hitsList [i].GetComponent<Creature> ().AddPoison (CA_Debuffs [debuffIndex]);
 									} else {
-										_hitsList [i].GetComponent<Creature> ().AddEffect (CA_Debuffs [temp]);
+										_hitsList [i].GetComponent<Creature> ().AddEffect (CA_Debuffs [debuffIndex]);
 									}
 								}
 							}
@@ -1415,12 +1415,12 @@ public class AIController : Controller {
 		}
 
 		if (behaviorsList.Contains (BEHAVIORS.SPAWN_AT_FIGHT)  && spawnList.Count > 0) {
-			foreach(GameObject childer in spawnList)
+			foreach(GameObject minion in spawnList)
 			{
-				if (childer != null) {
+				if (minion != null) {
 					// Minions get their remaining HP plus one as damage, which is enough to kill
 					// them.
-					childer.GetComponent<Creature> ().SetDamage (childer.GetComponent<Creature> ().HP_cur + 1f, 1f, false);
+					minion.GetComponent<Creature> ().SetDamage (minion.GetComponent<Creature> ().HP_cur + 1f, 1f, false);
 				}
 			}
 		}
@@ -1441,38 +1441,38 @@ public class AIController : Controller {
 			for (int i = UnityEngine.Random.Range(1, 4); i > 0; i--) {
 				GameObject _new = PhotonNetwork.Instantiate (spawnedGo.name,(Vector2)transform.position + new Vector2 (UnityEngine.Random.Range (-0.5f, 0.5f), UnityEngine.Random.Range (-0.5f, 0.5f)), myTransform.rotation, 0, null);
 				_new.SetActive (true);
-				Mob Mob1 = _new.GetComponent<Mob>();
+				Mob split = _new.GetComponent<Mob>();
 				// Each split has a fifth of the health and level, a sixth of the damage, and at
 				// least 1 XP. Level 12 gives level 2, and 5 XP gives 1.
-				Mob1.HP_cur /= 5f;
-				Mob1.HP_max /= 5f;
-				Mob1.attackDamage /= 6f;
-				Mob1.lvl /= 5;
-				Mob1.mobPrice /= 15;
-				Mob1.mobPriority = Mob.MobPriority.normal;
-				Mob1.upper = Mob.MobUppers.normal;
-				Mob1.XP_price /= 10;
-				Mob1.XP_price = Mathf.Clamp (Mob1.XP_price, 1, 999);
-                Mob1.buffsList.Clear();
-				Mob1.dropedGo.Clear ();
+				split.HP_cur /= 5f;
+				split.HP_max /= 5f;
+				split.attackDamage /= 6f;
+				split.lvl /= 5;
+				split.mobPrice /= 15;
+				split.mobPriority = Mob.MobPriority.normal;
+				split.upper = Mob.MobUppers.normal;
+				split.XP_price /= 10;
+				split.XP_price = Mathf.Clamp (split.XP_price, 1, 999);
+                split.buffsList.Clear();
+				split.dropedGo.Clear ();
 				// A controlled parent's splits go back to its original faction.
 				if (friendly) {
-					Mob1.faction = oldFaction;
+					split.faction = oldFaction;
 				}
-				if (Mob1.transform.childCount > 2) {
-					Destroy (Mob1.transform.GetChild (2).gameObject);
+				if (split.transform.childCount > 2) {
+					Destroy (split.transform.GetChild (2).gameObject);
 				}
 				_new.GetComponentInChildren<SpriteRenderer> ().color = Color.white;
-				AIController Mob1AI = _new.GetComponent<AIController> ();
-				Mob1AI.friendly = false;
-				Mob1AI.speed_move *= 1.25f;
+				AIController splitAI = _new.GetComponent<AIController> ();
+				splitAI.friendly = false;
+				splitAI.speed_move *= 1.25f;
 				// This behaviour is removed from the splits so they cannot split again and chain
 				// endlessly.
-				if (Mob1AI.behaviorsList.Contains (BEHAVIORS.SPAWN_SELF_ON_DIE)) {
-					Mob1AI.behaviorsList.Remove (BEHAVIORS.SPAWN_SELF_ON_DIE);
+				if (splitAI.behaviorsList.Contains (BEHAVIORS.SPAWN_SELF_ON_DIE)) {
+					splitAI.behaviorsList.Remove (BEHAVIORS.SPAWN_SELF_ON_DIE);
 				}
-				if (Mob1AI.behaviorsList.Contains(BEHAVIORS.COMBAT_DISTANCE)){
-					Mob1AI.behaviorsList.Remove(BEHAVIORS.COMBAT_DISTANCE);
+				if (splitAI.behaviorsList.Contains(BEHAVIORS.COMBAT_DISTANCE)){
+					splitAI.behaviorsList.Remove(BEHAVIORS.COMBAT_DISTANCE);
 				}
 				_new.transform.localScale /= 1.5f;
 				_new.GetComponent<Animator>().SetTrigger("GetDamage");
