@@ -30,7 +30,7 @@ public class Creature : MonoBehaviourPun
     public Sprite icon;
 
     [SerializeField] protected float hpMax;
-    public float HP_max { get { return hpMax + hpMod + (this is Character ? ((int)((Character)this).charClass == 0 ? (((Character)this).Att_Endurance * 1.5f) : ((Character)this).Att_Endurance) : 0); }
+    public float HP_max { get { return hpMax + hpMod + (this is Character ? (((Character)this).charClass == CharacterClasses.WARRIOR ? (((Character)this).Att_Endurance * 1.5f) : ((Character)this).Att_Endurance) : 0); }
         set { this.hpMax = value; } }
 
     protected float HP;
@@ -72,7 +72,7 @@ public class Creature : MonoBehaviourPun
 
     [FormerlySerializedAs("HP_reg")]
     public float hp_reg = 0;
-    public float HP_reg { get { return hp_reg + (this is Character ? ((int)((Character)this).charClass == 0 ? ((Character)this).Att_Endurance * 0.02f : ((Character)this).Att_Endurance * 0.01f) : 0); } set { this.hp_reg = value; } }
+    public float HP_reg { get { return hp_reg + (this is Character ? (((Character)this).charClass == CharacterClasses.WARRIOR ? ((Character)this).Att_Endurance * 0.02f : ((Character)this).Att_Endurance * 0.01f) : 0); } set { this.hp_reg = value; } }
 
     [FormerlySerializedAs("ST_reg")] public float st_reg = 3f;
     public float ST_reg { get { return st_reg + (this is Character ? (((Character)this).charClass == CharacterClasses.WIZARD || ((Character)this).charClass == CharacterClasses.NECROM ? ((Character)this).Att_Intelegence * 0.03f : ((Character)this).Att_Intelegence * 0.02f) : 0); } set { this.st_reg = value; } }
@@ -411,19 +411,19 @@ public class Creature : MonoBehaviourPun
 
                     // Blocking always spends stamina equal to the damage. With
                     // warriorSkill_Special at 0, the cost is 1.5 times the damage.
-                    ST_cur -= dmg * ((int)this.ctrl.warriorSkill_Special == 0 ? 1.5f : 1f);
+                    ST_cur -= dmg * (this.ctrl.warriorSkill_Special == WarriorSkillsSpecial.spec1_block ? 1.5f : 1f);
 
                     if (ST_cur <= 0)
                         ctrl.Block(false);
 
-                    if(this is Character && (int)((Character)this).charClass == 0)
+                    if(this is Character && ((Character)this).charClass == CharacterClasses.WARRIOR)
                     {
                         // A warrior's BlockDefence multiplies the damage. An attacker with
                         // eff_ignoreShield removes 40% of that factor, so a BlockDefence of 0.5
                         // becomes 0.3.
                         dmg *= (((Character)this).BlockDefence) - (source is PlayerController && ((Character)((PlayerController)source)._creature).eff_ignoreShield ? (((Character)this).BlockDefence * 0.4f) : 0);
 
-                        if((int)ctrl.warriorSkill_Special == 0 )
+                        if(ctrl.warriorSkill_Special == WarriorSkillsSpecial.spec1_block )
                         {
                             // DamageMirror sends part of the blocked hit back to the attacker. An
                             // arrow is cloned and fired back along its reversed direction, and a
@@ -575,7 +575,7 @@ public class Creature : MonoBehaviourPun
             // damageResist is a percentage, so 20 removes 20% of the damage.
             dmg *= 1f - damageResist / 100f;
         }
-        else if (this is Mob && (int)((Mob)this).mobPriority > 3)
+        else if (this is Mob && ((Mob)this).mobPriority > Mob.MobPriority.hero)
         {
             if(arrowSource != null)
             {
@@ -707,7 +707,7 @@ public class Creature : MonoBehaviourPun
             // 20 seconds.
             if(HP_cur > 10 && dmg > HP_cur && Time.time > nextAliveMiracle)
             {
-                if(Random.value < 0.5f + ((int)((Character)this).charClass == 0 ? 0.2f : 0))
+                if(Random.value < 0.5f + (((Character)this).charClass == CharacterClasses.WARRIOR ? 0.2f : 0))
                 {
                     dmg = HP_cur - Random.Range(0.5f, 1.5f);
                     nextAliveMiracle = Time.time + 20;
@@ -937,7 +937,7 @@ public class Creature : MonoBehaviourPun
             ((Controller)source).CheckBerserkerSpecials(HP_max);
             // Finishing a kill with a strong attack heals the attacker by 5% of the victim's max
             // HP, when warriorSkill_Strength is 0.
-            if (str && ((int)((Controller)source).warriorSkill_Strength == 0))
+            if (str && (((Controller)source).warriorSkill_Strength == WarriorSkillsStrength.str1_Blood))
                 ((Controller)source)._creature.AddHP(HP_max * 0.05f);
 
             if (effects != null && WeaponEffects_Contains(effects, WeaponEffects.vamp_hp))
