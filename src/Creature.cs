@@ -1380,21 +1380,21 @@ public class Creature : MonoBehaviourPun
         if (buffsList == null || buffsList.Count == 0)
             buffsList = new List<IEffect>();
 
-        bool noEffectBuff = effect is Buff;
+        bool isBuff = effect is Buff;
 
         // These buff types act instantly and are never added to buffsList.
-        if (noEffectBuff && ((Buff)effect).buffType == BuffTypes.HP_add)
+        if (isBuff && ((Buff)effect).buffType == BuffTypes.HP_add)
         {
             this.HP_cur += effect.value;
 
             Popup.CreatePopupText_WorldPosition(this.transform.position, "+" + effect.value.ToString("F1"), Color.green);
         }
-        else if (noEffectBuff && ((Buff)effect).buffType == BuffTypes.MP_add)
+        else if (isBuff && ((Buff)effect).buffType == BuffTypes.MP_add)
         {
             this.ST_cur += effect.value;
             Popup.CreatePopupText_WorldPosition(this.transform.position, "+" + effect.value.ToString("F1"), Color.blue);
         }
-        else if (noEffectBuff && ((Buff)effect).buffType == BuffTypes.HealMe)
+        else if (isBuff && ((Buff)effect).buffType == BuffTypes.HealMe)
         {
             if (this is Character)
             {
@@ -1408,7 +1408,7 @@ public class Creature : MonoBehaviourPun
 
             RemoveEffect(DebuffTypes.Poison);
         }
-        else if (noEffectBuff && ((Buff)effect).buffType == BuffTypes.Antidot)
+        else if (isBuff && ((Buff)effect).buffType == BuffTypes.Antidot)
         {
             RemoveEffect(DebuffTypes.HunterSign);
             RemoveEffect(DebuffTypes.Slowly);
@@ -1416,11 +1416,10 @@ public class Creature : MonoBehaviourPun
             RemoveEffect(DebuffTypes.Stun);
             RemoveEffect(DebuffTypes.Bleeding);
         }
-        else if (noEffectBuff && ((Buff)effect).buffType == BuffTypes.ThrowKnife)
+        else if (isBuff && ((Buff)effect).buffType == BuffTypes.ThrowKnife)
         {
-            var costST = ST_cur;
             // Throwing a knife costs 1 stamina.
-            ST_cur = costST - 1;
+            ST_cur -= 1;
 
             ctrl.anim.SetTrigger("GetDamage");
 
@@ -1449,7 +1448,7 @@ public class Creature : MonoBehaviourPun
 
             Instantiate(effect.OnUseGo, transform.position + transform.right * 0.3f, Quaternion.identity).GetComponent<ArrowController>().Init(transform.right, faction, dmg, 1, 1, 1, 1, 0f, 1, SFXController.Instance, source: ctrl);
         }
-        else if (noEffectBuff && ((Buff)effect).buffType == BuffTypes.XP_valuePersent)
+        else if (isBuff && ((Buff)effect).buffType == BuffTypes.XP_valuePersent)
         {
             ctrl.anim.SetTrigger("GetDamage");
 
@@ -1458,7 +1457,7 @@ public class Creature : MonoBehaviourPun
                 ((Character)this).AddXP((int)(((Character)this).xp_max * (((Buff)effect).value / 100f)));
             }
         }
-        else if (noEffectBuff && ((Buff)effect).buffType == BuffTypes.Usable_ResAndHealPets)
+        else if (isBuff && ((Buff)effect).buffType == BuffTypes.Usable_ResAndHealPets)
         {
             if (this is Character)
             {
@@ -1498,7 +1497,7 @@ public class Creature : MonoBehaviourPun
                 }
             }
         }
-        else if (!noEffectBuff && ((Debuff)effect).debuffType == DebuffTypes.JustDamage_Fire)
+        else if (!isBuff && ((Debuff)effect).debuffType == DebuffTypes.JustDamage_Fire)
         {
             // Fire damage: 2% of max HP plus value. There is a 30% chance that it also starts
             // burning.
