@@ -151,7 +151,7 @@ public class Mob : Creature {
 			return;
 		}
 		int curValue = 0;
-		int healRnd = 0;
+		int pick = 0;
 		int dropCount = 0;
 		bool dropedTrash = false;
 		bool dropedOther = false;
@@ -202,9 +202,9 @@ public class Mob : Creature {
 					if (UnityEngine.Random.value >= 0.55f || dropHeals.Count <= 0) {
 						continue;
 					}
-					healRnd = dropHeals.Count == 1 ? 0 : UnityEngine.Random.Range (0, dropHeals.Count);
-					curValue += dropHeals [healRnd].PricePerUnit * dropHeals [healRnd].Value;
-					dropedGo.Add (PhotonNetwork.Instantiate (dropHeals [healRnd].gameObject.name, transform.position, Quaternion.identity, 0));
+					pick = dropHeals.Count == 1 ? 0 : UnityEngine.Random.Range (0, dropHeals.Count);
+					curValue += dropHeals [pick].PricePerUnit * dropHeals [pick].Value;
+					dropedGo.Add (PhotonNetwork.Instantiate (dropHeals [pick].gameObject.name, transform.position, Quaternion.identity, 0));
 					dropedGo [dropedGo.Count - 1].SetActive (false);
 				}
 				dropCount++;
@@ -214,45 +214,45 @@ public class Mob : Creature {
 					// Picks a random item up to 60 times. A pick is accepted only if its
 					// PriceNormal/10 fits mobPrice, the player does not already carry or wear it,
 					// and CanGenerateItem allows it.
-					int x = 0;
+					int tries = 0;
 					// Ownership checks use the object tagged "Player", not the local networked
 					// player.
 					Character _player = GameObject.FindGameObjectWithTag ("Player").GetComponent <Character> ();
 					while (true) { // ищем предмет пока выполняются условия
-						healRnd = UnityEngine.Random.Range (0, dropItems.Count);
-						x++;
-						if (x > 60) {
+						pick = UnityEngine.Random.Range (0, dropItems.Count);
+						tries++;
+						if (tries > 60) {
 							break;
 						}
-						if (!dropItems [healRnd]) {
+						if (!dropItems [pick]) {
 							Debug.Log ("DROP ITEM IS EMPTY : " + gameObject.name);
 							continue;
 						}
-						if (dropItems [healRnd].PriceNormal / 10 <= mobPrice &&
-						    !GameManager.ListContainsItem (_player.inventory, dropItems [healRnd])) {
-							if (dropItems [healRnd] is SO_ItemEquip) {
-								if (GameManager.ListContainsItem (_player.equiped, (SO_ItemEquip)dropItems [healRnd])) {
+						if (dropItems [pick].PriceNormal / 10 <= mobPrice &&
+						    !GameManager.ListContainsItem (_player.inventory, dropItems [pick])) {
+							if (dropItems [pick] is SO_ItemEquip) {
+								if (GameManager.ListContainsItem (_player.equiped, (SO_ItemEquip)dropItems [pick])) {
 									continue;
 								}
 							}
-							if (dropItems [healRnd].CanGenerateItem ()) {
+							if (dropItems [pick].CanGenerateItem ()) {
 								break;
 							}
 						}
 					}
-					// x above 60 means no acceptable item was found, so this pass drops nothing.
-					if (x <= 60) {
+					// tries above 60 means no acceptable item was found, so this pass drops nothing.
+					if (tries <= 60) {
 						// For bosses the bound is 1.08, so the roll never blocks them.
-						if (_rnd < 0.98f + (mobPriority == MobPriority.boss ? 0.1f : 0) && dropItems [healRnd].CanGenerateItem ()) {
+						if (_rnd < 0.98f + (mobPriority == MobPriority.boss ? 0.1f : 0) && dropItems [pick].CanGenerateItem ()) {
 							// Equipment value is multiplied by its Quality, so better gear uses up
 							// more of mobPrice.
-							curValue += dropItems [healRnd].Price / 3 * (dropItems [healRnd] is SO_ItemEquip ? (int)((SO_ItemEquip)dropItems [healRnd]).Quality : 1);
-							dropedGo.Add (dropItems [healRnd].CreateDrop (transform.position));
+							curValue += dropItems [pick].Price / 3 * (dropItems [pick] is SO_ItemEquip ? (int)((SO_ItemEquip)dropItems [pick]).Quality : 1);
+							dropedGo.Add (dropItems [pick].CreateDrop (transform.position));
 							dropedGo [dropedGo.Count - 1].GetComponent <ItemDrop> ().DefInit ();
 							dropedGo [dropedGo.Count - 1].SetActive (false);
 							// The picked item is removed from this mob's list, so it cannot drop
 							// twice. An item drop counts as 2 toward maxLoot.
-							GameManager.RemoveItemFromList (ref dropItems, dropItems [healRnd], true);
+							GameManager.RemoveItemFromList (ref dropItems, dropItems [pick], true);
 							dropCount += 2;
 							dropedOther = true;
 						}
@@ -261,13 +261,13 @@ public class Mob : Creature {
 					// Trash is halved once the player's inventory holds 12 or more entries.
 					if (GameObject.FindGameObjectWithTag ("Player").GetComponent <Character> ().inventory.Count < 12 ||
 					    UnityEngine.Random.value < 0.5f) {
-						healRnd = dropTrash.Count == 1 ? 0 : UnityEngine.Random.Range (0, dropTrash.Count);
-						curValue += dropTrash [healRnd].PriceNormal / 7;
-						dropedGo.Add (dropTrash [healRnd].CreateDrop (transform.position));
+						pick = dropTrash.Count == 1 ? 0 : UnityEngine.Random.Range (0, dropTrash.Count);
+						curValue += dropTrash [pick].PriceNormal / 7;
+						dropedGo.Add (dropTrash [pick].CreateDrop (transform.position));
 						dropedGo [dropedGo.Count - 1].GetComponent <ItemDrop> ().DefInit ();
 						dropedGo [dropedGo.Count - 1].SetActive (false);
 						dropedTrash = true;
-						GameManager.RemoveItemFromList (ref dropTrash, dropTrash [healRnd], true);
+						GameManager.RemoveItemFromList (ref dropTrash, dropTrash [pick], true);
 						dropCount++;
 					}
 				}

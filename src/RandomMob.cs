@@ -76,64 +76,64 @@ public class RandomMob : MonoBehaviour {
 
     /// <summary>
     /// Each location list must hold at least one prefab, and the prefab must carry AIController, or
-    /// a is null below.
+    /// ai is null below.
     /// </summary>
     private void Replace()
     {
-        AIController a = null;
+        AIController ai = null;
         switch (location)
         {
             case c.MapTypes.CATACOMBS:
-                a = Instantiate(catacombsMobs[Random.Range(0, catacombsMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                ai = Instantiate(catacombsMobs[Random.Range(0, catacombsMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
                 break;
             case c.MapTypes.PRISON:
-                a = Instantiate(prisonMobs[Random.Range(0, prisonMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                ai = Instantiate(prisonMobs[Random.Range(0, prisonMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
                 break;
             case c.MapTypes.CRYPT:
-                a = Instantiate(cryptMobs[Random.Range(0, cryptMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                ai = Instantiate(cryptMobs[Random.Range(0, cryptMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
                 break;
             case c.MapTypes.TOMB:
-                a = Instantiate(tombMobs[Random.Range(0, tombMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                ai = Instantiate(tombMobs[Random.Range(0, tombMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
                 break;
             case c.MapTypes.WATERDUNG:
-                a = Instantiate(waterDungMobs[Random.Range(0, waterDungMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                ai = Instantiate(waterDungMobs[Random.Range(0, waterDungMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
                 break;
             case c.MapTypes.RUINs:
-                a = Instantiate(ruinsMobs[Random.Range(0, ruinsMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
+                ai = Instantiate(ruinsMobs[Random.Range(0, ruinsMobs.Count)], transform.position, transform.rotation).GetComponent<AIController>();
                 break;
         }
 
         // Prefabs whose own rotation is identity get a random facing; the spawner's own rotation
         // is otherwise kept.
-        if (a.transform.rotation == Quaternion.identity)
-            a.transform.rotation = Quaternion.Euler(0,0,Random.Range(0,360));
+        if (ai.transform.rotation == Quaternion.identity)
+            ai.transform.rotation = Quaternion.Euler(0,0,Random.Range(0,360));
 
-        a.GetComponent<Creature>().lvl = Generation.GetRandomMobLvl();
+        ai.GetComponent<Creature>().lvl = Generation.GetRandomMobLvl();
 
         // Falls back to a tag search when the GameManager has no player, which throws if no object
         // is tagged Player.
         if (autoFindPlayer)
-            a._target = (GameManager.Instance.Player_Mine() ?? GameObject.FindGameObjectWithTag("Player").GetComponent<Character>())
+            ai._target = (GameManager.Instance.Player_Mine() ?? GameObject.FindGameObjectWithTag("Player").GetComponent<Character>())
                 .transform;
 
-        GameManager.Instance.AddMob(a, true);
+        GameManager.Instance.AddMob(ai, true);
     
         if(disableWalking)
-            a.behaviorsList.Remove(AIController.BEHAVIORS.WALKABLE);
+            ai.behaviorsList.Remove(AIController.BEHAVIORS.WALKABLE);
 
         if (disableMeleeCombat)
-            a.behaviorsList.Remove(AIController.BEHAVIORS.COMBAT_MELEE);
+            ai.behaviorsList.Remove(AIController.BEHAVIORS.COMBAT_MELEE);
 
-        a.speed_move *= speedMovement_mod;
+        ai.speed_move *= speedMovement_mod;
         // Cooldown is divided, so a modifier of 2 halves attack delay, doubling attack rate; zero
         // would divide by zero.
-        a._creature.attackCD /= speedAttack_mod;
+        ai._creature.attackCD /= speedAttack_mod;
 
-        a.agrRange *= range_mod;
-        a.pursuitDistance *= range_mod;
+        ai.agrRange *= range_mod;
+        ai.pursuitDistance *= range_mod;
         // Trigger radius is scaled with aggro and pursuit ranges so detection stays consistent,
         // e.g. radius 3 times 1.5 gives 4.5.
-        a.trigger.GetComponent<CircleCollider2D>().radius *= range_mod;
+        ai.trigger.GetComponent<CircleCollider2D>().radius *= range_mod;
 
         // The placeholder is removed after its mob exists, so Init runs once per placeholder.
         Destroy(gameObject);
