@@ -4,12 +4,12 @@ using Photon.Pun;
 public class CreatureNetworkController : MonoBehaviourPunCallbacks, IPunObservable
 {
     private Creature creature;
-    private bool character;
+    private bool isCharacter;
 
     private void Awake()
     {
         creature = GetComponent<Creature>();
-        character = creature is Character;
+        isCharacter = creature is Character;
     }
 
     public void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
@@ -19,13 +19,13 @@ public class CreatureNetworkController : MonoBehaviourPunCallbacks, IPunObservab
             if (stream.IsWriting)
             {
                 stream.SendNext(creature.HP_cur);
-                if (character) stream.SendNext(creature.ST_cur);
+                if (isCharacter) stream.SendNext(creature.ST_cur);
             }
 
             else
             {
                 creature.HP_cur = (float)stream.ReceiveNext();
-                if (character) creature.ST_cur = (float)stream.ReceiveNext();
+                if (isCharacter) creature.ST_cur = (float)stream.ReceiveNext();
             }
         }
     }
