@@ -40,7 +40,7 @@ public class PlayerController : Controller
 	{
 		// The player survives scene loads, and pets added without the temp flag are also kept that
 		// way.
-		Object.DontDestroyOnLoad(base.gameObject);
+		Object.DontDestroyOnLoad(gameObject);
 		if (controlled)
 		{
 			Init();
@@ -80,7 +80,7 @@ public class PlayerController : Controller
 		{
 			LoadDefaultRPC(character.charClass, (byte)FileBasedPrefs.GetInt("curSkill" + (int)character.charClass + "_spd"), (byte)FileBasedPrefs.GetInt("curSkill" + (int)character.charClass + "_str"), (byte)FileBasedPrefs.GetInt("curSkill" + (int)character.charClass + "_spc"));
 		}
-		if ((bool)PlayerInputManager.Instance)
+		if (PlayerInputManager.Instance)
 			PlayerInputManager.Instance.UpdateSkillsIcons();
 		else
 			Object.FindObjectOfType<PlayerInputManager>().UpdateSkillsIcons();
@@ -130,7 +130,7 @@ public class PlayerController : Controller
 			GameManager.Instance = GameObject.FindGameObjectWithTag("GameController").GetComponent<GameManager>();
 		_creature = GetComponent<Character>();
 		MA = Object.FindObjectOfType<MovementArrows>();
-		if ((bool)CameraController.Instance)
+		if (CameraController.Instance)
 			CameraController.Instance.SetOrthographicSize(((Character)_creature).FOV_normal);
 		RP = Object.FindObjectOfType<RightPanel>();
 		tC = Object.Instantiate(targetCursor);
@@ -144,7 +144,7 @@ public class PlayerController : Controller
 		{
 			Object.Instantiate(Resources.Load("PetsDB"));
 		}
-		if ((bool)PetsDB.Instance)
+		if (PetsDB.Instance)
 		{
 			for (int i = 0; i < PetsDB.Instance.AllPets.Length; i++)
 			{
@@ -177,10 +177,10 @@ public class PlayerController : Controller
 	{
 		Pets.Add(go);
 		// Appending first lets every later step use the last index to reach the new pet.
-		Pets[Pets.Count - 1].GetComponent<AIController>().followTarget = base.transform;
+		Pets[Pets.Count - 1].GetComponent<AIController>().followTarget = transform;
 		Pets[Pets.Count - 1].GetComponent<AIController>().firstTarget = true;
 		Pets[Pets.Count - 1].GetComponent<AIController>().OverlapTargets(false);
-		if ((bool)GameManager.Instance)
+		if (GameManager.Instance)
 		{
 			GameManager.Instance.PetUI.AddCompanion(Pets[Pets.Count - 1].GetComponent<Creature>(), Pets[Pets.Count - 1].GetComponent<Creature>().icon);
 		}
@@ -210,18 +210,18 @@ public class PlayerController : Controller
 		}
 		if (GameManager.Instance.screenState == GameManager.ScreenStates.DEATHSCREEN || GameManager.Instance.screenState == GameManager.ScreenStates.INVENTORY)
 			return;
-		if ((bool)RP && !RP.panelPress)
+		if (RP && !RP.panelPress)
 			anim.SetFloat("speedAttack", Mathf.Clamp(((Character)_creature).AttackSpeed * attackSpeedMod, 0f, 2.8f));
 		Vector2 move = KeyBinding.Instance.playerActions.Move;
 		// Keyboard or gamepad input is added to touch or arrow input, so the sum can exceed length
 		// 1; Roll normalises it, but Move receives it as it is.
 		_direction = move;
-		if ((bool)UJ && GameManager.Instance.inputType == GameManager.InputTypes.PHONE)
+		if (UJ && GameManager.Instance.inputType == GameManager.InputTypes.PHONE)
 		{
 			_direction.x += UJ.GetHorizontalAxis();
 			_direction.y += UJ.GetVerticalAxis();
 		}
-		else if ((bool)GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.ARROWS)
+		else if (GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.ARROWS)
 		{
 			if (!MA)
 				MA = Object.FindObjectOfType<MovementArrows>();
@@ -239,36 +239,33 @@ public class PlayerController : Controller
 		if (GameManager.Instance.inputType == GameManager.InputTypes.PC && ((playerTarget == null) || !GameManager.Instance.autoTarget) && !lockTarget && Time.timeScale > 0f && canMove)
 		{
 			GameManager.Instance.mouseWorldPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-			Vector2 vector = (GameManager.Instance.mouseWorldPosition - (Vector2)base.transform.position).normalized;
-			bool flag = false;
+			Vector2 mouseDirection = (GameManager.Instance.mouseWorldPosition - (Vector2)transform.position).normalized;
+			bool targetFound = false;
+			float nearestSqrDistance = 99f;
 			// The ray follows the current facing and is only as long as the distance to the mouse;
 			// the nearest unobstructed enemy hit wins.
-			RaycastHit2D[] array = Physics2D.RaycastAll(base.transform.position, base.transform.right, (GameManager.Instance.mouseWorldPosition - (Vector2)base.transform.position).magnitude, (int)targets);
-			float num = 99f;
-			RaycastHit2D[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			foreach (RaycastHit2D hit in Physics2D.RaycastAll(transform.position, transform.right, (GameManager.Instance.mouseWorldPosition - (Vector2)transform.position).magnitude, (int)targets))
 			{
-				RaycastHit2D raycastHit2D = array2[i];
-				if (!raycastHit2D.transform.GetComponent<Creature>() || raycastHit2D.transform.GetComponent<Creature>().faction == _creature.faction)
+				if (!hit.transform.GetComponent<Creature>() || hit.transform.GetComponent<Creature>().faction == _creature.faction)
 					continue;
-				if (!((base.transform.position - raycastHit2D.transform.position).sqrMagnitude < num) || ObstacleToTarget(raycastHit2D.transform.position, true))
+				if (!((transform.position - hit.transform.position).sqrMagnitude < nearestSqrDistance) || ObstacleToTarget(hit.transform.position, true))
 					continue;
 				if (playerTarget is Mob)
 					((Mob)playerTarget).UpdateTargetProperties(false, false);
-				playerTarget = raycastHit2D.transform.GetComponent<Creature>();
+				playerTarget = hit.transform.GetComponent<Creature>();
 				if (playerTarget is Mob)
 					((Mob)playerTarget).UpdateTargetProperties(true, _creature.torch);
-				num = (base.transform.position - raycastHit2D.transform.position).sqrMagnitude;
-				flag = true;
+				nearestSqrDistance = (transform.position - hit.transform.position).sqrMagnitude;
+				targetFound = true;
 				counterForResetTarget = 0;
 			}
-			if (!flag)
+			if (!targetFound)
 			{
 				// A target is only dropped after 32 frames in a row with no hit, which stops it
 				// flickering when the ray briefly misses.
 				if (counterForResetTarget >= 32)
 				{
-					if ((bool)playerTarget && playerTarget is Mob)
+					if (playerTarget && playerTarget is Mob)
 						((Mob)playerTarget).UpdateTargetProperties(false, false);
 					playerTarget = null;
 				}
@@ -277,7 +274,7 @@ public class PlayerController : Controller
 					counterForResetTarget++;
 				}
 			}
-			Rotate(vector, false);
+			Rotate(mouseDirection, false);
 		}
 		else if (playerTarget != null && (GameManager.Instance.autoTarget || lockTarget))
 		{
@@ -296,15 +293,15 @@ public class PlayerController : Controller
 			ArchSpecial(false);
 		// Pets and spawned mobs are ticked from here, so they only update while this player is
 		// controlled and the screen is not the death or inventory screen.
-		for (int num2 = 0; num2 < Pets.Count; num2++)
+		for (int i = 0; i < Pets.Count; i++)
 		{
-			if ((bool)Pets[num2])
-				Pets[num2].GetComponent<Creature>().UpdateTick();
+			if (Pets[i])
+				Pets[i].GetComponent<Creature>().UpdateTick();
 		}
-		for (int num3 = 0; num3 < SpawnedMobs.Count; num3++)
+		for (int j = 0; j < SpawnedMobs.Count; j++)
 		{
-			if ((bool)SpawnedMobs[num3])
-				SpawnedMobs[num3].GetComponent<Creature>().UpdateTick();
+			if (SpawnedMobs[j])
+				SpawnedMobs[j].GetComponent<Creature>().UpdateTick();
 		}
 		UpdateTick();
 	}
@@ -323,16 +320,16 @@ public class PlayerController : Controller
 		}
 		// A locked target is released once it is inactive or more than about 4.24 units away,
 		// which is a squared distance of 18.
-		if ((bool)playerTarget && (!((Component)playerTarget).gameObject.activeInHierarchy || (myTransform.position - ((Component)playerTarget).transform.position).sqrMagnitude > 18f) && lockTarget)
+		if (playerTarget && (!playerTarget.gameObject.activeInHierarchy || (myTransform.position - playerTarget.transform.position).sqrMagnitude > 18f) && lockTarget)
 			UpdTarget(Vector2.zero);
 		for (int i = 0; i < Pets.Count; i++)
 		{
-			if ((bool)Pets[i])
+			if (Pets[i])
 				Pets[i].GetComponent<AIController>().FixedUpdateTick();
 		}
 		for (int j = 0; j < SpawnedMobs.Count; j++)
 		{
-			if ((bool)SpawnedMobs[j])
+			if (SpawnedMobs[j])
 				SpawnedMobs[j].GetComponent<AIController>().FixedUpdateTick();
 		}
 	}
@@ -342,25 +339,22 @@ public class PlayerController : Controller
 	{
 		// A roll needs movement allowed, positive stamina and a nonzero direction; with stamina
 		// under 4 it plays the slow roll and stamina can go negative.
-		if (!canMove || !(staing > 0f) || !(_direction != Vector2.zero))
+		if (!canMove || !(staing > 0f) || _direction == Vector2.zero)
 			return;
 		if (_direction.magnitude > 1f)
 		{
 			_direction.Normalize();
 		}
-		// 57.29578 converts radians to degrees.
-		float z = Mathf.Atan2(_direction.y, _direction.x) * 57.29578f;
-		myTransform.rotation = Quaternion.AngleAxis(z, Vector3.forward);
+		float angle = Mathf.Atan2(_direction.y, _direction.x) * Mathf.Rad2Deg;
+		myTransform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
 		// Containers that are not hidden and not tagged Wall take 1 damage, and AI creatures are
 		// pushed away from the roll start.
-		Collider2D[] array = Physics2D.OverlapCircleAll(myTransform.position, 0.5f, (int)targets);
-		for (int i = 0; i < array.Length; i++)
+		foreach (Collider2D col in Physics2D.OverlapCircleAll(myTransform.position, 0.5f, (int)targets))
 		{
-			Collider2D collider2D = array[i];
-			if ((bool)collider2D.GetComponent<Container>() && !collider2D.GetComponent<Container>().hide && collider2D.tag != "Wall")
-				collider2D.GetComponent<Container>().SetDamage(1f, false, false);
-			else if ((bool)collider2D.GetComponent<AIController>())
-				collider2D.GetComponent<AIController>().PushMeFromPoint(myTransform.position, 0.25f);
+			if (col.GetComponent<Container>() && !col.GetComponent<Container>().hide && col.tag != "Wall")
+				col.GetComponent<Container>().SetDamage(1f, false, false);
+			else if (col.GetComponent<AIController>())
+				col.GetComponent<AIController>().PushMeFromPoint(myTransform.position, 0.25f);
 		}
 		anim.ResetTrigger("Reset");
 		if (_creature.ST_cur >= 4f)
@@ -369,7 +363,7 @@ public class PlayerController : Controller
 			anim.SetTrigger("rollSlow");
 		canMove = false;
 		_creature.ST_cur -= 4f;
-		StartCoroutine(RollCloudCoroutine(base.transform.position));
+		StartCoroutine(RollCloudCoroutine(transform.position));
 	}
 
 	private IEnumerator RollCloudCoroutine(Vector2 position)
@@ -377,14 +371,14 @@ public class PlayerController : Controller
 		// The sound and dust cloud are delayed by 0.125 s, and the cloud spawns at the position
 		// where the roll began.
 		yield return new WaitForSeconds(0.125f);
-		if ((bool)SFXController.Instance && DushSounds.Length != 0)
+		if (SFXController.Instance && DushSounds.Length != 0)
 		{
-			int num = 0;
+			int soundIndex = 0;
 			if (DushSounds.Length > 1)
 			{
-				num = Random.Range(0, DushSounds.Length);
+				soundIndex = Random.Range(0, DushSounds.Length);
 			}
-			SFXController.Instance.PlaySFX(DushSounds[num]);
+			SFXController.Instance.PlaySFX(DushSounds[soundIndex]);
 		}
 		Object.Destroy(Object.Instantiate(RollClouds, position, Quaternion.identity), 2f);
 	}
@@ -412,7 +406,7 @@ public class PlayerController : Controller
 		{
 			Object.Instantiate(Resources.Load("PetsDB"));
 		}
-		if ((bool)PetsDB.Instance && Pets != null && Pets.Count > 0)
+		if (PetsDB.Instance && Pets != null && Pets.Count > 0)
 		{
 			for (int i = 0; i < PetsDB.Instance.AllPets.Length; i++)
 			{
@@ -473,7 +467,7 @@ public class PlayerController : Controller
 	[PunRPC]
 	public void ShakeCameraInstance(float time, float str, bool ignoreControlled = false)
 	{
-		if ((bool)CameraController.Instance)
+		if (CameraController.Instance)
 			CameraController.Instance.Shake(time, str, ignoreControlled);
 	}
 }
