@@ -634,7 +634,7 @@ public class Character : Creature
             
         base.AddHP(value);
         
-        if ((bool) SFXController.Instance && (bool) this.WizHealSound)
+        if (SFXController.Instance && this.WizHealSound)
             SFXController.Instance.PlaySFX(this.WizHealSound);
     }
 
@@ -649,7 +649,7 @@ public class Character : Creature
         // truncates, so fractions are lost.
         value = (int) (value * (1f + this.xpMod / 100f));
 
-        if ((bool) CameraController.Instance && (bool) CameraController.Instance.cam)
+        if (CameraController.Instance && CameraController.Instance.cam)
             Popup.CreatePopupText(CameraController.Instance.cam.WorldToScreenPoint(this.transform.position), "+" + value.ToString() + "XP", Color.yellow, 1.2f);
 
         // XP is not applied at once; it is queued in xp_mod and animated into xp_cur by
@@ -700,12 +700,12 @@ public class Character : Creature
             // UpdateXPmax sets xp_cur back to 0.
             if (this.xp_cur > this.xp_max)
             {
-                if((bool) this.LevelUpSFX)
+                if(this.LevelUpSFX)
                     SFXController.Instance.PlaySFX(this.LevelUpSFX, SFXController.Instance.transform.position);
 
                 this.lvl++;
 
-                if ((bool) CameraController.Instance && (bool) CameraController.Instance.cam)
+                if (CameraController.Instance && CameraController.Instance.cam)
                     Popup.CreatePopupText(CameraController.Instance.cam.WorldToScreenPoint(this.transform.position), LanguageManager.Instance.GetTextValue("LEVEL_UP"), Color.yellow, UnityEngine.Random.Range(1.3f, 1.5f));
 
                 UpdateXPmax();
@@ -752,7 +752,7 @@ public class Character : Creature
             // shared database asset.
             item = ItemCopy(item);
 
-            if ((bool) SFXController.Instance && (bool) SFX_OnGet)
+            if (SFXController.Instance && SFX_OnGet)
                 SFXController.Instance.PlaySFX(SFX_OnGet, this.transform.position);
 
             var text_color = Color.white;
@@ -804,7 +804,7 @@ public class Character : Creature
                             popupMessage += " " + (FileBasedPrefs.GetInt("lang", 0) == 0 ? ((SO_ItemShield) item).effects[((SO_ItemShield)item).effects.Count-1].TitleMod_EN : ((SO_ItemShield) item).effects[((SO_ItemShield)item).effects.Count-1].TitleMod_RU);
                     }
 
-                    if ((bool) CameraController.Instance && (bool) CameraController.Instance.cam)
+                    if (CameraController.Instance && CameraController.Instance.cam)
                         Popup.CreatePopupText(CameraController.Instance.cam.WorldToScreenPoint(this.transform.position), popupMessage, text_color, 1f);
                 }
 
@@ -831,12 +831,12 @@ public class Character : Creature
                 {
                     if(!String.IsNullOrEmpty(item.TitleEN))
                     {
-                        if ((bool) CameraController.Instance && (bool) CameraController.Instance.cam)
+                        if (CameraController.Instance && CameraController.Instance.cam)
                             Popup.CreatePopupText(CameraController.Instance.cam.WorldToScreenPoint(this.transform.position), FileBasedPrefs.GetInt("lang", 0) == 0 ? item.TitleEN : item.TitleRU, text_color, 1.2f);
                     }
                     else
                     {
-                        if ((bool) CameraController.Instance && (bool) CameraController.Instance.cam)
+                        if (CameraController.Instance && CameraController.Instance.cam)
                             Popup.CreatePopupText(CameraController.Instance.cam.WorldToScreenPoint(this.transform.position), LanguageManager.Instance.GetTextValue("trash_" + item.Name), text_color, 1.2f);
                     }
                 }
@@ -956,19 +956,19 @@ public class Character : Creature
         // passive effect apply.
         if (inventory.Count < ((int)invSize + inv_mod))
         {
-            if ((bool) SFXController.Instance && SFX_OnGet != null && SFX_OnGet.Length > 0)
+            if (SFXController.Instance && SFX_OnGet != null && SFX_OnGet.Length > 0)
                 SFXController.Instance.PlaySFX(SFX_OnGet, this.transform.position);
 
             if(!(item is SO_ItemEquip))
             {
                 if(!String.IsNullOrEmpty(item.TitleEN))
                 {
-                    if ((bool) CameraController.Instance && (bool) CameraController.Instance.cam)
+                    if (CameraController.Instance && CameraController.Instance.cam)
                         Popup.CreatePopupText(CameraController.Instance.cam.WorldToScreenPoint(this.transform.position), LanguageManager.Instance.GetTextValue("itemGetRecipe") + ": " + (FileBasedPrefs.GetInt("lang", 0) == 0 ? item.TitleEN : item.TitleRU), new Color(0.6f, 0.1f, 0.8f), 2.0f);
                 }
                 else
                 {
-                    if ((bool) CameraController.Instance && (bool) CameraController.Instance.cam)
+                    if (CameraController.Instance && CameraController.Instance.cam)
                         Popup.CreatePopupText(CameraController.Instance.cam.WorldToScreenPoint(this.transform.position), LanguageManager.Instance.GetTextValue("itemGetRecipe") + ": " + LanguageManager.Instance.GetTextValue("trash_" + item.Name), new Color(0.6f, 0.1f, 0.8f), 2.0f);
                 }
 
@@ -1465,7 +1465,7 @@ public class Character : Creature
         
         List<Mob> mobsList = new List<Mob>();
 
-        if ((bool) GameManager.Instance)
+        if (GameManager.Instance)
         {
             foreach(AIController ai in GameManager.Instance.mobsAI)
             {
@@ -1474,7 +1474,7 @@ public class Character : Creature
                     foreach(GameObject mob in ai.spawnList)
                     {
                         if(mob != null)
-                            if ((bool) mob.GetComponent<Mob>())
+                            if (mob.GetComponent<Mob>())
                                 if ((mob.transform.position - this.transform.position).sqrMagnitude < distance * distance)
                                 {
                                     mobsList.Add(mob.GetComponent<Mob>());
@@ -1524,7 +1524,7 @@ public class Character : Creature
             Immortal = false;
             this.ctrl.ArchSpecial(false);
             this.ctrl.WizSpecial(false);
-            base.StopAllCoroutines();
+            StopAllCoroutines();
             GameManager.Instance.ReloadDungeon();
         }
     }
@@ -1647,7 +1647,7 @@ public class Character : Creature
                         if(this.ctrl.stealth)
                             this.ctrl.AlphaOff();
 
-                        if((bool) PlayerInputManager.Instance)
+                        if(PlayerInputManager.Instance)
                             PlayerInputManager.Instance.UpdateSkillsIcons();
                         else
                             GameObject.FindGameObjectWithTag("GameController").GetComponent<PlayerInputManager>().UpdateSkillsIcons();
