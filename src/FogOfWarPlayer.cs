@@ -14,8 +14,8 @@ public class FogOfWarPlayer : MonoBehaviour
 	/// </summary>
 	private void LateUpdate()
 	{
-		pos.x = base.transform.position.x;
-		pos.z = base.transform.position.y;
+		pos.x = transform.position.x;
+		pos.z = transform.position.y;
 		FogOfWarRenderer.sharedMaterial.SetVector("_Player" + number + "_Pos", pos);
 	}
 }
