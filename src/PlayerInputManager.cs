@@ -374,14 +374,14 @@ public class PlayerInputManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Reads input only when a player exists, time is not paused, and the screen state is 0. Screen
-    /// state 0 is treated as the normal play screen here.
+    /// Reads input only when a player exists, time is not paused, and the screen state is GAME,
+    /// the normal play screen.
     /// </summary>
     void Update()
     {
         if (!GameManager.Instance || Time.timeScale == 0 || GameManager.Instance.Player_Mine() == null) return;
 
-        if (Time.time > 0 && (int)GameManager.Instance.screenState == 0)
+        if (Time.time > 0 && GameManager.Instance.screenState == GameManager.ScreenStates.GAME)
         {
             //Действия игрокаPress(!!) 
             if (GameManager.Instance.inputType == GameManager.InputTypes.PC || GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD)
@@ -578,9 +578,9 @@ public class PlayerInputManager : MonoBehaviour
         if (!GameManager.Instance || GameManager.Instance.screenState == GameManager.ScreenStates.DEATHSCREEN || GameManager.Instance.Player_Mine() == null) return;
 
         //Полоски HP,ST,XP
-        HP_bar.fillAmount = GameManager.Instance.Player_Mine().HP_cur / (float)GameManager.Instance.Player_Mine().HP_max;
-        ST_bar.fillAmount = GameManager.Instance.Player_Mine().ST_cur / (float)GameManager.Instance.Player_Mine().ST_max;
-        XP_bar.fillAmount = GameManager.Instance.Player_Mine().xp_cur / (float)GameManager.Instance.Player_Mine().xp_max;
+        HP_bar.fillAmount = GameManager.Instance.Player_Mine().HP_cur / GameManager.Instance.Player_Mine().HP_max;
+        ST_bar.fillAmount = GameManager.Instance.Player_Mine().ST_cur / GameManager.Instance.Player_Mine().ST_max;
+        XP_bar.fillAmount = GameManager.Instance.Player_Mine().xp_cur / GameManager.Instance.Player_Mine().xp_max;
 
         tempHp.x = sizeHP * HP_bar.fillAmount;
         HP_barInd.rectTransform.localPosition = tempHp;
@@ -646,14 +646,14 @@ public class PlayerInputManager : MonoBehaviour
         if (GameManager.Instance.Player_Mine().PoisonCur > 0)
         {
             PoisonBar.gameObject.SetActive(true);
-            PoisonBar.value = GameManager.Instance.Player_Mine().PoisonCur / (float)GameManager.Instance.Player_Mine().PoisonMaxFull;
+            PoisonBar.value = GameManager.Instance.Player_Mine().PoisonCur / GameManager.Instance.Player_Mine().PoisonMaxFull;
         }
         else if (PoisonBar.gameObject.activeInHierarchy) PoisonBar.gameObject.SetActive(false);
 
         if (GameManager.Instance.Player_Mine().PertificationCur > 0)
         {
             PertificationBar.gameObject.SetActive(true);
-            PertificationBar.value = GameManager.Instance.Player_Mine().PertificationCur / (float)GameManager.Instance.Player_Mine().PertificationMaxFull;
+            PertificationBar.value = GameManager.Instance.Player_Mine().PertificationCur / GameManager.Instance.Player_Mine().PertificationMaxFull;
         }
         else if (PertificationBar.gameObject.activeInHierarchy) PertificationBar.gameObject.SetActive(false);
 
