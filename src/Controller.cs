@@ -1398,7 +1398,7 @@ public class Controller : MonoBehaviourPun
             damage *= 1 - multiArch/12f;
         }
 
-        Vector2 vector = myTransform.position + myTransform.right / 8;
+        Vector2 spawnPos = myTransform.position + myTransform.right / 8;
 
         if (multiArch == 1)
         {
@@ -1407,7 +1407,7 @@ public class Controller : MonoBehaviourPun
                 if (hunterSkill_Strength == HunterSkillsStrength.huntArchStun)
                 {
                     damage *= 1 + 0.025f * huntStrAtck3;
-                    ArrowController cont = (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoSlowly.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoSlowly, vector, Quaternion.identity)).GetComponent<ArrowController>();
+                    ArrowController cont = (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoSlowly.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoSlowly, spawnPos, Quaternion.identity)).GetComponent<ArrowController>();
                     cont.Init(myTransform.right, _creature.faction, damage * attackDamageMod,
                         attackStunningMod, arrowThroughs, (_creature is Character) ? (_creature as Character).CriticalChance : 1f, stealthDamageMod, 0f, 1, SFXController.Instance, crit, this);
                     Debuff sourceDebuff = cont.debuff;
@@ -1420,7 +1420,7 @@ public class Controller : MonoBehaviourPun
                 else if (hunterSkill_Strength == HunterSkillsStrength.huntArchRegular)
                 {
                     damage *= 1 + 0.03f * huntStrAtck1;
-                    (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage * attackDamageMod,
+                    (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage * attackDamageMod,
                         attackStunningMod, arrowThroughs, (_creature is Character) ? (_creature as Character).CriticalChance : 1f, stealthDamageMod, 0f, 1, SFXController.Instance, crit, this,
                         (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
                     return;
@@ -1432,7 +1432,7 @@ public class Controller : MonoBehaviourPun
                 if ((_creature as Character).Shield?.type == SO_ItemShield.Types._Def || !((Character)_creature).Shield)
                 {
                     damage = _creature.Damage + (((Character)_creature).Shield != null ? ((Character)_creature).Shield.Armor * (0.1f + 0.02f * warStrAtck3) : 0f);
-                    shieldThrowTemp = (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>();
+                    shieldThrowTemp = (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>();
                     shieldThrowTemp.debuffChance = 10 + 1 * warStrAtck3;
                     ((Character)_creature).RightHandSprite.color = Color.clear ;
                     shieldThrowTemp.Init(myTransform.right, _creature.faction, damage * attackDamageMod,
@@ -1442,73 +1442,73 @@ public class Controller : MonoBehaviourPun
                 }
             }
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage * attackDamageMod,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage * attackDamageMod,
                 attackStunningMod, arrowThroughs, (_creature is Character) ? (_creature as Character).CriticalChance : 1f, stealthDamageMod, 0f, 1, SFXController.Instance, crit, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
         }
         else if (multiArch == 3)
         {
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
             
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage * 0.7f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage * 0.7f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage * 0.7f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage * 0.7f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
         }
         else if (multiArch == 7)
         {
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(transform.right, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(transform.right, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 5, _creature.faction, damage * 0.35f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 5, _creature.faction, damage * 0.35f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 5, _creature.faction, damage * 0.35f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 5, _creature.faction, damage * 0.35f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3.5f, _creature.faction, damage * 0.5f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3.5f, _creature.faction, damage * 0.5f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3.5f, _creature.faction, damage * 0.5f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3.5f, _creature.faction, damage * 0.5f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 2, _creature.faction, damage * 0.7f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 2, _creature.faction, damage * 0.7f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 2, _creature.faction, damage * 0.7f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 2, _creature.faction, damage * 0.7f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
         }
         else if (multiArch == 5)
         {
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(transform.right, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(transform.right, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
             
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 4, _creature.faction, damage * 0.5f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 4, _creature.faction, damage * 0.5f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 4, _creature.faction, damage * 0.5f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 4, _creature.faction, damage * 0.5f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 2, _creature.faction, damage * 0.7f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 2, _creature.faction, damage * 0.7f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, vector, Quaternion.identity, 0) : Instantiate(arrowGo, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 2, _creature.faction, damage * 0.7f,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGo.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGo, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 2, _creature.faction, damage * 0.7f,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this,
                 (_creature as Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
         }
@@ -1828,97 +1828,97 @@ public class Controller : MonoBehaviourPun
 
         float range = 3f + huntSpec2 * 0.4f;
 
-        Vector2 vector = myTransform.position;
+        Vector2 spawnPos = myTransform.position;
 
         if (range < 5)
         {
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
             return;
         }
         else if (range < 7)
         {
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1/2, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1/2, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1/2, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1/2, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
             return;
         }
         else if (range < 9)
         {
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1.5f, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1.5f, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1.5f, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1.5f, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1 / 2, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1 / 2, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1 / 2, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1 / 2, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
             return;
         }
         else if (range < 11)
         {
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up / 3, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage,
-                1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.up, _creature.faction, damage,
-                1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.up, _creature.faction, damage,
-                1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up, _creature.faction, damage,
-                1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up / 3, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
 
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1 / 2, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.up, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1 / 2, _creature.faction, damage,
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.up, _creature.faction, damage,
+                1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up, _creature.faction, damage,
+                1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up, _creature.faction, damage,
+                1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
+
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1 / 2, _creature.faction, damage,
+                1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
+            (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1 / 2, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
             return;
         }
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.up, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.up, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.up, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.up, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up * 1 / 2, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up * 1 / 2, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up * 1 / 2, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right + myTransform.up * 1 / 2, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(myTransform.right - myTransform.up, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1.5f, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1.5f, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1.5f, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1.5f, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1 / 2, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right - myTransform.up * 1 / 2, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
-        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, vector, Quaternion.identity, 0) : Instantiate(arrowGoKnive, vector, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1 / 2, _creature.faction, damage,
+        (photonArrowSpawn ? PhotonNetwork.Instantiate(arrowGoKnive.name, spawnPos, Quaternion.identity, 0) : Instantiate(arrowGoKnive, spawnPos, Quaternion.identity)).GetComponent<ArrowController>().Init(-myTransform.right + myTransform.up * 1 / 2, _creature.faction, damage,
                 1f, 1, 1, 1f, 0f, 1, SFXController.Instance, false, this);
     }
 
@@ -2182,9 +2182,9 @@ public class Controller : MonoBehaviourPun
                         arrowIndex = 1;
                     }
 
-                    var dsa = (photonArrowSpawn ? PhotonNetwork.Instantiate(necroArrows[arrowIndex].name, myTransform.position + myTransform.right / 2, Quaternion.identity, 0) : Instantiate(necroArrows[arrowIndex], myTransform.position + myTransform.right / 2, Quaternion.identity));
-                    dsa.GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, (_creature.Damage * attackDamageMod * (1 + 0.02f * necrSpAtck1) + ((this is PlayerController) ? ((Character)_creature).WeaponDamage : 0f)) * hp_dmg, attackStunningMod, 1, (_creature is Character) ? (_creature as Character).CriticalChance : 1f, stealthDamageMod, 0f, 1, SFXController.Instance, false, this, (_creature is Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
-                    dsa.GetComponent<ArrowController>().debuffChance = 3f + 0.5f * necrSpAtck1;
+                    var darkSphere = (photonArrowSpawn ? PhotonNetwork.Instantiate(necroArrows[arrowIndex].name, myTransform.position + myTransform.right / 2, Quaternion.identity, 0) : Instantiate(necroArrows[arrowIndex], myTransform.position + myTransform.right / 2, Quaternion.identity));
+                    darkSphere.GetComponent<ArrowController>().Init(myTransform.right, _creature.faction, (_creature.Damage * attackDamageMod * (1 + 0.02f * necrSpAtck1) + ((this is PlayerController) ? ((Character)_creature).WeaponDamage : 0f)) * hp_dmg, attackStunningMod, 1, (_creature is Character) ? (_creature as Character).CriticalChance : 1f, stealthDamageMod, 0f, 1, SFXController.Instance, false, this, (_creature is Character && (_creature as Character).Weapon) ? (_creature as Character).Weapon.effects : null);
+                    darkSphere.GetComponent<ArrowController>().debuffChance = 3f + 0.5f * necrSpAtck1;
                 }
                 else if (NecroSPD == NecromSkillSpeed.necrSpdSoul)
                 {
