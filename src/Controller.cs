@@ -1276,12 +1276,12 @@ public class Controller : MonoBehaviourPun
                     else if (archerSkill_Strength == ArcherSkillsStrength.stealthArchAttack)
                     {
                         mod += 0.03f * archStrAtck2;
-                        this.stealthDamageMod += (float)archStrAtck2 / 2f;
+                        this.stealthDamageMod += archStrAtck2 / 2f;
                     }
                     else
                     {
                         mod += 0.03f * archStrAtck3;
-                        arrowThroughs += (int)((float)archStrAtck3 / 2);
+                        arrowThroughs += (int)(archStrAtck3 / 2);
                     }
 
                     damage = (_creature.Damage + 
@@ -2077,7 +2077,7 @@ public class Controller : MonoBehaviourPun
     public void BersSpecAddHP(float hpMax)
     {
         int val = Mathf.CeilToInt(hpMax * (0.05f + bersSpec3 * 0.01f));
-        bool crit = UnityEngine.Random.value < 0.08f + (float)bersSpec3 * 0.02f;
+        bool crit = UnityEngine.Random.value < 0.08f + bersSpec3 * 0.02f;
         _creature.HP_cur += crit ? 2 * val : val;
         _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + (crit ? 2 * val : val).ToString(), Color.green, 1f);
     }
@@ -2360,8 +2360,8 @@ public class Controller : MonoBehaviourPun
                             Destroy(Instantiate(healParticles, myTransform.position, Quaternion.identity), 2f);
                             SFXController.Instance.PlaySFX(_creature.WizHealSound, SFXController.Instance.transform.position);
                             _creature.ST_cur -= ((_creature.attackSTPrice - shieldMod) * 4);
-                            _creature.HP_cur += (_creature.attackSTPrice + shieldMod) + (float)wizStrAtck3;
-                            _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), "+" + (int)((_creature.attackSTPrice + shieldMod) + (float)wizStrAtck3) + "HP", Color.green, 1f);
+                            _creature.HP_cur += (_creature.attackSTPrice + shieldMod) + wizStrAtck3;
+                            _creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(myTransform.position), "+" + (int)((_creature.attackSTPrice + shieldMod) + wizStrAtck3) + "HP", Color.green, 1f);
                         }
                     }
                     else
