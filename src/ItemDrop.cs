@@ -162,7 +162,7 @@ public class ItemDrop : MonoBehaviour
 		{
 			DefInit();
 		}
-		if ((bool)item)
+		if (item)
 		{
 			if ((!GM.BossArena && GM.curDungLvl < 3 && item.PriceNormal > 600) || (GM.curDungLvl < 5 && item.PriceNormal > 1000) || (GM.curDungLvl < 10 && item.PriceNormal > 1400))
 			{
@@ -194,7 +194,7 @@ public class ItemDrop : MonoBehaviour
 			}
 			if (num < 0.085f && !isPlayerDrop && CanBeRecipe && item.CanBeRecipe && FileBasedPrefs.GetInt(item.Name, 0) == 0 && Time.time - FileBasedPrefs.GetFloat("lastRecipeTime", 0f) > 380f && ((effect == DropEffect.ITEM_TRASH && FileBasedPrefs.GetInt("bld_arts", 0) > 2) || (effect == DropEffect.ITEM_EQUIP && FileBasedPrefs.GetInt("bld_blacksmith", 0) > 0)))
 			{
-				PhotonNetwork.Instantiate(RecipeBackground.name, base.transform.position, base.transform.rotation, 0).transform.SetParent(GetComponentInChildren<SpriteRenderer>().transform);
+				PhotonNetwork.Instantiate(RecipeBackground.name, transform.position, transform.rotation, 0).transform.SetParent(GetComponentInChildren<SpriteRenderer>().transform);
 				if (!GameManager.Instance.isConnected || !GetComponent<PhotonView>())
 				{
 					SetAsRecipe();
@@ -232,7 +232,7 @@ public class ItemDrop : MonoBehaviour
 		{
 			if (UnityEngine.Random.value < 0.08f && !isPlayerDrop && CanBeRecipe && item.CanBeRecipe && FileBasedPrefs.GetInt(item.Name, 0) == 0 && Time.time - FileBasedPrefs.GetFloat("lastRecipeTime", 0f) > 330f)
 			{
-				PhotonNetwork.Instantiate(RecipeBackground.name, base.transform.position, base.transform.rotation, 0).transform.SetParent(GetComponentInChildren<SpriteRenderer>().transform);
+				PhotonNetwork.Instantiate(RecipeBackground.name, transform.position, transform.rotation, 0).transform.SetParent(GetComponentInChildren<SpriteRenderer>().transform);
 				if (!GameManager.Instance.isConnected || !GetComponent<PhotonView>())
 				{
 					SetAsRecipe();
@@ -248,18 +248,18 @@ public class ItemDrop : MonoBehaviour
 			}
 		}
 		Vector3 vector = new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f));
-		if (str == 0f && !Physics2D.Raycast(base.transform.position, vector, 1f, obstacels))
+		if (str == 0f && !Physics2D.Raycast(transform.position, vector, 1f, obstacels))
 		{
-			base.transform.position += vector;
+			transform.position += vector;
 		}
 		else
 		{
 			Vector2 dir = new Vector2(UnityEngine.Random.Range(-0.8f, 0.8f), UnityEngine.Random.Range(-0.8f, 0.8f));
-			if (!GameManager.Instance.isConnected || !GetComponent<PhotonView>() || (bool)GetComponent<PhotonView>().IsMine)
+			if (!GameManager.Instance.isConnected || !GetComponent<PhotonView>() || GetComponent<PhotonView>().IsMine)
 			{
 				RigidUp(dir, str);
 			}
-			else if ((bool)GetComponent<PhotonView>() && !GetComponent<PhotonView>().IsMine && (bool)rigid)
+			else if (GetComponent<PhotonView>() && !GetComponent<PhotonView>().IsMine && rigid)
 			{
 				rigid.bodyType = RigidbodyType2D.Kinematic;
 				rigid.simulated = false;
@@ -269,16 +269,16 @@ public class ItemDrop : MonoBehaviour
 		anim.wrapMode = WrapMode.Once;
 		anim.Play();
 		inited = true;
-		if ((bool)SFXController.Instance)
+		if (SFXController.Instance)
 		{
-			SFXController.Instance.PlaySFX(SFX_OnDrop, base.transform.position, 0.3f, 0.5f);
+			SFXController.Instance.PlaySFX(SFX_OnDrop, transform.position, 0.3f, 0.5f);
 		}
 	}
 
 	[PunRPC]
 	public void SetAsRecipe()
 	{
-		Transform child = base.transform.GetChild(0);
+		Transform child = transform.GetChild(0);
 		child.localPosition = Vector2.zero;
 		child.GetComponent<SpriteRenderer>().sprite = null;
 		child.GetComponent<SpriteRenderer>().color = Color.clear;
@@ -292,7 +292,7 @@ public class ItemDrop : MonoBehaviour
 
 	public void RigidUp(Vector2 dir, float str)
 	{
-		if ((bool)rigid && !Physics2D.Raycast(base.transform.position, dir, 1f, obstacels))
+		if (rigid && !Physics2D.Raycast(transform.position, dir, 1f, obstacels))
 		{
 			dir *= str;
 			rigid.AddForce(dir, ForceMode2D.Impulse);
@@ -302,7 +302,7 @@ public class ItemDrop : MonoBehaviour
 	[PunRPC]
 	public void DisableMe()
 	{
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	[PunRPC]
@@ -311,11 +311,11 @@ public class ItemDrop : MonoBehaviour
 		GM.AddMoney(value, notEvent: true);
 		if (GameManager.Instance.isConnected)
 		{
-			Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, base.transform.position.x, base.transform.position.y, "+" + value, 1f, 1f, 1f);
+			Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, "+" + value, 1f, 1f, 1f);
 		}
 		else
 		{
-			Popup.CreatePopupText(Camera.main.WorldToScreenPoint(base.transform.position), "+" + value, Color.white);
+			Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + value, Color.white);
 		}
 	}
 
@@ -326,11 +326,11 @@ public class ItemDrop : MonoBehaviour
 		FileBasedPrefs.SetInt("crystallsCounter", FileBasedPrefs.GetInt("crystallsCounter", 0) + 1);
 		if (GameManager.Instance.isConnected)
 		{
-			Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, base.transform.position.x, base.transform.position.y, LanguageManager.Instance.GetTextValue("crystal"), 0.1f, 1f, 0.2f);
+			Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, LanguageManager.Instance.GetTextValue("crystal"), 0.1f, 1f, 0.2f);
 		}
 		else
 		{
-			Popup.CreatePopupText(Camera.main.WorldToScreenPoint(base.transform.position), LanguageManager.Instance.GetTextValue("crystal"), new Color(0.1f, 1f, 0.2f, 1f), 1.2f);
+			Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue("crystal"), new Color(0.1f, 1f, 0.2f, 1f), 1.2f);
 		}
 	}
 
@@ -343,33 +343,33 @@ public class ItemDrop : MonoBehaviour
 			white = Color.green;
 			if (GameManager.Instance.isConnected)
 			{
-				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, base.transform.position.x, base.transform.position.y, text, white.r, white.g, white.b);
+				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, text, white.r, white.g, white.b);
 			}
 			else
 			{
-				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(base.transform.position), text, white);
+				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), text, white);
 			}
 			break;
 		case DropEffect.ADD_ST:
 			white = Color.cyan;
 			if (GameManager.Instance.isConnected)
 			{
-				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, base.transform.position.x, base.transform.position.y, text, white.r, white.g, white.b);
+				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, text, white.r, white.g, white.b);
 			}
 			else
 			{
-				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(base.transform.position), text, white);
+				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), text, white);
 			}
 			break;
 		default:
 			white = Color.white;
 			if (GameManager.Instance.isConnected)
 			{
-				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, base.transform.position.x, base.transform.position.y, LanguageManager.Instance.GetTextValue(text), 1f, 1f, 1f);
+				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, LanguageManager.Instance.GetTextValue(text), 1f, 1f, 1f);
 			}
 			else
 			{
-				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(base.transform.position), LanguageManager.Instance.GetTextValue(text), white);
+				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue(text), white);
 			}
 			break;
 		}
@@ -444,21 +444,21 @@ public class ItemDrop : MonoBehaviour
 
 	public void Stop()
 	{
-		if ((bool)rigid)
+		if (rigid)
 		{
 			rigid.constraints = RigidbodyConstraints2D.None;
 		}
 		if (effect == DropEffect.ADD_GOLD && !CoinsIgnoreDeepStone && GM.Player_Mine().GetGoldNow)
 		{
-			if ((bool)SFXController.Instance)
+			if (SFXController.Instance)
 			{
-				SFXController.Instance.PlaySFX(SFX_OnGet, base.transform.position, 0f);
+				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 			}
 			if (isActiveLoot)
 			{
 				GM.activeLoot--;
 			}
-			if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+			if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 			{
 				GetComponent<PhotonView>().RPC("GetGoldEvent", RpcTarget.All, Value + GM.Player_Mine().coinsPrice);
 			}
@@ -466,7 +466,7 @@ public class ItemDrop : MonoBehaviour
 			{
 				GetGoldEvent(Value + GM.Player_Mine().coinsPrice);
 			}
-			if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+			if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 			{
 				GetComponent<PhotonView>().RPC("DisableMe", RpcTarget.All);
 			}
@@ -477,7 +477,7 @@ public class ItemDrop : MonoBehaviour
 		}
 		else
 		{
-			if ((bool)rigid && rigid.constraints != RigidbodyConstraints2D.FreezeAll)
+			if (rigid && rigid.constraints != RigidbodyConstraints2D.FreezeAll)
 			{
 				rigid.constraints = RigidbodyConstraints2D.FreezeAll;
 				rigid.mass = UnityEngine.Random.Range(30, 100);
@@ -498,7 +498,7 @@ public class ItemDrop : MonoBehaviour
 			}
 			if (effect == DropEffect.ADD_GOLD && !CoinsIgnoreDeepStone)
 			{
-				GameManager.Instance.dropCoins.Add(base.transform);
+				GameManager.Instance.dropCoins.Add(transform);
 			}
 		}
 	}
@@ -508,9 +508,9 @@ public class ItemDrop : MonoBehaviour
 		canGet = false;
 		yield return new WaitForSeconds(0.05f);
 		canGet = true;
-		if (base.gameObject.activeInHierarchy && !inited && !wasLoaded)
+		if (gameObject.activeInHierarchy && !inited && !wasLoaded)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(gameObject);
 		}
 	}
 
@@ -526,7 +526,7 @@ public class ItemDrop : MonoBehaviour
 
 	public void OnTriggerExit2D_Function(Collider2D coll)
 	{
-		if (coll.tag == "Player" && canGet && (bool)SettingsManager.Instance.main_autoGetDrop)
+		if (coll.tag == "Player" && canGet && SettingsManager.Instance.main_autoGetDrop)
 		{
 			GM.UO_DisableObject(this);
 		}
@@ -538,12 +538,12 @@ public class ItemDrop : MonoBehaviour
 		{
 			if (effect == DropEffect.ADD_GOLD && coll.tag == "ItemsColllect")
 			{
-				GM.dropCoins.Remove(base.transform);
-				if ((bool)SFXController.Instance)
+				GM.dropCoins.Remove(transform);
+				if (SFXController.Instance)
 				{
-					SFXController.Instance.PlaySFX(SFX_OnGet, base.transform.position, 0f);
+					SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 				}
-				if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+				if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 				{
 					GetComponent<PhotonView>().RPC("GetGoldEvent", RpcTarget.All, Value + GM.Player_Mine().coinsPrice);
 				}
@@ -555,7 +555,7 @@ public class ItemDrop : MonoBehaviour
 				{
 					GM.activeLoot--;
 				}
-				if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+				if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 				{
 					GetComponent<PhotonView>().RPC("DisableMe", RpcTarget.All);
 				}
@@ -576,11 +576,11 @@ public class ItemDrop : MonoBehaviour
 		{
 		case DropEffect.ADD_GOLD:
 			flag = true;
-			if ((bool)SFXController.Instance)
+			if (SFXController.Instance)
 			{
-				SFXController.Instance.PlaySFX(SFX_OnGet, base.transform.position, 0f);
+				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 			}
-			if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+			if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 			{
 				GetComponent<PhotonView>().RPC("GetGoldEvent", RpcTarget.All, Value + GM.Player_Mine().coinsPrice);
 			}
@@ -588,15 +588,15 @@ public class ItemDrop : MonoBehaviour
 			{
 				GetGoldEvent(Value + GM.Player_Mine().coinsPrice);
 			}
-			GM.dropCoins.Remove(base.transform);
+			GM.dropCoins.Remove(transform);
 			break;
 		case DropEffect.ADD_CRYSTALL:
 			flag = true;
-			if ((bool)SFXController.Instance)
+			if (SFXController.Instance)
 			{
-				SFXController.Instance.PlaySFX(SFX_OnGet, base.transform.position, 0f);
+				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 			}
-			if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+			if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 			{
 				GetComponent<PhotonView>().RPC("GetGemEvenet", RpcTarget.All);
 			}
@@ -607,18 +607,18 @@ public class ItemDrop : MonoBehaviour
 			break;
 		case DropEffect.ADD_HP:
 			flag = true;
-			if ((bool)SFXController.Instance)
+			if (SFXController.Instance)
 			{
-				SFXController.Instance.PlaySFX(SFX_OnGet, base.transform.position, 0f);
+				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 			}
 			component.HP_cur += (float)Value * 0.5f + component.art_spheresMod_hp;
 			ShowPopup("+" + ((float)Value * 0.5f + component.art_spheresMod_hp) + "HP", effect);
 			break;
 		case DropEffect.ADD_ST:
 			flag = true;
-			if ((bool)SFXController.Instance)
+			if (SFXController.Instance)
 			{
-				SFXController.Instance.PlaySFX(SFX_OnGet, base.transform.position, 0f);
+				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 			}
 			component.ST_cur += (float)Value + component.art_spheresMod_mp;
 			ShowPopup("+" + ((float)Value + component.art_spheresMod_mp) + "MP", effect);
@@ -630,7 +630,7 @@ public class ItemDrop : MonoBehaviour
 			{
 				if (effect == DropEffect.ITEM_EQUIP)
 				{
-					if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+					if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 					{
 						GetComponent<PhotonView>().RPC("GetRecipe", RpcTarget.All, item.Name, item.TitleEN, item.TitleRU, (int)((!(item is SO_ItemShield)) ? (item is SO_ItemWeapon ? ((SO_ItemWeapon)item).characterClass : CharacterClasses.WARRIOR) : ((SO_ItemShield)item).characterClass), ((SO_ItemEquip)item).EquipSlot, object.Equals(SO_ItemEquip.Genders.She, ((SO_ItemEquip)item).gender));
 					}
@@ -641,7 +641,7 @@ public class ItemDrop : MonoBehaviour
 				}
 				else if (effect == DropEffect.ITEM_TRASH)
 				{
-					if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+					if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 					{
 						GetComponent<PhotonView>().RPC("GetRecipe", RpcTarget.All, item.Name, item.TitleEN, item.TitleRU);
 					}
@@ -652,7 +652,7 @@ public class ItemDrop : MonoBehaviour
 				}
 				else if (effect == DropEffect.ITEM_USABLE)
 				{
-					if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+					if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 					{
 						GetComponent<PhotonView>().RPC("GetRecipeUsable", RpcTarget.All, item.Name, item.TitleEN, item.TitleRU);
 					}
@@ -675,7 +675,7 @@ public class ItemDrop : MonoBehaviour
 							GM.QM.SendCondition(QuestTypes.FIND_ITEM, item.Name);
 						}
 						int value = (int)UnityEngine.Random.Range((float)item.Price * 0.05f, (float)item.Price * 0.3f);
-						if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+						if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 						{
 							GetComponent<PhotonView>().RPC("GetGoldEvent", RpcTarget.All, value);
 						}
@@ -735,7 +735,7 @@ public class ItemDrop : MonoBehaviour
 				}
 				if (!success2)
 				{
-					if ((bool)rigid)
+					if (rigid)
 					{
 						rigid.constraints = RigidbodyConstraints2D.None;
 						rigid.constraints = RigidbodyConstraints2D.FreezeRotation;
@@ -756,7 +756,7 @@ public class ItemDrop : MonoBehaviour
 						GM.QM.SendCondition(QuestTypes.FIND_ITEM, item.Name);
 					}
 					int value2 = (int)UnityEngine.Random.Range((float)item.Price * 0.05f, (float)item.Price * 0.3f);
-					if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+					if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 					{
 						GetComponent<PhotonView>().RPC("GetGoldEvent", RpcTarget.All, value2);
 					}
@@ -769,20 +769,20 @@ public class ItemDrop : MonoBehaviour
 					{
 						GM.activeLoot--;
 					}
-					if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+					if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 					{
 						GetComponent<PhotonView>().RPC("DisableMe", RpcTarget.All);
 					}
 					else
 					{
-						base.gameObject.SetActive(value: false);
+						gameObject.SetActive(value: false);
 					}
 				}
 				else if (!SettingsManager.Instance.main_autoGetDrop.isOn)
 				{
 					GM.UO_GetItem(this);
 				}
-				if ((bool)rigid)
+				if (rigid)
 				{
 					rigid.constraints = RigidbodyConstraints2D.None;
 					rigid.constraints = RigidbodyConstraints2D.FreezeRotation;
@@ -791,9 +791,9 @@ public class ItemDrop : MonoBehaviour
 			}
 			break;
 		case DropEffect.EVENT:
-			if ((bool)SFXController.Instance)
+			if (SFXController.Instance)
 			{
-				SFXController.Instance.PlaySFX(SFX_OnGet, base.transform.position, 0f);
+				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 			}
 			if (item != null && component.inventory.Count < (int)component.invSize)
 			{
@@ -813,7 +813,7 @@ public class ItemDrop : MonoBehaviour
 			{
 				GM.activeLoot--;
 			}
-			if (GameManager.Instance.isConnected && (bool)GetComponent<PhotonView>())
+			if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 			{
 				GetComponent<PhotonView>().RPC("DisableMe", RpcTarget.All);
 			}
