@@ -105,7 +105,7 @@ public class ItemDrop : MonoBehaviour
 
 	public IEnumerator DrawOutline()
 	{
-		if (!(outline == null) && ((SO_ItemEquip)item).Quality != 0)
+		if (outline != null && ((SO_ItemEquip)item).Quality != 0)
 		{
 			int fails = 0;
 			while (Time.timeScale == 0f || !outline.GetComponent<SpriteRenderer>())
@@ -146,9 +146,9 @@ public class ItemDrop : MonoBehaviour
 				item = (SO_Item)Resources.Load(itemPath);
 				GetComponentInChildren<SpriteRenderer>().sprite = item.Icon;
 			}
-			catch (Exception message)
+			catch (Exception e)
 			{
-				Debug.LogError(message);
+				Debug.LogError(e);
 			}
 		}
 		this.effect = effect;
@@ -179,20 +179,20 @@ public class ItemDrop : MonoBehaviour
 		}
 		if (effect == DropEffect.ITEM_EQUIP || effect == DropEffect.ITEM_TRASH)
 		{
-			float num = UnityEngine.Random.value;
+			float roll = UnityEngine.Random.value;
 			if (item.PriceNormal < 450)
 			{
-				num -= 0.025f;
+				roll -= 0.025f;
 			}
 			else if (item.PriceNormal > 800)
 			{
-				num += 0.02f;
+				roll += 0.02f;
 			}
 			if (item is SO_ItemTrash && !((SO_ItemTrash)item).Artifact)
 			{
 				CanBeRecipe = false;
 			}
-			if (num < 0.085f && !isPlayerDrop && CanBeRecipe && item.CanBeRecipe && FileBasedPrefs.GetInt(item.Name, 0) == 0 && Time.time - FileBasedPrefs.GetFloat("lastRecipeTime", 0f) > 380f && ((effect == DropEffect.ITEM_TRASH && FileBasedPrefs.GetInt("bld_arts", 0) > 2) || (effect == DropEffect.ITEM_EQUIP && FileBasedPrefs.GetInt("bld_blacksmith", 0) > 0)))
+			if (roll < 0.085f && !isPlayerDrop && CanBeRecipe && item.CanBeRecipe && FileBasedPrefs.GetInt(item.Name, 0) == 0 && Time.time - FileBasedPrefs.GetFloat("lastRecipeTime", 0f) > 380f && ((effect == DropEffect.ITEM_TRASH && FileBasedPrefs.GetInt("bld_arts", 0) > 2) || (effect == DropEffect.ITEM_EQUIP && FileBasedPrefs.GetInt("bld_blacksmith", 0) > 0)))
 			{
 				PhotonNetwork.Instantiate(RecipeBackground.name, transform.position, transform.rotation, 0).transform.SetParent(GetComponentInChildren<SpriteRenderer>().transform);
 				if (!GameManager.Instance.isConnected || !GetComponent<PhotonView>())
@@ -247,10 +247,10 @@ public class ItemDrop : MonoBehaviour
 				GetComponentInChildren<SpriteRenderer>().sprite = item.Icon;
 			}
 		}
-		Vector3 vector = new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f));
-		if (str == 0f && !Physics2D.Raycast(transform.position, vector, 1f, obstacels))
+		Vector3 offset = new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f));
+		if (str == 0f && !Physics2D.Raycast(transform.position, offset, 1f, obstacels))
 		{
-			transform.position += vector;
+			transform.position += offset;
 		}
 		else
 		{
@@ -336,40 +336,40 @@ public class ItemDrop : MonoBehaviour
 
 	public void ShowPopup(string text, DropEffect effect)
 	{
-		Color white = default(Color);
+		Color color = default(Color);
 		switch (effect)
 		{
 		case DropEffect.ADD_HP:
-			white = Color.green;
+			color = Color.green;
 			if (GameManager.Instance.isConnected)
 			{
-				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, text, white.r, white.g, white.b);
+				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, text, color.r, color.g, color.b);
 			}
 			else
 			{
-				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), text, white);
+				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), text, color);
 			}
 			break;
 		case DropEffect.ADD_ST:
-			white = Color.cyan;
+			color = Color.cyan;
 			if (GameManager.Instance.isConnected)
 			{
-				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, text, white.r, white.g, white.b);
+				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, text, color.r, color.g, color.b);
 			}
 			else
 			{
-				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), text, white);
+				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), text, color);
 			}
 			break;
 		default:
-			white = Color.white;
+			color = Color.white;
 			if (GameManager.Instance.isConnected)
 			{
 				Popup.GetComponent<PhotonView>().RPC("CreatePopupRPC", RpcTarget.All, transform.position.x, transform.position.y, LanguageManager.Instance.GetTextValue(text), 1f, 1f, 1f);
 			}
 			else
 			{
-				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue(text), white);
+				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), LanguageManager.Instance.GetTextValue(text), color);
 			}
 			break;
 		}
@@ -534,7 +534,7 @@ public class ItemDrop : MonoBehaviour
 
 	public void OnTriggerEnter2D_Function(Collider2D coll)
 	{
-		if (!(coll.tag == "Player") || !canGet)
+		if (coll.tag != "Player" || !canGet)
 		{
 			if (effect == DropEffect.ADD_GOLD && coll.tag == "ItemsColllect")
 			{
@@ -566,16 +566,16 @@ public class ItemDrop : MonoBehaviour
 			}
 			return;
 		}
-		Character component = coll.GetComponent<Character>();
-		if (GameManager.Instance.isConnected && !isPlayerDrop && !component.photonView.IsMine)
+		Character character = coll.GetComponent<Character>();
+		if (GameManager.Instance.isConnected && !isPlayerDrop && !character.photonView.IsMine)
 		{
 			return;
 		}
-		bool flag = false;
+		bool pickedUp = false;
 		switch (effect)
 		{
 		case DropEffect.ADD_GOLD:
-			flag = true;
+			pickedUp = true;
 			if (SFXController.Instance)
 			{
 				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
@@ -591,7 +591,7 @@ public class ItemDrop : MonoBehaviour
 			GM.dropCoins.Remove(transform);
 			break;
 		case DropEffect.ADD_CRYSTALL:
-			flag = true;
+			pickedUp = true;
 			if (SFXController.Instance)
 			{
 				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
@@ -606,22 +606,22 @@ public class ItemDrop : MonoBehaviour
 			}
 			break;
 		case DropEffect.ADD_HP:
-			flag = true;
+			pickedUp = true;
 			if (SFXController.Instance)
 			{
 				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 			}
-			component.HP_cur += (float)Value * 0.5f + component.art_spheresMod_hp;
-			ShowPopup("+" + ((float)Value * 0.5f + component.art_spheresMod_hp) + "HP", effect);
+			character.HP_cur += (float)Value * 0.5f + character.art_spheresMod_hp;
+			ShowPopup("+" + ((float)Value * 0.5f + character.art_spheresMod_hp) + "HP", effect);
 			break;
 		case DropEffect.ADD_ST:
-			flag = true;
+			pickedUp = true;
 			if (SFXController.Instance)
 			{
 				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 			}
-			component.ST_cur += (float)Value + component.art_spheresMod_mp;
-			ShowPopup("+" + ((float)Value + component.art_spheresMod_mp) + "MP", effect);
+			character.ST_cur += (float)Value + character.art_spheresMod_mp;
+			ShowPopup("+" + ((float)Value + character.art_spheresMod_mp) + "MP", effect);
 			break;
 		case DropEffect.ITEM_EQUIP:
 		case DropEffect.ITEM_USABLE:
@@ -661,9 +661,9 @@ public class ItemDrop : MonoBehaviour
 						GetRecipeUsable(item.Name, item.TitleEN, item.TitleRU);
 					}
 				}
-				flag = true;
+				pickedUp = true;
 			}
-			else if (component.inventory.Count < (int)component.invSize + component.inv_mod)
+			else if (character.inventory.Count < (int)character.invSize + character.inv_mod)
 			{
 				if (item != null)
 				{
@@ -683,41 +683,41 @@ public class ItemDrop : MonoBehaviour
 						{
 							GetGoldEvent(value);
 						}
-						flag = true;
+						pickedUp = true;
 					}
 					else if (SettingsManager.Instance.main_autoGetDrop.isOn)
 					{
-						flag = true;
+						pickedUp = true;
 						if (!isPlayerDrop)
 						{
 							GM.QM.SendCondition(QuestTypes.FIND_ITEM, item.Name);
 						}
-						if (effect == DropEffect.ITEM_USABLE && component.InventoryContainsItem(item))
+						if (effect == DropEffect.ITEM_USABLE && character.InventoryContainsItem(item))
 						{
-							InventoryAddUsable(component, ref flag, ref success);
+							InventoryAddUsable(character, ref pickedUp, ref success);
 						}
 						if (!success)
 						{
 							if (SFX_OnGet == null || SFX_OnGet.Length == 0)
 							{
-								component.AddItem(item, null);
+								character.AddItem(item, null);
 							}
 							else if (SFX_OnGet.Length == 1)
 							{
-								component.AddItem(item, SFX_OnGet[0]);
+								character.AddItem(item, SFX_OnGet[0]);
 							}
 							else
 							{
-								component.AddItem(item, SFX_OnGet[UnityEngine.Random.Range(0, SFX_OnGet.Length)]);
+								character.AddItem(item, SFX_OnGet[UnityEngine.Random.Range(0, SFX_OnGet.Length)]);
 							}
-							flag = true;
+							pickedUp = true;
 						}
 					}
 					else
 					{
-						if (effect == DropEffect.ITEM_USABLE && component.InventoryContainsItem(item))
+						if (effect == DropEffect.ITEM_USABLE && character.InventoryContainsItem(item))
 						{
-							InventoryAddUsable(component, ref flag, ref success);
+							InventoryAddUsable(character, ref pickedUp, ref success);
 						}
 						if (!success)
 						{
@@ -726,12 +726,12 @@ public class ItemDrop : MonoBehaviour
 					}
 				}
 			}
-			else if (effect == DropEffect.ITEM_USABLE && component.InventoryContainsItem(item))
+			else if (effect == DropEffect.ITEM_USABLE && character.InventoryContainsItem(item))
 			{
 				bool success2 = false;
-				if (item is SO_ItemUsable && component.inventory.Count > 0)
+				if (item is SO_ItemUsable && character.inventory.Count > 0)
 				{
-					InventoryAddUsable(component, ref flag, ref success2);
+					InventoryAddUsable(character, ref pickedUp, ref success2);
 				}
 				if (!success2)
 				{
@@ -764,7 +764,7 @@ public class ItemDrop : MonoBehaviour
 					{
 						GetGoldEvent(value2);
 					}
-					flag = true;
+					pickedUp = true;
 					if (isActiveLoot)
 					{
 						GM.activeLoot--;
@@ -795,19 +795,19 @@ public class ItemDrop : MonoBehaviour
 			{
 				SFXController.Instance.PlaySFX(SFX_OnGet, transform.position, 0f);
 			}
-			if (item != null && component.inventory.Count < (int)component.invSize)
+			if (item != null && character.inventory.Count < (int)character.invSize)
 			{
-				flag = true;
+				pickedUp = true;
 				if (!isPlayerDrop)
 				{
 					GM.QM.SendCondition(QuestTypes.FIND_ITEM, item.Name);
 				}
 				FileBasedPrefs.SetInt(item.Name, 1);
-				component.AddItem(item, null);
+				character.AddItem(item, null);
 			}
 			break;
 		}
-		if (flag)
+		if (pickedUp)
 		{
 			if (isActiveLoot)
 			{
