@@ -37,7 +37,7 @@ public class ChestContainer : MonoBehaviour
 	public void Update()
 	{
 		// Controller shortcuts are ignored while the player inventory is open on top of the chest.
-		if ((bool)UI && (bool)GameManager.Instance && UI.activeInHierarchy && !GameManager.Instance.Inventory.gameObject.activeInHierarchy)
+		if (UI && GameManager.Instance && UI.activeInHierarchy && !GameManager.Instance.Inventory.gameObject.activeInHierarchy)
 		{
 			if (KeyBinding.GetButtonDown_B())
 			{
@@ -157,7 +157,7 @@ public class ChestContainer : MonoBehaviour
 		// bought.
 		GameManager.Instance.AddCrystall(-(75 + (FileBasedPrefs.GetInt("chestSlots", 5) - 5) * 25));
 		FileBasedPrefs.SetInt("chestSlots", FileBasedPrefs.GetInt("chestSlots", 5) + 1);
-		if ((bool)tempCharacter)
+		if (tempCharacter)
 		{
 			// Re-initialising redraws the slots so the newly bought one opens.
 			Initialize(tempCharacter);
@@ -169,7 +169,7 @@ public class ChestContainer : MonoBehaviour
 	{
 		GameManager.Instance.AddMoney(-(5000 + (FileBasedPrefs.GetInt("chestSlots", 5) - 5) * 5000), true);
 		FileBasedPrefs.SetInt("chestSlots", FileBasedPrefs.GetInt("chestSlots", 5) + 1);
-		if ((bool)tempCharacter)
+		if (tempCharacter)
 		{
 			Initialize(tempCharacter);
 		}

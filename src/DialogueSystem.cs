@@ -36,9 +36,9 @@ public class DialogueSystem : MonoBehaviour
         // Deletes only the listed keys, once in Awake, when ResetAllConditions is set.
         if(ResetAllConditions)
         {
-            foreach(string deleete in ConditionsToReset)
+            foreach(string key in ConditionsToReset)
             {
-                FileBasedPrefs.DeleteKey(deleete);
+                FileBasedPrefs.DeleteKey(key);
             }
         }
 
@@ -225,7 +225,7 @@ public class DialogueSystem : MonoBehaviour
         {
             // An answer is shown when it has no condition, or when its saved flag (default 0)
             // equals the condition value.
-            if (node.answersList[i].condition.variable == "" || ( node.answersList[i].condition.variable != "" && FileBasedPrefs.GetInt(node.answersList[i].condition.variable,0) == (int)node.answersList[i].condition.value))
+            if (node.answersList[i].condition.variable == "" || ( node.answersList[i].condition.variable != "" && FileBasedPrefs.GetInt(node.answersList[i].condition.variable,0) == node.answersList[i].condition.value))
             {
                 DialogueButton button = Instantiate(AnswerButtonPrefab, AnswersContainer).GetComponent<DialogueButton>();
                 button.clickSound = clickSound;

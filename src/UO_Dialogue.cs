@@ -21,7 +21,7 @@ public class UO_Dialogue : IUO
 		DS = UnityEngine.Object.FindObjectOfType<DialogueSystem>();
 		npc = GetComponentInParent<NPC>();
 		ctrl = npc.GetComponent<Controller>();
-		defaulRotation = base.transform.right;
+		defaulRotation = transform.right;
 	}
 
 	private void Update()
@@ -42,7 +42,7 @@ public class UO_Dialogue : IUO
 
 	public override void OnStay()
 	{
-		if ((bool)target)
+		if (target)
 		{
 			ctrl.Rotate(target.transform.position - ctrl.transform.position);
 		}
