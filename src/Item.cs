@@ -49,11 +49,11 @@ public class Item : MonoBehaviour
     public bool CanGenerateItem()
     {
         // Requires an object tagged Player that has a Character component.
-        Character c_ = GameObject.FindGameObjectWithTag("Player").GetComponent<Character>();
+        Character player = GameObject.FindGameObjectWithTag("Player").GetComponent<Character>();
         // && binds tighter than ||. A weapon must match the player's weaponType and a shield the
         // player's charClass; every other item passes.
-        if (this is ItemWeapon && ((ItemWeapon)this).weaponType != c_.weaponType ||
-            this is ItemShield && ((ItemShield)this).characterClass != c_.charClass)
+        if (this is ItemWeapon && ((ItemWeapon)this).weaponType != player.weaponType ||
+            this is ItemShield && ((ItemShield)this).characterClass != player.charClass)
             return false;
         return true;
     }

@@ -14,14 +14,14 @@ public class ItemEffectContainer : MonoBehaviour
 
     public void Initialize( ItemEffect effect, string TitleMod )
     {
-        bool art = effect is ItemEffectArtifact;
+        bool isArtifact = effect is ItemEffectArtifact;
         // Artifacts skip the general overload. Every other effect is filled by it first, and then
         // its title is overwritten with the suffix added.
         if (!(effect is ItemEffectArtifact)) Initialize( effect, false );
         
         Title.text = (FileBasedPrefs.GetInt( "lang", 0 ) == 0 ? effect.Title_EN : effect.Title_RU) + TitleMod;
 
-        if (art)
+        if (isArtifact)
         {
             Icon.sprite = effect.Icon;
             // The artifact's value fills the {0} placeholder in its description.
