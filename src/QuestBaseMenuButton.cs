@@ -62,11 +62,11 @@ public class QuestBaseMenuButton : MonoBehaviour
         string[] readyToday = FileBasedPrefs.GetString("radiantToday", "").Split('*');
         string str = "";
 
-        foreach(string q in readyToday)
+        foreach(string id in readyToday)
         {
-            if(q != "" && q != this.q.questID)
+            if(id != "" && id != q.questID)
             {
-                str += q + "*";
+                str += id + "*";
             }
         }
         FileBasedPrefs.SetString("radiantToday", str);

@@ -75,10 +75,10 @@ public class QuestList : MonoBehaviour
             foreach (Quest q in lst)
             {
                 bool add = true;
-                foreach (Quest qq in questsRadiant)
+                foreach (Quest existing in questsRadiant)
                 {
 
-                    if (q.questID == qq.questID)
+                    if (q.questID == existing.questID)
                     {
                         add = false;
                         break;
@@ -99,35 +99,35 @@ public class QuestList : MonoBehaviour
     {
         Quest[] questFollowed = new Quest[3];
 
-        int id = 0;
+        int slot = 0;
 
         foreach (Quest q in main)
         {
-            id = FileBasedPrefs.GetInt(q.questID + "_inList", 0);
-            if(id == 1)
+            slot = FileBasedPrefs.GetInt(q.questID + "_inList", 0);
+            if(slot == 1)
             {
                 questFollowed[0] = q;
-            }else if (id == 2)
+            }else if (slot == 2)
             {
                 questFollowed[1] = q;
-            }else if (id == 3)
+            }else if (slot == 3)
             {
                 questFollowed[2] = q;
             }
         }
         foreach (Quest q in radiant)
         {
-            id = FileBasedPrefs.GetInt(q.questID + "_inList", 0);
+            slot = FileBasedPrefs.GetInt(q.questID + "_inList", 0);
 
-            if (id == 1)
+            if (slot == 1)
             {
                 questFollowed[0] = q;
             }
-            else if (id == 2)
+            else if (slot == 2)
             {
                 questFollowed[1] = q;
             }
-            else if (id == 3)
+            else if (slot == 3)
             {
                 questFollowed[2] = q;
             }

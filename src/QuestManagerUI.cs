@@ -36,7 +36,7 @@ public class QuestManagerUI : MonoBehaviour
 
     public Quest selected;
 
-    private bool isEmpty;
+    private bool slotChanged;
    
 
     /// <summary>
@@ -145,7 +145,7 @@ public class QuestManagerUI : MonoBehaviour
     /// </summary>
     public void ButtonFollowThisQuest()
     {
-        isEmpty = false;
+        slotChanged = false;
 
         if (questItems[0])
             print("selected: \"" + selected.questID + "\"\nquestItems[0]: \"" + questItems[0].questID + "\"");
@@ -172,7 +172,7 @@ public class QuestManagerUI : MonoBehaviour
                 continue;
             }
 
-            isEmpty = true;
+            slotChanged = true;
             break;
         }
 
