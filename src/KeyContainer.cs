@@ -21,7 +21,7 @@ public class KeyContainer : MonoBehaviour
     /// </summary>
     private KeyBinding_UI KB;
     private PlayerAction action;
-    private IEnumerator temp;
+    private IEnumerator bindingRoutine;
     
     public void OnEnable()
     {
@@ -97,10 +97,10 @@ public class KeyContainer : MonoBehaviour
 
         this.index = index;
 
-        if (temp != null)
-            StopCoroutine( temp );
-        temp = SetNewKeyCoroutine();
-        StartCoroutine( temp );
+        if (bindingRoutine != null)
+            StopCoroutine( bindingRoutine );
+        bindingRoutine = SetNewKeyCoroutine();
+        StartCoroutine( bindingRoutine );
     }
 
     IEnumerator SetNewKeyCoroutine()
