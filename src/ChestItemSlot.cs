@@ -155,35 +155,35 @@ public class ChestItemSlot : MonoBehaviour
                 string dataString = FileBasedPrefs.GetString( "chest" + index, "" );
                 Debug.Log( "loaded string: " + dataString );
 
-                string[] st = dataString.Split( ':' );
+                string[] fields = dataString.Split( ':' );
 
                 // item
-                if (Resources.Load<SO_Item>( st[0] ))
+                if (Resources.Load<SO_Item>( fields[0] ))
                 {
                     // Works on a copy, so changes to the count, quality and effects are not made
                     // to the loaded resource itself.
-                    SO_Item item = ItemDrop.ItemCopy( Resources.Load<SO_Item>( st[0] ) );
-                    if (st[1] == "u" && int.Parse( st[2] ) >= 0 && item is SO_ItemUsable)
-                        ((SO_ItemUsable)item).count = int.Parse( st[2] );
-                    else if (st[1] == "e" && item is SO_ItemEquip)
+                    SO_Item item = ItemDrop.ItemCopy( Resources.Load<SO_Item>( fields[0] ) );
+                    if (fields[1] == "u" && int.Parse( fields[2] ) >= 0 && item is SO_ItemUsable)
+                        ((SO_ItemUsable)item).count = int.Parse( fields[2] );
+                    else if (fields[1] == "e" && item is SO_ItemEquip)
                     {
                         ((SO_ItemEquip)item).useRandomQuality = false;
-                        ((SO_ItemEquip)item).ChangeQuality( (Qualities)int.Parse( st[2] ), false );
+                        ((SO_ItemEquip)item).ChangeQuality( (Qualities)int.Parse( fields[2] ), false );
 
                         // Fields from index 3 on are effect paths. Empty fields and paths that no
                         // longer load are skipped.
-                        if (st.Length > 3)
-                            for (int i = 3; i < st.Length; i++)
-                                if (Resources.Load<ItemEffect>( st[i] ))
+                        if (fields.Length > 3)
+                            for (int i = 3; i < fields.Length; i++)
+                                if (Resources.Load<ItemEffect>( fields[i] ))
                                 {
                                     if (item is SO_ItemWeapon)
-                                        ((SO_ItemWeapon)item).effects.Add( Resources.Load<ItemEffectWeapon>( st[i] ) );
+                                        ((SO_ItemWeapon)item).effects.Add( Resources.Load<ItemEffectWeapon>( fields[i] ) );
                                     else if (item is SO_ItemBody)
-                                        ((SO_ItemBody)item).effects.Add( Resources.Load<ItemEffectArmor>( st[i] ) );
+                                        ((SO_ItemBody)item).effects.Add( Resources.Load<ItemEffectArmor>( fields[i] ) );
                                     else if (item is SO_ItemHead)
-                                        ((SO_ItemHead)item).effects.Add( Resources.Load<ItemEffectArmor>( st[i] ) );
+                                        ((SO_ItemHead)item).effects.Add( Resources.Load<ItemEffectArmor>( fields[i] ) );
                                     else if (item is SO_ItemShield)
-                                        ((SO_ItemShield)item).effects.Add( Resources.Load<ItemEffectArmor>( st[i] ) );
+                                        ((SO_ItemShield)item).effects.Add( Resources.Load<ItemEffectArmor>( fields[i] ) );
                                 }
                     }
                     if (item is SO_ItemEquip)
