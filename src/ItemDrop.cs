@@ -728,12 +728,12 @@ public class ItemDrop : MonoBehaviour
 			}
 			else if (effect == DropEffect.ITEM_USABLE && character.InventoryContainsItem(item))
 			{
-				bool success2 = false;
+				bool success = false;
 				if (item is SO_ItemUsable && character.inventory.Count > 0)
 				{
-					InventoryAddUsable(character, ref pickedUp, ref success2);
+					InventoryAddUsable(character, ref pickedUp, ref success);
 				}
-				if (!success2)
+				if (!success)
 				{
 					if (rigid)
 					{
