@@ -29,26 +29,23 @@ public class UO_Altar : IUO
 		{
 			if (disableOnUse != null && disableOnUse.Length != 0)
 			{
-				GameObject[] array = disableOnUse;
-				foreach (GameObject gameObject in array)
+				foreach (GameObject obj in disableOnUse)
 				{
-					gameObject.SetActive(true);
+					obj.SetActive(true);
 				}
 			}
 			if (enableOnUse != null && enableOnUse.Length != 0)
 			{
-				GameObject[] array2 = enableOnUse;
-				foreach (GameObject gameObject2 in array2)
+				foreach (GameObject obj in enableOnUse)
 				{
-					gameObject2.SetActive(false);
+					obj.SetActive(false);
 				}
 			}
 			if (randomEnableOnUse != null && randomEnableOnUse.Length != 0)
 			{
-				GameObject[] array3 = randomEnableOnUse;
-				foreach (GameObject gameObject3 in array3)
+				foreach (GameObject obj in randomEnableOnUse)
 				{
-					gameObject3.SetActive(false);
+					obj.SetActive(false);
 				}
 			}
 			used = false;
@@ -60,30 +57,27 @@ public class UO_Altar : IUO
 	{
 		if (disableOnUse != null && disableOnUse.Length != 0)
 		{
-			GameObject[] array = disableOnUse;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject obj in disableOnUse)
 			{
-				gameObject.SetActive(false);
+				obj.SetActive(false);
 			}
 		}
 		if (enableOnUse != null && enableOnUse.Length != 0)
 		{
-			GameObject[] array2 = enableOnUse;
-			foreach (GameObject gameObject2 in array2)
+			foreach (GameObject obj in enableOnUse)
 			{
-				gameObject2.SetActive(true);
+				obj.SetActive(true);
 			}
 		}
 		if (randomEnableOnUse != null && randomEnableOnUse.Length != 0)
 		{
-			GameObject[] array3 = randomEnableOnUse;
-			foreach (GameObject gameObject3 in array3)
+			foreach (GameObject obj in randomEnableOnUse)
 			{
 				// Each random object rolls on its own, so with chance 0.5 and four objects any
 				// number from none to all may appear.
 				if (UnityEngine.Random.value < chanceOnEnable)
 				{
-					gameObject3.SetActive(true);
+					obj.SetActive(true);
 				}
 			}
 		}
@@ -99,20 +93,18 @@ public class UO_Altar : IUO
 	{
 		if (disableOnUse != null && disableOnUse.Length != 0)
 		{
-			GameObject[] array = disableOnUse;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject obj in disableOnUse)
 			{
-				gameObject.SetActive(false);
+				obj.SetActive(false);
 			}
 		}
 		if (enableOnUse != null && enableOnUse.Length != 0)
 		{
-			GameObject[] array2 = enableOnUse;
-			foreach (GameObject gameObject2 in array2)
+			foreach (GameObject obj in enableOnUse)
 			{
-				if (!gameObject2.GetComponentInChildren<ParticleSystem>())
+				if (!obj.GetComponentInChildren<ParticleSystem>())
 				{
-					gameObject2.SetActive(true);
+					obj.SetActive(true);
 				}
 			}
 		}

@@ -34,18 +34,16 @@ public class UO_AltarSpawnCreature : IUO
 		{
 			if (disableOnUse != null && disableOnUse.Length != 0)
 			{
-				GameObject[] array = disableOnUse;
-				foreach (GameObject gameObject in array)
+				foreach (GameObject obj in disableOnUse)
 				{
-					gameObject.SetActive(true);
+					obj.SetActive(true);
 				}
 			}
 			if (enableOnUse != null && enableOnUse.Length != 0)
 			{
-				GameObject[] array2 = enableOnUse;
-				foreach (GameObject gameObject2 in array2)
+				foreach (GameObject obj in enableOnUse)
 				{
-					gameObject2.SetActive(false);
+					obj.SetActive(false);
 				}
 			}
 			used = false;
@@ -57,18 +55,16 @@ public class UO_AltarSpawnCreature : IUO
 	{
 		if (disableOnUse != null && disableOnUse.Length != 0)
 		{
-			GameObject[] array = disableOnUse;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject obj in disableOnUse)
 			{
-				gameObject.SetActive(false);
+				obj.SetActive(false);
 			}
 		}
 		if (enableOnUse != null && enableOnUse.Length != 0)
 		{
-			GameObject[] array2 = enableOnUse;
-			foreach (GameObject gameObject2 in array2)
+			foreach (GameObject obj in enableOnUse)
 			{
-				gameObject2.SetActive(true);
+				obj.SetActive(true);
 			}
 		}
 		int index = 0;
@@ -86,8 +82,7 @@ public class UO_AltarSpawnCreature : IUO
 			// Without randomCreature the last qualifying group is taken, so groups should be
 			// listed in ascending floor order.
 			index = ((!randomCreature) ? ((list.Count > 1) ? (list.Count - 1) : 0) : ((list.Count <= 1) ? 0 : UnityEngine.Random.Range(0, list.Count)));
-			Creature[] selectedCreatures = list[index].creatures;
-			foreach (Creature creature in selectedCreatures)
+			foreach (Creature creature in list[index].creatures)
 			{
 				Vector2 position = target.transform.position;
 				int attempts = 0;
@@ -105,7 +100,7 @@ public class UO_AltarSpawnCreature : IUO
 				}
 				while (target.ctrl.ObstacleToTarget(position, true));
 				GameObject spawned = PhotonNetwork.Instantiate(creature.gameObject.name, position, Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0, 360)), 0);
-				if ((bool)spawned.GetComponent<SavingObject>())
+				if (spawned.GetComponent<SavingObject>())
 				{
 					// Summons are not saved with the dungeon.
 					UnityEngine.Object.Destroy(spawned.GetComponent<SavingObject>());
@@ -148,20 +143,18 @@ public class UO_AltarSpawnCreature : IUO
 	{
 		if (disableOnUse != null && disableOnUse.Length != 0)
 		{
-			GameObject[] array = disableOnUse;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject obj in disableOnUse)
 			{
-				gameObject.SetActive(false);
+				obj.SetActive(false);
 			}
 		}
 		if (enableOnUse != null && enableOnUse.Length != 0)
 		{
-			GameObject[] array2 = enableOnUse;
-			foreach (GameObject gameObject2 in array2)
+			foreach (GameObject obj in enableOnUse)
 			{
-				if (!gameObject2.GetComponentInChildren<ParticleSystem>())
+				if (!obj.GetComponentInChildren<ParticleSystem>())
 				{
-					gameObject2.SetActive(true);
+					obj.SetActive(true);
 				}
 			}
 		}
