@@ -199,7 +199,7 @@ public class DungeonSaving : MonoBehaviour {
 
             // The WorldGrid is initialised before any tiles are built so the path grid matches the
             // new bounds. The scene search is used when GameManager holds no reference.
-            if(!!GameManager.Instance.WG) GameManager.Instance.WG.InitGrid(Gen.GEN.sizeX, Gen.GEN.sizeY);
+            if(GameManager.Instance.WG) GameManager.Instance.WG.InitGrid(Gen.GEN.sizeX, Gen.GEN.sizeY);
             else {
                 FindObjectOfType<WorldGrid>().InitGrid(Gen.GEN.sizeX, Gen.GEN.sizeY);
             }
@@ -369,8 +369,7 @@ public class DungeonSaving : MonoBehaviour {
         // set is spawned, which avoids duplicates. Mercenaries are kept because they travel with
         // the player.
         if (!dung.staticLocation) {
-            SavingObject[] l1 = FindObjectsOfType<SavingObject>();
-            foreach(SavingObject obj in l1) {
+            foreach(SavingObject obj in FindObjectsOfType<SavingObject>()) {
                 if(!obj.GetComponent<MercenaryController>())Destroy(obj.gameObject);
             }
         }
@@ -399,15 +398,15 @@ public class DungeonSaving : MonoBehaviour {
                     // An altar that was used when saved is spawned and then disabled. An active
                     // altar is spawned as it is.
                     if (!obj.activeAltar) {
-                        GameObject unload = Instantiate(ResourcesLoad(obj.path), obj.position, obj.rotation);
-                        if (unload.GetComponent<UO_Altar>()) {
-                            unload.GetComponent<UO_Altar>().DisableIUO();
+                        GameObject usedAltar = Instantiate(ResourcesLoad(obj.path), obj.position, obj.rotation);
+                        if (usedAltar.GetComponent<UO_Altar>()) {
+                            usedAltar.GetComponent<UO_Altar>().DisableIUO();
                         }
                     }
                     else {
-                        GameObject load = Instantiate(ResourcesLoad(obj.path), obj.position, obj.rotation);
-                        if (load.GetComponent<ItemDrop>()) {
-                            load.GetComponent<ItemDrop>().wasLoaded = true;
+                        GameObject spawned = Instantiate(ResourcesLoad(obj.path), obj.position, obj.rotation);
+                        if (spawned.GetComponent<ItemDrop>()) {
+                            spawned.GetComponent<ItemDrop>().wasLoaded = true;
                         }
                     }
 
@@ -442,19 +441,19 @@ public class DungeonSaving : MonoBehaviour {
         foreach (DungMob obj in DO_mob) {
             try {
                 if (dung.fullSaving || !obj.mercenary) {
-                    GameObject gObj = Instantiate(ResourcesLoad(obj.path));
-                    gObj.transform.position = obj.position;
-                    gObj.transform.rotation = obj.rotation;
-                    gObj.GetComponent<Creature>().lvl = obj.lvl;
-                    gObj.GetComponent<Creature>().FullHP = false;
-                    gObj.GetComponent<Creature>().Init();
-                    gObj.GetComponent<Creature>().SetHP_afterLoad(obj.hp_cur);
+                    GameObject creature = Instantiate(ResourcesLoad(obj.path));
+                    creature.transform.position = obj.position;
+                    creature.transform.rotation = obj.rotation;
+                    creature.GetComponent<Creature>().lvl = obj.lvl;
+                    creature.GetComponent<Creature>().FullHP = false;
+                    creature.GetComponent<Creature>().Init();
+                    creature.GetComponent<Creature>().SetHP_afterLoad(obj.hp_cur);
 
                     if (obj.mercenary) {
-                        MercenaryController.SetAsMercenary(gObj.GetComponent<Creature>());
+                        MercenaryController.SetAsMercenary(creature.GetComponent<Creature>());
                     }
                     else {
-                        GM.AddMob(gObj.GetComponent<AIController>(), true);
+                        GM.AddMob(creature.GetComponent<AIController>(), true);
                     }
                 }
             }
@@ -480,11 +479,11 @@ public class DungeonSaving : MonoBehaviour {
             foreach (DungItem item in inv) {
                 if(ResourcesLoad_Item(item.path))
                     for (int i = item.count; i >= 1; --i) {
-                        SO_Item obj = ItemDrop.ItemCopy(ResourcesLoad_Item(item.path));
-                        if (obj is SO_ItemEquip) {
-                            GetEffects((SO_ItemEquip)obj, item);
+                        SO_Item copy = ItemDrop.ItemCopy(ResourcesLoad_Item(item.path));
+                        if (copy is SO_ItemEquip) {
+                            GetEffects((SO_ItemEquip)copy, item);
                         }
-                        GM.Player_Mine().AddItem(obj);
+                        GM.Player_Mine().AddItem(copy);
                     }
             }
         }
@@ -633,21 +632,21 @@ public class DungeonSaving : MonoBehaviour {
 
         // The list files are written before the header. A write that fails partway can leave a set
         // in which every file exists but the contents come from different saves.
-        string json1 = JsonHelper.ToJson(DO.ToArray());
-        string json2 = JsonHelper.ToJson(inv.ToArray());
-        string json3 = JsonHelper.ToJson(DO_mob.ToArray());
-        string json0 = JsonUtility.ToJson(dung);
+        string objectsJson = JsonHelper.ToJson(DO.ToArray());
+        string invJson = JsonHelper.ToJson(inv.ToArray());
+        string mobsJson = JsonHelper.ToJson(DO_mob.ToArray());
+        string dungJson = JsonUtility.ToJson(dung);
         string path = Path.Combine(Application.persistentDataPath + "/data/", "_dataStatic1.json");
         if (!Directory.Exists(Application.persistentDataPath + "/data/")) {
             Directory.CreateDirectory(Application.persistentDataPath + "/data/");
         }
-        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(json1));
+        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(objectsJson));
         path = Path.Combine(Application.persistentDataPath + "/data/", "_dataStatic2.json");
-        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(json3));
+        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(mobsJson));
         path = Path.Combine(Application.persistentDataPath + "/data/", "_dataStatic3.json");
-        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(json2));
+        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(invJson));
         path = Path.Combine(Application.persistentDataPath + "/data/", "_dataStatic0.json");
-        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(json0));
+        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(dungJson));
         Debug.Log("Path: " + path);
         
 
@@ -772,21 +771,21 @@ public class DungeonSaving : MonoBehaviour {
         dung.art2 = (GM.Player_Mine().Art2 != null) ? new DungItem(GM.Player_Mine().Art2.savingObjectPath, 1) : null;
         dung.art3 = (GM.Player_Mine().Art3 != null) ? new DungItem(GM.Player_Mine().Art3.savingObjectPath, 1) : null;
 
-        string json1 = JsonHelper.ToJson(DO.ToArray());
-        string json2 = JsonHelper.ToJson(inv.ToArray());
-        string json3 = JsonHelper.ToJson(DO_mob.ToArray());
-        string json0 = JsonUtility.ToJson(dung);
+        string objectsJson = JsonHelper.ToJson(DO.ToArray());
+        string invJson = JsonHelper.ToJson(inv.ToArray());
+        string mobsJson = JsonHelper.ToJson(DO_mob.ToArray());
+        string dungJson = JsonUtility.ToJson(dung);
         string path = Path.Combine(Application.persistentDataPath + "/data/", "_data1.json");
         if(!Directory.Exists(Application.persistentDataPath + "/data/")) {
             Directory.CreateDirectory(Application.persistentDataPath + "/data/");
         }
-        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(json1));
+        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(objectsJson));
         path = Path.Combine(Application.persistentDataPath + "/data/", "_data2.json");
-        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(json3));
+        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(mobsJson));
         path = Path.Combine(Application.persistentDataPath + "/data/", "_data3.json");
-        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(json2));
+        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(invJson));
         path = Path.Combine(Application.persistentDataPath + "/data/", "_data0.json");
-        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(json0));
+        File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes(dungJson));
         Debug.Log("Path: " + path);
 
     }
@@ -869,11 +868,11 @@ public class DungeonSaving : MonoBehaviour {
                     foreach (string s in d_item.effects) {
                         ItemEffectWeapon effect = Resources.Load<ItemEffectWeapon>(s);
                         if (effect == null) {
-                            string[] path = s.Split('/');
-                            for (int i = 0; i < path.Length; ++i) {
-                                Debug.Log(s + " " + i + " : " + path[i]);
+                            string[] segments = s.Split('/');
+                            for (int i = 0; i < segments.Length; ++i) {
+                                Debug.Log(s + " " + i + " : " + segments[i]);
                             }
-                            effect = Resources.Load<ItemEffectWeapon>(path[path.Length - 1]);
+                            effect = Resources.Load<ItemEffectWeapon>(segments[segments.Length - 1]);
                         }
                         ((SO_ItemWeapon)item).effects.Add(effect);
                     }
@@ -883,11 +882,11 @@ public class DungeonSaving : MonoBehaviour {
                         ItemEffectArmor effect = Resources.Load<ItemEffectArmor>(s);
                         Debug.Log(s + " ( effect is null: " + (effect == null) + ")");
                         if (effect == null) {
-                            string[] path = s.Split('/');
-                            for (int i = 0; i < path.Length; ++i) {
-                                Debug.Log(s + " " + i + " : " + path[i]);
+                            string[] segments = s.Split('/');
+                            for (int i = 0; i < segments.Length; ++i) {
+                                Debug.Log(s + " " + i + " : " + segments[i]);
                             }
-                            effect = Resources.Load<ItemEffectArmor>(path[path.Length - 1]);
+                            effect = Resources.Load<ItemEffectArmor>(segments[segments.Length - 1]);
                         }
                         ((SO_ItemBody)item).effects.Add(effect);
                     }
@@ -897,11 +896,11 @@ public class DungeonSaving : MonoBehaviour {
                         ItemEffectArmor effect = Resources.Load<ItemEffectArmor>(s);
                         Debug.Log(s + " ( effect is null: " + (effect == null) + ")");
                         if (effect == null) {
-                            string[] path = s.Split('/');
-                            for (int i = 0; i < path.Length; ++i) {
-                                Debug.Log(s + " " + i + " : " + path[i]);
+                            string[] segments = s.Split('/');
+                            for (int i = 0; i < segments.Length; ++i) {
+                                Debug.Log(s + " " + i + " : " + segments[i]);
                             }
-                            effect = Resources.Load<ItemEffectArmor>(path[path.Length - 1]);
+                            effect = Resources.Load<ItemEffectArmor>(segments[segments.Length - 1]);
                         }
                         ((SO_ItemHead)item).effects.Add(effect);
                     }
@@ -911,11 +910,11 @@ public class DungeonSaving : MonoBehaviour {
                         ItemEffectArmor effect = Resources.Load<ItemEffectArmor>(s);
                         Debug.Log(s + " ( effect is null: " + (effect == null) + ")");
                         if (effect == null) {
-                            string[] path = s.Split('/');
-                            for (int i = 0; i < path.Length; ++i) {
-                                Debug.Log(s + " " + i + " : " + path[i]);
+                            string[] segments = s.Split('/');
+                            for (int i = 0; i < segments.Length; ++i) {
+                                Debug.Log(s + " " + i + " : " + segments[i]);
                             }
-                            effect = Resources.Load<ItemEffectArmor>(path[path.Length - 1]);
+                            effect = Resources.Load<ItemEffectArmor>(segments[segments.Length - 1]);
                         }
                         ((SO_ItemShield)item).effects.Add(effect);
                     }
