@@ -22,7 +22,7 @@ public class TrapTeleport : MonoBehaviour
 
     private bool activated;
 
-    List<TrapTeleport> TT;
+    List<TrapTeleport> otherTeleports;
 
 	void Start()
 	{
@@ -30,8 +30,8 @@ public class TrapTeleport : MonoBehaviour
 		// Adds the same depth bonus as the rune, here only once in Start.
 		damage = damage + (int)(FileBasedPrefs.GetInt("realDeep") * Random.Range(0.8f, 1.2f));
         // A snapshot of the other teleports at Start. Ones created later are not included.
-        TT = new List<TrapTeleport>(FindObjectsOfType<TrapTeleport>());
-        TT.Remove(this);
+        otherTeleports = new List<TrapTeleport>(FindObjectsOfType<TrapTeleport>());
+        otherTeleports.Remove(this);
 	}
 
 	void OnTriggerEnter2D(Collider2D collision)
@@ -59,15 +59,15 @@ public class TrapTeleport : MonoBehaviour
         }
 
         Collider2D[] cols = Physics2D.OverlapCircleAll(transform.position, radius, targets);
-        int ttIndex = -1;
-        if (TT != null && TT.Count > 0)
+        int exitIndex = -1;
+        if (otherTeleports != null && otherTeleports.Count > 0)
         {
             // Drops destroyed entries, walking backwards so RemoveAt does not skip any.
-            for (int i = TT.Count - 1; i >= 0; i--)
+            for (int i = otherTeleports.Count - 1; i >= 0; i--)
             {
-                if (TT[i] == null)
+                if (otherTeleports[i] == null)
                 {
-                    TT.RemoveAt(i);
+                    otherTeleports.RemoveAt(i);
                 }
             }
         }
@@ -76,12 +76,12 @@ public class TrapTeleport : MonoBehaviour
         {
             if (col.GetComponent<Creature>())
             {
-                if (TT != null && TT.Count > 0)
+                if (otherTeleports != null && otherTeleports.Count > 0)
                 {
-                    // Each creature picks separately. ttIndex keeps the last pick, and only that
+                    // Each creature picks separately. exitIndex keeps the last pick, and only that
                     // target is destroyed below.
-                    ttIndex = TT.Count == 1 ? 0 : Random.Range(0, TT.Count);
-                    col.transform.position = TT[ttIndex].transform.position;
+                    exitIndex = otherTeleports.Count == 1 ? 0 : Random.Range(0, otherTeleports.Count);
+                    col.transform.position = otherTeleports[exitIndex].transform.position;
                     
                     if (DestroySound)
                     {
@@ -94,7 +94,7 @@ public class TrapTeleport : MonoBehaviour
                     col.GetComponent<Creature>().SetDamage(damage, 1, true, null, true);
                 }
             }
-            else if (TT == null || TT.Count == 0)
+            else if (otherTeleports == null || otherTeleports.Count == 0)
             {
                 if (col.GetComponent<Container>())
                 {
@@ -109,11 +109,11 @@ public class TrapTeleport : MonoBehaviour
         {
             SFXController.Instance.PlaySFX(DestroySound, transform.position);
         }
-        // ttIndex stays -1 when nobody was teleported, and the target trap is then left in place.
-        if (ttIndex != -1)
+        // exitIndex stays -1 when nobody was teleported, and the target trap is then left in place.
+        if (exitIndex != -1)
         {
-            Destroy(Instantiate(DestroyParticles, TT[ttIndex].transform.position, Quaternion.identity), 1.2f);
-            Destroy(TT[ttIndex].gameObject);
+            Destroy(Instantiate(DestroyParticles, otherTeleports[exitIndex].transform.position, Quaternion.identity), 1.2f);
+            Destroy(otherTeleports[exitIndex].gameObject);
         }
         
         Destroy(Instantiate(DestroyParticles, transform.position, Quaternion.identity), 1.2f);

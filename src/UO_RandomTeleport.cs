@@ -35,23 +35,23 @@ public class UO_RandomTeleport : IUO
         teleports = new();
 
         // find
-        List<GameObject> Arr_O = new List<GameObject>(GameObject.FindGameObjectsWithTag("Portals"));
+        List<GameObject> portals = new List<GameObject>(GameObject.FindGameObjectsWithTag("Portals"));
         // Walks backwards so RemoveAt does not shift entries not yet visited. With only one tagged
         // object, nothing is linked.
-        if (Arr_O.Count > 1) { for (int i = Arr_O.Count - 1; i >= 0; i--)
+        if (portals.Count > 1) { for (int i = portals.Count - 1; i >= 0; i--)
         {
-            var uttp = Arr_O[i].GetComponent<UO_RandomTeleport>();
-            if (Arr_O[i] == gameObject || uttp == null || uttp.portalIndex != portalIndex)
+            var other = portals[i].GetComponent<UO_RandomTeleport>();
+            if (portals[i] == gameObject || other == null || other.portalIndex != portalIndex)
             {
-                Arr_O.RemoveAt(i);
+                portals.RemoveAt(i);
             }
             else
             {
                 // Adds this portal to partners that have already initialized; teleports is still
                 // null on ones that have not, and those add this portal when they run.
-                if (uttp.teleports != null && !uttp.teleports.Contains(this))
-                    uttp.teleports.Add(this);
-                teleports.Add(uttp);
+                if (other.teleports != null && !other.teleports.Contains(this))
+                    other.teleports.Add(this);
+                teleports.Add(other);
             }
         } }
 
