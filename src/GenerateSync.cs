@@ -13,24 +13,24 @@ public class GenerateSync : MonoBehaviour, IOnEventCallback
         Debug.Log("SendFloor!");
         Debug.Log("floor x: " + floor.GetLength(0));
         Debug.Log("floor y: " + floor.GetLength(1));
-        StringBuilder _s = new StringBuilder();
+        StringBuilder floorText = new StringBuilder();
 
         for (int y = 0; y < floor.GetLength(0); y++)
         {
             for (int x = 0; x < floor.GetLength(1); x++)
-                _s.Append((floor[y, x] ? "1" : "0") + ",");
+                floorText.Append((floor[y, x] ? "1" : "0") + ",");
 
-            _s.Append(":");
+            floorText.Append(":");
         }
 
-        Debug.Log("Floor: " + _s.ToString());
-        ConsoleProDebug.Watch("Raise Event Send", "Floor: " + _s);
+        Debug.Log("Floor: " + floorText.ToString());
+        ConsoleProDebug.Watch("Raise Event Send", "Floor: " + floorText);
         // Общие данные об отсылаемом сообщении.
         RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
         // Обязательства по нарочной доставке сообщения
         SendOptions sendOptions = new SendOptions { Reliability = true };
 
-        PhotonNetwork.RaiseEvent((byte) PR_RaiseEvents.event_sendFloor, _s.ToString(), raiseEventOptions, sendOptions);
+        PhotonNetwork.RaiseEvent((byte) PR_RaiseEvents.event_sendFloor, floorText.ToString(), raiseEventOptions, sendOptions);
         // senders - тот, кто отправил, - игнорирует
         // others - все остальные, кроме отправившего, получают 
         Debug.Log("Floor sended!");

@@ -9,24 +9,24 @@ public class MOD_Generate : Generation {
 
     // Use this for initialization
     void Awake () {
-        Generation C;
+        Generation gen;
 
         if (GenerationManager.Instance && GenerationManager.Instance.GEN)
-            C = GenerationManager.Instance.GEN;
+            gen = GenerationManager.Instance.GEN;
         else if (GameManager.Instance)
-            C = GameManager.Instance.GetComponentInChildren<Generation>(false);
-        else C = GameObject.FindGameObjectWithTag("GameController").GetComponentInChildren<Generation>(false);
+            gen = GameManager.Instance.GetComponentInChildren<Generation>(false);
+        else gen = GameObject.FindGameObjectWithTag("GameController").GetComponentInChildren<Generation>(false);
 
         // Entries are only added, never deduplicated, so repeated Awakes append them again.
-        C.Altars.AddRange(Altars);
-        C.destrObjects1.AddRange(destrObjects1);
-        C.destrObjects2.AddRange(destrObjects2);
-        C.destrObjects3.AddRange(destrObjects3);
+        gen.Altars.AddRange(Altars);
+        gen.destrObjects1.AddRange(destrObjects1);
+        gen.destrObjects2.AddRange(destrObjects2);
+        gen.destrObjects3.AddRange(destrObjects3);
 
-        C.GenerateOnAnyFloor.mobsList.AddRange(GenerateOnAnyFloor.mobsList);
-        C.randomTile.AddRange(randomTile);
+        gen.GenerateOnAnyFloor.mobsList.AddRange(GenerateOnAnyFloor.mobsList);
+        gen.randomTile.AddRange(randomTile);
 
-        C.decorations.AddRange(decorations);
-        C.decorOnWalls.AddRange(decorOnWalls);
+        gen.decorations.AddRange(decorations);
+        gen.decorOnWalls.AddRange(decorOnWalls);
     }
 }

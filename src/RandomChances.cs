@@ -28,24 +28,24 @@ public class WeightedRandom_GameObject
     {
         var list = new List<WeightedRandom_GameObject>();
         var maxValue = 0;
-        foreach (WeightedRandom_GameObject i in array)
+        foreach (WeightedRandom_GameObject entry in array)
         {
-            if (!i.weightOfChilds)
+            if (!entry.weightOfChilds)
             {
-                list.Add(i);
-                maxValue += i.value;
+                list.Add(entry);
+                maxValue += entry.value;
             }
         }
 
         // A weightOfChilds entry expands into one candidate per child, each carrying the parent's
         // weight, and these go after all plain entries.
-        foreach (WeightedRandom_GameObject i in array)
+        foreach (WeightedRandom_GameObject entry in array)
         {
-            if (i.weightOfChilds)
-                for (int j = 0; j < i.item.transform.childCount; j++)
+            if (entry.weightOfChilds)
+                for (int j = 0; j < entry.item.transform.childCount; j++)
                 {
-                    list.Add(new WeightedRandom_GameObject(i.item.transform.GetChild(j).gameObject, i.value));
-                    maxValue += i.value;
+                    list.Add(new WeightedRandom_GameObject(entry.item.transform.GetChild(j).gameObject, entry.value));
+                    maxValue += entry.value;
                 }
         }
 
@@ -89,17 +89,17 @@ public class ManualRoomChances
         var list = new List<ManualRoomChances>();
         var maxValue = 1;
         var curdeep = PlayerPrefs.GetInt("curDeep", 1);
-        foreach (ManualRoomChances i in array)
+        foreach (ManualRoomChances entry in array)
         {
-            if (i.minFloor <= curdeep)
+            if (entry.minFloor <= curdeep)
             {
-                if (i.ManualRoom.DoorEst > -1 ||
-                    i.ManualRoom.DoorNorth > -1 || 
-                    i.ManualRoom.DoorSouth > -1 || 
-                    i.ManualRoom.DoorWest > -1)
+                if (entry.ManualRoom.DoorEst > -1 ||
+                    entry.ManualRoom.DoorNorth > -1 || 
+                    entry.ManualRoom.DoorSouth > -1 || 
+                    entry.ManualRoom.DoorWest > -1)
                 {
-                    list.Add(i);
-                    maxValue += i.value;
+                    list.Add(entry);
+                    maxValue += entry.value;
                 }
             }
         }

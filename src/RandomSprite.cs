@@ -20,26 +20,26 @@ public class RandomSprite : MonoBehaviour {
     {
         if(randomOnEnable)
         {
-            int a = Random.Range(0, spriteList.Length);
-            SR.sprite = spriteList[a];
+            int index = Random.Range(0, spriteList.Length);
+            SR.sprite = spriteList[index];
             if(changeMask == true)
             {
                 GetComponent<SpriteMask>().sprite = SR.sprite;
             }
             if(alternative)
-                alternative.sprite = altSpriteList[a];
+                alternative.sprite = altSpriteList[index];
         }
     }
     
     private void Awake () {
-        int a = Random.Range(0, spriteList.Length);
+        int index = Random.Range(0, spriteList.Length);
         SR = GetComponentInChildren<SpriteRenderer>();
-        SR.sprite = spriteList[a];
+        SR.sprite = spriteList[index];
         if(changeMask == true)
         {
             GetComponent<SpriteMask>().sprite = SR.sprite;
         }
         if(alternative)
-            alternative.sprite = altSpriteList[a];
+            alternative.sprite = altSpriteList[index];
 	}
 }
