@@ -280,13 +280,13 @@ public class LocationManager_TutorialLight : ScriptManager
 				if (!stairs) 
 					stairs = FindObjectOfType<Stairs>().transform;
 
-				var d = (Mentor.transform.position - stairs.position).sqrMagnitude;
-				if (d > 1)
+				var dist = (Mentor.transform.position - stairs.position).sqrMagnitude;
+				if (dist > 1)
 				{
 					// The mentor walks to a fixed point while facing the Stairs object. Once
 					// within 1 unit of the stairs (squared distance 1) the mentor vanishes with
 					// the stairs sound.
-					((AIController)Mentor.ctrl).MoveMain((Vector2)new Vector2(72.5f, 24.5f), d);
+					((AIController)Mentor.ctrl).MoveMain(new Vector2(72.5f, 24.5f), dist);
 					Mentor.ctrl.Rotate((Vector2)(stairs.transform.position - Mentor.transform.position));
 				}
 				else

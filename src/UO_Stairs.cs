@@ -223,8 +223,7 @@ public class UO_Stairs : IUO
         // deleted.
         if (clearTempSavedList && !string.IsNullOrEmpty(PlayerPrefs.GetString("tso__LIST")))
         {
-            var arr = PlayerPrefs.GetString("tso__LIST").Split(':');
-            foreach (var item in arr)
+            foreach (var item in PlayerPrefs.GetString("tso__LIST").Split(':'))
             {
                 PlayerPrefs.SetInt("tso_" + item, 0);
                 Debug.Log("deleted str: " + item);
