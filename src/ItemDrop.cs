@@ -755,14 +755,14 @@ public class ItemDrop : MonoBehaviour
 					{
 						GM.QM.SendCondition(QuestTypes.FIND_ITEM, item.Name);
 					}
-					int value2 = (int)UnityEngine.Random.Range((float)item.Price * 0.05f, (float)item.Price * 0.3f);
+					int value = (int)UnityEngine.Random.Range((float)item.Price * 0.05f, (float)item.Price * 0.3f);
 					if (GameManager.Instance.isConnected && GetComponent<PhotonView>())
 					{
-						GetComponent<PhotonView>().RPC("GetGoldEvent", RpcTarget.All, value2);
+						GetComponent<PhotonView>().RPC("GetGoldEvent", RpcTarget.All, value);
 					}
 					else
 					{
-						GetGoldEvent(value2);
+						GetGoldEvent(value);
 					}
 					pickedUp = true;
 					if (isActiveLoot)
@@ -851,7 +851,7 @@ public class ItemDrop : MonoBehaviour
 					character.AddItem(this.item, SFX_OnGet[UnityEngine.Random.Range(0, SFX_OnGet.Length)]);
 					return;
 				}
-				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(base.transform.position), "+" + this.item.Price, Color.white);
+				Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + this.item.Price, Color.white);
 				GameManager.Instance.AddMoney(this.item.Price, notEvent: true);
 				return;
 			}
